@@ -1,0 +1,11 @@
+using UnityEngine.UI.Windows;
+
+namespace MW2.Gameplay
+{
+	/// <summary>
+	/// Marker type with no data. It only signals that a battle has started.
+	/// </summary>
+	public class BattleStartEvent : IBattleStartEvent, IManualEvent
+	{
+	}
+}

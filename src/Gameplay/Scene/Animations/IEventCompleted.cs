@@ -1,0 +1,14 @@
+using MW2.Gameplay.Actions;
+using MW2.Gameplay.Console.Commands;
+using UnityEngine;
+
+namespace MW2.Gameplay.Scene.Animations
+{
+	/// <summary>
+	/// Implemented by objects that must be told when an action completes.
+	/// </summary>
+	public interface IEventCompleted
+	{
+		void OnActionCompletedEvent();
+	}
+}

@@ -1,0 +1,22 @@
+using MW2.Database;
+using MW2.Database.Managers;
+using MW2.ServerApi;
+using MW2.ServerApi.HistoryListTO;
+using MW2.Managers.SocialPlatforms;
+using MW2.Managers.SocialPlatforms.BinData;
+using UnityEngine;
+
+namespace MW2.Managers.Achievement {
+    public class ThousandUnitsOnTheField : AchievementHandlerBase {
+        public ThousandUnitsOnTheField(AchievementInfo info) : base(info) {
+        }
+        public override bool CheckArrived(HistoryItem historyItem) {
+            var battle = Gameplay.Battle.current;
+            if (battle == null) return false;
+            var index = battle.players.firstLocalPlayer.index;
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.BestUnitCount);
+            var result = value >= 1000f;
+            return result;
+        }
+    }
+}

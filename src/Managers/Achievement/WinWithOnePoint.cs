@@ -1,0 +1,30 @@
+using MW2.Database;
+using MW2.Database.Managers;
+using MW2.ServerApi;
+using MW2.ServerApi.HistoryListTO;
+using MW2.Managers.SocialPlatforms;
+using MW2.Managers.SocialPlatforms.BinData;
+using UnityEngine;
+
+namespace MW2.Managers.Achievement {
+    public class WinWithOnePoint : AchievementHandlerBase {
+        public WinWithOnePoint(AchievementInfo info) : base(info) {
+        }
+        /// <summary>
+        /// Needs a won match in which the local player's DeathsCount is exactly 1, within float
+        /// epsilon.
+        /// </summary>
+        public override bool CheckArrived(HistoryItem historyItem) {
+            var battle = Gameplay.Battle.current;
+            if (battle == null || historyItem == null) return false;
+            var index = battle.players.firstLocalPlayer.index;
+            if (index >= historyItem.players.Length)
+                return false;
+            if (historyItem.players[index].win == false)
+                return false;
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.DeathsCount);
+            var condition = value >= 1f - Mathf.Epsilon && value <= 1f + Mathf.Epsilon;
+            return condition;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using MW2.Database.Things;
+using MW2.Managers.SocialPlatforms;
+using System;
+
+namespace MW2.Menu.ProfilePopup.Components.Things.Types {
+
+    using MW2.Constants.View;
+    using MW2.Managers.Analytics;
+    using UnityEngine;
+    using UnityEngine.UI.Windows;
+    using MW2.UI.Windows.Components;
+    using MW2.UI.Windows.Screens.Screens.Extensions.Parameters;
+    using UnityEngine.UI.Windows.Components;
+    using UnityEngine.UI.Windows.Plugins.Localization;
+    using UnityEngine.UI.Windows.Utilities.Extensions;
+    using UnityEngine.UI.Windows.Plugins.Services;
+    using MW2.Managers;
+    using MW2.Gameplay.Battle;
+
+    /// <summary>
+    /// Showcase item that adds only a caption to the base item setup.
+    /// </summary>
+    public class ThingItemCustomNoTextComponent : ThingItemComponent {
+
+        public TextComponent caption;
+
+        public override void SetInfo(ProfileThings things, ProfileThings.ProfileThing thing, Action<ProfileThings.ProfileThing> onClick, bool isActive = true) {
+            // Base setup runs first. The caption then comes from thing.caption.
+            base.SetInfo(things, thing, onClick, isActive);
+            this.caption.SetText(thing.caption);
+        }
+
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine.UI.Windows;
+using Screen = UnityEngine.UI.Windows.Screen;
+
+namespace MW2.UI.Gameplay.GameplayBackground
+{
+    /// <summary>
+    /// Empty layer between the background screen and the shared gameplay container.
+    /// </summary>
+    public class GameplayBackgroundScreenBase : GameplayContainer
+    {
+
+    }
+}

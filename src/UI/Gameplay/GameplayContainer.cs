@@ -1,0 +1,18 @@
+using UnityEngine.UI.Windows;
+using Screen = UnityEngine.UI.Windows.Screen;
+
+namespace MW2.UI.Gameplay
+{
+    /// <summary>
+    /// Shared base for gameplay screens; the two empty layers leave room to add members per level.
+    /// </summary>
+    public class GameplayContainer : GameplayContainerBase
+    {
+
+    }
+
+    public class GameplayContainerBase : Container
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace MW2.UI.GameplayTutorial.PercentChooser
+{
+    /// <summary>
+    /// Layout base for PercentChooserScreen.
+    /// </summary>
+    public class PercentChooserScreenBase : GameplayTutorialContainer
+    {
+        public PercentChooserScreenBase()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MW2.UI.GameplayTutorial.UpgradeHouse
+{
+    public class UpgradeHouseScreenBase : GameplayTutorialContainer
+    {
+        public UpgradeHouseScreenBase()
+        {
+        }
+    }
+}

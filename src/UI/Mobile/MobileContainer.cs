@@ -1,0 +1,10 @@
+namespace MW2.UI.Mobile {
+	
+	/// <summary>
+	/// Empty subclass; all behaviour comes from MobileContainerBase and Container.
+	/// </summary>
+	public class MobileContainer : MobileContainerBase {
+		
+	}
+	
+}

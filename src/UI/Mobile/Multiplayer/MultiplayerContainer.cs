@@ -1,0 +1,11 @@
+using MW2.UI.Menu;
+using MW2.UI.Mobile.MainMenu.Containers;
+using MW2.UI.Mobile.Multiplayer.MultiplayerMenu;
+using UnityEngine.UI.Windows.Components;
+
+namespace MW2.UI.Mobile.Multiplayer {
+	/// <summary>
+	/// Common base for multiplayer screens; adds nothing to its own base.
+	/// </summary>
+	public class MultiplayerContainer : MultiplayerContainerBase {}
+}

@@ -1,0 +1,4 @@
+namespace MW2.UI.Mobile.Offers
+{
+    public class OffersContainerBase : MobileContainer { }
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Animations;
+using UnityEngine.UI.Windows.Components;
+using UnityEngine.UI.Windows.Extensions;
+using UnityEngine.UI.Windows.Modules;
+using UnityEngine.UI.Windows.Plugins.Flow;
+using UnityEngine.UI.Windows.Plugins.Timer;
+using UnityEngine.UI.Windows.Plugins.Localization;
+
+using MW2.Database;
+using MW2.Managers;
+using MW2.Unsafe;
+
+namespace MW2.UI.Mobile.ShopBuyGems {
+    using UnityEngine.UI.Windows.Components;
+    
+    /// <summary>
+    /// Empty base for the gems screen; the behaviour lives in ShopBuyGemsScreen.
+    /// </summary>
+    public class ShopBuyGemsScreenBase : MobileContainer {
+    }
+}

@@ -1,0 +1,7 @@
+namespace MW2.UI.Other.AwardTipWindow
+{
+	public class AwardTipWindowScreen : AwardTipWindowScreenBase
+	{
+		
+	}
+}
