@@ -1,0 +1,111 @@
+// Stand-in for the game engine (UnityEngine): the host API of the stand-in itself, for the start program and the tests.
+//
+// UnityEngine.Headless plays the engine's player: nothing runs by itself.
+//   Frame(deltaTime)              runs one frame: time advances by deltaTime (scaled by Time.timeScale for game time), pending Start,
+//                                 Update, due Invokes, coroutines (null / WaitForSeconds / operations), LateUpdate,
+//                                 WaitForEndOfFrame coroutines, then the objects Destroy()ed during the frame go.
+//   RunUntil(cond, max, dt)       runs frames until cond() holds (checked before each frame); false if it still fails after max frames.
+//   ApplicationPause/Focus/Quit   send OnApplicationPause(bool)/OnApplicationFocus(bool)/OnApplicationQuit to the active behaviours.
+//   Reset()                       destroys every object and clears time, input, logs of URLs/quit, caches and settings to defaults.
+//   Folders                       PlayerPrefsFolder, PersistentDataFolder (Application.persistentDataPath), TemporaryCacheFolder
+//                                 (Application.temporaryCachePath), ResourcesFolder (Resources.Load); unset ones default to folders
+//                                 under the system temp folder (the resources folder to "Resources" beside the program).
+//   Device state                  Platform, SystemLanguage, InternetReachability; SetKey, SetMouseButton, MousePosition, SetTouches
+//                                 (read by Input from the next frame on); QuitRequested and OpenedURLs record what the game asked.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Headless
+    {
+        static string playerPrefsFolder, resourcesFolder;
+
+        public static void Frame(float deltaTime) { PlayerLoop.Frame(deltaTime); }
+
+        public static bool RunUntil(Func<bool> condition, int maxFrames, float deltaTime)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                PlayerLoop.Frame(deltaTime);
+            }
+            return condition();
+        }
+
+        public static void ApplicationPause(bool paused) { PlayerLoop.SendToAll("OnApplicationPause", paused); }
+
+        public static void ApplicationFocus(bool focused) { PlayerLoop.SendToAll("OnApplicationFocus", focused); }
+
+        public static void ApplicationQuit()
+        {
+            PlayerLoop.SendToAll("OnApplicationQuit", false);
+            PlayerPrefs.Save();
+        }
+
+        public static void Reset()
+        {
+            PlayerLoop.Reset();
+            Time.Reset();
+            Input.Reset();
+            Screen.Reset();
+            Random.InitState(0);
+            PlayerPrefs.Reload();
+            Application.openedURLs.Clear();
+            Application.quitRequested = false;
+            Application.platform_ = RuntimePlatform.LinuxPlayer;
+            Application.systemLanguage_ = UnityEngine.SystemLanguage.English;
+            Application.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+
+        public static string PlayerPrefsFolder
+        {
+            get { return Folder(ref playerPrefsFolder, "prefs"); }
+            set { playerPrefsFolder = value; PlayerPrefs.Reload(); }
+        }
+
+        public static string PersistentDataFolder
+        {
+            get { return Application.persistentDataPath; }
+            set { Application.persistentDataPath_ = value; }
+        }
+
+        public static string TemporaryCacheFolder
+        {
+            get { return Application.temporaryCachePath; }
+            set { Application.temporaryCachePath_ = value; }
+        }
+
+        public static string ResourcesFolder
+        {
+            get { return resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+            set { resourcesFolder = value; }
+        }
+
+        public static RuntimePlatform Platform { get { return Application.platform_; } set { Application.platform_ = value; } }
+
+        public static SystemLanguage SystemLanguage { get { return Application.systemLanguage_; } set { Application.systemLanguage_ = value; } }
+
+        public static NetworkReachability InternetReachability { get { return Application.reachability; } set { Application.reachability = value; } }
+
+        public static bool QuitRequested { get { return Application.quitRequested; } }
+
+        public static IReadOnlyList<string> OpenedURLs { get { return Application.openedURLs; } }
+
+        public static void SetKey(KeyCode key, bool pressed) { Input.SetKey(key, pressed); }
+
+        public static void SetMouseButton(int button, bool pressed) { Input.SetKey(KeyCode.Mouse0 + button, pressed); }
+
+        public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition_ = value; } }
+
+        public static void SetTouches(params Touch[] touches) { Input.touches_ = touches ?? new Touch[0]; }
+
+        internal static string Folder(ref string folder, string name)
+        {
+            if (folder == null) folder = Path.Combine(Path.GetTempPath(), "UnityEngine.Headless", name);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+    }
+}
