@@ -52,6 +52,7 @@ namespace UnityEngine
             Screen.Reset();
             Random.InitState(0);
             PlayerPrefs.Reload();
+            Resources.Reset();
             Application.openedURLs.Clear();
             Application.quitRequested = false;
             Application.platform_ = RuntimePlatform.LinuxPlayer;
@@ -80,7 +81,7 @@ namespace UnityEngine
         public static string ResourcesFolder
         {
             get { return resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
-            set { resourcesFolder = value; }
+            set { resourcesFolder = value; Resources.Reset(); }
         }
 
         public static RuntimePlatform Platform { get { return Application.platform_; } set { Application.platform_ = value; } }

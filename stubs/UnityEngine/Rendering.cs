@@ -1,0 +1,356 @@
+// Stand-in for the game engine (UnityEngine): rendering types (textures, sprites, materials, meshes, renderers, cameras, canvases);
+// they keep the values set on them and draw nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum TextureFormat { ARGB32 = 5, RGBA32 = 4 }
+
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+
+    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+
+    public class Texture : Object
+    {
+        internal int m_Width, m_Height;
+
+        public virtual int width { get { return this.m_Width; } set { this.m_Width = value; } }
+        public virtual int height { get { return this.m_Height; } set { this.m_Height = value; } }
+
+        // No graphics device: no native texture.
+        public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
+    }
+
+    public class Texture2D : Texture
+    {
+        [NonSerialized] internal Color[] m_Pixels;
+        internal TextureFormat m_Format = TextureFormat.RGBA32;
+
+        public Texture2D(int width, int height)
+        {
+            this.m_Width = width;
+            this.m_Height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
+        {
+            this.m_Format = textureFormat;
+        }
+
+        public TextureFormat format { get { return this.m_Format; } }
+
+        Color[] Pixels { get { return this.m_Pixels ?? (this.m_Pixels = new Color[Math.Max(0, this.m_Width * this.m_Height)]); } }
+
+        public void SetPixels(Color[] colors) { Array.Copy(colors, this.Pixels, Math.Min(colors.Length, this.Pixels.Length)); }
+
+        public Color[] GetPixels() { return (Color[])this.Pixels.Clone(); }
+
+        public void Apply() { }
+
+        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
+
+        public void LoadRawTextureData(byte[] data)
+        {
+            int n = Math.Min(this.Pixels.Length, data.Length / 4);
+            for (int i = 0; i < n; i++) this.m_Pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]);
+        }
+
+        // Lays the textures out left to right in rows within maxSize; the atlas takes the packed size. Returns UV rects.
+        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
+        {
+            Rect[] placed = new Rect[textures.Length];
+            int x = 0, y = 0, row = 0, w = 0;
+            for (int i = 0; i < textures.Length; i++)
+            {
+                Texture2D t = textures[i];
+                if (x > 0 && x + t.width > maximumAtlasSize)
+                {
+                    x = 0;
+                    y += row + padding;
+                    row = 0;
+                }
+                placed[i] = new Rect(x, y, t.width, t.height);
+                x += t.width + padding;
+                w = Math.Max(w, x - padding);
+                row = Math.Max(row, t.height);
+            }
+            this.m_Width = Math.Max(1, w);
+            this.m_Height = Math.Max(1, y + row);
+            this.m_Pixels = null;
+            for (int i = 0; i < placed.Length; i++)
+            {
+                Rect r = placed[i];
+                placed[i] = new Rect(r.x / this.m_Width, r.y / this.m_Height, r.width / this.m_Width, r.height / this.m_Height);
+            }
+            return placed;
+        }
+    }
+
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.m_Width = width;
+            this.m_Height = height;
+        }
+    }
+
+    public sealed class Sprite : Object
+    {
+        internal Texture2D m_Texture;
+        internal Rect m_Rect;
+        internal Vector2 m_Pivot;
+        internal float m_PixelsPerUnit = 100f;
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
+        }
+
+        public Texture2D texture { get { return this.m_Texture; } }
+        public Rect rect { get { return this.m_Rect; } }
+        public Rect textureRect { get { return this.m_Rect; } }
+        public Vector2 pivot { get { return new Vector2(this.m_Pivot.x * this.m_Rect.width, this.m_Pivot.y * this.m_Rect.height); } }
+
+        // In world units: the rect scaled by pixelsPerUnit, centred on the pivot.
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 size = new Vector3(this.m_Rect.width / this.m_PixelsPerUnit, this.m_Rect.height / this.m_PixelsPerUnit, 0f);
+                Vector3 center = new Vector3((0.5f - this.m_Pivot.x) * size.x, (0.5f - this.m_Pivot.y) * size.y, 0f);
+                return new Bounds(center, size);
+            }
+        }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        internal Shader m_Shader;
+        internal Texture m_MainTexture;
+        internal Color m_Color = Color.white;
+        [NonSerialized] internal Dictionary<string, object> m_Properties = new Dictionary<string, object>();
+
+        public Material(Shader shader) { this.m_Shader = shader; }
+
+        public Material(Material source)
+        {
+            this.m_Shader = source.m_Shader;
+            this.m_MainTexture = source.m_MainTexture;
+            this.m_Color = source.m_Color;
+            this.m_Properties = new Dictionary<string, object>(source.m_Properties);
+            this.name = source.name;
+        }
+
+        public Shader shader { get { return this.m_Shader; } set { this.m_Shader = value; } }
+        public Texture mainTexture { get { return this.m_MainTexture; } set { this.m_MainTexture = value; } }
+        public Color color { get { return this.m_Color; } set { this.m_Color = value; } }
+
+        public void SetTexture(string name, Texture value) { this.m_Properties[name] = value; }
+        public Texture GetTexture(string name) { return this.m_Properties.TryGetValue(name, out object v) ? v as Texture : null; }
+        public void SetFloat(string name, float value) { this.m_Properties[name] = value; }
+        public float GetFloat(string name) { return this.m_Properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
+        public void SetColor(string name, Color value) { this.m_Properties[name] = value; }
+        public Color GetColor(string name) { return this.m_Properties.TryGetValue(name, out object v) && v is Color c ? c : default(Color); }
+    }
+
+    public sealed class Mesh : Object
+    {
+        internal Vector3[] m_Vertices = new Vector3[0];
+        internal Vector3[] m_Normals = new Vector3[0];
+        internal Vector2[] m_UV = new Vector2[0];
+        internal int[] m_Indices = new int[0];
+        internal MeshTopology m_Topology;
+        internal Bounds m_Bounds;
+
+        public Vector3[] vertices { get { return (Vector3[])this.m_Vertices.Clone(); } set { this.m_Vertices = (Vector3[])value.Clone(); } }
+        public Vector3[] normals { get { return (Vector3[])this.m_Normals.Clone(); } set { this.m_Normals = (Vector3[])value.Clone(); } }
+        public Vector2[] uv { get { return (Vector2[])this.m_UV.Clone(); } set { this.m_UV = (Vector2[])value.Clone(); } }
+        public Bounds bounds { get { return this.m_Bounds; } set { this.m_Bounds = value; } }
+
+        public void SetIndices(int[] indices, MeshTopology topology, int submesh)
+        {
+            this.m_Indices = (int[])indices.Clone();
+            this.m_Topology = topology;
+        }
+
+        public void RecalculateBounds()
+        {
+            if (this.m_Vertices.Length == 0)
+            {
+                this.m_Bounds = default(Bounds);
+                return;
+            }
+            Vector3 min = this.m_Vertices[0], max = min;
+            foreach (Vector3 v in this.m_Vertices)
+            {
+                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+            }
+            this.m_Bounds = new Bounds((min + max) * 0.5f, max - min);
+        }
+    }
+
+    public class Renderer : Component
+    {
+        internal bool m_Enabled = true;
+        internal Material m_Material;
+        internal int m_SortingOrder;
+        internal int m_SortingLayerID;
+
+        public bool enabled { get { return this.m_Enabled; } set { this.m_Enabled = value; } }
+
+        // As the engine does, reading material gives this renderer its own copy of the shared one.
+        public Material material
+        {
+            get
+            {
+                if (this.m_Material != null && !this.m_OwnMaterial)
+                {
+                    this.m_Material = new Material(this.m_Material);
+                    this.m_OwnMaterial = true;
+                }
+                return this.m_Material;
+            }
+            set { this.m_Material = value; this.m_OwnMaterial = true; }
+        }
+
+        [NonSerialized] bool m_OwnMaterial;
+
+        public Material sharedMaterial { get { return this.m_Material; } set { this.m_Material = value; this.m_OwnMaterial = false; } }
+        public int sortingOrder { get { return this.m_SortingOrder; } set { this.m_SortingOrder = value; } }
+        public int sortingLayerID { get { return this.m_SortingLayerID; } set { this.m_SortingLayerID = value; } }
+    }
+
+    public sealed class SpriteRenderer : Renderer
+    {
+        internal Sprite m_Sprite;
+        internal Color m_Color = Color.white;
+
+        public Sprite sprite { get { return this.m_Sprite; } set { this.m_Sprite = value; } }
+        public Color color { get { return this.m_Color; } set { this.m_Color = value; } }
+    }
+
+    public sealed class LineRenderer : Renderer
+    {
+        internal Vector3[] m_Positions = new Vector3[2];
+
+        public int positionCount
+        {
+            get { return this.m_Positions.Length; }
+            set { Array.Resize(ref this.m_Positions, Math.Max(0, value)); }
+        }
+
+        public void SetPosition(int index, Vector3 position) { this.m_Positions[index] = position; }
+
+        public Vector3 GetPosition(int index) { return this.m_Positions[index]; }
+    }
+
+    public sealed class TrailRenderer : Renderer
+    {
+        internal float m_Time = 5f;
+
+        public float time { get { return this.m_Time; } set { this.m_Time = value; } }
+    }
+
+    public sealed class Camera : Behaviour
+    {
+        internal float m_OrthographicSize = 5f;
+        internal bool m_Orthographic;
+        internal float m_NearClipPlane = 0.3f;
+        internal float m_FarClipPlane = 1000f;
+        internal float m_Depth;
+        internal int m_CullingMask = -1;
+        internal CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+
+        public float orthographicSize { get { return this.m_OrthographicSize; } set { this.m_OrthographicSize = value; } }
+        public bool orthographic { get { return this.m_Orthographic; } set { this.m_Orthographic = value; } }
+        public float nearClipPlane { get { return this.m_NearClipPlane; } set { this.m_NearClipPlane = value; } }
+        public float farClipPlane { get { return this.m_FarClipPlane; } set { this.m_FarClipPlane = value; } }
+        public float depth { get { return this.m_Depth; } set { this.m_Depth = value; } }
+        public int cullingMask { get { return this.m_CullingMask; } set { this.m_CullingMask = value; } }
+        public CameraClearFlags clearFlags { get { return this.m_ClearFlags; } set { this.m_ClearFlags = value; } }
+    }
+
+    public sealed class Canvas : Behaviour
+    {
+        internal RenderMode m_RenderMode;
+        internal Camera m_Camera;
+        internal int m_SortingOrder;
+
+        public RenderMode renderMode { get { return this.m_RenderMode; } set { this.m_RenderMode = value; } }
+        public Camera worldCamera { get { return this.m_Camera; } set { this.m_Camera = value; } }
+        public int sortingOrder { get { return this.m_SortingOrder; } set { this.m_SortingOrder = value; } }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        internal float m_Alpha = 1f;
+        internal bool m_Interactable = true;
+        internal bool m_BlocksRaycasts = true;
+
+        public float alpha { get { return this.m_Alpha; } set { this.m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return this.m_Interactable; } set { this.m_Interactable = value; } }
+        public bool blocksRaycasts { get { return this.m_BlocksRaycasts; } set { this.m_BlocksRaycasts = value; } }
+    }
+
+    public static class GL
+    {
+        // No graphics device: plug-in render events go nowhere.
+        public static void IssuePluginEvent(IntPtr callback, int eventID) { }
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color;
+        public float time;
+    }
+
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha;
+        public float time;
+    }
+
+    // Colour and alpha keys blended linearly; white and opaque without keys.
+    [Serializable]
+    public class Gradient
+    {
+        internal GradientColorKey[] m_ColorKeys = { new GradientColorKey { color = Color.white, time = 0f }, new GradientColorKey { color = Color.white, time = 1f } };
+        internal GradientAlphaKey[] m_AlphaKeys = { new GradientAlphaKey { alpha = 1f, time = 0f }, new GradientAlphaKey { alpha = 1f, time = 1f } };
+
+        public Color Evaluate(float time)
+        {
+            Color c = Color.white;
+            if (this.m_ColorKeys.Length > 0) c = Blend(this.m_ColorKeys.Length, i => this.m_ColorKeys[i].time, i => this.m_ColorKeys[i].color, time);
+            if (this.m_AlphaKeys.Length > 0) c.a = Blend(this.m_AlphaKeys.Length, i => this.m_AlphaKeys[i].time, i => new Color(0f, 0f, 0f, this.m_AlphaKeys[i].alpha), time).a;
+            return c;
+        }
+
+        static Color Blend(int count, Func<int, float> timeOf, Func<int, Color> valueOf, float t)
+        {
+            if (t <= timeOf(0)) return valueOf(0);
+            for (int i = 1; i < count; i++)
+            {
+                if (t <= timeOf(i))
+                {
+                    float span = timeOf(i) - timeOf(i - 1);
+                    return Color.Lerp(valueOf(i - 1), valueOf(i), span <= 0f ? 1f : (t - timeOf(i - 1)) / span);
+                }
+            }
+            return valueOf(count - 1);
+        }
+    }
+}
