@@ -30,13 +30,15 @@ namespace UnityEngine
     {
         bool done;
 
-        public bool isDone { get { return this.done; } }
+        public bool isDone { get { return this.IsDone(); } }
 
-        public float progress { get { return this.done ? 1f : 0f; } }
+        public float progress { get { return this.IsDone() ? 1f : 0f; } }
+
+        internal virtual bool IsDone() { return this.done; }
 
         public event Action<AsyncOperation> completed
         {
-            add { if (this.done) value(this); else this.onCompleted += value; }
+            add { if (this.IsDone()) value(this); else this.onCompleted += value; }
             remove { this.onCompleted -= value; }
         }
 

@@ -12,6 +12,7 @@
 //                                 under the system temp folder (the resources folder to "Resources" beside the program).
 //   Device state                  Platform, SystemLanguage, InternetReachability; SetKey, SetMouseButton, MousePosition, SetTouches
 //                                 (read by Input from the next frame on); QuitRequested and OpenedURLs record what the game asked.
+//   ApprovePurchase(productId)    the store stand-in declines every payment; this lets one purchase of that product succeed.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +54,8 @@ namespace UnityEngine
             Random.InitState(0);
             PlayerPrefs.Reload();
             Resources.Reset();
+            Social.Active = null;
+            Purchasing.Billing.approved.Clear();
             Application.openedURLs.Clear();
             Application.quitRequested = false;
             Application.platform_ = RuntimePlatform.LinuxPlayer;
@@ -101,6 +104,13 @@ namespace UnityEngine
         public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition_ = value; } }
 
         public static void SetTouches(params Touch[] touches) { Input.touches_ = touches ?? new Touch[0]; }
+
+        // The store declines every payment; this lets the next purchase of one product go through (a test's own call).
+        public static void ApprovePurchase(string productId)
+        {
+            Purchasing.Billing.approved.TryGetValue(productId, out int count);
+            Purchasing.Billing.approved[productId] = count + 1;
+        }
 
         internal static string Folder(ref string folder, string name)
         {
