@@ -1,0 +1,100 @@
+// Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; no joysticks.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rewired {
+
+    public static class ReInput {
+
+        public const int SYSTEM_PLAYER_ID = 9999999;
+
+        public static readonly PlayerHelper players = new PlayerHelper();
+        public static readonly ControllerHelper controllers = new ControllerHelper();
+        public static readonly MappingHelper mapping = new MappingHelper();
+
+        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
+        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
+
+        static ReInput() {
+            var first = players.GetPlayer(0);
+            first.controllers.AddController(controllers.Keyboard, false);
+            first.controllers.AddController(controllers.Mouse, false);
+        }
+
+        public sealed class PlayerHelper {
+
+            private readonly List<Player> all;
+            private readonly List<Player> withoutSystem;
+
+            internal PlayerHelper() {
+                this.withoutSystem = Enumerable.Range(0, 4).Select(i => new Player(i, "Player" + i)).ToList();
+                this.all = new List<Player>(this.withoutSystem) { new Player(SYSTEM_PLAYER_ID, "System") };
+            }
+
+            /// <summary>Players without the system player.</summary>
+            public IList<Player> Players => this.withoutSystem;
+
+            public IList<Player> AllPlayers => this.all;
+
+            public int playerCount => this.withoutSystem.Count;
+
+            public IList<Player> GetPlayers(bool includeSystemPlayer) => includeSystemPlayer == true ? this.all : this.withoutSystem;
+
+            /// <summary>By id; null for an unknown id.</summary>
+            public Player GetPlayer(int playerId) => this.all.FirstOrDefault(x => x.id == playerId);
+
+        }
+
+        public sealed class ControllerHelper {
+
+            public readonly Keyboard Keyboard = new Keyboard();
+            public readonly Mouse Mouse = new Mouse();
+            private readonly List<Controller> joysticks = new List<Controller>();
+
+            private IEnumerable<Controller> All => new Controller[] { this.Keyboard, this.Mouse }.Concat(this.joysticks);
+
+            public Controller[] GetControllers(ControllerType type) => this.All.Where(x => x.type == type).ToArray();
+
+            public Controller GetController(ControllerType type, int controllerId) => this.All.FirstOrDefault(x => x.type == type && x.id == controllerId);
+
+            public T GetController<T>(int controllerId) where T : Controller => this.All.OfType<T>().FirstOrDefault(x => x.id == controllerId);
+
+            /// <summary>Plugs a joystick in (none is by default): it goes to the first player without one, then ControllerConnectedEvent.</summary>
+            public void ConnectJoystick(Joystick joystick) {
+                if (this.joysticks.Contains(joystick) == true) return;
+                joystick.isConnected = true;
+                this.joysticks.Add(joystick);
+                var player = players.Players.FirstOrDefault(x => x.controllers.joystickCount == 0);
+                player?.controllers.AddController(joystick, true);
+                ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
+            }
+
+            /// <summary>Unplugs a joystick: ControllerPreDisconnectEvent while it is still assigned, then it leaves every player.</summary>
+            public void DisconnectJoystick(Joystick joystick) {
+                if (this.joysticks.Contains(joystick) == false) return;
+                ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
+                joystick.isConnected = false;
+                this.joysticks.Remove(joystick);
+                foreach (var player in players.AllPlayers) player.controllers.RemoveController(joystick);
+            }
+
+        }
+
+        /// <summary>Action ids by name; a name gets the next id the first time it is asked for.</summary>
+        public sealed class MappingHelper {
+
+            private readonly List<string> actions = new List<string>();
+
+            public int GetActionId(string actionName) {
+                var index = this.actions.IndexOf(actionName);
+                if (index >= 0) return index;
+                this.actions.Add(actionName);
+                return this.actions.Count - 1;
+            }
+
+        }
+
+    }
+
+}
