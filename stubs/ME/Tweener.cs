@@ -79,7 +79,8 @@ namespace ME {
                 return this;
             }
 
-            public Tween<T> onComplete(Action<T> callback) {
+            /// <summary>For onComplete(Action&lt;T&gt;), which is an extension method (TweenerGlobalExtensions).</summary>
+            internal Tween<T> onCompleteWith(Action<T> callback) {
                 this.completeCallback += callback;
                 return this;
             }

@@ -9,12 +9,12 @@ namespace ME {
     public static class Utilities {
 
         /// <summary>
-        /// Calls each(item, done) for every item, then callback. With waitPrevious an item starts only
-        /// once the previous one called done; otherwise all start at once and callback follows the last done.
+        /// Calls each(item, done) for every item, then callback once every item called done. In parallel all items
+        /// start at once; otherwise an item starts only after the previous one called done.
         /// </summary>
-        public static void CallInSequence<T>(Action callback, IEnumerable<T> collection, Action<T, Action> each, bool waitPrevious = true) {
+        public static void CallInSequence<T>(Action callback, IEnumerable<T> collection, Action<T, Action> each, bool parallel = true) {
             var items = collection == null ? new List<T>() : collection.ToList();
-            if (waitPrevious == true) {
+            if (parallel == false) {
                 CallNext(callback, items, each, 0);
                 return;
             }
@@ -34,12 +34,13 @@ namespace ME {
             }
         }
 
-        public static void CallInSequence<T>(Action callback, Action<T, Action> each, IEnumerable<T> collection, bool waitPrevious = true) {
-            CallInSequence(callback, collection, each, waitPrevious);
+        public static void CallInSequence<T>(Action callback, Action<T, Action> each, IEnumerable<T> collection, bool parallel = true) {
+            CallInSequence(callback, collection, each, parallel);
         }
 
-        public static void CallInSequence<T>(this Action callback, bool waitPrevious, Action<T, Action> each, params T[] collection) {
-            CallInSequence(callback, collection, each, waitPrevious);
+        /// <summary>The items given in place; with waitPrevious each one waits for the previous one's done.</summary>
+        public static void CallInSequence<T>(this Action callback, bool waitPrevious, Action<T, Action> each, params T[] items) {
+            CallInSequence(callback, items, each, waitPrevious == false);
         }
 
         private static void CallNext<T>(Action callback, List<T> items, Action<T, Action> each, int index) {

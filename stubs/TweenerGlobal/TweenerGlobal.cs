@@ -35,3 +35,10 @@ public class TweenerGlobal : ME.Tweener {
     }
 
 }
+
+/// <summary>onComplete with the tweened object; an extension so that a parameterless delegate { } picks onComplete(Action).</summary>
+public static class TweenerGlobalExtensions {
+
+    public static ME.Tweener.Tween<T> onComplete<T>(this ME.Tweener.Tween<T> tween, System.Action<T> callback) => tween.onCompleteWith(callback);
+
+}
