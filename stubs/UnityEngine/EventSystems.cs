@@ -95,6 +95,9 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected) { this.currentSelectedGameObject = selected; }
 
+        // No pointing device over anything headless.
+        public bool IsPointerOverGameObject() { return false; }
+
         protected override void OnEnable()
         {
             base.OnEnable();

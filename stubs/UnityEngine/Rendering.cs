@@ -131,7 +131,12 @@ namespace UnityEngine
 
     public class Shader : Object
     {
+        static readonly HashSet<string> keywords = new HashSet<string>();
+
         public static Shader Find(string name) { return new Shader { name = name }; }
+
+        public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
+        public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
     }
 
     public class Material : Object
@@ -182,6 +187,14 @@ namespace UnityEngine
         {
             this.m_Indices = (int[])indices.Clone();
             this.m_Topology = topology;
+        }
+
+        public void Clear(bool keepVertexLayout)
+        {
+            this.m_Vertices = new Vector3[0];
+            this.m_Normals = new Vector3[0];
+            this.m_UV = new Vector2[0];
+            this.m_Indices = new int[0];
         }
 
         public void RecalculateBounds()
@@ -272,6 +285,7 @@ namespace UnityEngine
         internal float m_Depth;
         internal int m_CullingMask = -1;
         internal CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        internal int m_EventMask = -1;
 
         public float orthographicSize { get { return this.m_OrthographicSize; } set { this.m_OrthographicSize = value; } }
         public bool orthographic { get { return this.m_Orthographic; } set { this.m_Orthographic = value; } }
@@ -280,6 +294,7 @@ namespace UnityEngine
         public float depth { get { return this.m_Depth; } set { this.m_Depth = value; } }
         public int cullingMask { get { return this.m_CullingMask; } set { this.m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return this.m_ClearFlags; } set { this.m_ClearFlags = value; } }
+        public int eventMask { get { return this.m_EventMask; } set { this.m_EventMask = value; } }
     }
 
     public sealed class Canvas : Behaviour
@@ -352,5 +367,13 @@ namespace UnityEngine
             }
             return valueOf(count - 1);
         }
+    }
+
+    // A UI graphic drawing a mesh (a fresh empty one until one is set).
+    public class UIMeshRenderer : UI.MaskableGraphic
+    {
+        [SerializeField] internal Mesh m_Mesh;
+
+        public Mesh mesh { get { return this.m_Mesh ?? (this.m_Mesh = new Mesh()); } set { this.m_Mesh = value; } }
     }
 }

@@ -113,10 +113,61 @@ namespace UnityEngine.UI
         public int constraintCount { get { return this.m_ConstraintCount; } set { this.m_ConstraintCount = Math.Max(1, value); } }
     }
 
+    // The normalized position places the content inside the viewport (0: content's left/bottom edge at the viewport's, 1: its
+    // right/top edge at the viewport's); setting it moves the content and raises onValueChanged.
     public class ScrollRect : UIBehaviour
     {
+        [Serializable]
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+
         [SerializeField] internal RectTransform m_Content;
+        [SerializeField] internal RectTransform m_Viewport;
+        [SerializeField] internal bool m_Horizontal = true;
+        [SerializeField] internal bool m_Vertical = true;
+        [SerializeField] internal ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get { return this.m_Content; } set { this.m_Content = value; } }
+        public RectTransform viewport { get { return this.m_Viewport; } set { this.m_Viewport = value; } }
+        public bool horizontal { get { return this.m_Horizontal; } set { this.m_Horizontal = value; } }
+        public bool vertical { get { return this.m_Vertical; } set { this.m_Vertical = value; } }
+        public ScrollRectEvent onValueChanged { get { return this.m_OnValueChanged; } set { this.m_OnValueChanged = value; } }
+
+        RectTransform View { get { return this.m_Viewport != null ? this.m_Viewport : this.transform as RectTransform; } }
+
+        float Get(int axis)
+        {
+            if (this.m_Content == null) return 0f;
+            Rect view = this.View.rect, content = this.m_Content.rect;
+            float contentMin = this.m_Content.localPosition[axis] + content.min[axis];
+            float hidden = content.size[axis] - view.size[axis];
+            if (hidden <= 0f) return view.min[axis] > contentMin ? 1f : 0f;
+            return (view.min[axis] - contentMin) / hidden;
+        }
+
+        void Set(int axis, float value)
+        {
+            if (this.m_Content == null) return;
+            Vector2 before = this.normalizedPosition;
+            Rect view = this.View.rect, content = this.m_Content.rect;
+            float hidden = Math.Max(0f, content.size[axis] - view.size[axis]);
+            Vector3 p = this.m_Content.localPosition;
+            p[axis] = view.min[axis] - value * hidden - content.min[axis];
+            this.m_Content.localPosition = p;
+            Vector2 after = this.normalizedPosition;
+            if (after != before) this.m_OnValueChanged.Invoke(after);
+        }
+
+        public float horizontalNormalizedPosition { get { return this.Get(0); } set { this.Set(0, value); } }
+        public float verticalNormalizedPosition { get { return this.Get(1); } set { this.Set(1, value); } }
+
+        public Vector2 normalizedPosition
+        {
+            get { return new Vector2(this.Get(0), this.Get(1)); }
+            set
+            {
+                this.Set(0, value.x);
+                this.Set(1, value.y);
+            }
+        }
     }
 }

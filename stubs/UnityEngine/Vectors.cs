@@ -13,6 +13,12 @@ namespace UnityEngine
 
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
+        public float this[int index]
+        {
+            get { return index == 0 ? this.x : index == 1 ? this.y : throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
+            set { if (index == 0) this.x = value; else if (index == 1) this.y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
+        }
+
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
         public static Vector2 up { get { return new Vector2(0f, 1f); } }
@@ -98,6 +104,12 @@ namespace UnityEngine
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public Vector3(float x, float y) { this.x = x; this.y = y; this.z = 0f; }
+
+        public float this[int index]
+        {
+            get { return index == 0 ? this.x : index == 1 ? this.y : index == 2 ? this.z : throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
+            set { if (index == 0) this.x = value; else if (index == 1) this.y = value; else if (index == 2) this.z = value; else throw new IndexOutOfRangeException("Invalid Vector3 index!"); }
+        }
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
