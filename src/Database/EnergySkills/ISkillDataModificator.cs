@@ -1,0 +1,9 @@
+namespace MW2.Database.EnergySkills {
+
+    /// <summary>
+    /// Marks a component that rewrites skill data (SkillDataModificatorBase).
+    /// </summary>
+    public interface ISkillDataModificator {
+    }
+
+}
