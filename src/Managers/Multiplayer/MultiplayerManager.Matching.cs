@@ -278,14 +278,6 @@ namespace MW2.Managers.Multiplayer
 				{
 					public class UserInfo
 					{
-						public class Hero
-						{
-							public int clientId;
-							public int level;
-							public int skinIndex;
-							public int skinBuildingIndex;
-						}
-
 						public long id;
 						public string name;
 						public int avatarIndex;
@@ -295,7 +287,7 @@ namespace MW2.Managers.Multiplayer
 						/// </summary>
 						public int messageChannelIdx;
 						public byte aiComplexity;
-						public Hero hero = new Hero();
+						public ProfileResponseTO.HeroClientTO hero = new ProfileResponseTO.HeroClientTO();
 
 						public UserInfo()
 						{
@@ -418,7 +410,7 @@ namespace MW2.Managers.Multiplayer
 							name = x.userInfo != null ? x.userInfo.name : null,
 							avatarIndex = x.userInfo != null ? x.userInfo.avatarIndex : 0,
 							avatarBorderIndex = x.userInfo != null ? x.userInfo.avatarBorderIndex : 0,
-							hero = new PlayerConnectionInfo.UserInfo.Hero
+							hero = new ProfileResponseTO.HeroClientTO
 							{
 								clientId = x.heroClientId,
 								level = x.heroLevel,

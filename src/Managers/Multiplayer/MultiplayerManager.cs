@@ -283,6 +283,16 @@ namespace MW2.Managers.Multiplayer
 				return;
 			}
 
+			// A custom room already holds its players, as the host put them in the slots.
+			var room = CustomGameManager.GetRoom();
+			if (room != null && room.matchingResult != null)
+			{
+				manager.matchingResult = room.matchingResult;
+				if (onUpdate != null) onUpdate(room.matchingResult);
+				if (onComplete != null) onComplete();
+				return;
+			}
+
 			var mapId = parameters.mapId;
 			if (mapId <= 0 && parameters.maps != null && parameters.maps.Length > 0)
 			{
