@@ -142,6 +142,16 @@ namespace MW2.Managers.Multiplayer
 			}
 		}
 
+		/// <summary>
+		/// The connection is closed with the manager, so its writer thread ends.
+		/// </summary>
+		public override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			if (this.tcp != null) this.tcp.Close();
+		}
+
 		#region Connection
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace MW2.Gameplay.Modules.Network
 	/// </summary>
 	public class StatesHistory
 	{
-		public const long INVALID_TICK = -1L;
+		private const long INVALID_TICK = -1L;
 
 		private readonly BattleState[] states;
 		private readonly long[] ticks;
