@@ -90,9 +90,7 @@ namespace MW2.Managers.Multiplayer
 				/// <summary>
 				/// Called by the result screen after a victory; the argument continues the flow.
 				/// </summary>
-				[NonSerialized]
 				public Action<Action> onVictory;
-				[NonSerialized]
 				public Action onDefeat;
 
 				/// <summary>
