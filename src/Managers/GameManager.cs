@@ -288,6 +288,7 @@ namespace MW2.Managers
 			MultiplayerManager.Register();
 
 			ChatManager.Register();
+			FriendsManager.Register();
 
 			OffersManager.Register();
 
