@@ -40,7 +40,7 @@ namespace MW2.Managers
 			{
 				var texture = LoadTexture(type, id);
 				if (texture == null) return;
-				sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
+				sprite = Sprite.Create(texture, new UnityEngine.Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
 				instance.sprites.Add(key, sprite);
 			}
 			target.SetImage(sprite);

@@ -97,7 +97,7 @@ namespace MW2.Managers
 
 		private Sprite AddIcon(string path, Texture2D texture)
 		{
-			var sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
+			var sprite = Sprite.Create(texture, new UnityEngine.Rect(0f, 0f, texture.width, texture.height), Vector2.one * 0.5f);
 			this.icons[path] = sprite;
 			return sprite;
 		}
