@@ -8,8 +8,8 @@ namespace Assets.Tools.Utils {
         /// <summary>
         /// Runs the coroutines side by side, one step of each per frame, and ends once all of them
         /// have ended. A coroutine that yields another enumerator runs that one to its end first,
-        /// as the engine does; any other yielded value waits one frame. The list is copied when
-        /// the wait starts, so the caller may clear it afterwards.
+        /// as the engine does; any other yielded value waits one frame. The list is copied at the
+        /// call, so the caller may clear it afterwards.
         /// </summary>
         public static IEnumerator WaitCoroutinesAsync(List<IEnumerator> coroutines) {
 
@@ -21,6 +21,11 @@ namespace Assets.Tools.Utils {
                 running.Add(stack);
 
             }
+            return CoroutineTools.Wait(running);
+
+        }
+
+        private static IEnumerator Wait(List<Stack<IEnumerator>> running) {
 
             while (true) {
 
