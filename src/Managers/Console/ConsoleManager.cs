@@ -198,10 +198,10 @@ namespace MW2.Managers.Console
 
 			for (int i = 0; i < this.modules.Count; ++i)
 			{
-				var instance = this.modules[i].instance;
-				if (this.IsAvailable(this.modules[i]) == true && instance.HasCommandGlobalRewrite(args) == true)
+				var subModule = this.modules[i].instance;
+				if (this.IsAvailable(this.modules[i]) == true && subModule.HasCommandGlobalRewrite(args) == true)
 				{
-					this.Invoke(() => instance.OnCommandGlobalRewrite(args));
+					this.Invoke(() => subModule.OnCommandGlobalRewrite(args));
 					return;
 				}
 			}
@@ -239,15 +239,20 @@ namespace MW2.Managers.Console
 			if (module.instance.HasCommandRewrite(rest) == true)
 			{
 				var rewritten = module.instance.OnCommandRewrite(rest);
-				if (++this.rewrites > MAX_REWRITES)
+				if (this.rewrites >= MAX_REWRITES)
 				{
 					this.AddLine(string.Format("{0}: too many rewrites", text));
+					return;
 				}
-				else
+				++this.rewrites;
+				try
 				{
 					this.OnCommand(rewritten);
 				}
-				--this.rewrites;
+				finally
+				{
+					--this.rewrites;
+				}
 				return;
 			}
 
