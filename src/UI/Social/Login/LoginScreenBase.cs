@@ -21,7 +21,7 @@ namespace MW2.UI.Social.Login
     /// <summary>
     /// Empty base type for the login screen, derived from SocialContainer.
     /// </summary>
-    public class LoginScreenBase : SocialContainer
+    public partial class LoginScreenBase : SocialContainer
     {
         
     }
