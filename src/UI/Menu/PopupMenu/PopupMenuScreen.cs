@@ -127,7 +127,7 @@ namespace MW2.UI.Menu.PopupMenu {
 
                 battle.Quit(true);
 
-            }, noCheck: true);
+            });
 
         }
 
