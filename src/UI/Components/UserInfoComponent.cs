@@ -1,7 +1,6 @@
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Menu.Components;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 
@@ -23,7 +22,7 @@ namespace MW2.UI.Components
 		{
 			this.info = null;
 			this.avatar.SetInfo(profile);
-			this.userName.SetText(((IUserProfile)profile).userName);
+			this.userName.SetText(profile.userName);
 			if (this.level != null) this.level.SetValue(profile.level);
 		}
 

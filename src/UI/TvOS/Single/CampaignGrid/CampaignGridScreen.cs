@@ -11,7 +11,7 @@ namespace MW2.UI.TvOS.Single.CampaignGrid {
     /// </summary>
     public class CampaignGridScreen : SingleContainer {
 
-        public GridListInfo groups;
+        public GridListInfo groups = new GridListInfo() { items = new GridItemInfo[0] };
 
         private GridComponent grid;
 

@@ -2,7 +2,9 @@ namespace UnityEngine.UI.Windows.Components {
 
     /// <summary>
     /// Keeps a UI element over a target: each frame the target's position (plus offset) seen by
-    /// the target's camera is placed at the same screen point under the UI camera.
+    /// the target's camera is placed at the same screen point under the UI camera. Both cameras
+    /// are orthographic (the battle and its windows are), so the mapping is a shift between the
+    /// camera positions scaled by the ratio of their sizes.
     /// </summary>
     public class HUDItem : MonoBehaviour {
 
@@ -40,8 +42,9 @@ namespace UnityEngine.UI.Windows.Components {
 
             if (this.target == null || this.uiCamera == null || this.targetCamera == null) return;
 
-            var screenPoint = this.targetCamera.WorldToScreenPoint(this.target.position + this.offset);
-            var position = this.uiCamera.ScreenToWorldPoint(screenPoint);
+            var scale = this.targetCamera.orthographicSize > 0f ? this.uiCamera.orthographicSize / this.targetCamera.orthographicSize : 1f;
+            var fromCamera = (this.target.position + this.offset - this.targetCamera.transform.position) * scale;
+            var position = this.uiCamera.transform.position + fromCamera;
             position.z = this.transform.position.z;
             this.transform.position = position;
 
