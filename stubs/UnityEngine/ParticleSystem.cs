@@ -50,6 +50,7 @@ namespace UnityEngine
             public float duration { get { return this.system.m_Duration; } set { this.system.m_Duration = value; } }
             public bool loop { get { return this.system.m_Loop; } set { this.system.m_Loop = value; } }
             public MinMaxCurve startDelay { get { return this.system.m_StartDelay; } set { this.system.m_StartDelay = value; } }
+            public MinMaxCurve startLifetime { get { return this.system.m_StartLifetime; } set { this.system.m_StartLifetime = value.constant; } }
             public MinMaxGradient startColor { get { return this.system.m_StartColor; } set { this.system.m_StartColor = value; } }
             public int maxParticles { get { return this.system.m_MaxParticles; } set { this.system.m_MaxParticles = value; } }
             public ParticleSystemSimulationSpace simulationSpace { get { return this.system.m_SimulationSpace; } set { this.system.m_SimulationSpace = value; } }
@@ -98,6 +99,14 @@ namespace UnityEngine
         public void Stop() { this.playing = false; }
         public void Stop(bool withChildren) { this.playing = false; }
         public void Clear() { this.particles.Clear(); }
+        public void Clear(bool withChildren) { this.particles.Clear(); }
+        public void Pause(bool withChildren) { this.playing = false; }
+
+        // Nothing is simulated: particles keep their state; a restart clears them.
+        public void Simulate(float t, bool withChildren, bool restart)
+        {
+            if (restart) this.particles.Clear();
+        }
 
         public void Emit(int count)
         {

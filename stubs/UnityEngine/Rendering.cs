@@ -306,6 +306,9 @@ namespace UnityEngine
         public RenderMode renderMode { get { return this.m_RenderMode; } set { this.m_RenderMode = value; } }
         public Camera worldCamera { get { return this.m_Camera; } set { this.m_Camera = value; } }
         public int sortingOrder { get { return this.m_SortingOrder; } set { this.m_SortingOrder = value; } }
+
+        // Layout is not computed headless: nothing is pending.
+        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
