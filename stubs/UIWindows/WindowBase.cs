@@ -202,7 +202,7 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        public void Hide() { this.Hide(null); }
+        public void Hide() { this.Hide(null, true); }
 
         public void Hide(Action callback) { this.Hide(callback, true); }
 

@@ -119,6 +119,14 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        internal WindowObjectElement CreateChild(Type type) {
+
+            var element = WindowObject.CreateElement(type, this.transform);
+            this.RegisterSubComponent(element);
+            return element;
+
+        }
+
         public WindowComponent GetCurrentComponent() {
 
             return this.currentComponent;
@@ -149,14 +157,6 @@ namespace UnityEngine.UI.Windows {
             var type = typeof(T);
             if (type.IsAbstract == true || typeof(WindowObjectElement).IsAssignableFrom(type) == false) return null;
             return this.CreateChild(type) as T;
-
-        }
-
-        internal WindowObjectElement CreateChild(Type type) {
-
-            var element = WindowObject.CreateElement(type, this.transform);
-            this.RegisterSubComponent(element);
-            return element;
 
         }
 

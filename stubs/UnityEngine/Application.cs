@@ -32,6 +32,7 @@ namespace UnityEngine
         internal static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         internal static string persistentDataPath_;
         internal static string temporaryCachePath_;
+        internal static string streamingAssetsPath_;
 
         public static event LogCallback logMessageReceived;
 
@@ -44,6 +45,7 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Headless.Folder(ref persistentDataPath_, "persistent"); } }
         public static string temporaryCachePath { get { return Headless.Folder(ref temporaryCachePath_, "cache"); } }
+        public static string streamingAssetsPath { get { return Headless.Folder(ref streamingAssetsPath_, "streaming"); } }
 
         // Recorded (Headless.OpenedURLs) and logged; nothing is opened.
         public static void OpenURL(string url)

@@ -58,6 +58,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
+        public static bool anyKeyDown { get { foreach (KeyCode key in frameHeld) if (!heldLastFrame.Contains(key)) return true; return false; } }
 
         public static Vector3 mousePosition { get { return mousePosition_; } }
         public static int touchCount { get { return touches_.Length; } }

@@ -87,6 +87,13 @@ namespace UnityEngine.UI
 
     public class ButtonExtended : Button { }
 
+    public class Slider : Selectable
+    {
+        [SerializeField] internal float m_Value;
+
+        public float value { get { return this.m_Value; } set { this.m_Value = value; } }
+    }
+
     public class LayoutElement : UIBehaviour
     {
         [SerializeField] internal float m_MinHeight = -1f;

@@ -35,12 +35,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public void Get<T>(out T component) where T : class {
-
-            component = this.Get<T>();
-
-        }
-
         public void Get<T>(ref T component) where T : class {
 
             component = this.Get<T>();
@@ -123,6 +117,17 @@ namespace UnityEngine.UI.Windows.Components {
             }
 
             return null;
+
+        }
+
+    }
+
+    public static class LinkerComponentExtensions {
+
+        /// <summary>The linked component (as LinkerComponent.Get).</summary>
+        public static void Get<T>(this LinkerComponent linker, out T component) where T : class {
+
+            component = linker.Get<T>();
 
         }
 

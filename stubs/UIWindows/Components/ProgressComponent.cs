@@ -119,7 +119,8 @@ namespace UnityEngine.UI.Windows.Components {
             }
 
             if (this.value == this.target) return;
-            this.SetCurrent(Mathf.MoveTowards(this.value, this.target, this.speed * Time.deltaTime));
+            var step = this.speed * Time.deltaTime;
+            this.SetCurrent(Mathf.Abs(this.target - this.value) <= step ? this.target : this.value + Mathf.Sign(this.target - this.value) * step);
             if (this.value == this.target) this.Reached();
 
         }
