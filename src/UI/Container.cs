@@ -1,6 +1,7 @@
 using MW2.ServerApi;
 using UnityEngine;
 using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Types;
 
 namespace MW2.UI {
     /// <summary>

@@ -27,6 +27,7 @@ namespace UnityEngine.UI.Windows {
     public interface IWindowNavigation {
         bool IsVisible();
         void NavigationSetCustomContainer(IWindowNavigation container);
+        void SetHoverEnter();
     }
 
     /// <summary>A window that shows a tutorial wait on a component.</summary>
@@ -49,7 +50,9 @@ namespace UnityEngine.UI.Windows.Components {
         ITextComponent SetValue(long value);
     }
 
-    public interface IImageComponent { }
+    public interface IImageComponent {
+        void SetImage(Sprite sprite, System.Action onDataLoaded = null, System.Action onComplete = null, System.Action onFailed = null);
+    }
 
     public interface IButtonComponent { }
 

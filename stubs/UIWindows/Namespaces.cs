@@ -2,7 +2,6 @@
 // nothing it uses. Each holds one internal marker so the namespace exists; none may be a type (a type named
 // Screen or Action would clash with UnityEngine.Screen and System.Action where the game imports both).
 
-namespace UnityEngine.UI.Windows.Animations { internal static class NamespaceMarker { } }
 namespace UnityEngine.UI.Windows.Animations.Movements { internal static class NamespaceMarker { } }
 namespace UnityEngine.UI.Windows.Audio.Data { internal static class NamespaceMarker { } }
 namespace UnityEngine.UI.Windows.BaseObject { internal static class NamespaceMarker { } }

@@ -186,6 +186,12 @@ namespace UnityEngine.UI.Windows {
             if (this.workCamera != null) this.workCamera.orthographic = true;
 
         }
+
+        public void SetAsPerspective() {
+
+            if (this.workCamera != null) this.workCamera.orthographic = false;
+
+        }
         #endregion
 
         #region Show / hide

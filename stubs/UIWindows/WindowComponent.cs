@@ -27,6 +27,14 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>Back to the start state: hidden, shown again with its window when it shows on start.</summary>
+        public void DoResetState() {
+
+            this.SetOutState();
+            if (this.showOnStart == true && this.rootComponent != null && this.rootComponent.IsVisible() == true) this.Show(true);
+
+        }
+
         /// <summary>The layout container the component sits in.</summary>
         public WindowLayoutElement GetLayoutRoot() {
 

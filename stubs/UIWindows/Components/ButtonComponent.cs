@@ -10,6 +10,8 @@ namespace UnityEngine.UI.Windows.Components {
     public class ButtonComponent : WindowComponentNavigation, IButtonComponent, IInteractableComponent, IInteractableControllerComponent, ITextComponent, IImageComponent {
 
         public bool hoverCursorDefaultOnInactive;
+        public UnityEngine.UI.Button button;
+        public UnityEngine.UI.Graphic[] images = new UnityEngine.UI.Graphic[0];
         [NonSerialized] private readonly List<Action> callbacks = new List<Action>();
         [NonSerialized] private bool interactable = true;
         [NonSerialized] private readonly TextComponent.Data label = new TextComponent.Data();
@@ -18,6 +20,20 @@ namespace UnityEngine.UI.Windows.Components {
         [NonSerialized] private readonly Dictionary<ColorState, Color> labelStateColors = new Dictionary<ColorState, Color>();
         [NonSerialized] private float alpha = 1f;
         [NonSerialized] private float textAlpha = 1f;
+
+        internal override void OnCreated() {
+
+            if (this.button == null) this.button = this.GetComponent<UnityEngine.UI.Button>() ?? this.gameObject.AddComponent<UnityEngine.UI.Button>();
+
+        }
+
+        /// <summary>Shows the button hovered or not.</summary>
+        public void SetHoverState(bool state) {
+
+            if (state == true) this.SetHoverEnter();
+            else this.SetHoverExit();
+
+        }
 
         #region Callbacks
         /// <summary>Replaces the click callbacks with this one.</summary>
@@ -78,6 +94,7 @@ namespace UnityEngine.UI.Windows.Components {
         public virtual IInteractableComponent SetEnabled() {
 
             this.interactable = true;
+            if (this.button != null) this.button.interactable = true;
             return this;
 
         }
@@ -85,6 +102,7 @@ namespace UnityEngine.UI.Windows.Components {
         public virtual IInteractableComponent SetDisabled() {
 
             this.interactable = false;
+            if (this.button != null) this.button.interactable = false;
             return this;
 
         }

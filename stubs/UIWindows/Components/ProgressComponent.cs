@@ -377,3 +377,10 @@ namespace UnityEngine.UI.Windows.Extensions {
     }
 
 }
+
+namespace UnityEngine.UI.Windows.Components {
+
+    /// <summary>A progress bar that animates to its values (over duration, as ProgressComponent).</summary>
+    public class ProgressAnimatedComponent : ProgressComponent { }
+
+}
