@@ -159,6 +159,12 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        public virtual bool IsModuleSupported() {
+
+            return true;
+
+        }
+
         public override void Process() {
 
             this.raycasts.Clear();

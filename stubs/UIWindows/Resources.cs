@@ -187,7 +187,7 @@ namespace UnityEngine.UI.Windows {
 
         public ResourceBase.ControlType controlType;
 
-        public ResourceParametersAttribute(ResourceBase.ControlType controlType) {
+        public ResourceParametersAttribute(ResourceBase.ControlType controlType = ResourceBase.ControlType.None) {
 
             this.controlType = controlType;
 

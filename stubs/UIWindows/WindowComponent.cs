@@ -7,8 +7,51 @@ namespace UnityEngine.UI.Windows {
 
     using Action = System.Action;
 
-    /// <summary>A component of a window's layout (the base of every widget).</summary>
-    public class WindowComponent : WindowObjectElement, IComponent, IComponentElement {
+    /// <summary>A component of a window's layout (the base of every widget); it can be hovered and navigated to.</summary>
+    public class WindowComponent : WindowObjectElement, IComponent, IComponentElement, IWindowNavigation {
+
+        [NonSerialized] internal IWindowNavigation customContainer;
+        [NonSerialized] private Action<bool> hoverCallback;
+        [NonSerialized] private bool hovered;
+
+        public void SetCallbackHover(Action<bool> callback) {
+
+            this.hoverCallback = callback;
+
+        }
+
+        public void SetHoverEnter() {
+
+            if (this.hovered == true || this.ValidateHoverPointer() == false) return;
+            this.hovered = true;
+            this.OnHover(true);
+            if (this.hoverCallback != null) this.hoverCallback(true);
+
+        }
+
+        public void SetHoverExit() {
+
+            if (this.hovered == false) return;
+            this.hovered = false;
+            this.OnHover(false);
+            if (this.hoverCallback != null) this.hoverCallback(false);
+
+        }
+
+        internal virtual void OnHover(bool state) { }
+
+        protected virtual bool ValidateHoverPointer() {
+
+            return this.IsVisible();
+
+        }
+
+        public void NavigationSetCustomContainer(IWindowNavigation container) {
+
+            this.customContainer = container;
+
+        }
+
 
         /// <summary>Joins the given window (a component made outside a layout).</summary>
         public void Setup(WindowBase window) {
@@ -56,49 +99,8 @@ namespace UnityEngine.UI.Windows {
 
         public NavigationType navigationType = NavigationType.Auto;
         public bool navigateOnDisabled = true;
-        [NonSerialized] private IWindowNavigation customContainer;
         [NonSerialized] private WindowObjectElement customSelector;
         [NonSerialized] private readonly List<Action> enterCallbacks = new List<Action>();
-        [NonSerialized] private Action<bool> hoverCallback;
-        [NonSerialized] private bool hovered;
-
-        public void SetCallbackHover(Action<bool> callback) {
-
-            this.hoverCallback = callback;
-
-        }
-
-        public void SetHoverEnter() {
-
-            if (this.hovered == true || this.ValidateHoverPointer() == false) return;
-            this.hovered = true;
-            this.OnHover(true);
-            if (this.hoverCallback != null) this.hoverCallback(true);
-
-        }
-
-        public void SetHoverExit() {
-
-            if (this.hovered == false) return;
-            this.hovered = false;
-            this.OnHover(false);
-            if (this.hoverCallback != null) this.hoverCallback(false);
-
-        }
-
-        internal virtual void OnHover(bool state) { }
-
-        protected virtual bool ValidateHoverPointer() {
-
-            return this.IsVisible();
-
-        }
-
-        public void NavigationSetCustomContainer(IWindowNavigation container) {
-
-            this.customContainer = container;
-
-        }
 
         public void NavigationAddCallbackEnter(Action callback) {
 

@@ -13,6 +13,7 @@ namespace UnityEngine.UI.Windows.Components {
         public UnityEngine.UI.Button button;
         public UnityEngine.UI.Graphic[] images = new UnityEngine.UI.Graphic[0];
         [NonSerialized] private readonly List<Action> callbacks = new List<Action>();
+        [NonSerialized] private readonly List<Action<ButtonComponent>> buttonCallbacks = new List<Action<ButtonComponent>>();
         [NonSerialized] private bool interactable = true;
         [NonSerialized] private readonly TextComponent.Data label = new TextComponent.Data();
         [NonSerialized] private readonly ImageComponent.Data image = new ImageComponent.Data();
@@ -40,7 +41,25 @@ namespace UnityEngine.UI.Windows.Components {
         public virtual IButtonComponent SetCallback(Action callback) {
 
             this.callbacks.Clear();
+            this.buttonCallbacks.Clear();
             if (callback != null) this.callbacks.Add(callback);
+            return this;
+
+        }
+
+        /// <summary>Replaces the click callbacks with this one (it gets the button).</summary>
+        public virtual IButtonComponent SetCallback(Action<ButtonComponent> callback) {
+
+            this.callbacks.Clear();
+            this.buttonCallbacks.Clear();
+            if (callback != null) this.buttonCallbacks.Add(callback);
+            return this;
+
+        }
+
+        public virtual IButtonComponent AddCallback(Action<ButtonComponent> callback) {
+
+            if (callback != null) this.buttonCallbacks.Add(callback);
             return this;
 
         }
@@ -62,6 +81,7 @@ namespace UnityEngine.UI.Windows.Components {
         public IButtonComponent RemoveAllCallbacks() {
 
             this.callbacks.Clear();
+            this.buttonCallbacks.Clear();
             return this;
 
         }
@@ -79,6 +99,7 @@ namespace UnityEngine.UI.Windows.Components {
         public virtual void OnClick() {
 
             foreach (var callback in this.callbacks.ToArray()) callback();
+            foreach (var callback in this.buttonCallbacks.ToArray()) callback(this);
 
         }
 
@@ -93,19 +114,29 @@ namespace UnityEngine.UI.Windows.Components {
 
         public virtual IInteractableComponent SetEnabled() {
 
-            this.interactable = true;
-            if (this.button != null) this.button.interactable = true;
+            this.SetInteractable(true);
             return this;
 
         }
 
         public virtual IInteractableComponent SetDisabled() {
 
-            this.interactable = false;
-            if (this.button != null) this.button.interactable = false;
+            this.SetInteractable(false);
             return this;
 
         }
+
+        private void SetInteractable(bool state) {
+
+            if (this.button != null) this.button.interactable = state;
+            if (this.interactable == state) return;
+            this.interactable = state;
+            this.OnInteractableChanged();
+
+        }
+
+        /// <summary>Called when the enabled state changes.</summary>
+        public virtual void OnInteractableChanged() { }
 
         public bool IsInteractable() {
 
@@ -393,15 +424,18 @@ namespace UnityEngine.UI.Windows.Components {
 
         [NonSerialized] private Plugins.Localization.LocalizationKey tipText;
 
-        public void SetTextToTip(Plugins.Localization.LocalizationKey key) {
+        [NonSerialized] private object[] tipParameters;
+
+        public void SetTextToTip(Plugins.Localization.LocalizationKey key, params object[] parameters) {
 
             this.tipText = key;
+            this.tipParameters = parameters;
 
         }
 
         internal string GetTipText() {
 
-            return Plugins.Localization.LocalizationSystem.Get(this.tipText);
+            return Plugins.Localization.LocalizationSystem.Get(this.tipText, this.tipParameters);
 
         }
 

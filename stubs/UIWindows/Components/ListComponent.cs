@@ -122,6 +122,12 @@ namespace UnityEngine.UI.Windows.Components {
 
     }
 
+}
+
+namespace UnityEngine.UI.Windows {
+
+    using UnityEngine.UI.Windows.Components;
+
     public static class LinkerComponentExtensions {
 
         /// <summary>The linked component (as LinkerComponent.Get).</summary>
@@ -132,6 +138,12 @@ namespace UnityEngine.UI.Windows.Components {
         }
 
     }
+
+}
+
+namespace UnityEngine.UI.Windows.Components {
+
+    using Action = System.Action;
 
     /// <summary>An optional linker slot: empty until something is linked to it (IsEmpty), made on Get.</summary>
     public class LinkerComponentProxy : LinkerComponent {
@@ -156,6 +168,13 @@ namespace UnityEngine.UI.Windows.Components {
         [NonSerialized] protected List<WindowComponent> list = new List<WindowComponent>();
         [NonSerialized] private bool loading;
         [NonSerialized] private int loadProgress;
+
+        /// <summary>Height of a row (lists with rows of their own height override it).</summary>
+        public virtual float GetRowHeight(int index) {
+
+            return 0f;
+
+        }
 
         public int Count() {
 
@@ -234,7 +253,7 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public T GetItem<T>(int index) where T : class {
+        public T GetItem<T>(int index = 0) where T : class {
 
             return (index >= 0 && index < this.list.Count ? this.list[index] as T : null);
 
@@ -352,12 +371,6 @@ namespace UnityEngine.UI.Windows.Components {
 
             if (this.onRow == null) return;
             for (int i = 0; i < this.list.Count; ++i) this.onRow(this.list[i], i);
-
-        }
-
-        public virtual float GetRowHeight(int index) {
-
-            return 0f;
 
         }
 

@@ -28,6 +28,7 @@ namespace UnityEngine.UI.Windows.Components {
         [NonSerialized] private Action onReached;
         [NonSerialized] private Action<float> onChanged;
         [NonSerialized] private Action<ProgressComponent, float> onChangedWithSource;
+        [NonSerialized] private Func<float> source;
 
         public void SetCallback(Action<float> callback) {
 
@@ -47,6 +48,14 @@ namespace UnityEngine.UI.Windows.Components {
             this.stepMin = min;
             this.stepMax = max;
             this.stepWhole = wholeNumbers;
+
+        }
+
+        /// <summary>The bar follows the function's value (read every frame).</summary>
+        public void SetValue(Func<float> source) {
+
+            this.source = source;
+            if (source != null) this.SetValue(source(), true);
 
         }
 
@@ -108,6 +117,14 @@ namespace UnityEngine.UI.Windows.Components {
         }
 
         public virtual void LateUpdate() {
+
+            if (this.source != null) {
+
+                this.target = Mathf.Clamp01(this.source());
+                this.SetCurrent(this.target);
+                return;
+
+            }
 
             if (this.continious == true && this.duration > 0f && this.IsVisible() == true) {
 
