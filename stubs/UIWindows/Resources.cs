@@ -116,7 +116,18 @@ namespace UnityEngine.UI.Windows {
     }
 
     [Serializable]
-    public class ResourceAuto : ResourceBase { }
+    public class ResourceAuto : ResourceBase {
+
+        public ResourceAuto() { }
+
+        /// <summary>A reference to the given object.</summary>
+        public ResourceAuto(Object obj) {
+
+            this.Validate(obj, true);
+
+        }
+
+    }
 
     /// <summary>A reference to a prefab component.</summary>
     [Serializable]
@@ -266,7 +277,7 @@ namespace UnityEngine.UI.Windows {
         }
 
         /// <summary>Loads the owner's current resource (ILoadableResource.GetResource).</summary>
-        public static void LoadRefCounter<T>(IResourceReference owner, Action<T> onComplete, Action onFailed = null, bool async = false) where T : class {
+        public static void LoadRefCounter<T>(object owner, Action<T> onComplete, Action onFailed = null, bool async = false) where T : class {
 
             var loadable = owner as ILoadableResource;
             LoadRefCounter<T>(owner, (loadable != null ? loadable.GetResource() : null), onComplete, onFailed, async);
@@ -274,7 +285,7 @@ namespace UnityEngine.UI.Windows {
         }
 
         /// <summary>Loads the resource for the owner; onFailed runs when there is no asset.</summary>
-        public static void LoadRefCounter<T>(IResourceReference owner, ResourceBase resource, Action<T> onComplete, Action onFailed = null, bool async = false) where T : class {
+        public static void LoadRefCounter<T>(object owner, ResourceBase resource, Action<T> onComplete, Action onFailed = null, bool async = false) where T : class {
 
             var asset = (resource != null ? resource.GetDirectRef<T>() : null);
             if (asset == null) {
@@ -292,7 +303,7 @@ namespace UnityEngine.UI.Windows {
         }
 
         /// <summary>The owner lets the resource go; when nobody holds it any more it is released.</summary>
-        public static void Unload(IResourceReference owner, ResourceBase resource, bool resetController = true) {
+        public static void Unload(object owner, ResourceBase resource, bool resetController = true) {
 
             if (resource == null) return;
             HashSet<object> set;

@@ -6,13 +6,52 @@ namespace UnityEngine.UI.Windows.Components {
 
     using Action = System.Action;
 
+    /// <summary>
+    /// The click callbacks of a button (declared below ButtonComponent so that a callback written as
+    /// "delegate { }" binds to one overload).
+    /// </summary>
+    public class ButtonComponentBase : WindowComponentNavigation {
+
+        [NonSerialized] internal readonly List<Action> callbacks = new List<Action>();
+
+        /// <summary>Replaces the click callbacks with this one.</summary>
+        public virtual IButtonComponent SetCallback(Action callback) {
+
+            this.RemoveAllCallbacks();
+            if (callback != null) this.callbacks.Add(callback);
+            return this as IButtonComponent;
+
+        }
+
+        public IButtonComponent AddCallback(Action callback) {
+
+            if (callback != null) this.callbacks.Add(callback);
+            return this as IButtonComponent;
+
+        }
+
+        public IButtonComponent RemoveCallback(Action callback) {
+
+            this.callbacks.Remove(callback);
+            return this as IButtonComponent;
+
+        }
+
+        public virtual IButtonComponent RemoveAllCallbacks() {
+
+            this.callbacks.Clear();
+            return this as IButtonComponent;
+
+        }
+
+    }
+
     /// <summary>A button: Click() runs its callbacks while it is enabled; label, image and colours are kept.</summary>
-    public class ButtonComponent : WindowComponentNavigation, IButtonComponent, IInteractableComponent, IInteractableControllerComponent, ITextComponent, IImageComponent {
+    public class ButtonComponent : ButtonComponentBase, IButtonComponent, IInteractableComponent, IInteractableControllerComponent, ITextComponent, IImageComponent {
 
         public bool hoverCursorDefaultOnInactive;
         public UnityEngine.UI.Button button;
         public UnityEngine.UI.Graphic[] images = new UnityEngine.UI.Graphic[0];
-        [NonSerialized] private readonly List<Action> callbacks = new List<Action>();
         [NonSerialized] private readonly List<Action<ButtonComponent>> buttonCallbacks = new List<Action<ButtonComponent>>();
         [NonSerialized] private bool interactable = true;
         [NonSerialized] private readonly TextComponent.Data label = new TextComponent.Data();
@@ -37,21 +76,10 @@ namespace UnityEngine.UI.Windows.Components {
         }
 
         #region Callbacks
-        /// <summary>Replaces the click callbacks with this one.</summary>
-        public virtual IButtonComponent SetCallback(Action callback) {
-
-            this.callbacks.Clear();
-            this.buttonCallbacks.Clear();
-            if (callback != null) this.callbacks.Add(callback);
-            return this;
-
-        }
-
         /// <summary>Replaces the click callbacks with this one (it gets the button).</summary>
         public virtual IButtonComponent SetCallback(Action<ButtonComponent> callback) {
 
-            this.callbacks.Clear();
-            this.buttonCallbacks.Clear();
+            this.RemoveAllCallbacks();
             if (callback != null) this.buttonCallbacks.Add(callback);
             return this;
 
@@ -64,25 +92,10 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public IButtonComponent AddCallback(Action callback) {
+        public override IButtonComponent RemoveAllCallbacks() {
 
-            if (callback != null) this.callbacks.Add(callback);
-            return this;
-
-        }
-
-        public IButtonComponent RemoveCallback(Action callback) {
-
-            this.callbacks.Remove(callback);
-            return this;
-
-        }
-
-        public IButtonComponent RemoveAllCallbacks() {
-
-            this.callbacks.Clear();
             this.buttonCallbacks.Clear();
-            return this;
+            return base.RemoveAllCallbacks();
 
         }
 
@@ -146,7 +159,7 @@ namespace UnityEngine.UI.Windows.Components {
 
         public bool IsInteractableAndHasEvents() {
 
-            return this.interactable == true && this.callbacks.Count > 0;
+            return this.interactable == true && (this.callbacks.Count > 0 || this.buttonCallbacks.Count > 0);
 
         }
 
@@ -329,9 +342,6 @@ namespace UnityEngine.UI.Windows.Components {
         }
 
     }
-
-    /// <summary>A button shown to retry something.</summary>
-    public class RepeatButtonComponent : ButtonComponent { }
 
     /// <summary>A button with a second callback for a long press (held longer than longPressTime).</summary>
     public class ButtonLongPressComponent : ButtonComponent {

@@ -281,6 +281,17 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
+        /// <summary>The image at the Resources path the key's text names (in the current language).</summary>
+        public void SetImage(LocalizationKey key) {
+
+            var path = LocalizationSystem.Get(key);
+            var asset = WindowSystemResources.Load<Object>(path);
+            var texture = asset as Texture;
+            var sprite = asset as Sprite;
+            if (sprite != null || texture != null) this.data.Set(sprite, texture, null, null, null);
+
+        }
+
         /// <summary>Takes a movie resource (its texture, if any, is the image); onFailed when it cannot be loaded.</summary>
         public void SetMovieTexture(ResourceAuto resource, Action onComplete, Action onFailed = null) {
 
