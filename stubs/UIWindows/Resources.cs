@@ -127,6 +127,19 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>A reference to what the given reference points to.</summary>
+        public ResourceAuto(ResourceBase source) {
+
+            if (source == null) return;
+            this.resourceObject = source.resourceObject;
+            this.resourcesPath = source.resourcesPath;
+            this.assetBundleName = source.assetBundleName;
+            this.async = source.async;
+            this.isMono = source.isMono;
+            this.controlType = source.controlType;
+
+        }
+
     }
 
     /// <summary>A reference to a prefab component.</summary>

@@ -10,6 +10,8 @@ namespace UnityEngine.UI.Windows {
     public class WindowLayout : WindowObjectElement {
 
         public WindowLayoutRoot root;
+        public Canvas canvas;
+        public UnityEngine.UI.CanvasScaler canvasScaler;
         [NonSerialized] private readonly Dictionary<int, WindowLayoutElement> containers = new Dictionary<int, WindowLayoutElement>();
 
         internal void Build() {
@@ -17,6 +19,9 @@ namespace UnityEngine.UI.Windows {
             var rootObject = new GameObject("Root", typeof(RectTransform));
             rootObject.transform.SetParent(this.transform, false);
             this.root = rootObject.AddComponent<WindowLayoutRoot>();
+            this.canvas = this.gameObject.AddComponent<Canvas>();
+            this.canvasScaler = this.gameObject.AddComponent<UnityEngine.UI.CanvasScaler>();
+            this.canvasScaler.referenceResolution = this.GetSize();
 
         }
 

@@ -87,6 +87,13 @@ namespace UnityEngine.UI
 
     public class ButtonExtended : Button { }
 
+    public class CanvasScaler : UIBehaviour
+    {
+        [SerializeField] internal Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
+
+        public Vector2 referenceResolution { get { return this.m_ReferenceResolution; } set { this.m_ReferenceResolution = value; } }
+    }
+
     public class Slider : Selectable
     {
         [SerializeField] internal float m_Value;
