@@ -78,6 +78,12 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        public void SetResetState() {
+
+            this.DoResetState();
+
+        }
+
         /// <summary>The layout container the component sits in.</summary>
         public WindowLayoutElement GetLayoutRoot() {
 
@@ -99,6 +105,7 @@ namespace UnityEngine.UI.Windows {
 
         public NavigationType navigationType = NavigationType.Auto;
         public bool navigateOnDisabled = true;
+        public Audio.Component sfxOnClick = new Audio.Component();
         [NonSerialized] private WindowObjectElement customSelector;
         [NonSerialized] private readonly List<Action> enterCallbacks = new List<Action>();
 

@@ -713,7 +713,7 @@ namespace UnityEngine.UI.Windows {
     /// <summary>Logging switch of the window system.</summary>
     public static class WindowSystemLogger {
 
-        private static bool enabled = true;
+        private static bool enabled;
         private static LogType level = LogType.Log;
 
         public static void SetState(bool state, LogType logType) {

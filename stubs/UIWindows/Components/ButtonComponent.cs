@@ -67,6 +67,29 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
+        [NonSerialized] private bool state;
+        [NonSerialized] private bool valueAnimate;
+
+        /// <summary>The button's on/off (selected) state.</summary>
+        public void SetState(bool state) {
+
+            this.state = state;
+
+        }
+
+        public bool GetState() {
+
+            return this.state;
+
+        }
+
+        /// <summary>Whether SetValue counts up to the new value (there is no animation headless).</summary>
+        public void SetValueAnimate(bool state) {
+
+            this.valueAnimate = state;
+
+        }
+
         /// <summary>Shows the button hovered or not.</summary>
         public void SetHoverState(bool state) {
 
@@ -103,6 +126,7 @@ namespace UnityEngine.UI.Windows.Components {
         public void Click() {
 
             if (this.interactable == false || WindowSystemInput.CanClick(this) == false) return;
+            this.sfxOnClick.Play();
             this.OnClick();
             WindowSystemInput.OnClicked(this);
 
@@ -366,8 +390,27 @@ namespace UnityEngine.UI.Windows.Components {
 
     }
 
-    /// <summary>A button that animates on press (nothing is drawn headless).</summary>
-    public class AnimatedButtonComponent : ButtonComponent { }
+    /// <summary>A button with an open animation, on its own canvas (nothing is drawn headless).</summary>
+    public class AnimatedButtonComponent : ButtonComponent {
+
+        public Canvas canvas;
+
+        internal override void OnCreated() {
+
+            base.OnCreated();
+            if (this.canvas == null) this.canvas = this.GetComponent<Canvas>() ?? this.gameObject.AddComponent<Canvas>();
+
+        }
+
+        /// <summary>Plays the open animation: onOpening when it starts, onOpened when it ends (at once headless).</summary>
+        public void ShowOpenAnimation(Action onOpening, Action onOpened) {
+
+            if (onOpening != null) onOpening();
+            if (onOpened != null) onOpened();
+
+        }
+
+    }
 
     /// <summary>A tab button: selected while its tab is open.</summary>
     public class TabButtonComponent : ButtonComponent {

@@ -366,6 +366,14 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
+        /// <summary>Fills the rows again (and scrolls back to the top with resetScroll).</summary>
+        public void Refresh(bool resetScroll = false) {
+
+            this.ReloadData();
+            if (resetScroll == true) this.scrollY = 0f;
+
+        }
+
         /// <summary>Fills every row again from the row callback.</summary>
         public void ReloadData() {
 

@@ -316,7 +316,7 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public int GetSelectedIndex() {
+        public int GetCurrentIndex() {
 
             return this.selected;
 

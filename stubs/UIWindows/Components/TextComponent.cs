@@ -77,14 +77,15 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public ITextComponent SetValue(long value, TextValueFormat format) {
+        /// <summary>Shows the value; noChanges marks it as not a change (no change highlight; nothing animates headless).</summary>
+        public ITextComponent SetValue(long value, TextValueFormat format, bool noChanges = false) {
 
             this.data.SetText(FormatValue(value, format));
             return this;
 
         }
 
-        public ITextComponent SetValue(double value, TextValueFormat format = TextValueFormat.None) {
+        public ITextComponent SetValue(double value, TextValueFormat format = TextValueFormat.None, bool noChanges = false) {
 
             this.data.SetText(FormatValue(value, format));
             return this;
