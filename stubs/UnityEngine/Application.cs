@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): Application; platform, language, reachability and folders are set by the host (Headless).
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -44,6 +45,9 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Headless.Folder(ref persistentDataPath_, "persistent"); } }
         public static string temporaryCachePath { get { return Headless.Folder(ref temporaryCachePath_, "cache"); } }
+
+        // Beside the program, as the player keeps it beside its data.
+        public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
 
         // Recorded (Headless.OpenedURLs) and logged; nothing is opened.
         public static void OpenURL(string url)

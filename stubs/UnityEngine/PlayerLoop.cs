@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -55,9 +56,9 @@ namespace UnityEngine
     {
         internal enum Phase { Outside, Start, Update, LateUpdate, EndOfFrame }
 
-        static readonly List<GameObject> gameObjects = new List<GameObject>();
+        static readonly HashSet<GameObject> gameObjects = new HashSet<GameObject>(ReferenceEqualityComparer.Instance);
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-        static readonly List<ScriptableObject> scriptables = new List<ScriptableObject>();
+        static readonly HashSet<ScriptableObject> scriptables = new HashSet<ScriptableObject>(ReferenceEqualityComparer.Instance);
         static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
         static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 

@@ -45,6 +45,8 @@ namespace UnityEngine
             this = mag > kEpsilon ? this / mag : zero;
         }
 
+        public void Scale(Vector2 scale) { this.x *= scale.x; this.y *= scale.y; }
+
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
         public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
