@@ -189,11 +189,14 @@ namespace UnityEngine
             if (doc.TryGetPropertyValue("active", out JsonNode active) && active != null) go.m_ActiveSelf = active.GetValue<bool>();
             if (doc["components"] is JsonArray components)
             {
+                List<Component> claimed = new List<Component>();
                 foreach (JsonNode entry in components)
                 {
                     JsonObject json = entry.AsObject();
                     Type type = FindType(json["$type"].GetValue<string>());
-                    Component c = go.AddComponent(type);
+                    // A component already added (the transform, or one a [RequireComponent] brought) takes its entry.
+                    Component c = go.m_Components.Find(x => x.GetType() == type && !claimed.Contains(x)) ?? go.AddComponent(type);
+                    claimed.Add(c);
                     pending.Add((json, c));
                 }
             }

@@ -146,7 +146,7 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null)
             {
-                Object copy = original.ShallowCopy();
+                Object copy = original is Material material ? new Material(material) : original.ShallowCopy();
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
