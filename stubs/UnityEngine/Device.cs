@@ -50,6 +50,12 @@ namespace UnityEngine
         public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, levels.Length - 1); }
+
+        internal static void Reset()
+        {
+            level = 3;
+            vSyncCount = 1;
+        }
     }
 
     public static class Cursor

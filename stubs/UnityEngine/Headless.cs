@@ -51,6 +51,13 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Screen.Reset();
+            QualitySettings.Reset();
+            Shader.ResetKeywords();
+            Cursor.visible = true;
+            Cursor.lockState = CursorLockMode.None;
+            Debug.unityLogger.logEnabled = true;
+            Debug.unityLogger.filterLogType = LogType.Log;
+            Application.targetFrameRate = -1;
             Random.InitState(0);
             PlayerPrefs.Reload();
             Resources.Reset();

@@ -197,6 +197,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            headers = headers ?? new Dictionary<string, string>();
             headers.TryGetValue("Content-Type", out string contentType);
             this.task = Http.Send(postData == null ? "GET" : "POST", url, postData, contentType ?? "application/x-www-form-urlencoded", headers, 0);
         }

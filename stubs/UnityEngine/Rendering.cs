@@ -137,6 +137,8 @@ namespace UnityEngine
 
         public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
         public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
+
+        internal static void ResetKeywords() { keywords.Clear(); }
     }
 
     public class Material : Object
