@@ -179,22 +179,6 @@ namespace MW2.Gameplay.Modules {
 
         }
 
-        /// <summary>
-        /// After the battle state was put back: every skill item rebuilds its elements (and they
-        /// their modificators) from the restored values.
-        /// </summary>
-        public void RestoreState(BattleState.Skills skills) {
-
-            for (int i = 0; i < this.allItems.Count; ++i) {
-
-                var item = this.allItems[i];
-                if (item.skillData == null) continue;
-                item.RestoreState(skills.Get(i).energyValues);
-
-            }
-
-        }
-
         #region Lookups
         /// <summary>
         /// The player's item of the skill; a hero slot comes before items added later.
@@ -520,38 +504,15 @@ namespace MW2.Gameplay.Modules {
         }
 
         /// <summary>
-        /// The item's values live in the battle state at its index, so the state gets its entry
-        /// before the item is made.
+        /// The item's values live in the battle state's skills at its index.
         /// </summary>
         private EnergySkillItem CreateItem(Player player, SkillData skillData, int slotIndex) {
 
             var index = this.allItems.Count;
-            this.AllocateState(index + 1);
-
             var item = skillData.Create(this, player, index, slotIndex);
             this.allItems.Add(item);
             this.GetOrAddEntry(player).skillItems.Add(item);
             return item;
-
-        }
-
-        /// <summary>
-        /// Grows the state's skill entries; entries of existing items keep their values.
-        /// </summary>
-        private void AllocateState(int count) {
-
-            var skills = this.battle.currentState.skills;
-            var existing = new EnergySkillItem.Values[this.allItems.Count];
-            for (int i = 0; i < existing.Length; ++i) existing[i] = skills.Get(i).energyValues;
-
-            skills.Allocate(count);
-
-            for (int i = 0; i < existing.Length; ++i) {
-
-                var values = skills.Get(i).energyValues;
-                if (values != existing[i]) values.CopyFrom(existing[i]);
-
-            }
 
         }
 

@@ -2,7 +2,6 @@ namespace MW2.Gameplay.Modules.DestructibleObjects {
 
     using MW2.Database;
     using MW2.Database.Map;
-    using MW2.Extensions;
     using MW2.Gameplay.Modules.Gameplay;
     using MW2.Gameplay.Scene;
     using UnityEngine;
@@ -20,22 +19,6 @@ namespace MW2.Gameplay.Modules.DestructibleObjects {
         public enum Type : byte {
 
             Default = 0
-
-        }
-
-        public class Values : ValuesBase {
-
-            public float hp;
-            public float destroyTimer;
-            public bool isDestroyed;
-
-            public void CopyFrom(Values values) {
-
-                this.hp = values.hp;
-                this.destroyTimer = values.destroyTimer;
-                this.isDestroyed = values.isDestroyed;
-
-            }
 
         }
 
@@ -60,7 +43,7 @@ namespace MW2.Gameplay.Modules.DestructibleObjects {
         /// <summary>
         /// Read from the current battle state by index, so restores bring the object back.
         /// </summary>
-        public Values values => Battle.current.currentState.destructibleObjects.Get(this.index).values;
+        public BattleState.DestructibleObjects.DestructibleObject.Values values => Battle.current.currentState.destructibleObjects.Get(this.index).values;
 
         public float hp {
             get => this.values.hp;
@@ -184,7 +167,6 @@ namespace MW2.Gameplay.Modules.DestructibleObjects {
 
             this.hp = this.info.hp;
             this.destroyTimer = 0f;
-            this.values.isDestroyed = false;
             this.viewController.OnReset();
 
         }
@@ -195,9 +177,8 @@ namespace MW2.Gameplay.Modules.DestructibleObjects {
             this.hp = Mathf.Max(0f, value);
             this.viewController.OnHpChanged(prevHp, this.hp);
 
-            if (this.hp > 0f || this.values.isDestroyed == true) return;
+            if (prevHp <= 0f || this.hp > 0f) return;
 
-            this.values.isDestroyed = true;
             this.viewController.OnDestructed();
             this.destroyTimer = this.info.destroyDuration;
             if (this.destroyTimer <= 0f) this.OpenRoutes();
