@@ -387,6 +387,11 @@ namespace MW2.Gameplay
 		/// <summary>
 		/// Skill items of the players, by their index; entries are made on first use.
 		/// </summary>
+		public class VisualEffects
+		{
+			public readonly Modules.VisualEffects.VisualEffectsModule.Values values = new Modules.VisualEffects.VisualEffectsModule.Values();
+		}
+
 		public class Skills
 		{
 			public class Skill
@@ -431,6 +436,7 @@ namespace MW2.Gameplay
 		public readonly Environment environment = new Environment();
 		public readonly DestructibleObjects destructibleObjects = new DestructibleObjects();
 		public readonly Skills skills = new Skills();
+		public readonly VisualEffects visualEffects = new VisualEffects();
 
 		public void CopyFrom(BattleState other)
 		{
@@ -448,6 +454,7 @@ namespace MW2.Gameplay
 			this.environment.values.CopyFrom(other.environment.values);
 			this.destructibleObjects.CopyFrom(other.destructibleObjects);
 			this.skills.CopyFrom(other.skills);
+			this.visualEffects.values.CopyFrom(other.visualEffects.values);
 		}
 
 		/// <summary>
@@ -469,6 +476,7 @@ namespace MW2.Gameplay
 			battle.towers.RestoreState(this.towerModules);
 			battle.towers.RestoreBullets(this.bullets.list);
 			battle.environment.RestoreState(this.environment);
+			battle.visualEffects.RestoreState(this.visualEffects);
 		}
 	}
 }

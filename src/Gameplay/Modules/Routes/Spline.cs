@@ -202,7 +202,7 @@ namespace MW2.Gameplay.Modules.Routes {
             var fade = this.GetAlphaFadeThreshold();
             alpha = fade > 0f ? Mathf.Clamp01(Mathf.Min(laneDistance, lane.length - laneDistance) / fade) : 1f;
 
-            shiftAngle = Mathf.Atan2(heading.y, heading.x) * Mathf.Rad2Deg;
+            shiftAngle = (float)global::System.Math.Atan2(heading.y, heading.x) * Mathf.Rad2Deg;
             orientation = Mathf.RoundToInt(Mathf.Repeat(shiftAngle, 360f) / (360f / ORIENTATIONS_COUNT)) % ORIENTATIONS_COUNT;
             zone = this.GetZone(nearestPoint);
             return position;
