@@ -21,7 +21,7 @@ namespace MW2.BattlePreparing.Waiting.Components
             {
                 players.AddRange(groups[i].players);
             }
-            var count = Math.Min(players.Count, playersCount);
+            var count = System.Math.Min(players.Count, playersCount);
 
             this.SetItems<PlayersListItemComponent>(count, (item, index) => item.SetInfo(players[index]));
         }
