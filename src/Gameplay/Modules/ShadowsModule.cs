@@ -28,7 +28,9 @@ namespace MW2.Gameplay.Modules {
 
         public override void OnLoadBegin(Action callback) {
 
-            var info = this.battle.map.preferences.shadowsInfo;
+            // A map without a shadows asset keeps the defaults.
+            var preferences = this.battle.map.preferences;
+            var info = preferences.shadowsInfoResource == null ? null : preferences.shadowsInfo;
             if (info != null) {
 
                 this.lightAngle = info.lightAngle;

@@ -4,7 +4,6 @@ namespace MW2.Gameplay.Modules {
     using System.Collections.Generic;
     using System.Linq;
     using ME;
-    using MW2.Database;
     using MW2.Database.EnergySkills;
     using MW2.Database.EnergySkills.Modificators;
     using MW2.Gameplay.Modules.AI;
