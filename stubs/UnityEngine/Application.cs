@@ -33,7 +33,6 @@ namespace UnityEngine
         internal static NetworkReachability reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         internal static string persistentDataPath_;
         internal static string temporaryCachePath_;
-        internal static string streamingAssetsPath_;
 
         public static event LogCallback logMessageReceived;
 
@@ -46,7 +45,6 @@ namespace UnityEngine
 
         public static string persistentDataPath { get { return Headless.Folder(ref persistentDataPath_, "persistent"); } }
         public static string temporaryCachePath { get { return Headless.Folder(ref temporaryCachePath_, "cache"); } }
-        public static string streamingAssetsPath { get { return Headless.Folder(ref streamingAssetsPath_, "streaming"); } }
 
         // Beside the program, as the player keeps it beside its data.
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
