@@ -61,6 +61,8 @@ namespace UnityEngine.EventSystems
 
     public abstract class BaseInputModule : UIBehaviour
     {
+        protected EventSystem eventSystem { get { return this.GetComponent<EventSystem>(); } }
+
         public abstract void Process();
     }
 

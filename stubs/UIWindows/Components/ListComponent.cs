@@ -165,6 +165,9 @@ namespace UnityEngine.UI.Windows.Components {
         [NonSerialized] public WindowComponent source;
         public GameObject content;
         public Extensions.ScrollRect scrollRect;
+        /// <summary>Hints shown when the list scrolls further up or down.</summary>
+        public WindowComponent top;
+        public WindowComponent bottom;
         [NonSerialized] protected List<WindowComponent> list = new List<WindowComponent>();
         [NonSerialized] private bool loading;
         [NonSerialized] private int loadProgress;
