@@ -17,7 +17,8 @@ namespace UnityEngine.UI.Windows.Modules {
 
 		    Horizontal = 0,
 		    Vertical = 1,
-		    Both = 2
+		    Both = 2,
+		    HORIZONTAL = Horizontal, Y = Vertical, Up = Vertical, Down = Vertical, MENU = Vertical, HorizontalAndVertical = Both, All = Both
 
 	    };
 
