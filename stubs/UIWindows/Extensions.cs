@@ -28,7 +28,7 @@ namespace UnityEngine.UI.Windows.Extensions.Tiny {
                 var result = new System.Collections.Generic.List<MemberInfo>();
                 foreach (var field in objectType.GetFields(BindingFlags.Instance | BindingFlags.Public)) {
 
-                    if (field.IsNotSerialized == false) result.Add(field);
+                    if (field.IsDefined(typeof(NonSerializedAttribute), false) == false) result.Add(field);
 
                 }
 

@@ -26,7 +26,7 @@ namespace UnityEngine.UI.Windows {
         public int windowId;
         public Camera workCamera;
         public AudioInfo audio = new AudioInfo();
-        [NonSerialized] public WindowEvents events;
+        [NonSerialized] public WindowEvents events = new WindowEvents();
 
         [NonSerialized] internal bool inited;
         [NonSerialized] internal bool hiding;
@@ -262,7 +262,7 @@ namespace UnityEngine.UI.Windows {
         /// <summary>Builds the layout (root, containers) and the nested components the window's fields ask for.</summary>
         internal void Construct() {
 
-            this.events = new WindowEvents(this);
+            this.events.backButtonBehaviour.window = this;
             var layoutObject = new GameObject("Layout", typeof(RectTransform));
             layoutObject.transform.SetParent(this.transform, false);
             this.layout = layoutObject.AddComponent<WindowLayout>();
@@ -284,7 +284,7 @@ namespace UnityEngine.UI.Windows {
             var root = this.layout.GetContainer((int)LayoutTag.None);
             foreach (var field in this.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)) {
 
-                if (field.IsNotSerialized == true || field.IsInitOnly == true) continue;
+                if (field.IsDefined(typeof(NonSerializedAttribute), false) == true || field.IsInitOnly == true) continue;
                 if (field.IsPublic == false && field.IsDefined(typeof(SerializeField), true) == false) continue;
                 var fieldType = field.FieldType;
                 if (typeof(WindowObjectElement).IsAssignableFrom(fieldType) == false || fieldType.IsAbstract == true || fieldType.ContainsGenericParameters == true) continue;
@@ -447,10 +447,9 @@ namespace UnityEngine.UI.Windows {
         public EveryInstance onEveryInstance = new EveryInstance();
         private readonly List<KeyValuePair<WindowEventType, UnityAction>> once = new List<KeyValuePair<WindowEventType, UnityAction>>();
 
-        internal WindowEvents(WindowBase window) {
+        internal WindowEvents() {
 
             this.backButtonBehaviour = new BackButtonBehaviour();
-            this.backButtonBehaviour.window = window;
 
         }
 

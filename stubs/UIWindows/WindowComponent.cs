@@ -106,7 +106,8 @@ namespace UnityEngine.UI.Windows {
         public NavigationType navigationType = NavigationType.Auto;
         public bool navigateOnDisabled = true;
         public Audio.Component sfxOnClick = new Audio.Component();
-        [NonSerialized] private WindowObjectElement customSelector;
+        /// <summary>The object shown on the component while the console selector is on it (none unless set).</summary>
+        [NonSerialized] public WindowObjectElement customSelector;
         [NonSerialized] private readonly List<Action> enterCallbacks = new List<Action>();
 
         public void NavigationAddCallbackEnter(Action callback) {

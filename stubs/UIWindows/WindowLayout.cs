@@ -159,7 +159,7 @@ namespace UnityEngine.UI.Windows {
 
             }
 
-            var type = typeof(T);
+            var type = Components.LinkerComponent.DefaultType(typeof(T));
             if (type.IsAbstract == true || typeof(WindowObjectElement).IsAssignableFrom(type) == false) return null;
             return this.CreateChild(type) as T;
 

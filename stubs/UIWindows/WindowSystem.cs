@@ -632,6 +632,7 @@ namespace UnityEngine.UI.Windows {
             if (runner == null) {
 
                 var go = new GameObject("WindowSystem");
+                Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<WindowSystemRunner>();
 
             }

@@ -67,19 +67,19 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        [NonSerialized] private bool state;
+        [NonSerialized] private bool onState;
         [NonSerialized] private bool valueAnimate;
 
         /// <summary>The button's on/off (selected) state.</summary>
         public void SetState(bool state) {
 
-            this.state = state;
+            this.onState = state;
 
         }
 
         public bool GetState() {
 
-            return this.state;
+            return this.onState;
 
         }
 
@@ -412,33 +412,8 @@ namespace UnityEngine.UI.Windows.Components {
 
     }
 
-    /// <summary>A tab button: selected while its tab is open.</summary>
-    public class TabButtonComponent : ButtonComponent {
-
-        [NonSerialized] private bool selected;
-
-        public override void OnClick() {
-
-            this.selected = true;
-            base.OnClick();
-
-        }
-
-        public override void OnHideBegin() {
-
-            base.OnHideBegin();
-            this.selected = false;
-
-        }
-
-        public override void OnDeinit(Action callback) {
-
-            this.selected = false;
-            base.OnDeinit(callback);
-
-        }
-
-    }
+    /// <summary>A button of a tab strip.</summary>
+    public class TabButtonComponent : ButtonComponent { }
 
     /// <summary>A button that shows a tip window of type T while hovered.</summary>
     public class ButtonWithTipComponent<T> : ButtonComponent where T : Types.TipWindowType {

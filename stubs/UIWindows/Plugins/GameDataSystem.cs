@@ -27,6 +27,12 @@ namespace UnityEngine.UI.Windows.Plugins.GameData {
         private static string version;
         private static Dictionary<string, float> data;
 
+        protected override ServiceSettings LoadSettings(string path) {
+
+            return WindowSystemResources.Load<GameDataSettings>(path);
+
+        }
+
         public static GameDataSettings GetSettings() {
 
             return GetInstance().settings as GameDataSettings;

@@ -25,6 +25,12 @@ namespace UnityEngine.UI.Windows.Plugins.Localization {
         private static Dictionary<string, int> keyIndex;
         private static LocalizationSettings settingsCache;
 
+        protected override ServiceSettings LoadSettings(string path) {
+
+            return WindowSystemResources.Load<LocalizationSettings>(path);
+
+        }
+
         private static LocalizationSettings GetSettings() {
 
             if (settingsCache == null) settingsCache = GetInstance().settings as LocalizationSettings;

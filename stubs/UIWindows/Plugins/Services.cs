@@ -66,12 +66,20 @@ namespace UnityEngine.UI.Windows.Plugins.Services {
             if (instance == null) {
 
                 var go = new GameObject(typeof(T).Name);
+                Object.DontDestroyOnLoad(go);
                 instance = go.AddComponent<T>();
-                instance.settings = WindowSystemResources.Load<ServiceSettings>(instance.GetSettingsPath());
+                instance.settings = instance.LoadSettings(instance.GetSettingsPath());
 
             }
 
             return instance;
+
+        }
+
+        /// <summary>The settings asset (of the manager's settings type) at the path.</summary>
+        protected virtual ServiceSettings LoadSettings(string path) {
+
+            return WindowSystemResources.Load<ServiceSettings>(path);
 
         }
 
@@ -304,6 +312,12 @@ namespace UnityEngine.UI.Windows.Plugins.Ads {
 
     /// <summary>Ads: no ad is ever available (CanShow is false; Show reports failure).</summary>
     public class Ads : ServiceManager<Ads> {
+
+        protected override ServiceSettings LoadSettings(string path) {
+
+            return WindowSystemResources.Load<AdsSettings>(path);
+
+        }
 
         public static bool CanShow() {
 
