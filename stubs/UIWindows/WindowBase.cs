@@ -319,15 +319,17 @@ namespace UnityEngine.UI.Windows {
                 finished = true;
                 this.DoShowEnd(parameters);
             };
+            var beginning = true;
             var showParameters = AppearanceParameters.Default().ReplaceCallback(() => {
                 if (this.showWaitCounter > 0) --this.showWaitCounter;
-                if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
+                if (this.showWaitCounter == 0 && beginning == false && this.showEnd != null) this.showEnd();
             });
 
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
             this.ForModules(x => x.OnShowBegin());
+            beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
         }

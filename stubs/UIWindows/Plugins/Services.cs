@@ -19,11 +19,17 @@ namespace UnityEngine.UI.Windows.Plugins.Services {
     /// <summary>Settings of a service manager: the configured services.</summary>
     public class ServiceSettings : ScriptableObject {
 
-        public virtual void AddService(ServiceItem item) { }
+        [SerializeField] private List<ServiceItem> services = new List<ServiceItem>();
+
+        public virtual void AddService(ServiceItem item) {
+
+            if (item != null) this.services.Add(item);
+
+        }
 
         public virtual List<ServiceItem> GetItems() {
 
-            return new List<ServiceItem>();
+            return new List<ServiceItem>(this.services);
 
         }
 
