@@ -195,10 +195,10 @@ namespace UnityEngine.UI.Windows {
 
     }
 
-    /// <summary>What UnloadResourceByTagsAndCleanUp frees (groupTags holds the game's group tags) and does after.</summary>
+    /// <summary>What UnloadResourceByTagsAndCleanUp frees and does after.</summary>
     public class ResourceUnloadData {
 
-        public Array groupTags;
+        public AssetBundlesModule.ResourceGroupTag[] groupTags;
         public bool UnloadAssets;
         public bool CallGC;
         public bool LoadScene;

@@ -24,7 +24,7 @@ namespace UnityEngine.UI.Windows.Plugins.GameData {
     public class GameDataSystem : ServiceManager<GameDataSystem> {
 
         private static bool isReady;
-        private static string version;
+        private static Version version;
         private static Dictionary<string, float> data;
 
         protected override ServiceSettings LoadSettings(string path) {
@@ -40,9 +40,9 @@ namespace UnityEngine.UI.Windows.Plugins.GameData {
         }
 
         /// <summary>The game's version (kept; the data version is GetCurrentVersionId).</summary>
-        public static void SetVersion(object version) {
+        public static void SetVersion(Version version) {
 
-            GameDataSystem.version = (version != null ? version.ToString() : null);
+            GameDataSystem.version = version;
 
         }
 
