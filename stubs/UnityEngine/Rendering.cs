@@ -131,7 +131,14 @@ namespace UnityEngine
 
     public class Shader : Object
     {
+        static readonly HashSet<string> keywords = new HashSet<string>();
+
         public static Shader Find(string name) { return new Shader { name = name }; }
+
+        public static void EnableKeyword(string keyword) { keywords.Add(keyword); }
+        public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
+
+        internal static void ResetKeywords() { keywords.Clear(); }
     }
 
     public class Material : Object
@@ -182,6 +189,14 @@ namespace UnityEngine
         {
             this.m_Indices = (int[])indices.Clone();
             this.m_Topology = topology;
+        }
+
+        public void Clear(bool keepVertexLayout)
+        {
+            this.m_Vertices = new Vector3[0];
+            this.m_Normals = new Vector3[0];
+            this.m_UV = new Vector2[0];
+            this.m_Indices = new int[0];
         }
 
         public void RecalculateBounds()
@@ -272,6 +287,7 @@ namespace UnityEngine
         internal float m_Depth;
         internal int m_CullingMask = -1;
         internal CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
+        internal int m_EventMask = -1;
 
         public float orthographicSize { get { return this.m_OrthographicSize; } set { this.m_OrthographicSize = value; } }
         public bool orthographic { get { return this.m_Orthographic; } set { this.m_Orthographic = value; } }
@@ -280,6 +296,7 @@ namespace UnityEngine
         public float depth { get { return this.m_Depth; } set { this.m_Depth = value; } }
         public int cullingMask { get { return this.m_CullingMask; } set { this.m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return this.m_ClearFlags; } set { this.m_ClearFlags = value; } }
+        public int eventMask { get { return this.m_EventMask; } set { this.m_EventMask = value; } }
     }
 
     public sealed class Canvas : Behaviour
@@ -291,6 +308,9 @@ namespace UnityEngine
         public RenderMode renderMode { get { return this.m_RenderMode; } set { this.m_RenderMode = value; } }
         public Camera worldCamera { get { return this.m_Camera; } set { this.m_Camera = value; } }
         public int sortingOrder { get { return this.m_SortingOrder; } set { this.m_SortingOrder = value; } }
+
+        // Layout is not computed headless: nothing is pending.
+        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -352,5 +372,13 @@ namespace UnityEngine
             }
             return valueOf(count - 1);
         }
+    }
+
+    // A UI graphic drawing a mesh (a fresh empty one until one is set).
+    public class UIMeshRenderer : UI.MaskableGraphic
+    {
+        [SerializeField] internal Mesh m_Mesh;
+
+        public Mesh mesh { get { return this.m_Mesh ?? (this.m_Mesh = new Mesh()); } set { this.m_Mesh = value; } }
     }
 }
