@@ -14,6 +14,7 @@ namespace ME {
         private readonly List<FSRSpriteRenderer> renderers = new List<FSRSpriteRenderer>();
         private uint capacity;
         private float scaleFactor = 1f;
+        private Vector2 offset;
         private Texture atlas;
 
         public void Register(FSRSpriteAnimation animation) {
@@ -33,20 +34,29 @@ namespace ME {
             if (this.drawer != null && this.capacity == count) return;
             this.drawer?.Free();
             this.capacity = count;
-            this.atlas = null;
             this.drawer = new FastSpriteRendererParticles();
             this.drawer.Initialize(count, this.layersCount, RENDER_MODE.RE_DIRECT);
             this.drawer.SetScaleFactor(this.scaleFactor);
+            this.drawer.SetOffset(this.offset);
+            if (this.atlas != null) this.drawer.SetAtlas(this.atlas);
         }
 
+        /// <summary>The texture the sprite rects (texX, texY, texWidth, texHeight) refer to.</summary>
+        public void SetAtlas(Texture texture) {
+            this.atlas = texture;
+            this.drawer?.SetAtlas(texture);
+        }
+
+        /// <summary>Shifts every sprite added from now on.</summary>
+        public void SetOffset(Vector2 offset) {
+            this.offset = offset;
+            this.drawer?.SetOffset(offset);
+        }
+
+        /// <summary>One sprite for this frame; the rect is in the atlas given to SetAtlas.</summary>
         public void AddData(Sprite sprite, float x, float y, float z, float red, float green, float blue, float alpha, float scaleX, float scaleY,
             float texX, float texY, float texWidth, float texHeight, float angle, ushort layer) {
             if (this.drawer == null || layer >= this.layersCount) return;
-            var texture = sprite == null ? null : sprite.texture;
-            if (texture != null && texture != this.atlas) {
-                this.atlas = texture;
-                this.drawer.SetAtlas(texture);
-            }
             this.drawer.AddData(x, y, z, red, green, blue, alpha, scaleX, scaleY, texX, texY, texWidth, texHeight, angle, layer);
         }
 
@@ -66,7 +76,6 @@ namespace ME {
             this.drawer?.Free();
             this.drawer = null;
             this.capacity = 0;
-            this.atlas = null;
         }
 
         /// <summary>Animates and collects the registered sprites, then hands every layer to the drawer.</summary>

@@ -47,7 +47,7 @@ namespace ME {
             private Action<T, float> updateCallback;
             private Action<T> beginCallback;
             private Action<T> completeCallback;
-            private Action cancelCallback;
+            private Action<T> cancelCallback;
 
             internal Tween(T obj, float duration, float from, float to, Action<T, float> apply) {
                 this.obj = obj;
@@ -92,6 +92,12 @@ namespace ME {
 
             /// <summary>Called when the tween is removed by tag or group before it completes.</summary>
             public Tween<T> onCancel(Action callback) {
+                if (callback != null) this.cancelCallback += _ => callback();
+                return this;
+            }
+
+            /// <summary>For onCancel(Action&lt;T&gt;), which is an extension method (TweenerGlobalExtensions).</summary>
+            internal Tween<T> onCancelWith(Action<T> callback) {
                 this.cancelCallback += callback;
                 return this;
             }
@@ -172,7 +178,7 @@ namespace ME {
             }
 
             internal override void Cancel() {
-                this.cancelCallback?.Invoke();
+                this.cancelCallback?.Invoke(this.obj);
             }
 
         }

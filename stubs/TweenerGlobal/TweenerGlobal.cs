@@ -36,9 +36,11 @@ public class TweenerGlobal : ME.Tweener {
 
 }
 
-/// <summary>onComplete with the tweened object; an extension so that a parameterless delegate { } picks onComplete(Action).</summary>
+/// <summary>onComplete/onCancel with the tweened object; extensions so that a parameterless delegate { } picks the Action forms.</summary>
 public static class TweenerGlobalExtensions {
 
     public static ME.Tweener.Tween<T> onComplete<T>(this ME.Tweener.Tween<T> tween, System.Action<T> callback) => tween.onCompleteWith(callback);
+
+    public static ME.Tweener.Tween<T> onCancel<T>(this ME.Tweener.Tween<T> tween, System.Action<T> callback) => tween.onCancelWith(callback);
 
 }
