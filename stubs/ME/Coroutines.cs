@@ -29,8 +29,13 @@ namespace ME {
         private static Runner runner;
         private static bool pumping;
 
+        /// <summary>The work belongs to the hidden object: when it was destroyed (engine reset), the work went with it.</summary>
         private static void EnsureRunner() {
             if (runner != null) return;
+            if ((object)runner != null) {
+                routines.Clear();
+                nextFrame.Clear();
+            }
             var go = new GameObject("ME.Coroutines");
             UnityEngine.Object.DontDestroyOnLoad(go);
             runner = go.AddComponent<Runner>();
