@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using MW2.Database.Managers;
-using MW2.Gameplay.Battle;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Database.Map;
 using MW2.Database;

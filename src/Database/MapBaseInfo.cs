@@ -2,7 +2,7 @@ using MW2.Gameplay;
 using MW2.Database.Map;
 using System;
 using UnityEngine;
-using MW2.Gameplay.Battle;
+using Mode = MW2.Gameplay.Battle.Mode;
 using MW2.Managers;
 using MW2.Utils.Attributes;
 using System.Linq;

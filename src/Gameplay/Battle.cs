@@ -18,7 +18,7 @@ using MW2.Managers;
 using MW2.Managers.Console;
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
+using static MW2.Managers.SocialPlatforms.BinData;
 using MW2.ServerApi;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Gameplay.Gameplay;

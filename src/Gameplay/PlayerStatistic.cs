@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using MW2.Managers.Multiplayer;
-using MW2.Managers.SocialPlatforms.BinData;
+using static MW2.Managers.SocialPlatforms.BinData;
 using MW2.ServerApi;
 using UnityEngine;
 

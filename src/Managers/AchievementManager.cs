@@ -8,9 +8,9 @@ namespace MW2.Managers {
     using Database.Managers;
     using Gameplay;
     using ServerApi;
-    using ServerApi.HistoryListTO;
+    using static ServerApi.HistoryListTO;
     using SocialPlatforms;
-    using SocialPlatforms.BinData;
+    using static SocialPlatforms.BinData;
     using Types;
     using UnityEngine;
 

@@ -7,7 +7,6 @@ namespace MW2.Managers {
     using UnityEngine.UI.Windows.Plugins.Ads.Events;
     using Database;
     using Database.Managers;
-    using SocialPlatforms.BinData;
     using UnityEngine;
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Plugins.Services;

@@ -12,7 +12,6 @@ using MW2.Gameplay.Modules.Mods;
 using MW2.Managers.Analytics;
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData.Campaign;
 using MW2.Managers.SocialPlatforms.Mobile;
 using MW2.Menu.CampaignTab.Components.Map;
 using MW2.Network;

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using MW2.Database;
 using MW2.Gameplay;
-using MW2.Gameplay.Battle;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers.Input;
 using MW2.Managers.Multiplayer;

@@ -3,7 +3,7 @@ using MW2.Database.Managers;
 using MW2.Gameplay;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.ProfileOffers;
+using static MW2.Managers.SocialPlatforms.ProfileOffers;
 using MW2.ServerApi;
 using MW2.UI.Mobile.MainMenu;
 using MW2.UI.Mobile.Offers.BuyFirstGetSecondForFree;

@@ -1,5 +1,5 @@
 using MW2.Database;
-using MW2.Gameplay.Battle;
+using static MW2.Gameplay.Battle;
 using MW2.Managers;
 using MW2.Managers.Multiplayer;
 using MW2.ServerApi;

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 
 namespace MW2.Database.EnergySkills {
-    using MW2.Gameplay.Modules.PlayersModule;
+    using static MW2.Gameplay.Modules.PlayersModule;
     using System;
     using MW2.Database.EnergySkills.Conditions;
     using MW2.Database.EnergySkills.Modificators;

@@ -1,6 +1,5 @@
 using MW2.Database.AI;
 using MW2.Gameplay;
-using MW2.Gameplay.Battle;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
 using System.Linq;

@@ -1,4 +1,3 @@
-using MW2.Gameplay.Battle;
 using MW2.Managers;
 using MW2.Misc;
 using System;

@@ -1,7 +1,7 @@
 using ME;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Network;
-using MW2.Gameplay.Modules.PlayersModule;
+using static MW2.Gameplay.Modules.PlayersModule;
 using System;
 using System.Collections.Generic;
 using Unity.Profiling;

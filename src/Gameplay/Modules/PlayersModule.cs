@@ -3,7 +3,7 @@ namespace MW2.Gameplay.Modules {
     using Assets.Scripts.ProfilerTools;
 	using MW2.Assets.Scripts.Utilities;
 	using MW2.Database;
-	using MW2.Database.EnergySkills.Modificators.PointsHypnosis;
+	using static MW2.Database.EnergySkills.Modificators.PointsHypnosis;
 	using MW2.Database.Managers;
 	using MW2.Database.Map;
 	using MW2.Gameplay.Modules.AI;

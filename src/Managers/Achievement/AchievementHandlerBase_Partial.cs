@@ -3,9 +3,7 @@ namespace MW2.Managers.Achievement {
     using Database.Managers;
     using Gameplay;
     using ServerApi;
-    using ServerApi.HistoryListTO;
     using SocialPlatforms;
-    using SocialPlatforms.BinData;
     using UnityEngine;
 
     public abstract partial class AchievementHandlerBase {

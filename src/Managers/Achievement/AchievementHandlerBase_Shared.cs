@@ -3,9 +3,9 @@ using UnityEngine;
 
 namespace MW2.Managers.Achievement {
     using Database;
-    using ServerApi.HistoryListTO;
+    using static ServerApi.HistoryListTO;
     using SocialPlatforms;
-    using SocialPlatforms.BinData;
+    using static SocialPlatforms.BinData;
 
     public abstract partial class AchievementHandlerBase {
 

@@ -1,9 +1,8 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.ServerApi;
-using MW2.ServerApi.HistoryListTO;
+using static MW2.ServerApi.HistoryListTO;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
 
 
 namespace MW2.Managers.Achievement {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using MW2.Database.Map;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
-using MW2.Gameplay.Modules.Routes.Module;
 using MW2.Gameplay.Modules.Routes.Module.Spline;
 using MW2.Gameplay.Modules.Units;
 using UnityEngine;

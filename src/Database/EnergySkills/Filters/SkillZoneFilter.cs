@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MW2.Database.Map;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using UnityEngine.Serialization;
 
 namespace MW2.Database.EnergySkills.Filters {

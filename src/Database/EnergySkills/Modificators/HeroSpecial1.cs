@@ -15,7 +15,6 @@ using MW2.Gameplay.Modules.Units;
 using MW2.UI.HUD;
 using MW2.Utilities.Geometry.Bezier;
 using ME.ECS;
-using MW2.Gameplay.Modules.PlayersModule;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using MW2.Gameplay;
 using MW2.Gameplay.Modules.AI;
 using MW2.Gameplay.Modules.Charms;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Terrains;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Modules.VisualEffects;

@@ -3,8 +3,7 @@ using MW2.Database.Skills;
 using MW2.Extensions;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
-using MW2.Gameplay.Modules.Routes.Module;
+using static MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Units;
 
 namespace MW2.Database.EnergySkills.Modificators {

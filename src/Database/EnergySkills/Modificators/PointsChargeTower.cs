@@ -1,6 +1,6 @@
 using MW2.Database.Skills;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.TowersModule;
+using static MW2.Gameplay.Modules.TowersModule;
 using UnityEngine;
 using UnityEngine.Extensions;
 using MW2.Gameplay.Modules.Gameplay;

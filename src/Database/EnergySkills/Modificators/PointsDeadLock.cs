@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Routes;
 using UnityEngine.Scripting;
 using UnityEngine;

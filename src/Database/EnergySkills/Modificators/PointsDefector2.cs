@@ -1,7 +1,7 @@
 using MW2.Database.EnergySkills.Filters;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
+using static MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Routes;
 using UnityEngine.Scripting;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using MW2.Database.Skills;
-using MW2.Gameplay.Modules.PlayersModule;
+using static MW2.Gameplay.Modules.PlayersModule;
 using UnityEngine;
 using UnityEngine.Extensions;
 using UnityEngine.UI.Windows;

@@ -6,7 +6,6 @@ namespace MW2.Database.EnergySkills.Modificators
 {
 	using MW2.Database.Skills;
 	using MW2.Database.Values;
-	using MW2.Gameplay.Modules.PlayersModule;
 	using MW2.Gameplay.Modules.Units;
 	using MW2.Gameplay.Scene;
 

@@ -8,7 +8,6 @@ using MW2.Database.Skills;
 using MW2.Database.Units;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Terrains;
 using MW2.Gameplay.Modules.Units;
 using MW2.UI.HUD;

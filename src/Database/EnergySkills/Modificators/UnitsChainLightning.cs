@@ -2,7 +2,6 @@ using MW2.Database.EnergySkills.Modificators;
 using UnityEngine;
 using MW2.Database.Skills;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MW2.Gameplay.Modules.PlayersModule;
+using static MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Units;
 
 namespace MW2.Database.EnergySkills.Modificators {

@@ -4,7 +4,6 @@ using ME;
 using MW2.Database;
 using MW2.Database.EnergySkills;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.EnergySkills.Modificators.Magnet;
 using MW2.Database.Map;
 using MW2.Extensions;
 using MW2.Gameplay.Modules.AI;

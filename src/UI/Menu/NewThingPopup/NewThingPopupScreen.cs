@@ -1,4 +1,4 @@
-using MW2.Managers.SocialPlatforms.ProfileThings;
+using static MW2.Managers.SocialPlatforms.ProfileThings;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Modules;

@@ -12,7 +12,6 @@ using MW2.UI.Consoles.Campaign.CampaignMapInfo;
 using MW2.UI.Mobile.CampaignMapShop;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
 using AssetBundlesModule;
 
 using MW2.UI.Mobile.ShopCampaign;

@@ -14,7 +14,6 @@ using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.WidgetControllers.Extensions;
 using MW2.Managers;
-using MW2.Managers.SocialPlatforms.ProfileChests;
 using MW2.Database;
 using MW2.UI.Mobile.MainMenu.Components;
 using UnityEngine.UI.Windows.Extensions.Components;

@@ -15,7 +15,7 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.ProfileShop;
+using static MW2.Managers.SocialPlatforms.ProfileShop;
 using MW2.Unsafe;
 using MW2.UI.Mobile.ShopBuyGold;
 

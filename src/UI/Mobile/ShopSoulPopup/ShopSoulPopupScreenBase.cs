@@ -7,7 +7,6 @@ using UnityEngine.UI.Extensions;
 using UnityEngine.UI.Extensions.ExtensionFunctions;
 using UnityEngine.UI.Windows.Plugins.Flow.AdditionalData;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.ProfileShop;
 
 namespace MW2.UI.Mobile.ShopSoulPopup
 {

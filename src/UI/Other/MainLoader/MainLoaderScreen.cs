@@ -6,7 +6,7 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;
 using Assets.Tools.Utils;
-using MW2.Gameplay.Battle;
+using static MW2.Gameplay.Battle;
 using MW2.Managers;
 using MW2.ServerApi;
 using MW2.UI.Other.MainLoader.Components;

@@ -6,7 +6,7 @@ using MW2.Audio;
 using MW2.Configurations;
 using MW2.Database;
 using MW2.Database.Managers;
-using MW2.Gameplay.Battle;
+using static MW2.Gameplay.Battle;
 using MW2.Localization;
 using MW2.Managers;
 using MW2.ServerApi;

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using MW2.Cheats;
 using MW2.Database;
-using MW2.Database.EnergySkills.Modificators.PointsDefector2;
-using MW2.Database.EnergySkills.Modificators.PointsInvulnerability;
 using MW2.Database.EnergySkills.Modificators.PointsLightsource;
-using MW2.Database.EnergySkills.Modificators.PointsPlague;
-using MW2.Database.EnergySkills.Modificators.PointsProductionLimit;
-using MW2.Database.EnergySkills.Modificators.PointsRedirectProduction;
 using UnityEngine;
 
 namespace MW2.Gameplay.Modules.Gameplay.PointModules

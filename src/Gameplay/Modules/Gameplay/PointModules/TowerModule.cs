@@ -1,8 +1,6 @@
-using MW2.Database.EnergySkills.Modificators.PointsChargeTower;
-using MW2.Database.EnergySkills.Modificators.PointsStopTower;
 using MW2.Gameplay.Modules.Gameplay.PointModules;
 using MW2.Gameplay.Modules.Routes;
-using MW2.Gameplay.Modules.Routes.Module;
+using static MW2.Gameplay.Modules.Routes.Module;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 using MW2.Managers;

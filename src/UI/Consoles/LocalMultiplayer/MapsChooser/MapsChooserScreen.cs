@@ -1,5 +1,4 @@
 using System;
-using MW2.Gameplay.Battle;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Texts;

@@ -1,5 +1,4 @@
 using System;
-using MW2.Gameplay.Battle;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

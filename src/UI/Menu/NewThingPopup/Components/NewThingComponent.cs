@@ -1,6 +1,6 @@
 using MW2.Community.ThingsRewards;
 using MW2.Managers;
-using MW2.Managers.SocialPlatforms.ProfileThings;
+using static MW2.Managers.SocialPlatforms.ProfileThings;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;

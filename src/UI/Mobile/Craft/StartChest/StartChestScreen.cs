@@ -2,7 +2,7 @@ using System;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.ProfileChests;
+using static MW2.Managers.SocialPlatforms.ProfileChests;
 using MW2.UI.Mobile.Craft.StartChest.Components;
 using MW2.UI.Mobile.Components;
 using UnityEngine.UI.Windows;

@@ -2,7 +2,6 @@ using MW2.Database;
 using MW2.Database.Map;
 using MW2.Database.Managers;
 using MW2.Database.Types;
-using MW2.Gameplay.Battle;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.Platform;

@@ -5,7 +5,7 @@ namespace MW2.UI.Mobile.ShopCardPopup.Components {
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Components;
     using MW2.Managers.SocialPlatforms;
-    using MW2.Managers.SocialPlatforms.ProfileShop;
+    using static MW2.Managers.SocialPlatforms.ProfileShop;
     using MW2.UI.Mobile.MainMenu.Components.Shop;
     
     /// <summary>

@@ -6,7 +6,7 @@ namespace MW2.UI.Mobile.ShopSoulPopup.Components {
     using UnityEngine.UI.Windows.Components;
     using MW2.Managers.SocialPlatforms;
     using MW2.Managers;
-    using MW2.Managers.SocialPlatforms.ProfileShop;
+    using static MW2.Managers.SocialPlatforms.ProfileShop;
     using MW2.UI.Mobile.MainMenu.Components.Shop;
     using MW2.Database;
     

@@ -3,7 +3,6 @@ using MW2.Audio;
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Database.Structs;
-using MW2.Gameplay.Battle;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using UltimateSurvival;

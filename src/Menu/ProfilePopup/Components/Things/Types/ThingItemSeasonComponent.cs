@@ -15,7 +15,6 @@ namespace MW2.Menu.ProfilePopup.Components.Things.Types {
     using UnityEngine.UI.Windows.Utilities.Extensions;
     using UnityEngine.UI.Windows.Plugins.Services;
     using MW2.Managers;
-    using MW2.Gameplay.Battle;
 
     /// <summary>
     /// Showcase item for a season entry, showing the place and the caption.

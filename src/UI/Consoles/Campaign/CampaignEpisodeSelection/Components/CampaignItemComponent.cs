@@ -5,7 +5,7 @@ using UnityEngine.UI.Windows.Extensions;
 namespace MW2.UI.Consoles.Campaign.CampaignEpisodeSelection.Components
 {
 
-    using MW2.Managers.SocialPlatforms.BinData;
+    using static MW2.Managers.SocialPlatforms.BinData;
 
     /// <summary>
     /// One episode button showing title, image, lock caption and stars earned out of the maximum.

@@ -1,7 +1,7 @@
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.ProfileChests;
+using static MW2.Managers.SocialPlatforms.ProfileChests;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 

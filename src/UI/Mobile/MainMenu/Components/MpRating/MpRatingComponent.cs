@@ -2,7 +2,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 {
 	using MW2.Database;
 	using MW2.Gameplay;
-	using MW2.Gameplay.Battle;
+	using static MW2.Gameplay.Battle;
 	using MW2.Gameplay.Modules.Mods;
 	using MW2.Gameplay.Scene;
 	using MW2.Managers;

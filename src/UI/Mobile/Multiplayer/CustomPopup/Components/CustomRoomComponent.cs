@@ -5,7 +5,7 @@ using MW2.Database.Map;
 using MW2.Gameplay.Helper;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
-using MW2.Managers.Input.Manager;
+using static MW2.Managers.Input.Manager;
 using MW2.Managers.Multiplayer.MultiplayerManager;
 using MW2.Managers.Multiplayer.MultiplayerManager.Networking;
 using MW2.Managers.PoolCore;

@@ -2,7 +2,7 @@ using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
-using MW2.ServerApi.HistoryListTO;
+using static MW2.ServerApi.HistoryListTO;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;

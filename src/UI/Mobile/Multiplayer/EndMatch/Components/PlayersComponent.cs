@@ -1,7 +1,7 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Managers;
-using MW2.ServerApi.HistoryListTO;
+using static MW2.ServerApi.HistoryListTO;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;

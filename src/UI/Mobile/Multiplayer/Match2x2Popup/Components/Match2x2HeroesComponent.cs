@@ -1,6 +1,5 @@
 using System;
 using MW2.Db.Responses;
-using MW2.Gameplay.Battle;
 using MW2.Database.Map;
 using MW2.Database.Rooms;
 using MW2.Gameplay.Modules.Mods;

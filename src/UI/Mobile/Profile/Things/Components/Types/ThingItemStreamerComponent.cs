@@ -15,7 +15,6 @@ namespace MW2.UI.Mobile.Profile.Things.Components.Types {
     using UnityEngine.UI.Windows.Utilities.Extensions;
     using UnityEngine.UI.Windows.Plugins.Services;
     using MW2.Managers;
-    using MW2.Gameplay.Battle;
 
     /// <summary>
     /// Showcase item for a streamer entry, with a custom action that opens the streamer's url.
