@@ -243,12 +243,12 @@ namespace MW2.Database
         /// <summary>
         /// Звуковое сопровождение атаки башни
         /// </summary>
-        public Managers.AudioManager.State towerFireSFX;
+        public MW2.Managers.AudioManager.State towerFireSFX;
 
         /// <summary>
         /// Звуковое сопровождение на точке
         /// </summary>
-        public Managers.AudioManager.State graveyardSFX;
+        public MW2.Managers.AudioManager.State graveyardSFX;
 
         /// <summary>
         /// Upgrade tips shown for this building; each tip holds a value, a delta and an icon.

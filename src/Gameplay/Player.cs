@@ -23,6 +23,7 @@ using MW2.UI.Gameplay.Gameplay;
 using MW2.UI.Gameplay.HUD;
 using UnityEngine;
 using UnityEngine.UI.Windows;
+using SkillItem = MW2.Database.EnergySkills.SkillItem;
 
 namespace MW2.Gameplay {
 
@@ -2617,7 +2618,7 @@ namespace MW2.Gameplay {
             Action action = (Action)upgradeAction;
             // An ally exists only in COOP mode. A gift without an ally is dropped before any point
             // is touched.
-            var ally = this.battle.parameters.common.mode != Mode.COOP ? null : this.battle.players.GetAllies( this ).FirstOrDefault();
+            var ally = this.battle.parameters.common.mode != Database.Map.Mode.COOP ? null : this.battle.players.GetAllies( this ).FirstOrDefault();
             if (action == Action.COOPGift && ally == null) {
 
                 return;

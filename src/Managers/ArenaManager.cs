@@ -169,7 +169,7 @@ namespace MW2.Managers
                 ArenaConditionAttribute conditionAttribute = instanceType.GetCustomAttributes(typeof(ArenaConditionAttribute), true)[0] as ArenaConditionAttribute;
                 if (info.conditionKey == conditionAttribute.condition)
                 {
-                    System.Runtime.Remoting.ObjectHandle handle = Activator.CreateInstance("Assembly-CSharp", path, true, BindingFlags.Instance | BindingFlags.Public | BindingFlags.CreateInstance, null, null, null, null, null);
+                    System.Runtime.Remoting.ObjectHandle handle = Activator.CreateInstance("Assembly-CSharp", path, true, BindingFlags.Instance | BindingFlags.Public | BindingFlags.CreateInstance, null, null, null, null);
                     if (handle != null)
                     {
                         result = (IArenaCondition)handle.Unwrap();

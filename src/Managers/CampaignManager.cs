@@ -73,7 +73,7 @@ namespace MW2.Managers
         public override IEnumerator InitializeAfterAuth(Action callback)
         {
             var singleMapLoaded = false;    
-            Managers.NetworkManager.GetCampaignSeasonData(response =>
+            MW2.Managers.NetworkManager.GetCampaignSeasonData(response =>
             {
                 if (response.WithError() == false)
                 {
@@ -798,7 +798,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
 
         public static HeroInfo GetLastCampaignHeroInfo()
         {
-            return Managers.HeroesManager.GetInfo(BaseManager<CampaignManager>.instance.heroId, BaseManager<CampaignManager>.instance.heroLevel);
+            return MW2.Managers.HeroesManager.GetInfo(BaseManager<CampaignManager>.instance.heroId, BaseManager<CampaignManager>.instance.heroLevel);
         }
 
         public static CampaignMapInfo GetLastCampaignMapInfo()

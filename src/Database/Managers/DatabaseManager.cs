@@ -26,7 +26,7 @@ namespace MW2.Database.Managers
         public override IEnumerator Initialize(System.Action callback)
         {
             var provider = WindowSystemResources.Load<global::DatabaseResourceProvider>("DatabaseResourceProvider");
-            this.database = provider.Resource.GetDirectRef<global::DatabaseMap>();
+            this.database = provider.Resource.GetDirectRef<DatabaseMap>();
             // A missing database is fatal: the exception stops the coroutine before base
             // initialization, so the callback never runs.
             if (this.database == null)
@@ -57,17 +57,17 @@ namespace MW2.Database.Managers
             return DatabaseManager.instance.database.GetFilteredMono(predicate);
         }
 
-        public static T GetFilteredFirst<T>(System.Func<T, bool> predicate = null) where T : global::DatabaseItemBase
+        public static T GetFilteredFirst<T>(System.Func<T, bool> predicate = null) where T : DatabaseItemBase
         {
             return DatabaseManager.instance.database.GetFilteredFirst(predicate);
         }
 
-        public static T[] GetFiltered<T>(System.Func<T, bool> predicate = null) where T : global::DatabaseItemBase
+        public static T[] GetFiltered<T>(System.Func<T, bool> predicate = null) where T : DatabaseItemBase
         {
             return DatabaseManager.instance.database.GetFiltered(predicate);
         }
 
-        public static List<ResourceAuto> GetFilteredResources<T>() where T : global::DatabaseItemBase
+        public static List<ResourceAuto> GetFilteredResources<T>() where T : DatabaseItemBase
         {
             return DatabaseManager.instance.database.GetFilteredResources<T>();
         }

@@ -75,17 +75,17 @@ namespace MW2.Gameplay.Modules
 
         private void UpdateReset()
         {
-            if (!Input.GetKey(KeyCode.Home)) return;
+            if (!UnityEngine.Input.GetKey(KeyCode.Home)) return;
 
             Reset();
         }
 
         private void UpdateMove(float deltaTime)
         {
-            var leftKey = Input.GetKey(KeyCode.LeftArrow);
-            var rightKey = Input.GetKey(KeyCode.RightArrow);
-            var upKey = Input.GetKey(KeyCode.UpArrow);
-            var downKey = Input.GetKey(KeyCode.DownArrow);
+            var leftKey = UnityEngine.Input.GetKey(KeyCode.LeftArrow);
+            var rightKey = UnityEngine.Input.GetKey(KeyCode.RightArrow);
+            var upKey = UnityEngine.Input.GetKey(KeyCode.UpArrow);
+            var downKey = UnityEngine.Input.GetKey(KeyCode.DownArrow);
 
             var moving = false;
             if (leftKey)

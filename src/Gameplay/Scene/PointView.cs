@@ -14,6 +14,7 @@ using UnityEngine.Extensions;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Animations;
 using Object = UnityEngine.Object;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Scene
 {

@@ -130,7 +130,7 @@ namespace MW2.Managers.SocialPlatforms
 
             // The current UTC timestamp is passed as the ticket's user data. It is 8 bytes from a
             // long.
-            var sentTime = BitConverter.GetBytes(Managers.Multiplayer.MultiplayerManager.DateTimeToJavaTimeStamp(DateTime.UtcNow));
+            var sentTime = BitConverter.GetBytes(MW2.Managers.Multiplayer.MultiplayerManager.DateTimeToJavaTimeStamp(DateTime.UtcNow));
             var callResult = CallResult<EncryptedAppTicketResponse_t>.Create((pCallback, bIOFailure) =>
             {
                 // A response arrived, so the pending timeout retry is cancelled. Otherwise it

@@ -10,7 +10,7 @@ namespace MW2.Database.EnergySkills.Modificators
 
         public class Modificator : PointsModificatorBase
         {
-            public Modificator(Skills.SkillModificatorInfoBase infoBase) : base(infoBase) { }
+            public Modificator(SkillModificatorInfoBase infoBase) : base(infoBase) { }
 
             protected override bool Use()
             {

@@ -36,7 +36,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                     return;
                 }
                 
-                Module unitsModule = Battle.current.units;
+                MW2.Gameplay.Modules.Units.Module unitsModule = Battle.current.units;
                 
                 for (int i = 0; i < units.Count; ++i) {
                     Unit unit = units[i] as Unit;

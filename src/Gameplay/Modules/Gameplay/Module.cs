@@ -21,6 +21,7 @@ namespace MW2.Gameplay.Modules.Gameplay {
     using UnityEngine.UI.Windows.Extensions;
     using Coroutines = ME.Coroutines;
     using UnityObject = UnityEngine.Object;
+    using Action = System.Action;
 
     [Serializable]
     public class Module : ModuleBase {

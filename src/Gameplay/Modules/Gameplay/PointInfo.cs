@@ -19,6 +19,8 @@ using MW2.Gameplay.Scene;
 using MW2.Managers;
 using UnityEngine;
 using Logger = MW2.Tools.Logger;
+using Map = MW2.Database.Map;
+using SkillItem = MW2.Database.EnergySkills.SkillItem;
 
 namespace MW2.Gameplay.Modules.Gameplay
 {

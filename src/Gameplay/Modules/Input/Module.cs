@@ -26,6 +26,7 @@ using MW2.UI.Gameplay.HUD.Battle;
 using MW2.UI.Gameplay.Shop.Buildings;
 using MW2.UI.Gameplay.Shop.Skills;
 using needle;
+using Action = System.Action;
 
 namespace MW2.Gameplay.Modules.Input {
     [Serializable]
@@ -1097,7 +1098,7 @@ namespace MW2.Gameplay.Modules.Input {
         }
 
         private bool TryUpgradePoints(JoystickEventData eventData) {
-            if (this.battle == null || this.battle.status != Battles.Battle.Status.Started) {
+            if (this.battle == null || this.battle.status != Battle.Status.Started) {
                 return false;
             }
             

@@ -1,4 +1,4 @@
-using Battle = MW2.Gameplay.Modules.Gameplay.Battle;
+using Battle = MW2.Gameplay.Battle;
 using System;
 using System.Collections.Generic;
 using Rewired;
@@ -254,10 +254,10 @@ namespace MW2.Gameplay.Modules.Input
             if (isEditorFlagInited)
                 return;
 
-            if (MW2.Gameplay.Modules.Gameplay.Battle.current == null)
+            if (MW2.Gameplay.Battle.current == null)
                 return;
             
-            isEditor = MW2.Gameplay.Modules.Gameplay.Battle.current.HasMode(Battle.Mode.Editor);
+            isEditor = MW2.Gameplay.Battle.current.HasMode(Battle.Mode.Editor);
 
             isEditorFlagInited = true;
         }
@@ -424,9 +424,9 @@ namespace MW2.Gameplay.Modules.Input
 
             if (mouseEventData.CheckAnyButton(MouseEventData.Button.Left | MouseEventData.Button.Right | MouseEventData.Button.Middle))
             {
-                if (MW2.Gameplay.Modules.Gameplay.Battle.current != null)
+                if (MW2.Gameplay.Battle.current != null)
                 {
-                    var player = MW2.Gameplay.Modules.Gameplay.Battle.current.players.touchOwner;
+                    var player = MW2.Gameplay.Battle.current.players.touchOwner;
                     // Prefers the battle's touch owner index and falls back to 0.
                     int id = player != null ? player.index : 0;
                     JoystickInputModule.SetLastInputSource(id, InputSource.KeyboardAndMouse, null, true);
@@ -440,7 +440,7 @@ namespace MW2.Gameplay.Modules.Input
 
             mouseEventData.position = mousePos;
 
-            if (MW2.Gameplay.Modules.Gameplay.Battle.current == null)
+            if (MW2.Gameplay.Battle.current == null)
                 return;
 
             try
@@ -608,7 +608,7 @@ namespace MW2.Gameplay.Modules.Input
             
             while (listNode != null)
             {
-                if (MW2.Gameplay.Modules.Gameplay.Battle.current != null)
+                if (MW2.Gameplay.Battle.current != null)
                 {
                     // Only Click and Down are checked against the UI hit under the pointer; other
                     // event types always run.

@@ -6,6 +6,7 @@ using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Extensions;
 using MW2.Gameplay.Modules.Mods.Impl;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods
 {

@@ -23,6 +23,7 @@ using MW2.Render.Drawers;
 using MW2.SpriteRender.Utilities;
 using UnityEngine;
 using Rect = MW2.SpriteRender.Utilities.Rect;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Units {
 public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {

@@ -98,7 +98,7 @@ namespace MW2.UI.Character.Chooser
 			}
 		}
 		
-		public override void OnDeinit(Action callback)
+		public override void OnDeinit(System.Action callback)
 		{
 			base.OnDeinit(callback);
 

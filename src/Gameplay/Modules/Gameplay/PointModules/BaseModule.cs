@@ -15,6 +15,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
+    using Random = MW2.Gameplay.Modules.Random;
 
     public class BaseModule : PointInfo.Module
     {
@@ -991,7 +992,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 AudioManager.Play(this.GetBattle().map.audio.kingOfTheHill100Points);
             }
 
-            if (this.GetBattle().parameters.common.mode != Mode.COOP)
+            if (this.GetBattle().parameters.common.mode != Database.Map.Mode.COOP)
                 return;
 
             var teams = this.GetBattle().players.teams;

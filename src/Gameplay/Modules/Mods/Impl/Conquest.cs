@@ -1,4 +1,5 @@
 using MW2.Database;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods.Impl {
     public class Conquest : ModBase {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using MW2.Database;
 using MW2.Gameplay.Modules.Gameplay;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods.Impl {
     public class Domination : ModBase {

@@ -4,6 +4,7 @@ using MW2.Gameplay.Modules.Gameplay;
 using MW2.Managers;
 using MW2.Utilities;
 using UnityEngine;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods.Impl {
     public class KingOfTheHill : ModBase {

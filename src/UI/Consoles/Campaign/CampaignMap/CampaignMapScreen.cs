@@ -10,6 +10,7 @@ using UnityEngine.UI.Windows.Modules;
 
 namespace MW2.UI.Consoles.Campaign.CampaignMap
 {
+    using CampaignMapInfo = MW2.Database.CampaignMapInfo;
 
     /// <summary>
     /// Shows one episode's map loaded into the Tag2 layout and starts missions from its points.

@@ -12,7 +12,7 @@ namespace MW2.UI.Consoles.Campaign.CampaignMap
 	/// Generated-style flow helpers that open screens connected to this one in the window flow
 	/// graph.
 	/// </summary>
-	public class CampaignMapScreenBase : CampaignContainer
+	public partial class CampaignMapScreenBase : CampaignContainer
 	{
 		/// <summary>
 		/// Opens episode selection without hiding this screen, synchronously.

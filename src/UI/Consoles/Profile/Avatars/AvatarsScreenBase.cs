@@ -6,7 +6,7 @@ namespace MW2.UI.Consoles.Profile.Avatars
 	/// <summary>
 	/// Empty base that places the avatar screen under ProfileContainer.
 	/// </summary>
-	public class AvatarsScreenBase : global::MW2.UI.Consoles.Profile.Profile.ProfileContainer
+	public class AvatarsScreenBase : global::MW2.UI.Consoles.Profile.ProfileContainer
 	{
 
 	}

@@ -3,7 +3,6 @@ using MW2.Managers.SocialPlatforms;
 using UnityEngine.UI.Windows;
 using MW2.UI.Consoles.MainConsole;
 using MW2.UI.Consoles.Common.Friends;
-using MW2.UI.Consoles.Common.Replays;
 using MW2.UI.Consoles.Profile.Replays;
 using MW2.UI.Consoles.Profile.Things;
 using MW2.UI.Consoles.Profile.Avatars;

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine.UI.Windows;
 using MW2.Database;
 using MW2.Managers;
+using Map = MW2.Database.Map;
 
 namespace MW2.UI.Mobile.Campaign.CampaignMapInfo
 {

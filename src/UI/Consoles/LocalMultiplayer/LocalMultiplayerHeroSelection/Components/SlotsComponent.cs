@@ -1,7 +1,6 @@
 namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Components
 {
 	using UnityEngine.UI.Windows.Components;
-	using MW2.System;
 	using MW2.Managers;
 	using MW2.Database;
 	using MW2.UI.InGameStore.Session.Parts.Dialogs.Components;

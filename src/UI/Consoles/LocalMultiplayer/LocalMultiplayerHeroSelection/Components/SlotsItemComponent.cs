@@ -9,7 +9,7 @@ namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Compone
 	using MW2.Managers;
 	using MW2.UI.Menu.Components;
 	
-	public class SlotsItemComponent : HeroInfoComponent
+	public class SlotsItemComponent : MW2.UI.Mobile.MainMenu.Components.MpRating.HeroInfoComponent
 	{
 		public LinkerComponent avatarLinker;
 		private ProfileAvatarComponent avatar;

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using MW2.Database;
+using Map = MW2.Database.Map;
 
 namespace MW2.UI.Mobile.Campaign.CampaignMapInfo.Components
 {
