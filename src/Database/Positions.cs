@@ -46,7 +46,9 @@ namespace MW2.Database.Map {
 
         FFA = 1,
         COOP = 2,
-        Any = 3
+        Any = 3,
+        SRT = 4,
+        EndlessMode = 8
 
     }
 

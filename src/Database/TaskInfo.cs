@@ -47,7 +47,7 @@ namespace MW2.Database {
             public PointInfo.Type fromType;
             public PointInfo.Type toType;
             /// <summary>
-            /// A negative level means any level. PointInfo.Type.Any plays the same role for types.
+            /// A negative level means any level. PointInfo.Type.None plays the same role for types.
             /// </summary>
             public int fromLevel = -1;
             public int toLevel = -1;
@@ -60,8 +60,8 @@ namespace MW2.Database {
 
                 if (this.IsValid() == false) return false;
 
-                if (this.fromType != PointInfo.Type.Any && this.fromType != fromBuildingInfo.parameters.type) return false;
-                if (this.toType != PointInfo.Type.Any && this.toType != toBuildingInfo.parameters.type) return false;
+                if (this.fromType != PointInfo.Type.None && this.fromType != fromBuildingInfo.parameters.type) return false;
+                if (this.toType != PointInfo.Type.None && this.toType != toBuildingInfo.parameters.type) return false;
 
                 if (this.fromLevel >= 0 && this.fromLevel != fromBuildingInfo.parameters.level) return false;
                 if (this.toLevel >= 0 && this.toLevel != toBuildingInfo.parameters.level) return false;
@@ -86,7 +86,7 @@ namespace MW2.Database {
 
                 if (this.IsValid() == false) return false;
 
-                if (this.type != PointInfo.Type.Any && this.type != buildingInfo.parameters.type) return false;
+                if (this.type != PointInfo.Type.None && this.type != buildingInfo.parameters.type) return false;
                 if (this.level >= 0 && this.level != buildingInfo.parameters.level) return false;
 
                 return true;

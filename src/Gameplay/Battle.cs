@@ -58,7 +58,8 @@ namespace MW2.Gameplay
 			WaitingForGameStart,
 			Started,
 			Paused,
-			Sync
+			Sync,
+			City
 		}
 
 		public enum Mode : byte

@@ -2828,7 +2828,7 @@ namespace MW2.Gameplay {
 
             }
             AudioManager.Play( this.race.audioUnitsGo );
-            AudioManager.Play( AudioManager.StateKey.GameplayGo );
+            AudioManager.Play( AudioManager.StateKey.UnitsGo );
             this.RPC<List<int>, List<int>, int>( this.MoveUnits_RPC, indexes, values, pointTo.index );
             return true;
 

@@ -32,6 +32,8 @@ namespace MW2.Managers
             UnitsGoPassive,
             BuildingMenuOpen,
             BuildingMenuClick,
+            EventOurSmithyLost,
+            EventSmithyCaptured,
         }
 
         [Serializable]

@@ -348,7 +348,7 @@ namespace MW2.Managers
             {
             }
 
-            if (type == ServerApi.Chat.Type.Message)
+            if (type == ServerApi.Chat.Type.OnMsg)
             {
                 var msg = this.Deserialize<ChatMsg>(data);
                 this.onMessage.Invoke(msg);

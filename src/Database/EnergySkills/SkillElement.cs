@@ -641,22 +641,22 @@ namespace MW2.Database.EnergySkills
 				{
 					case 0:
 						{
-							owner.stats.Add(PlayerStatistic.Key.spell_1_base_used, 1);
+							owner.stats.Add(PlayerStatistic.Key.SkillSlot1, 1);
 							break;
 						}
 					case 1:
 						{
-							owner.stats.Add(PlayerStatistic.Key.spell_2_base_used, 1);
+							owner.stats.Add(PlayerStatistic.Key.SkillSlot2, 1);
 							break;
 						}
 					case 2:
 						{
-							owner.stats.Add(PlayerStatistic.Key.spell_3_base_used, 1);
+							owner.stats.Add(PlayerStatistic.Key.SkillSlot3, 1);
 							break;
 						}
 					case 3:
 						{
-							owner.stats.Add(PlayerStatistic.Key.spell_4_base_used, 1);
+							owner.stats.Add(PlayerStatistic.Key.SkillSlot4, 1);
 							break;
 						}
 				}
@@ -901,7 +901,7 @@ namespace MW2.Database.EnergySkills
 
 			if (mouseCursorEffect != null)
 			{
-				var locationRoot = mouseCursorEffect.effectLocation == SkillVisualEffect.LocationType.Field
+				var locationRoot = mouseCursorEffect.effectLocation == SkillVisualEffect.EffectLocation.GameScene
 					? Battle.current.GetRoot().GetWindow().transform
 					: Battle.current.GetRoot().hudScreen.transform;
 				mouseCursorEffect.CreatePool(1, locationRoot);

@@ -472,7 +472,7 @@ namespace MW2.Database.Map
 
 								for (int sampleIndex = 0; sampleIndex < approximateSampleCount; sampleIndex++)
 								{
-									// Samples in no-bullet zones count nothing, and slowdown
+									// Samples in blind zones count nothing, and slowdown
 									// samples are weighted by the slowdown coefficient.
 									float length = sampleLengthStep;
 
@@ -480,12 +480,12 @@ namespace MW2.Database.Map
 									float distance = max * ratio;
 									Vector2 estimatedPosition = spline.InterpolateByDistance(distance, ratio, subSplineIndex, true, out ZoneType zone, out float slowDownCoefficient, false);
 
-									if ((zone & ZoneType.NoBulletAllowed) == ZoneType.NoBulletAllowed)
+									if ((zone & ZoneType.BlindZone) == ZoneType.BlindZone)
 									{
 										continue;
 									}
 
-									if ((zone & ZoneType.SlowDown) == ZoneType.SlowDown && slowDownCoefficient > 0)
+									if ((zone & ZoneType.Slowdown) == ZoneType.Slowdown && slowDownCoefficient > 0)
 									{
 										length *= slowDownCoefficient;
 									}

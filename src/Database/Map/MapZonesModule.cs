@@ -42,7 +42,7 @@ namespace MW2.Database.Map {
                 // Non-slowdown zones such as blind zones still add their type here, even though
                 // they leave the coefficient unchanged.
                 zoneType = ((zoneType) | (info.zoneType));
-                if (((info.zoneType) & (ZoneType.SlowDownZone)) == 0) continue;
+                if (((info.zoneType) & (ZoneType.Slowdown)) == 0) continue;
                 // Coverage 0..1 blends from no effect to the full slowdownValue; slowdownValue 0.4
                 // at coverage 0.5 gives a factor of 0.7.
                 result *= Mathf.Lerp(baseValue, info.slowdownValue, coverage);

@@ -127,7 +127,7 @@ using UnityEngine.UI.Windows.Plugins.Flow;
 				// Fixed AI settings apply in campaign, in skirmish, or when a specific complexity
 				// was chosen. The fallbacks go from the point's own info, to a random info of the
 				// point's complexity, to a random info of any complexity.
-				if (CampaignManager.IsActive() == true || CampaignManager.IsSkirmishActive() == true || battle.matchingParameters.GetAIComplexity() != AIComplexity.Randomize) {
+				if (CampaignManager.IsActive() == true || CampaignManager.IsSkirmishActive() == true || battle.matchingParameters.GetAIComplexity() != AIComplexity.Any) {
 					
 					var aiComplexity = battle.matchingParameters.GetAIComplexity();
 					var playerComplexity = localCopy.GetComplexityInfo(aiComplexity);

@@ -707,7 +707,7 @@ namespace MW2.Gameplay.Modules
             foreach (var activePlayer in this.battle.players.allPlayers)
             {
                 var towerBuildingInfo =
-                    activePlayer.GetBuildingInfo(PointInfo.Type.defend, 1);
+                    activePlayer.GetBuildingInfo(PointInfo.Type.Tower, 1);
                 if (towerBuildingInfo == null ||
                     towerBuildingInfo.parameters == null ||
                     towerBuildingInfo.parameters.bulletViewSource == null)
@@ -826,7 +826,7 @@ namespace MW2.Gameplay.Modules
                 return;
             }
 
-            if (tower.state != PointInfo.State.defaultState || tower.isDisabled == true)
+            if (tower.state != TowerModule.State.Idle || tower.isDisabled == true)
             {
                 return;
             }

@@ -10,7 +10,7 @@ namespace MW2.Managers.Achievement {
         public CatchEnemyPointByHomeless(AchievementInfo info) : base(info) {
         }
         /// <summary>
-        /// Needs a won match in which the local player's DeathsCount is zero. An index missing from
+        /// Needs a won match in which the local player's LastPointsCountWhenEnemyPointCatched is zero. An index missing from
         /// historyItem counts as not met.
         /// </summary>
         public override bool CheckArrived(HistoryItem historyItem) {
@@ -19,7 +19,7 @@ namespace MW2.Managers.Achievement {
             var index = battle.players.firstLocalPlayer.index;
             if (index >= historyItem.players.Length) return false;
             if (historyItem.players[index].win == false) return false;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.DeathsCount);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched);
             var result = value <= Mathf.Epsilon;
             return result;
         }

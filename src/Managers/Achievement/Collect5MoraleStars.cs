@@ -10,14 +10,14 @@ namespace MW2.Managers.Achievement {
         public Collect5MoraleStars(AchievementInfo info) : base(info) {
         }
         /// <summary>
-        /// Met when the local player's Loyalty statistic for the current battle is 5 or more; the
+        /// Met when the local player's MaxMoraleStars statistic for the current battle is 5 or more; the
         /// epsilon allows for float rounding.
         /// </summary>
         public override bool CheckArrived(HistoryItem historyItem) {
             var battle = Gameplay.Battle.current;
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.Loyalty);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxMoraleStars);
             var condition = value >= 5f - Mathf.Epsilon;
             return condition;
         }

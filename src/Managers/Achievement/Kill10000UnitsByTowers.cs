@@ -17,7 +17,7 @@ namespace MW2.Managers.Achievement {
             var battle = Gameplay.Battle.current;
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.KillTowerCharacters);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.UnitsDeadByTower);
             var condition = value >= 10000f;
             return condition;
         }

@@ -10,13 +10,13 @@ namespace MW2.Managers.Achievement {
         public MaxAttackLevel(AchievementInfo info) : base(info) {
         }
         /// <summary>
-        /// Met when the local player's AttackReached is 9 or more, allowing for float rounding.
+        /// Met when the local player's MaxAttackLevel is 9 or more, allowing for float rounding.
         /// </summary>
         public override bool CheckArrived(HistoryItem historyItem) {
             var battle = Gameplay.Battle.current;
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.AttackReached);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxAttackLevel);
             var result = value >= 9f - Mathf.Epsilon;
             return result;
         }

@@ -13,7 +13,7 @@ namespace MW2.Managers.Achievement {
             var battle = Gameplay.Battle.current;
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.BestUnitCount);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxUnitsOnTheField);
             var result = value >= 1000f;
             return result;
         }

@@ -10,7 +10,7 @@ namespace MW2.Managers.Achievement {
         public WinWithOnePoint(AchievementInfo info) : base(info) {
         }
         /// <summary>
-        /// Needs a won match in which the local player's DeathsCount is exactly 1, within float
+        /// Needs a won match in which the local player's LastPointsCountWhenEnemyPointCatched is exactly 1, within float
         /// epsilon.
         /// </summary>
         public override bool CheckArrived(HistoryItem historyItem) {
@@ -21,7 +21,7 @@ namespace MW2.Managers.Achievement {
                 return false;
             if (historyItem.players[index].win == false)
                 return false;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.DeathsCount);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched);
             var condition = value >= 1f - Mathf.Epsilon && value <= 1f + Mathf.Epsilon;
             return condition;
         }

@@ -153,7 +153,7 @@ namespace MW2.Managers.Input
 			this.callbackItems.Clear();
 
 			this.player1 = new PlayerInput(0);
-			this.player1.Init(InputPlayerIndex.Player1 | InputPlayerIndex.AnyPlayer, JoystickInputModule.GetInputPlatform(0));
+			this.player1.Init(InputPlayerIndex.Player1 | InputPlayerIndex.Main, JoystickInputModule.GetInputPlatform(0));
 			this.players.Add(InputPlayerIndex.Player1, this.player1);
 			this.playersList.Add(this.player1);
 
@@ -174,8 +174,8 @@ namespace MW2.Managers.Input
 
 			// The combined mask key lets callers that pass all players at once still resolve to
 			// player1.
-			this.players.Add(InputPlayerIndex.Player1 | InputPlayerIndex.Player2 | InputPlayerIndex.Player3 | InputPlayerIndex.Player4 | InputPlayerIndex.AnyPlayer, this.player1);
-			this.players.Add(InputPlayerIndex.AnyPlayer, this.player1);
+			this.players.Add(InputPlayerIndex.Player1 | InputPlayerIndex.Player2 | InputPlayerIndex.Player3 | InputPlayerIndex.Player4 | InputPlayerIndex.Main, this.player1);
+			this.players.Add(InputPlayerIndex.Main, this.player1);
 		}
 
 		/// <summary>

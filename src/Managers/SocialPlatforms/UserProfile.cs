@@ -186,14 +186,14 @@ namespace MW2.Managers.SocialPlatforms
         }
 
         /// <summary>
-        /// Initiate and Receive are separate bits; isFriend needs both, so a one-sided request
-        /// leaves isFriend false. Example: Initiate|Receive gives true, Initiate alone gives false.
+        /// AtoB and BtoA are separate bits; isFriend needs both, so a one-sided request
+        /// leaves isFriend false. Example: AtoB|BtoA gives true, AtoB alone gives false.
         /// </summary>
         public void SetIsFriend(FriendConnection connectionType)
         {
             bool True = true;
-            this.isMeToFriend = (connectionType & FriendConnection.Initiate) != 0;
-            this.isFriendToMe = (connectionType & FriendConnection.Receive) != 0;
+            this.isMeToFriend = (connectionType & FriendConnection.AtoB) != 0;
+            this.isFriendToMe = (connectionType & FriendConnection.BtoA) != 0;
             this.isFriend = isMeToFriend && isFriendToMe == True;
             this.friendConnectionType = connectionType;
         }

@@ -27,10 +27,10 @@ namespace MW2.UI.Input {
         public ButtonComponent buttonAction;
         public bool waitForNextFrame = false;
         [BitMask(typeof(JoystickInputModule.JoystickMode))]
-        public JoystickInputModule.JoystickMode joystickMode = JoystickInputModule.JoystickMode.Standalone | JoystickInputModule.JoystickMode.Joystick | JoystickInputModule.JoystickMode.Mouse;
+        public JoystickInputModule.JoystickMode joystickMode = JoystickInputModule.JoystickMode.Full | JoystickInputModule.JoystickMode.Half | JoystickInputModule.JoystickMode.Dual;
         public bool autoConvertToPlatform = false;
         [BitMask(typeof(Platform))]
-        public Platform activePlatforms = Platform.PC | Platform.Switch | Platform.PS4 | Platform.XboxOne;
+        public Platform activePlatforms = Platform.Windows | Platform.Switch | Platform.PS4 | Platform.XboxOne;
         public bool autoEvents = true;
 
         /// <summary>
@@ -176,9 +176,9 @@ namespace MW2.UI.Input {
         private void OnJoystickConnected(Player player) {
             
             var playerIndex = this.playerIndex;
-            // Any bit of AvailableAll also makes the Main player's controller count, so these
+            // Any player bit also makes the Main player's controller count, so these
             // icons refresh when Main connects or disconnects.
-            if ((playerIndex & InputPlayerIndex.AvailableAll) != 0) playerIndex |= InputPlayerIndex.Main;
+            if ((playerIndex & InputPlayerIndex.Any) != 0) playerIndex |= InputPlayerIndex.Main;
 
             // Player id n maps to bit n of InputPlayerIndex, e.g. id 2 gives 1 << 2 = 4; this
             // assumes the enum bits follow Rewired player ids.
@@ -194,7 +194,7 @@ namespace MW2.UI.Input {
         private void OnJoystickDisconnected(Player player) {
             
             var playerIndex = this.playerIndex;
-            if ((playerIndex & InputPlayerIndex.AvailableAll) != 0) playerIndex |= InputPlayerIndex.Main;
+            if ((playerIndex & InputPlayerIndex.Any) != 0) playerIndex |= InputPlayerIndex.Main;
 
             var _playerIndex = (InputPlayerIndex)(1 << player.id);
             if ((playerIndex & _playerIndex) != 0) {

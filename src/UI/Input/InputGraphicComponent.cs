@@ -136,9 +136,9 @@ namespace MW2.UI.Input {
         private void OnJoystickConnected(Player player) {
             
             var playerIndex = this.playerIndex;
-            // Any bit of AvailableAll also makes the Main player's controller count, as in
+            // Any player bit also makes the Main player's controller count, as in
             // HotKeyComponent.
-            if ((playerIndex & InputPlayerIndex.AvailableAll) != 0) playerIndex |= InputPlayerIndex.Main;
+            if ((playerIndex & InputPlayerIndex.Any) != 0) playerIndex |= InputPlayerIndex.Main;
 
             var _playerIndex = (InputPlayerIndex)(1 << player.id);
             if ((playerIndex & _playerIndex) != 0) {
@@ -153,7 +153,7 @@ namespace MW2.UI.Input {
         private void OnJoystickDisconnected(Player player) {
             
             var playerIndex = this.playerIndex;
-            if ((playerIndex & InputPlayerIndex.AvailableAll) != 0) playerIndex |= InputPlayerIndex.Main;
+            if ((playerIndex & InputPlayerIndex.Any) != 0) playerIndex |= InputPlayerIndex.Main;
 
             var _playerIndex = (InputPlayerIndex)(1 << player.id);
             if ((playerIndex & _playerIndex) != 0) {

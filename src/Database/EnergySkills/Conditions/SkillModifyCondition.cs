@@ -35,12 +35,12 @@ namespace MW2.Database.EnergySkills.Conditions
                     return;
                 }
                 // Touch casts become ready only when drag state matches the configured control:
-                // while dragging for Drag, after release for DragEnd. Other casts become ready on
+                // while dragging for DragBegin, after release for DragEnd. Other casts become ready on
                 // the first tick.
                 var se = skillElement;
                 if (se.isActivatedByTouch)
                 {
-                    if (se.owner.isSkillDragging && se.element.touchControl == SkillDataElement.TouchActivationControl.Drag)
+                    if (se.owner.isSkillDragging && se.element.touchControl == SkillDataElement.TouchActivationControl.DragBegin)
                     {
                         isReady = true;
                     }

@@ -107,7 +107,7 @@ namespace MW2.Database.EnergySkills.Filters
 		public abstract List<Skills.IModifiable> GetPoints(SkillElement element, Vector2 position);
 
 		[BitMask(typeof(RaceInfo.Race))]
-		public RaceInfo.Race raceFilter = RaceInfo.Race.RA | RaceInfo.Race.RO | RaceInfo.Race.RS | RaceInfo.Race.RV;
+		public RaceInfo.Race raceFilter = RaceInfo.Race.Race1 | RaceInfo.Race.Race2 | RaceInfo.Race.Race3 | RaceInfo.Race.Race4;
 		/// <summary>
 		/// A level bound of zero or less disables that side of the check.
 		/// </summary>

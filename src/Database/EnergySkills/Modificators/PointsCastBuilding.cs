@@ -58,9 +58,9 @@ namespace MW2.Database.EnergySkills.Modificators {
 
             public override bool OnActivate(IEnumerable<IModifiable> modifiable) {
                 
-                // Casting to a fixed type of Basic is refused before the base activation runs, so
+                // Casting to a fixed type of None is refused before the base activation runs, so
                 // nothing is applied.
-                if (this.info.castToType == true && this.info.castType == PointInfo.Type.Basic) return false;
+                if (this.info.castToType == true && this.info.castType == PointInfo.Type.None) return false;
                     
                 if (base.OnActivate(modifiable) == false) return false;
 

@@ -29,7 +29,7 @@ namespace MW2.Database.EnergySkills.Modificators {
         /// match exchangeOwner relative to the caster.
         /// </summary>
         [BitMask(typeof(PointInfo.Type))]
-        public PointInfo.Type exchangeType = PointInfo.Type.Default | PointInfo.Type.Capturable | PointInfo.Type.Target;
+        public PointInfo.Type exchangeType = PointInfo.Type.House | PointInfo.Type.Tower | PointInfo.Type.Smithy;
 
         public SkillVisualEffect exchangedEffectView { get; private set; }
 

@@ -82,7 +82,7 @@ namespace MW2.Database.EnergySkills.Modificators
 						// Units the Kill call refuses are not counted toward maxKills.
 						if (killed == false) continue;
 
-						this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsDeadBySkillsAll);
+						this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills);
 						this.killedCount += 1;
 
 						if (this.isComplete == true)

@@ -102,7 +102,7 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                     if (!unit.Kill(PlayerStatistic.Key.UnitsDeadBySkills, false, false, false, UnitSoulDrawer.EffectType.ElectroShock)) continue;
 
-                    this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilled, 1);
+                    this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, 1);
                     
                     this.counter++;
 

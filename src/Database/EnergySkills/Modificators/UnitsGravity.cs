@@ -201,7 +201,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                     if (Random.GetFloat(0f, 1f, this.random) <= this.info.killProbality) {
                         // The kill is recorded in the stats at lift time, before the unit actually
                         // dies.
-                        this.skillElement.owner.stats.Add(PlayerStatistic.Key.SkillKilled, 1f);
+                        this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, 1f);
                         unit.skillSpecialFlag = true;
                     } else {
                         unit.skillSpecialFlag = false;

@@ -92,7 +92,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                         continue;
                     }
                     
-                    skillElement.owner.stats.Add(PlayerStatistic.Key.SkillKilled, 1f);
+                    skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, 1f);
                     ++this.killedCount;
                     Battle.current.skills.AddAffectedUnitsCount(1);
 

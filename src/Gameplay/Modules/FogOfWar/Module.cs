@@ -119,7 +119,7 @@ namespace MW2.Gameplay.Modules.FogOfWar
 
             if (FogOfWar.Module.enabled == false) return;
             if (Battle.current == null) return;
-            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.NotStarted) return;
+            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Stopped) return;
 
             this.UpdateData(deltaTime);
             this.Bake();
@@ -131,7 +131,7 @@ namespace MW2.Gameplay.Modules.FogOfWar
 
             if (FogOfWar.Module.enabled == false) return;
             if (Battle.current == null) return;
-            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.NotStarted) return;
+            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Stopped) return;
 
             // Observers are rebuilt every frame; callers are expected to clear here and then Add
             // again before Update.
@@ -143,7 +143,7 @@ namespace MW2.Gameplay.Modules.FogOfWar
         {
 
             if (Battle.current == null) return;
-            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.NotStarted) return;
+            if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Stopped) return;
 
             for (int i = 0; i < this.active.Length; ++i)
             {

@@ -57,7 +57,8 @@ namespace MW2.Gameplay.Modules.Gameplay
 		{
 			None = 0,
 			Shown = 1,
-			Immediatly = 2
+			Immediatly = 2,
+			BuildingChange = 4
 		}
 
 		/// <summary>

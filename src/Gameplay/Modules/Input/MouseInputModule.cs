@@ -40,6 +40,7 @@ namespace MW2.Gameplay.Modules.Input
                 Left = 1 << 0,
                 Right = 1 << 1,
                 Middle = 1 << 2,
+                KeyboardLeftShift = 1 << 3,
             }
             
             private Player _actor = null;

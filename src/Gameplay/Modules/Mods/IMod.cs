@@ -30,5 +30,6 @@ namespace MW2.Gameplay.Modules.Mods
 		/// &lt;&lt; 5) - 1.
 		/// </summary>
 		Any         = (1 << 4) - 1,
+		Music       = 1 << 4,
 	}
 }

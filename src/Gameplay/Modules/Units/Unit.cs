@@ -939,10 +939,10 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
         targeted = false;
         group.OnKill(this);
         if (deathKey == PlayerStatistic.Key.UnitsDeadByTower) {
-            AudioManager.Play(AudioManager.StateKey.UnitDeathByTower);
+            AudioManager.Play(AudioManager.StateKey.UnitKilledByTower);
             AudioManager.Play(owner.race.audioUnitDeath);
         } else {
-            AudioManager.Play(AudioManager.StateKey.UnitDeath);
+            AudioManager.Play(AudioManager.StateKey.UnitKilledByOther);
             AudioManager.Play(owner.race.audioUnitDeath);
         }
 

@@ -372,7 +372,7 @@ namespace MW2.Gameplay.Modules.Units {
 
     public void Update(float deltaTime) {
       if (Battle.current == null) return;
-      if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Ended) return;
+      if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Stopped) return;
 
       // The next unit is read before updating, so a unit may remove itself from the list during
       // its own update.
@@ -395,7 +395,7 @@ namespace MW2.Gameplay.Modules.Units {
 
     public void AdvanceTick(float deltaTime) {
       if (Battle.current == null) return;
-      if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Ended) return;
+      if (Battle.current.status == Battle.Status.Paused || Battle.current.status == Battle.Status.Stopped) return;
 
       UpdateFakeBlink(deltaTime);
       if (stunDuration > 0) {

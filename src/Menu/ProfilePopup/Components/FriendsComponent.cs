@@ -21,8 +21,8 @@ namespace MW2.Menu.ProfilePopup.Components
             base.OnInit();
 
             this.friendsViewLinker.Get(out this.friendsView);
-            // Limits the list to friends and mutual friends.
-            this.friendsView.SetFlags(FriendsViewComponent.Flags.Mutual | FriendsViewComponent.Flags.Friend);
+            // Shows the add and remove buttons.
+            this.friendsView.SetFlags(FriendsViewComponent.Flags.AddButton | FriendsViewComponent.Flags.RemoveButton);
 
             this.searchFriends.SetCallbacks(this.OnChoose, this.OnAddFromSearch, this.OnRemove);
         }

@@ -143,7 +143,7 @@ namespace MW2.Menu.ProfilePopup.Components
                     {
                         // Drops the local player and players who are already friends.
                         var localProfiles = UserProfile.Create(resp.data.profiles, profile => profile.serverUserId != SocialUtils.GetActive().GetLocalProfile().serverUserId && FriendsManager.IsMyFriend(profile.serverUserId) == false);
-                        this.friendsView.SetFlags(FriendsViewComponent.Flags.Mutual | FriendsViewComponent.Flags.Friend);
+                        this.friendsView.SetFlags(FriendsViewComponent.Flags.AddButton | FriendsViewComponent.Flags.RemoveButton);
                         this.friendsView.SetIgnoreList(this.ignoreList);
                         this.friendsView.SetDataCustom(localProfiles, (profile, customUserId) => this.onChoose(profile, customUserId), profile => this.onAdd(profile), profile => this.onRemove(profile), this.FriendsViewFilter);
                     }

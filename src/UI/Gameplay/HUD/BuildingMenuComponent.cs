@@ -118,7 +118,7 @@ namespace MW2.UI.Gameplay.HUD {
 
                         if (this.menuComponent.GetComponentState() == UnityEngine.UI.Windows.WindowObjectState.Shown) {
 
-                            AudioManager.Play(AudioManager.StateKey.Menu_Building_Activate);
+                            AudioManager.Play(AudioManager.StateKey.BuildingMenuClick);
 
                             callback(button as BuildingMenuItemComponent);
 
@@ -291,7 +291,7 @@ namespace MW2.UI.Gameplay.HUD {
 
             this.selectedPoint = selectedPoint;
             this.owner = owner;
-            AudioManager.Play(AudioManager.StateKey.Building_Upgrade);
+            AudioManager.Play(AudioManager.StateKey.BuildingMenuOpen);
 
             this.UpdateItems(screen, selectedPoint, buildings);
 

@@ -41,7 +41,7 @@ namespace MW2.UI.Gameplay.HUD {
             this.hotKey.action = action;
             this.hotKey.localPlayerIndex = newOwner.localIndex;
             this.hotKey.UpdateIcon();
-            this.hotKey.UpdateMode(Mode.Mouse);
+            this.hotKey.UpdateMode(Mode.UpgradeMenu);
             
             this.SetProgress(0f, true);
 

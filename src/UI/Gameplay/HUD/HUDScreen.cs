@@ -911,8 +911,8 @@ namespace MW2.UI.Gameplay.HUD {
 			
 			if (submenu != null) wasVisible = submenu.IsVisible();
 			// A menu waiting for a specific upgrade type stays open; only a menu whose await type
-			// is Any can be hidden here.
-			if (submenu != null && wasVisible == true && submenu.awaitUpgradeType == PointInfo.Type.Any) {
+			// is None can be hidden here.
+			if (submenu != null && wasVisible == true && submenu.awaitUpgradeType == PointInfo.Type.None) {
 
 				submenu.Hide();
 				this.onBuildingMenuHidden.Invoke(submenu);

@@ -38,7 +38,7 @@ namespace MW2.UI.Menu.CampaignToMultiplayer {
 				console.Clear(true);
 				console.AddBackButton();
 				// Console input starts on the Yes button and moves horizontally.
-				console.AddSelector(this.buttonYes, ConsoleKeys.Axis.HORIZONTAL);
+				console.AddSelector(this.buttonYes, ConsoleKeys.Axis.Horizontal);
 
 			}
 

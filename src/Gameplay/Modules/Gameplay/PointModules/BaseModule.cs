@@ -453,7 +453,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (((byte)battle.parameters.common.winMode & (byte)ModType.Domination) == 0)
                 return null;
             
-            return this.GetOwner().GetBuildingInfo(PointInfo.Type.DominationPoint, 1);
+            return this.GetOwner().GetBuildingInfo(PointInfo.Type.Domination, 1);
         }
 
         public BuildingInfo GetKingOfTheHillModeInfo()
@@ -466,7 +466,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (((byte)battle.parameters.common.winMode & (byte)ModType.KingOfTheHill) == 0)
                 return null;
             
-            return this.GetOwner().GetBuildingInfo(PointInfo.Type.KingOfTheHillPoint, 1);
+            return this.GetOwner().GetBuildingInfo(PointInfo.Type.KingOfTheHill, 1);
         }
 
         public BuildingInfo ExchangeBuildingInfoByMode(BuildingInfo buildingInfo)
@@ -795,8 +795,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 return;
 
             data.isAttacking = true;
-            this.GetOwner().stats.Add(PlayerStatistic.Key.EnemyAttackEnergyPoint, 1f);
-            player.stats.Add(PlayerStatistic.Key.OwnAttackEnergyPoint, 1f);
+            this.GetOwner().stats.Add(PlayerStatistic.Key.DefenseCount, 1f);
+            player.stats.Add(PlayerStatistic.Key.AttackCount, 1f);
         }
 
         /// <summary>
@@ -820,8 +820,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 }
                 
                 data.isAttacking = false;
-                player.stats.Add(PlayerStatistic.Key.OwnTimoutEnemyAttackEnergyPoint, 1f);
-                this.GetOwner().stats.Add(PlayerStatistic.Key.EnemyTimeoutAttackEnergyPoint, 1f);
+                player.stats.Add(PlayerStatistic.Key.AttackFailCount, 1f);
+                this.GetOwner().stats.Add(PlayerStatistic.Key.DefenseSuccessCount, 1f);
             }
         }
 
@@ -1093,9 +1093,9 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var newOwnerStats = newOwner.stats;
             // Reads the maximum and the current count before the statistics below change, so the
             // snapshot reflects the state before the capture.
-            var maxPointsCount = newOwnerStats.Get(PlayerStatistic.Key.MaxPointsCount);
+            var maxPointsCount = newOwnerStats.Get(PlayerStatistic.Key.PointsCount);
             var newOwnerPointsCount = newOwner.GetPointsCount(this.pointInfo);
-            newOwnerStats.Add(PlayerStatistic.Key.PointsWasCaptured, 1f);
+            newOwnerStats.Add(PlayerStatistic.Key.PointsCount, 1f);
             if (newOwnerPointsCount < maxPointsCount)
             {
                 newOwnerStats.Set(PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched, newOwnerPointsCount);
@@ -1111,7 +1111,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 : this.buildingInfo.parameters.moraleCatchEnemyPoints;
             newOwner.AddMoralePoints(grantedMorale);
             newOwner.AddBattlePoints(grantedMorale);
-            newOwnerStats.Add(PlayerStatistic.Key.PointsCaptured, 1f);
+            newOwnerStats.Add(PlayerStatistic.Key.PointsCatched, 1f);
 
             var oldOwnerStats = oldOwner.stats;
             oldOwnerStats.Add(PlayerStatistic.Key.PointsLost, 1f);
@@ -1123,8 +1123,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var attackData = this.values.attackers[newOwner.index];
             if (attackData.isAttacking == true)
             {
-                newOwner.stats.Add(PlayerStatistic.Key.OwnAttackEnergyPointSuccess, 1f);
-                oldOwner.stats.Add(PlayerStatistic.Key.EnemyAttackEnergyPointSuccess, 1f);
+                newOwner.stats.Add(PlayerStatistic.Key.AttackSuccessCount, 1f);
+                oldOwner.stats.Add(PlayerStatistic.Key.DefenseFailCount, 1f);
                 attackData.isAttacking = false;
             }
 
@@ -1173,7 +1173,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     AudioManager.Play(newOwner.race.audioCatchTower);
                 }
 
-                AudioManager.Play(AudioManager.StateKey.EventAttack);
+                AudioManager.Play(AudioManager.StateKey.BuildingCatch);
             }
             
             this.GetBattle().gameplay.onPointCatched.Invoke(oldOwner, this.pointInfo.viewController);
@@ -1469,7 +1469,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (newOwner.isLocalNotBot == true)
             {
                 AudioManager.Play(newOwner.race.audioPointUpgradeBegin);
-                AudioManager.Play(AudioManager.StateKey.EventSmithyUpgrade);
+                AudioManager.Play(AudioManager.StateKey.BuildingUpgradeBegin);
             }
 
             this.GetBattle().gameplay.onPointConvertBegin.Invoke(this.pointInfo.viewController, this.type, this.values.upgradeResult.parameters.type);
@@ -1525,7 +1525,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     if (newOwner.isLocalNotBot == true)
                     {
                         AudioManager.Play(newOwner.race.audioPointUpgradeEnd);
-                        AudioManager.Play(AudioManager.StateKey.EventSmithyUpgradeEnd);
+                        AudioManager.Play(AudioManager.StateKey.BuildingUpgradeEnd);
                     }
 
                     if (oldOwner != newOwner)
@@ -1540,7 +1540,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     // upgrade apart from a conversion.
                     if (this.type == this.values.upgradeResult.parameters.type)
                     {
-                        this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedLevel, 1f);
+                        this.GetOwner().stats.Add(PlayerStatistic.Key.PointsUpgraded, 1f);
                     }
                     else
                     {
@@ -1549,7 +1549,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                             case PointInfo.Type.House: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToHouse, 1f); break;
                             case PointInfo.Type.Tower: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToTower, 1f); break;
                             case PointInfo.Type.Smithy: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSmithy, 1f); break;
-                            case PointInfo.Type.Special1: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSpecial, 1f); break;
+                            case PointInfo.Type.Special1: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSpecial1, 1f); break;
                         }
                     }
 
@@ -1749,16 +1749,16 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             // records defender losses, under the sabotage keys.
             if (sourceModificator == null)
             {
-                attacker.stats.Add(PlayerStatistic.Key.OwnUnitsLostAtEnemyPoint, attackerLost);
-                defender.stats.Add(PlayerStatistic.Key.EnemyUnitsLost, attackerLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsDeadByAttack, attackerLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerDefense, attackerLost);
 
-                attacker.stats.Add(PlayerStatistic.Key.EnemyUnitsLostAtEnemyPoint, defenderLost);
-                defender.stats.Add(PlayerStatistic.Key.OwnUnitsLost, defenderLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerAttack, defenderLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsDeadByDefense, defenderLost);
             }
             else
             {
-                attacker.stats.Add(PlayerStatistic.Key.SabotageEnemyUnitsLost, defenderLost);
-                defender.stats.Add(PlayerStatistic.Key.SabotageOwnUnitsLost, defenderLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, defenderLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsDeadBySkills, defenderLost);
             }
         }
 

@@ -240,13 +240,13 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     var t2 = (-b - disc)/a;
 
                     // A root qualifies only if the predicted spot is in range and the unit will
-                    // not be on a bridge then.
+                    // not be in a blind zone then.
                     if (t1 > 0 && t1 <= timeToPoint)
                     {
                         if (IsPointInRange(towerModule, unit.position + unitDirection * t1))
                         {
                             var unitPositionInTime = unit.GetPositionInTime(t1, out position, out var state);
-                            if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                            if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                             {
                                 return true;
                             }
@@ -259,7 +259,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                         if (IsPointInRange(towerModule, unit.position + unitDirection * t2))
                         {
                             var unitPositionInTime = unit.GetPositionInTime(t2, out position, out var state);
-                            if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                            if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                             {
                                 return true;
                             }
@@ -279,7 +279,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     if (IsPointInRange(towerModule, unit.position + unitDirection * t1))
                     {
                         var unitPositionInTime = unit.GetPositionInTime(t1, out position, out var state);
-                        if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                        if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                         {
                             return true;
                         }

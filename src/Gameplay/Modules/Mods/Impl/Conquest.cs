@@ -39,7 +39,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                     continue;
                 }
 
-                gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
             }
         }
 
@@ -86,7 +86,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 for(int j = 0; j < team.Length; j++) {
                     var player = team[j];
 
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }

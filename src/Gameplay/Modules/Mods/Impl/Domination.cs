@@ -77,7 +77,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 }
 
                 if(playersToDefeat[player]) {
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 for(int j = 0; j < losers.Length; j++) {
                     var player = losers[j];
                     playersToDefeat[player] = true;
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }

@@ -92,7 +92,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 var player = players[i];
                 if(player != loser) {
                     playersToDefeat[player] = true;
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }
@@ -131,7 +131,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 for(int j = 0; j < players.Length; j++) {
                     var player = players[j];
                     playersToDefeat[player] = true;
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }

@@ -126,7 +126,7 @@ namespace MW2.UI.Consoles.Common.Friends
 		/// </summary>
 		public void UpdateFriendsView()
 		{
-			this.friendsView.SetFlags(FriendsViewComponent.Flags.SHOW_STATUS | FriendsViewComponent.Flags.SHOW_PROGRESS);
+			this.friendsView.SetFlags(FriendsViewComponent.Flags.AddButton | FriendsViewComponent.Flags.RemoveButton);
 			this.friendsView.SetIgnoreList(this.ignoreIds);
 			
 			this.friendsView.Refresh(

@@ -100,7 +100,7 @@ namespace MW2.UI.Mobile.Common.Friends
 
         public void UpdateFriendsView()
 		{
-			this.friendsView.SetFlags(FriendsViewComponent.Flags.Score | FriendsViewComponent.Flags.Rank);
+			this.friendsView.SetFlags(FriendsViewComponent.Flags.AddButton | FriendsViewComponent.Flags.RemoveButton);
 			this.friendsView.SetIgnoreList(this.ignoreIds);
 			
 			// Adding or removing here refreshes the search view, so both lists stay in step.
