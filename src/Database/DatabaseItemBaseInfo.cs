@@ -39,7 +39,7 @@ namespace MW2.Database {
         /// A missing size, or a value outside the three cases, falls back to the normal icon. The
         /// result can still be null.
         /// </summary>
-        public Sprite GetIcon(IconSize size) {
+        public Sprite GetIcon(IconSize size = IconSize.Normal) {
 
             Sprite result = null;
 

@@ -1421,7 +1421,7 @@ namespace MW2.Gameplay {
             
             if (this.isLocalNotBot || this.isBot == true && botServer == true && this.isLocal == true) {
 
-                this.battle.Quit( false, disconnected: true );
+                this.battle.Quit( false );
 
             }
         }

@@ -760,7 +760,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
             {
                 if (result.WithError() == false)
                 {
-                    if (SocialUtils.GetActive().GetLocalProfileForEdit().binData.campaign.SetCompleted(campaignMapInfo.groupId, mapInfo, complexity) == true)
+                    if (SocialUtils.GetActive().GetLocalProfileForEdit().binData.campaign.SetCompleted(campaignMapInfo.groupId, mapInfo, complexity, false) == true)
                     {
                         SocialUtils.GetActive().GetLocalProfileForEdit().SaveBinData();
                     }
@@ -786,7 +786,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
             return SocialUtils.GetActive().GetLocalProfile().binData.campaign.IsCompleted(campaignMapInfo);
         }
 
-        public static bool IsCompleted(CampaignMapInfo campaignMapInfo, MapBaseInfo mapInfo, AIComplexity complexity)
+        public static bool IsCompleted(CampaignMapInfo campaignMapInfo, MapBaseInfo mapInfo, AIComplexity complexity = AIComplexity.Any)
         {
             return SocialUtils.GetActive().GetLocalProfile().binData.campaign.IsCompleted(mapInfo, complexity);
         }

@@ -20,6 +20,7 @@ namespace MW2.Managers
     using Notifications;
     using SocialPlatforms;
     using UI;
+    using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
     public class ChatManager : BaseManager<ChatManager>
     {

@@ -63,7 +63,7 @@ namespace MW2.Managers
 			var profile = SocialUtils.GetActive().GetLocalProfileForEdit(0);
 			if (slotId >= 0)
 			{
-				var profileChest = profile.chests.GetSlotChest(slotId);
+				var profileChest = ((IProfileChests)profile.chests).GetSlotChest(slotId);
 				if (profileChest.ready == false)
 				{
 					StartChestScreen startScreen = null;

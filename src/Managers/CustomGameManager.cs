@@ -26,6 +26,7 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 using Debug = UnityEngine.Debug;
 using Result = MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 using CustomUpdate = MW2.Managers.Multiplayer.MultiplayerManager.Matching.CustomUpdate;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.Managers
 {

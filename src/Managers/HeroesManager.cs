@@ -29,7 +29,7 @@ namespace MW2.Managers
 			{
 			}
 
-			public HeroItem(HeroInfo info, bool canPlayForFree, int[] souls)
+			public HeroItem(HeroInfo info, bool canPlayForFree, int[] souls = null)
 			{
 				this.info = info;
 				this.canPlayForFree = canPlayForFree;
@@ -276,7 +276,7 @@ namespace MW2.Managers
 			return items[UnityEngine.Random.Range(0, items.Length)];
 		}
 
-		public static HeroInfo GetInfo(int clientId, int level)
+		public static HeroInfo GetInfo(int clientId, int level = 1)
 		{
 			var item = GetItem(clientId);
 			if (item == null)

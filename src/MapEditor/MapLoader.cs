@@ -35,8 +35,8 @@ namespace MW2.MapEditor
         {
             GameManager.Setup(this.mode);
             // The start phases run in order, and guest auth begins only after both finish.
-            yield return this.StartCoroutine(GameManager.WaitForStart());
-            yield return this.StartCoroutine(GameManager.WaitForStartLate());
+            yield return this.StartCoroutine(GameManager.WaitForStart(null));
+            yield return this.StartCoroutine(GameManager.WaitForStartLate(null));
             NetworkManager.AuthGuest(uid, (response) => { StartCoroutine(OnAuth(response)); });
         }
 

@@ -292,7 +292,7 @@ namespace MW2.Gameplay.Scene {
             {
                 var info = this.info as PointInfo;
                 if (info != null) {
-                    info.ShowStatValues(show: false, unitsCount: unitsCount);
+                    info.ShowStatValues(showDelta: false, unitsCount: unitsCount);
                 }
             }
         }

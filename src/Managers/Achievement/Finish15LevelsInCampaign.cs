@@ -17,7 +17,7 @@ namespace MW2.Managers.Achievement {
             var info = CampaignManager.GetCampaignMapInfoGroups();
             foreach (var campaignMapInfo in info) {
                 if (campaignMapInfo.enabled == false) continue;
-                var value = campaign.GetCompleteCount(campaignMapInfo);
+                var value = campaign.GetCompleteCount(campaignMapInfo, AIComplexity.Any);
                 if (value >= 15) {
                     // Activates here and then again in Process when true is returned, so the
                     // profile gets two items for this achievement.

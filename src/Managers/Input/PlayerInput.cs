@@ -73,7 +73,7 @@ namespace MW2.Managers.Input
             {
                 // Re-reads the platform for this joystick slot and then refreshes the primary icon
                 // set to match it.
-                this.settings.activePlatform = JoystickInputModule.GetInputPlatform(this.playerIndex, isPrimary: false);
+                this.settings.activePlatform = JoystickInputModule.GetInputPlatform(this.playerIndex);
                 this.InitIcons();
             }
         }

@@ -390,7 +390,7 @@ namespace MW2.Managers.SocialPlatforms
                 return completeCount;
             }
 
-            public bool IsCompleted(Database.MapBaseInfo mapInfo, AIComplexity complexity)
+            public bool IsCompleted(Database.MapBaseInfo mapInfo, AIComplexity complexity = AIComplexity.Any)
             {
                 if (mapInfo == null)
                     return false;

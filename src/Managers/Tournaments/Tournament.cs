@@ -31,7 +31,7 @@ namespace MW2.Managers.Tournaments {
 			conditions.Add(new Condition { gameTime = 300, breakTime = 60 });
 			conditions.Add(new Condition { breakEvery = 3, breakTime = 3*60 });
 			conditions.Add(new Condition { wins = 1 });
-			conditions.Add(new Condition { mods = Mods.ModType.Conquest });
+			conditions.Add(new Condition { mods = MW2.Gameplay.Modules.Mods.ModType.Conquest });
 
 			members = 0;
 			currentMembers = 0;

@@ -33,7 +33,7 @@ namespace MW2.Database.EnergySkills.Modificators
                 for (int i = 0; i < this.points.Count; i++)
                 {
                     var point = this.points[i];
-                    point.ShowHideValue(force: false);
+                    point.ShowHideValue(caught: false);
                 }
                 return true;
             }
@@ -55,7 +55,7 @@ namespace MW2.Database.EnergySkills.Modificators
                 for (int i = 0; i < this.points.Count; i++)
                 {
                     var point = this.points[i];
-                    point.ShowHideValue(force: false);
+                    point.ShowHideValue(caught: false);
                 }
 
                 return true;

@@ -316,8 +316,8 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                     // Upgrades are stopped before the value and building change, so an upgrade
                     // started under the old building does not finish on the new one.
-                    point.baseModule.StopUpgrade();
-                    this.target.baseModule.StopUpgrade();
+                    point.baseModule.StopUpgrade(true);
+                    this.target.baseModule.StopUpgrade(true);
 
                     point.baseModule.value = targetValue;
                     this.target.baseModule.value = sourceValue;

@@ -77,7 +77,7 @@ namespace MW2.Database.EnergySkills.Modificators
 						var unit = list[j] as Unit;
 						if (unit == null || unit.isFake == true) continue;
 
-						var killed = unit.Kill(PlayerStatistic.Key.UnitsDeadBySkills, fastKill: false, spawnFakeFx: false, isLethalHit: false,
+						var killed = unit.Kill(PlayerStatistic.Key.UnitsDeadBySkills, noSoul: false, noDecrease: false, noPuff: false,
 											   effectType: UnitSoulDrawer.EffectType.None);
 						// Units the Kill call refuses are not counted toward maxKills.
 						if (killed == false) continue;

@@ -85,10 +85,10 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                     if (unit.Kill(
                         PlayerStatistic.Key.UnitsDeadBySkills, 
-                        noCoinForKilling: false, 
-                        inHome: false, 
+                        noSoul: false, 
+                        noDecrease: false, 
                         noPuff: this.unitsKillInfo.noPuff,
-                        killEffectType: this.unitsKillInfo.killEffectType) == false) {
+                        effectType: this.unitsKillInfo.killEffectType) == false) {
                         continue;
                     }
                     

@@ -86,7 +86,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                 return;
             }
 
-            target.Kill(PlayerStatistic.Key.UnitsDeadBySkills, noCoinForKilling: false, inHome: false, noPuff: false, killEffectType: UnitSoulDrawer.EffectType.None);
+            target.Kill(PlayerStatistic.Key.UnitsDeadBySkills, noSoul: false, noDecrease: false, noPuff: false, effectType: UnitSoulDrawer.EffectType.None);
         }
 
         public class Modificator : UnitsModificatorBase {

@@ -20,7 +20,7 @@ namespace MW2.Gameplay.HUD.Components
         public IconSize iconSize;
         public TextComponent text;
 
-        public void SetInfo(EnergySkills.SkillData skillData)
+        public void SetInfo(MW2.Database.EnergySkills.SkillData skillData)
         {
             this.icon.SetImage(skillData.GetIcon(this.iconSize));
             this.text.SetText(skillData.keyTipOnDrag);

@@ -58,7 +58,7 @@ namespace MW2.Gameplay.HUD.Components
 
             if (Battle.current.HasMode(Battle.Mode.Replay) == true)
             {
-                Battle.current.Pause(isOn: false);
+                Battle.current.Pause(forced: false);
             }
 
             this.ApplyStatus(Battle.current.status);
@@ -70,7 +70,7 @@ namespace MW2.Gameplay.HUD.Components
 
             if (Battle.current.HasMode(Battle.Mode.Replay) == true)
             {
-                Battle.current.Pause(isOn: false);
+                Battle.current.Pause(forced: false);
             }
 
             this.ApplyStatus(Battle.current.status);
@@ -89,11 +89,11 @@ namespace MW2.Gameplay.HUD.Components
         {
             Debug.Log("OnReplayComplete");
             
-            Battle.current.Pause(isOn: false);
+            Battle.current.Pause(forced: false);
 
             this.OnChanged(1f);
             
-            Battle.current.Pause(isOn: false);
+            Battle.current.Pause(forced: false);
 
             this.ApplyStatus(Battle.current.status);
         }
@@ -142,7 +142,7 @@ namespace MW2.Gameplay.HUD.Components
         {
             ME.Coroutines.RunNextFrame(() => {
 
-                Battle.current.Pause(isOn: false);
+                Battle.current.Pause(forced: false);
 
                 this.ApplyStatus(Battle.current.status);
 

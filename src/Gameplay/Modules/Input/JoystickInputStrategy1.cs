@@ -424,7 +424,7 @@ namespace MW2.Gameplay.Modules.Input
                 if (eventData.useAction)
                 {
                     // Any action closes the building menu first.
-                    this.module.onTryToHideBuildingMenu(this.owner, null);
+                    this.module.onTryToHideBuildingMenu.Invoke(this.owner, null);
                     switch (eventData.action)
                     {
                         case Action.Percent25:
@@ -471,7 +471,7 @@ namespace MW2.Gameplay.Modules.Input
                     PointInfo originPoint = this.originPoint;
                     if (originPoint != null)
                     {
-                        this.module.onToggleBuildingMenu(this.owner, originPoint.viewController);
+                        this.module.onToggleBuildingMenu.Invoke(this.owner, originPoint.viewController);
                     }
                 }
                 // Switching to any non-default mode cancels an armed skill.

@@ -1414,7 +1414,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnDoubleTouch(Player actor, Vector2 position, int fingerId) {
             
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1424,7 +1424,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchDown(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1434,7 +1434,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchUp(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1444,7 +1444,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchDrag(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }

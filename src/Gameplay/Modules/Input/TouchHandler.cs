@@ -119,7 +119,7 @@ namespace MW2.Gameplay.Modules.Input {
             eventData.actionButton = selectedPoints.Count != 0 ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
             module.OnPointerClick(eventData);
 
-            module.onHideBuildingMenu(owner, null);
+            module.onHideBuildingMenu.Invoke(owner, null);
         }
 
         /// <summary>
@@ -303,11 +303,11 @@ namespace MW2.Gameplay.Modules.Input {
                     // Hides the menu unless the press lands on the same point that was selected
                     // last, so a second tap there can toggle it.
                     if(lastSelectedPoint != touchPoint || touchPoint == null) {
-                        module.onHideBuildingMenu(owner, null);
+                        module.onHideBuildingMenu.Invoke(owner, null);
                     }
                     break;
                 default:
-                    module.onHideBuildingMenu(owner, null);
+                    module.onHideBuildingMenu.Invoke(owner, null);
                     eventData.actionButton = PointerEventData.InputButton.Right;
                     var threshold = battle.parameters.input.secondTouchNearestThreshold;
                     // Up then down at once makes the extra finger act as an immediate right-button
@@ -399,10 +399,10 @@ namespace MW2.Gameplay.Modules.Input {
                 // Points whose info is not a PointInfo can still toggle the menu; bases that are
                 // upgrading cannot.
                 if(pointInfo == null || !pointInfo.baseModule.IsUpgrading()) {
-                    module.onToggleBuildingMenu(owner, touchPoint);
+                    module.onToggleBuildingMenu.Invoke(owner, touchPoint);
                 }
             } else {
-                module.onHideBuildingMenu(owner, null);
+                module.onHideBuildingMenu.Invoke(owner, null);
             }
 
             // A double tap needs the same point for press, release and the previous selection, and
@@ -417,7 +417,7 @@ namespace MW2.Gameplay.Modules.Input {
                         eventData.isRightButtonPressed = false;
                         module.OnPointerClick(eventData, threshold);
                         fingerUpTime = null;
-                        module.onHideBuildingMenu(owner, null);
+                        module.onHideBuildingMenu.Invoke(owner, null);
                     } else {
                         fingerUpTime = now;
                     }

@@ -114,7 +114,7 @@ namespace MW2.Gameplay.Modules.Units
 				if (soul.needToDestroy == true)
 				{
 					needToRemoveSouls = true;
-					soul.Destroy(animate: true);
+					soul.Destroy(removeState: true);
 				}
 			}
 			if (needToRemoveSouls == true)
@@ -796,14 +796,14 @@ namespace MW2.Gameplay.Modules.Units
 		}
 
 		/// <summary>
-		/// Existing souls are destroyed without animation before restoring, so a restore does not
-		/// replay death effects.
+		/// Existing souls are destroyed without removing their states from the current battle state
+		/// before the given states are restored.
 		/// </summary>
 		public void RestoreSouls(IList<BattleState.Souls.Soul> soulStates)
 		{
 			for (var i = 0; i < this.souls.Count; ++i)
 			{
-				this.souls[i].Destroy(animate: false);
+				this.souls[i].Destroy(removeState: false);
 			}
 			this.souls.Clear();
 

@@ -951,7 +951,7 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
                 owner.stats.Add(deathKey);
             }
             owner.OnUnitLost(1, deathKey, true);
-            owner.SubtractUnits();
+            owner.SubtractUnits(1);
         }
         return true;
     }

@@ -327,7 +327,7 @@ namespace MW2.Gameplay.Scene.Components
                 if (this.currentView.sourceView != this.currentPoint.baseModule.buildingInfo.parameters.GetView(owner.heroInfo, owner.skinIndex))
                 {
                     this.ChangeView(immediately: true);
-                    this.currentPoint.ShowHideValue(value: false);
+                    this.currentPoint.ShowHideValue(caught: false);
                 }
             }
 
@@ -436,7 +436,7 @@ namespace MW2.Gameplay.Scene.Components
 
         public void CheckColor()
         {
-            this.currentView.CheckColor(immediately: true);
+            this.currentView.CheckColor(ignoreClampCheck: true);
         }
 
         void RemoveView()
@@ -484,7 +484,7 @@ namespace MW2.Gameplay.Scene.Components
             // The callback runs when the spawn animation ends; buildingInfo is assigned there, so
             // currenBuildingInfo stays unset until then.
             this.currentView.Spawn(() => {
-                this.currentPoint.ShowHideValue(value: false);
+                this.currentPoint.ShowHideValue(caught: false);
                 this.currentPoint.RefreshModificatorAnimations();
                 this.currentView.buildingInfo = info;
             });

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using MW2.Managers.Console.SubModules;
 using MW2.Managers.Console.Implementation.Console;
-using static AssetBundlesModule;
 
 namespace MW2.Managers.Console.SubModules
 {

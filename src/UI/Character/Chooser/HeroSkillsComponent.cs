@@ -281,7 +281,7 @@ namespace MW2.UI.Character.Chooser
 		public void OnUse(HeroSkillComponent button, bool use)
 		{
 			// Ignored while any touch is active, where drag callbacks handle the skill instead.
-			if (Input.touchCount > 0)
+			if (UnityEngine.Input.touchCount > 0)
 				return;
 
 			ShowDragTips(button.GetInfo());

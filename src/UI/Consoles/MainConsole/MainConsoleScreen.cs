@@ -20,6 +20,7 @@ using UnityEngine.UI.Windows.Plugins.Save;
 using UnityEngine.UI.Windows.Utilities;
 using UnityEngine.UI.Windows.Utilities.Editor;
 using UnityEngine.UI.Windows.Utilities.StateMachine;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.MainConsole
 {

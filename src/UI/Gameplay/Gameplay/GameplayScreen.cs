@@ -313,7 +313,7 @@ namespace MW2.UI.Gameplay.Gameplay {
                         });
 
                     },
-                    progress: (Single value) => {
+                    onProgressChanged: (Single value) => {
                         
                         this.onProgress(Mathf.Lerp(0.1f, 0.7f, value));
                         

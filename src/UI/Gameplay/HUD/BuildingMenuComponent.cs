@@ -343,7 +343,7 @@ namespace MW2.UI.Gameplay.HUD {
                         var result = selectedPoint.baseModule.UpgradeTo(info, owner, true);
                         if (result == true) {
 
-                            screen.OnResetPoint();
+                            screen.OnResetPoint(this.owner, null);
                             screen.TryToHideBuildingMenu(this.owner);
 
                         }

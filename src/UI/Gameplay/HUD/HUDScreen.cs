@@ -23,10 +23,10 @@ using UnityEngine.Extensions;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Animations;
 using UnityEngine.UI.Windows.Components;
-using Input = MW2.Managers.Input.Manager;
 using Application = UnityEngine.Application;
 
 namespace MW2.UI.Gameplay.HUD {
+	using Input = MW2.Managers.Input.Manager;
 	
 	public class HUDScreen : HUDScreenBase {
 		
@@ -799,7 +799,7 @@ namespace MW2.UI.Gameplay.HUD {
 			// Changes smaller than 0.01 of the normalized value are ignored, so a repeated or
 			// jittery input does not restart the animation or resend the percent.
 			if (UnityEngine.Mathf.Abs(value - this.percent.GetValueNormalized(actor.localIndex)) < 0.01f) return;
-			this.percent.SetValue(actor.localIndex, value, animate: true);
+			this.percent.SetValue(actor.localIndex, value);
 			
 			var val = this.percent.GetValueNormalized(actor.localIndex);
 			this.OnPercentChanged(actor.localIndex, val);
@@ -829,7 +829,7 @@ namespace MW2.UI.Gameplay.HUD {
 			// The value is read back from the chooser rather than taken from the argument, so
 			// input always gets the value the chooser actually holds.
 			var v = this.percent.GetValueNormalized(playerIndex);
-			this.percent.SetValue(playerIndex, v, animate: true);
+			this.percent.SetValue(playerIndex, v);
 			if (Battle.current != null) {
 				// playerIndex is used as an index into localPlayers, so it has to match the
 				// player's localIndex order.

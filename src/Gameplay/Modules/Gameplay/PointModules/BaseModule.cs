@@ -665,7 +665,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (rand > plagueInfo.infectionChancePercent)
                 return;
 
-            plague.ActivateAt(this.pointInfo, netCommand: true);
+            plague.ActivateAt(this.pointInfo);
         }
 
         /// <summary>
@@ -1104,7 +1104,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             // SetOwner has to run before the morale lines, because they use oldOwner, which was
             // captured above, and the new owner's building parameters.
             this.SetOwner(newOwner);
-            oldOwner.SubtractMoralePoints(this.buildingInfo.parameters.moraleLostPoints, spawnEffect: false);
+            oldOwner.SubtractMoralePoints(this.buildingInfo.parameters.moraleLostPoints);
 
             var grantedMorale = oldOwner == battle.players.neutral
                 ? this.buildingInfo.parameters.moraleCatchNeutralPoints
@@ -1694,7 +1694,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             defender.AddMoralePoints(defenderTotalMorale);
             defender.AddBattlePoints(defenderBuildingMoralePoints);
 
-            attacker.SubtractMoralePoints(attackerLost * coefficient, spawnEffect: false);
+            attacker.SubtractMoralePoints(attackerLost * coefficient);
 
             var radius = this.GetSoulsRadius();
             var offset = this.GetPosition() + this.GetSoulsOffset();

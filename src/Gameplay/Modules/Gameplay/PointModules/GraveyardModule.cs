@@ -119,7 +119,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 }
                 
                 targets.Add(attackTarget);
-                pointInfo.Go(attackTarget);
+                pointInfo.Go(attackTarget, 1f);
             }
 
             AudioManager.Play(pointInfo.baseModule.buildingInfo.parameters.graveyardSFX);

@@ -130,13 +130,13 @@ namespace MW2.UI.Consoles.Common.Friends
 			this.friendsView.SetIgnoreList(this.ignoreIds);
 			
 			this.friendsView.Refresh(
-				userProfile: (userProfile, customUserId) => {
+				onChoose: (userProfile, customUserId) => {
 					this.DoUserClick(userProfile, customUserId);
 				},
-				addFriend: (userProfile) => {
+				onAddClick: (userProfile) => {
 					this.DoAdd(userProfile, () => this.UpdateSearchView());
 				},
-				removeFriend: (userProfile) => {
+				onRemoveClick: (userProfile) => {
 					this.DoRemove(userProfile, () => this.UpdateSearchView());
 				});
 			
@@ -150,16 +150,16 @@ namespace MW2.UI.Consoles.Common.Friends
 		public void UpdateSearchView()
 		{
 			this.searchFriends.SetCallbacks(
-				userProfile: (userProfile, customUserId) => {
+				onChoose: (userProfile, customUserId) => {
 					this.DoUserClick(userProfile, customUserId);
 				},
-				addFriend: (userProfile) => {
+				onAdd: (userProfile) => {
 					this.DoAdd(userProfile, () => this.UpdateFriendsView());
 				},
-				removeFriend: (userProfile) => {
+				onRemove: (userProfile) => {
 					this.DoRemove(userProfile, () => this.UpdateFriendsView());
 				},
-				search: value => {
+				onSearch: value => {
 					this.OnSearch(value);
 				});
 			this.searchFriends.SetIgnoreList(this.ignoreIds);
@@ -185,7 +185,7 @@ namespace MW2.UI.Consoles.Common.Friends
 					callback.Invoke();
 					this.UpdateConsoleKeys();
 				},
-				onError: (res) => {
+				onFailed: (res) => {
 				});
 		}
 		
@@ -197,7 +197,7 @@ namespace MW2.UI.Consoles.Common.Friends
 					callback.Invoke();
 					this.UpdateConsoleKeys();
 				},
-				onError: (res) => {
+				onFailed: (res) => {
 				});
 		}
 

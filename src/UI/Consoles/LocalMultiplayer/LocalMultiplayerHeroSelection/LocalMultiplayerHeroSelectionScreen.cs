@@ -12,6 +12,7 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Modules;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Components;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection {
 

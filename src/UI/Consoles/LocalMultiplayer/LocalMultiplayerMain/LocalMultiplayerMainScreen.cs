@@ -17,7 +17,7 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Events;
 using UnityEngine.UI.Windows.Modules;
-using static MW2.UI.Menu.MultiplayerCustomTab;
+using MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerMain {
     /// <summary>

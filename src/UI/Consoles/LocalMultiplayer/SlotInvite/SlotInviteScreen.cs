@@ -64,8 +64,8 @@ namespace MW2.UI.Consoles.LocalMultiplayer.SlotInvite
             
             // Listeners are added on show and removed on hide, so the list rebuilds while a
             // controller is plugged in or out only while the screen is visible.
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.AddListener(this.OnJoystickConnected);
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.AddListener(this.OnJoystickDisconnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.AddListener(this.OnJoystickConnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.AddListener(this.OnJoystickDisconnected);
 
             this.UpdateInfo();
 
@@ -89,8 +89,8 @@ namespace MW2.UI.Consoles.LocalMultiplayer.SlotInvite
         {
             base.OnHideBegin();
             
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.RemoveListener(this.OnJoystickConnected);
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.RemoveListener(this.OnJoystickDisconnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.RemoveListener(this.OnJoystickConnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.RemoveListener(this.OnJoystickDisconnected);
         }
 
         private void OnJoystickConnected(Player player)

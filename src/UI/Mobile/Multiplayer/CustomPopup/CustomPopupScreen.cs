@@ -19,6 +19,7 @@ using UnityEngine.UI.Windows.Protocols;
 using UnityEngine.UI.Windows.Types;
 using UnityEngine.UI.Windows.Utilities;
 using Localization = UnityEngine.UI.Windows.Plugins.Localization.Localization;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup 
 {

@@ -9,6 +9,7 @@ using MW2.Managers.SocialPlatforms;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Modules;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.HeroChooser {
 	/// <summary>

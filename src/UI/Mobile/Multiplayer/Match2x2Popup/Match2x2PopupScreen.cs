@@ -8,6 +8,7 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Modules;
 using Parameters = MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters;
 using MW2.ServerApi;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.Match2x2Popup {
 	/// <summary>

@@ -123,7 +123,7 @@ namespace MW2.UI.Consoles.Profile.Replays.Components {
                 
             }
 
-            var mapInfo = BaseManager<MapsManager>.instance.LoadMap(historyItem.mapId, null, null, AIComplexity.Any, Gameplay.Battle.Mode.Default);
+            var mapInfo = BaseManager<MapsManager>.instance.LoadMap(historyItem.mapId, null, null, AIComplexity.Any, MW2.Gameplay.Battle.Mode.Default);
             var versionIsEquals = this.historyItem.clientVersion == ProductInfo.VERSION.ToString();
 
             this.preview.SetImage(mapInfo.preferences.preview);

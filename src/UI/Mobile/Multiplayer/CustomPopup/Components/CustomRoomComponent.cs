@@ -18,6 +18,7 @@ using UnityEngine.UI.Windows.Components;
 using MW2.UI.Menu;
 using MW2.Gameplay.Modules.Mods;
 using MW2.UI.Input;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 	/// <summary>

@@ -111,7 +111,7 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 			}
 		}
 
-		public void SetCallbacks(Action<int> onInvite, Action<int> onCancel, Action<int, int> onSwitchSlots) {
+		public void SetCallbacks(Action<int> onInvite = null, Action<int> onCancel = null, Action<int, int> onSwitchSlots = null) {
 			this.onInvite = onInvite;
 			this.onCancel = onCancel;
             this.onSwitchSlots = onSwitchSlots;

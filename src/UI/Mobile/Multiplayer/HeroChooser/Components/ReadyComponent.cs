@@ -4,6 +4,7 @@ using MW2.UI.Menu;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.HeroChooser.Components
 {

@@ -12,6 +12,7 @@ using MW2.Managers.SocialPlatforms;
 using HttpLibrary;
 using UnityEngine.UI.Windows.Modules;
 using Parameters = MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.Match2x2Popup.Components {
 	/// <summary>

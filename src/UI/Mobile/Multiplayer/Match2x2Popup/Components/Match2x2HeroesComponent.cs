@@ -98,7 +98,7 @@ namespace MW2.UI.Mobile.Multiplayer.Match2x2Popup.Components {
 
 		private void UpdateMyHero( int heroId ) {
 			var profileHero = profile.GetHeroItem( heroId );
-			heroMy.SetInfo( profileHero );
+			heroMy.SetInfo( profileHero, false );
 			if ( charges != null ) {
 				charges.SetInfo( profile, profileHero );
 			}
@@ -116,7 +116,7 @@ namespace MW2.UI.Mobile.Multiplayer.Match2x2Popup.Components {
 
 			allyUsername.SetText( allySlot.userInfo.name );
 
-			heroAlly.SetInfo( HeroesManager.GetInfo( allySlot.userInfo.hero.clientId, allySlot.userInfo.hero.level ), allySlot.userInfo.hero.level );
+			heroAlly.SetInfo( HeroesManager.GetInfo( allySlot.userInfo.hero.clientId, allySlot.userInfo.hero.level ), allySlot.userInfo.hero.level, false );
 
 			readyState.ShowHide( mySlot.isReady );
 			allyReadyState.ShowHide( allySlot.isReady );
