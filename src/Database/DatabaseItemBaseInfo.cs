@@ -39,7 +39,7 @@ namespace MW2.Database {
         /// A missing size, or a value outside the three cases, falls back to the normal icon. The
         /// result can still be null.
         /// </summary>
-        public Sprite GetIcon(IconSize size = IconSize.Normal) {
+        public Sprite GetIcon(IconSize size) {
 
             Sprite result = null;
 
@@ -81,7 +81,7 @@ namespace MW2.Database {
         public Sprite icon { get { return iconResource.GetDirectRef<Sprite>(); } }
         public Sprite iconLarge { get { return iconLargeResource.GetDirectRef<Sprite>(); } }
 
-        public Sprite GetIcon(IconSize size) {
+        public Sprite GetIcon(IconSize size = IconSize.Normal) {
 
             // The first override that lists the current platform wins. Its result is returned even
             // when null, so the record's own icons are not consulted. Order in the array matters
