@@ -4,10 +4,9 @@ namespace MW2.Database
     using System.Collections.Generic;
     using Gameplay.Modules.AI;
     using Gameplay.Modules.DestructibleObjects;
-    using Gameplay.Modules.EffectsModule;
     using Gameplay.Modules.Gameplay;
     using Gameplay.Modules.Mods;
-    using Gameplay.Modules.Routes.Spline;
+    using static Gameplay.Modules.Routes.Spline;
     using Gameplay.Scene;
     using MW2.Gameplay;
     using MW2.Gameplay.Modules;

@@ -4,8 +4,7 @@ namespace MW2.Managers {
 	using ME;
 	using MW2.Network;
 	using MW2.Network.Messages;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
+	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 	
 	/// <summary>
 	/// Collects one PlayerConnectionInfo for each map player, taken from the room slot with the

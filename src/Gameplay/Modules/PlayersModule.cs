@@ -15,7 +15,7 @@ namespace MW2.Gameplay.Modules {
 	using MW2.Managers;
 	using MW2.Managers.Input;
 	using MW2.Managers.Multiplayer;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
+	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.Gameplay.Gameplay;
 	using Scripts.Utilities;

@@ -2,7 +2,6 @@ namespace MW2.Managers.Input {
     using ME;
     using System.Linq;
     using MW2.Gameplay.Modules.Input;
-    using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 
     /// <summary>
     /// Maps local joystick indices, which are Rewired player ids, to online message channels and

@@ -4,7 +4,7 @@ using MW2.Extensions;
 using MW2.Gameplay.Helpers.Optimization;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
-using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
+using static MW2.Managers.Multiplayer.MultiplayerManager.Matching;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI.Windows;

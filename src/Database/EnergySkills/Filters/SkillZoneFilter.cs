@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using MW2.Database.Map;
 using MW2.Gameplay;
+using MW2.Gameplay.Modules;
 using UnityEngine.Serialization;
 
 namespace MW2.Database.EnergySkills.Filters {

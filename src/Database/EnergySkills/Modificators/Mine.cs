@@ -6,7 +6,7 @@ using MW2.Extensions;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules;
 using static MW2.Gameplay.Modules.Routes.Module;
-using MW2.Gameplay.Modules.Routes.Spline;
+using static MW2.Gameplay.Modules.Routes.Spline;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Modules.VisualEffects;
 using UnityEngine;

@@ -3,6 +3,7 @@ using MW2.Database.EnergySkills.Filters;
 using MW2.Database.Skills;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
+using MW2.Gameplay.Modules;
 using MW2.Gameplay.Modules.Units;
 using UnityEngine;
 

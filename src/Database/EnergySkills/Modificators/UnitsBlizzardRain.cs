@@ -7,7 +7,6 @@ using MW2.Database.EnergySkills.Filters;
 using MW2.Database.Skills;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.SkillsModule;
 using MW2.Gameplay.Modules.Units;
 using UnityEngine;
 using UnityEngine.Extensions;

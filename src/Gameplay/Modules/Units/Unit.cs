@@ -20,7 +20,6 @@ using MW2.Gameplay.Scene;
 using MW2.Managers;
 using MW2.Render;
 using MW2.Render.Drawers;
-using MW2.SpriteRender.Utilities;
 using UnityEngine;
 using Rect = MW2.SpriteRender.Utilities.Rect;
 using Map = MW2.Database.Map;

@@ -5,7 +5,6 @@ using UnityEngine.UI.Windows.Components;
 
 using MW2.Other.AvatarsShop.Components;
 using MW2.Menu.ProfilePopup.Components;
-using MW2.Managers.AvatarsManager;
 
 using MW2.ServerApi;
 

@@ -9,7 +9,6 @@ using UI.PopupPrice.Components;
 
 using MW2.Managers;
 using MW2.Menu.ProfilePopup.Components;
-using MW2.Managers.AvatarsManager;
 using MW2.Misc;
 using MW2.ServerApi;
 

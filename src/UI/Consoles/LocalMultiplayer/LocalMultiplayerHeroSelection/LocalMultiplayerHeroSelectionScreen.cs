@@ -2,7 +2,6 @@ using System.Linq;
 using MW2.Database;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
-using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Chat;
 using MW2.UI.Consoles.Common.Chat;

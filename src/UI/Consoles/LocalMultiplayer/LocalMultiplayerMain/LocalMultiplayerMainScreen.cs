@@ -3,8 +3,6 @@ using MW2.Database.Map;
 using MW2.Gameplay.Battle.States.Results;
 using MW2.Gameplay.Modules.Input.KeyCodeComponent;
 using MW2.Managers;
-using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
-using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters;
 using MW2.UI.BattlePreparing;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Consoles.Common.Friends;

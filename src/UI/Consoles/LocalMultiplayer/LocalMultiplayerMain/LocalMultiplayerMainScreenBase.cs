@@ -1,5 +1,4 @@
 namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerMain {
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.Consoles.Common.Friends;
 	using MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection;

@@ -4,7 +4,6 @@ using MW2.Managers;
 using MW2.Texts;
 using MW2.UI.Consoles.Multiplayer.MultiplayerMapSelectionMenu.Components;
 using MW2.Audio;
-using MW2.Managers.Multiplayer.MultiplayerManager;
 using MW2.Utilities;
 using UnityEngine;
 using UnityEngine.UI.Windows;

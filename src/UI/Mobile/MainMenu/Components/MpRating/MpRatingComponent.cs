@@ -6,7 +6,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 	using MW2.Gameplay.Modules.Mods;
 	using MW2.Gameplay.Scene;
 	using MW2.Managers;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
+	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.BattlePreparing.Waiting;
 	using MW2.UI.Mobile;

@@ -6,7 +6,7 @@ using MW2.Gameplay.Helper;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
 using static MW2.Managers.Input.Manager;
-using MW2.Managers.Multiplayer.MultiplayerManager;
+using MW2.Managers.Multiplayer;
 using MW2.Managers.Multiplayer.MultiplayerManager.Networking;
 using MW2.Managers.PoolCore;
 using MW2.Managers.SocialPlatforms;
