@@ -532,7 +532,7 @@ namespace MW2.Gameplay
 						WindowSystem.HideAsyncLoader();
 						if (changeMap)
 						{
-							lastRandomMapIndex = Random.Range(0, randomMapList.Count);
+							lastRandomMapIndex = UnityEngine.Random.Range(0, randomMapList.Count);
 							lastMatchingParameters.mapId = randomMapList[lastRandomMapIndex];
 						}
 						WindowSystem.Show<WaitingScreen>(lastMatchingParameters);

@@ -77,7 +77,7 @@ namespace MW2.Managers
 						
 						// The cost is recomputed on every attempt, so time that passes while
 						// buying gems lowers it.
-						var cost = Math.SecondsToGems(secondsLeft);
+						var cost = MW2.Math.SecondsToGems(secondsLeft);
 						if (profile.resources.gems >= cost)
 						{
 							startScreen.Hide();
@@ -154,7 +154,7 @@ namespace MW2.Managers
 									// notified.
 									profile.chests.SubtractOpeningChestTime(CraftManager.GetVideoSeconds());
 									
-									profile.RaiseCallback(CallbackEventType.ChestsTimeChanged, forView: false);
+									profile.RaiseCallback(CallbackEventType.ChestsTimeChanged, immediately: false);
 
 									startScreen.SetEnabled();
 								});

@@ -355,7 +355,7 @@ namespace MW2.Database.Map
 		/// </summary>
 		public MapZonesModule.ZoneCoverageDetails CreateZoneCoverageDetails(MapZonesModule.ZoneInfo zone)
 		{
-			Math.Polygon polygon = new global::Math.Polygon(zone.points.ToList());
+			Math.Polygon polygon = new Math.Polygon(zone.points.ToList());
 
 			Vector2 center;
 			Vector2 size;

@@ -340,7 +340,7 @@ namespace MW2.Gameplay.Scene {
         public void UpdateValue() {
             var info = this.info as PointInfo;
             // The value is floored for display, so 9.9 shows as 9.
-            this.hud.SetValue(Mathf.FloorToInt(info.GetValue()), info.GetMaxValue(), directly: false);
+            this.hud.SetValue(Mathf.FloorToInt(info.GetValue()), info.GetMaxValue(), immediatly: false);
             this.UpdateUpgradeState();
         }
 

@@ -200,8 +200,8 @@ namespace MW2.Database.EnergySkills.Modificators
                 for (int i = 0; i < pointsCount; ++i)
                 {
                     var point = points[i];
-                    // Attack callbacks are turned off for these hits.
-                    point.baseModule.Attack(unitsCountPerPoint, this.owner, 1f, out _, modificator: this, triggerAttackCallbacks: false);
+                    // Passed as a modificator hit, so the owner is not recorded as attacking.
+                    point.baseModule.Attack(unitsCountPerPoint, this.owner, 1f, out _, sourceModificator: this, ignorePlayerDamage: false);
                     this.info.StartAffectionEffect(point.GetPosition(), hitPlayer);
                 }
             }

@@ -193,9 +193,9 @@ namespace MW2.Database.EnergySkills.Modificators
             var filter = this.freezeFilter as SkillUnitsFilter;
             if (filter == null) return;
 
-            // Units are picked by the filter at the walker's exact position, using a radius of
+            // Units are picked by the filter at the walker's exact position, with its range at time
             // zero.
-            var units = filter.GetUnits(splineWalker.player, splineWalker.position, radius: 0f);
+            var units = filter.GetUnits(splineWalker.player, splineWalker.position, time: 0f);
             
             var random = splineWalker.random;
             for (int i = 0; i < units.Count; ++i)

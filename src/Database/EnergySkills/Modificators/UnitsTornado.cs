@@ -123,7 +123,7 @@ namespace MW2.Database.EnergySkills.Modificators {
             private void KillUnits(Vector2 position) {
                 var filter = this.element.filter as SkillUnitsFilter;
                 if (filter == null) return;
-                var units = filter.GetUnits(this.skillElement, position, apply: false);
+                var units = filter.GetUnits(this.skillElement, position, withFakeUnits: false);
                 for (int i = 0; i < units.Count; i++) {
                     var unit = units[i] as Unit;
                     if (unit == null) continue;

@@ -72,7 +72,7 @@ namespace MW2.Gameplay.Modules.Environment
       this.blowTimer = Battle.current.random.GetFloat(this.parameters.minBlowDuration, this.parameters.maxBlowDuration);
       this.activeDirectionIndex = (this.activeDirectionIndex + 1) % 8;
       // Index 2 gives pi/2, so sin and cos give a force along +X; index 0 points along +Y.
-      float angle = (float) Math.PI * (float) this.activeDirectionIndex / 4f;
+      float angle = (float) System.Math.PI * (float) this.activeDirectionIndex / 4f;
       this.visualDirectionIndex = this.activeDirectionIndex;
       float forceCoefficient = Battle.current.random.GetFloat(this.parameters.minWindForceCoeffecient, this.parameters.maxWindForceCoeffecient);
       float forceX = forceCoefficient * Mathf.Sin(angle);

@@ -270,7 +270,7 @@ namespace MW2.Gameplay.Modules.FogOfWar
                             // against range-squared, which is in screen units too.
                             var __x = (_x - x) * this.screenSize.x / WIDTH;
                             var __y = (_y - y) * this.screenSize.y / HEIGHT;
-                            if (Math.IsInEllipse(__x, __y, rr, k_rr) == true)
+                            if (MW2.Math.IsInEllipse(__x, __y, rr, k_rr) == true)
                             {
                                 var gridIdx = _x + _y * WIDTH;
                                 var alpha = activeArr[gridIdx].a;

@@ -50,8 +50,8 @@ namespace MW2.Gameplay.Modules.Network
                 }
             }
               
-            oldestTick = Math.Min(oldestTick, package.header.tick);
-            newestTick = Math.Max(newestTick, package.header.tick);
+            oldestTick = System.Math.Min(oldestTick, package.header.tick);
+            newestTick = System.Math.Max(newestTick, package.header.tick);
         }
 
         public byte[] PackAllPackages(int playerIndex = -1)
