@@ -814,7 +814,7 @@ namespace MW2.Menu.Settings.Components {
                 w.OnParametersPass(new Parameters() {
                     skipOnPress = true,
                     resource = this.introMovie
-                });
+                }, null);
             });
             
         }

@@ -409,7 +409,7 @@ namespace MW2.UI.Gameplay.HUD {
 				
 				this.percent.SetValue(localPlayers[i].localIndex,
 									  Managers.BaseManager<UsersManager>.instance.settings.GetArmyPercent(localPlayers[i]),
-									  animate: true);
+									  immediately: false);
 				
 			}
 			
@@ -854,7 +854,7 @@ namespace MW2.UI.Gameplay.HUD {
 				var menu = this.builginBuildingMenus.GetValueAt(i);
 				if (menu.selectedPoint != point) continue;
 				
-				menu.SetProgress(this, value, animate: true);
+				menu.SetProgress(this, value, immediately: false);
 				
 			}
 

@@ -23,6 +23,7 @@ using UnityEngine.UI.Windows.Plugins.ValueOverride;
 using UnityEngine.Assertions;
 using MW2.UI.Mobile.MainMenu.Components.Heroes;
 using Heroes = MW2.UI.Mobile.MainMenu.Components.Heroes;
+using CarouselComponent = MW2.UI.Mobile.MainMenu.Components.CarouselComponent;
 
 namespace MW2.UI.Mobile.MainMenu {
 

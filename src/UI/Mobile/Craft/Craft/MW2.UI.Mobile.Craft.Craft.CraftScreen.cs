@@ -173,7 +173,7 @@ namespace MW2.UI.Mobile.Craft.Craft {
                     WindowSystem.Show<ShopBuyGoldScreen>((x) => {
                         // Only the missing gold is offered. When the purchase completes, DoCraft
                         // is retried with the same costs.
-                        x.OnParametersPass(craftGoldCost - myProfile.resources.gold, useForInitialOperation: true, initialCall: () => {
+                        x.OnParametersPass(craftGoldCost - myProfile.resources.gold, gotoShopIfNoGems: true, onChanged: () => {
                             this.DoCraft(myProfile, craftExpReceive, craftGoldCost);
                         });
                     });

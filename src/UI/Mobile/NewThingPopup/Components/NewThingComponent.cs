@@ -21,7 +21,7 @@ namespace MW2.UI.Mobile.NewThingPopup.Components
             // instead of reusing the previous one.
             linker.Unload();
             linker.prefabResource = new ResourceAuto(info.info.view);
-            linker.Get<ThingItemComponent>().SetInfo(profileThingsData, info);
+            linker.Get<ThingItemComponent>().SetInfo(profileThingsData, info, null);
         }
     }
 }

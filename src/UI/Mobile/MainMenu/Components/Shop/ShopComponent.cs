@@ -155,7 +155,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.Shop
 				{
 					var product = souls[i];
 					var item = needUpdate == false ? cards.AddItem<ShopSoulItemComponent>(isReusable: true) : cards.GetItem<ShopSoulItemComponent>(index++);
-					item.SetInfo(profile, product, isUpdateTimer: false);
+					item.SetInfo(profile, product, immediately: false);
 					// The product is captured per iteration so each item buys its own entry.
 					item.SetCallback(() => { this.DoSoulBuy(product); });
 				}
@@ -168,7 +168,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.Shop
 				{
 					var product = hcards[i];
 					var item = needUpdate == false ? cards.AddItem<ShopCardItemComponent>(isReusable: true) : cards.GetItem<ShopCardItemComponent>(index++);
-					item.SetInfo(profile, product, isUpdateTimer: false);
+					item.SetInfo(profile, product, immediately: false);
 					item.SetCallback(() => { this.DoCardBuy(product); });
 				}
 			}

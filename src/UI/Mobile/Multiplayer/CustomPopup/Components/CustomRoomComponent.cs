@@ -550,8 +550,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 						if (mapId == 0) mapId = maps[0].mapId;
 						
 						var mapBaseInfo = MapsManager.instance.LoadMap(mapId,
-							onPreviewLoaded: null,
-							runtimeTexturesLoaded: null,
+							callback: null,
+							onFailed: null,
 							AIComplexity.Any,
 							MW2.Gameplay.Battle.Mode.Default
 						);
@@ -571,8 +571,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 				} else {
 					
 					var mapBaseInfo = MapsManager.instance.LoadMap(room.matchingResult.mapId,
-						onPreviewLoaded: null,
-						runtimeTexturesLoaded: null,
+						callback: null,
+						onFailed: null,
 						AIComplexity.Any,
 						MW2.Gameplay.Battle.Mode.Default
 					);

@@ -63,7 +63,7 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 			// updated.
 			if (mapId > 0) {
 
-				var mapBaseInfo = MapsManager.instance.LoadMap(mapId, onPreviewLoaded: null, runtimeTexturesLoaded: null, AIComplexity.Any, MW2.Gameplay.Battle.Mode.Default);
+				var mapBaseInfo = MapsManager.instance.LoadMap(mapId, callback: null, onFailed: null, AIComplexity.Any, MW2.Gameplay.Battle.Mode.Default);
 				for (int i = 0; i < this.modes.Length; ++i) {
 
 					var index = i;

@@ -89,7 +89,7 @@ namespace MW2.UI.Mobile.Multiplayer.HeroChooser.Components
 
                 var offerAvailable = OffersManager.IsOfferAvailableByType(OffersManager.WindowType.HeroUnlockNow);
 
-                if (item.SetInfo(profile, heroItem, highlight: false, offerAvailable) == true)
+                if (item.SetInfo(profile, heroItem, alwaysOpened: false, offerAvailable) == true)
                 {
                     item.SetCallback(() =>
                     {
