@@ -60,7 +60,7 @@ namespace MW2.Database
                 if (this.buildingsByTypeCache.ContainsKey((byte)building.parameters.type) == true) {
                     this.buildingsByTypeCache[(byte)building.parameters.type].Add(building);
                 } else {
-                    this.buildingsByTypeCache.Add(building.parameters.type, new List<BuildingInfo>() { building });
+                    this.buildingsByTypeCache.Add((byte)building.parameters.type, new List<BuildingInfo>() { building });
                 }
             }
             foreach (var kv in this.buildingsByTypeCache) {

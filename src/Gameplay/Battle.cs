@@ -29,7 +29,9 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.Localization;
+using MW2.Database.Managers;
 using HistoryItem = MW2.ServerApi.HistoryListTO.HistoryItem;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.Gameplay
 {
@@ -526,7 +528,7 @@ namespace MW2.Gameplay
 					{
 						gameplayScreen.UnloadPost();
 					});
-					gameplayScreen.QuitToMenu(quickQuit: false, multiplayerCustomTabType: MultiplayerCustomTab.ClientType.None, callback: () =>
+					gameplayScreen.QuitToMenu(showWarSpirits: false, clientType: MultiplayerCustomTab.ClientType.None, callback: () =>
 					{
 						gameplayScreen.Hide();
 						WindowSystem.HideAsyncLoader();

@@ -155,7 +155,7 @@ namespace MW2.Gameplay.Modules.Environment
     {
     }
 
-    public void Invalidate(EditorHUD.EditorHUDScreen editorScreen)
+    public void Invalidate(MW2.UI.EditorTools.EditorHUD.EditorHUDScreen editorScreen)
     {
       if (this.nodes == null)
         return;

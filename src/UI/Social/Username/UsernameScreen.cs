@@ -15,6 +15,7 @@ using MW2.Managers.Multiplayer;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Plugins.Localization;
 using UnityEngine.UIWindows;
 
 namespace MW2.UI.Social.Username {

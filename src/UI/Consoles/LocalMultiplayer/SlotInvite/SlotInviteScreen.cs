@@ -4,6 +4,7 @@ using System.Linq;
 using MW2.Audio;
 using MW2.Game;
 using MW2.Managers;
+using MW2.Managers.SocialPlatforms;
 using MW2.Managers.Multiplayer;
 using MW2.Texts;
 using MW2.UI.Consoles.Common.Friends;

@@ -19,6 +19,7 @@ using MW2.Managers.Multiplayer;
 using UnityEngine.UI.Windows.Modules;
 using MW2.Managers.Input;
 using MW2.Gameplay.Modules.Input;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection
 {

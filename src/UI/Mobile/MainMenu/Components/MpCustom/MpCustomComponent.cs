@@ -5,6 +5,7 @@ using MW2.Managers;
 using MW2.UI.Mobile.Components;
 using MW2.UI.Mobile.Multiplayer.CustomPopup;
 using MW2.UI.Menu;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.MainMenu.Components.MpCustom
 {

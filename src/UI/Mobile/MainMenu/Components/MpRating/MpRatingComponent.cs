@@ -25,6 +25,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 	using UnityEngine.UI.Windows.Components;
 	using UnityEngine.UI.Windows.Plugins.GameData;
 	using UnityEngine.UI.Windows.Plugins.Localization;
+	using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 	/// <summary>
 	/// Carousel panel that picks a hero and starts a ranked or two-versus-two match, gating the
 	/// start behind offline, tutorial, chest-slot and energy checks.

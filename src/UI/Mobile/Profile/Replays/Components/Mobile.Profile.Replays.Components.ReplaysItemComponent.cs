@@ -1,5 +1,6 @@
 using MW2.Database;
 using MW2.Database.Managers;
+using MW2.Managers;
 using MW2.Gameplay.Modules.Mods;
 using MW2.ServerApi;
 using System.Linq;
