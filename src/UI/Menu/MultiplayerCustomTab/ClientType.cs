@@ -13,7 +13,7 @@ using BaseObject = UnityEngine.UI.Windows.BaseObject;
 namespace MW2.UI.Menu.MultiplayerCustomTab
 {
 	/// <summary>
-	/// Implicit values: None 0, Host 1, Client 2, Spectator 3. INotificationGameRequest returns
+	/// Implicit values: None 0, Host 1, Client 2, Spectator 3, Split 4. INotificationGameRequest returns
 	/// this type.
 	/// </summary>
 	public enum ClientType : byte
@@ -21,6 +21,7 @@ namespace MW2.UI.Menu.MultiplayerCustomTab
 		None,
 		Host,
 		Client,
-		Spectator
+		Spectator,
+		Split
 	}
 }
