@@ -470,7 +470,7 @@ namespace MW2.Database.Skills {
 
 			var tick = battle.GetTick();
 			var deltaTick = tick - this.startTick;
-			var time = deltaTick.GetTimeFromTick();
+			var time = MW2.Gameplay.Modules.Network.Module.GetTimeFromTick(deltaTick);
 			// The time limit is measured in battle ticks, not frame time, and is extended by
 			// delayAfterDie.
 			if (time < this.timeLimit + delayAfterDie) return;
