@@ -7,7 +7,6 @@ namespace MW2.Database {
     using System.Linq;
     using Assets.Scripts;
     using Assets.Scripts.ProfilerTools;
-    using MW2.Managers.SocialPlatforms;
     using MW2.Gameplay.AwardInfo;
     using MW2.Gameplay.Modules.Mods;
     using MW2.Managers;

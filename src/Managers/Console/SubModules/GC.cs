@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 
 namespace MW2.Managers.Console.SubModules {
-    using MW2.Managers.SocialPlatforms;
 
     [AccessLevel( AccessGroup.All )]
     public class GC : SubModuleBase {
