@@ -81,7 +81,7 @@ namespace MW2.Database {
         public Sprite icon { get { return iconResource.GetDirectRef<Sprite>(); } }
         public Sprite iconLarge { get { return iconLargeResource.GetDirectRef<Sprite>(); } }
 
-        public Sprite GetIcon(IconSize size) {
+        public Sprite GetIcon(IconSize size = IconSize.Normal) {
 
             // The first override that lists the current platform wins. Its result is returned even
             // when null, so the record's own icons are not consulted. Order in the array matters

@@ -18,7 +18,7 @@ using MW2.Managers;
 using MW2.Managers.Console;
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
+using static MW2.Managers.SocialPlatforms.BinData;
 using MW2.ServerApi;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Gameplay.Gameplay;
@@ -29,7 +29,9 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.Localization;
+using MW2.Database.Managers;
 using HistoryItem = MW2.ServerApi.HistoryListTO.HistoryItem;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.Gameplay
 {
@@ -58,7 +60,8 @@ namespace MW2.Gameplay
 			WaitingForGameStart,
 			Started,
 			Paused,
-			Sync
+			Sync,
+			City
 		}
 
 		public enum Mode : byte
@@ -525,13 +528,13 @@ namespace MW2.Gameplay
 					{
 						gameplayScreen.UnloadPost();
 					});
-					gameplayScreen.QuitToMenu(quickQuit: false, multiplayerCustomTabType: MultiplayerCustomTab.ClientType.None, callback: () =>
+					gameplayScreen.QuitToMenu(showWarSpirits: false, clientType: MultiplayerCustomTab.ClientType.None, callback: () =>
 					{
 						gameplayScreen.Hide();
 						WindowSystem.HideAsyncLoader();
 						if (changeMap)
 						{
-							lastRandomMapIndex = Random.Range(0, randomMapList.Count);
+							lastRandomMapIndex = UnityEngine.Random.Range(0, randomMapList.Count);
 							lastMatchingParameters.mapId = randomMapList[lastRandomMapIndex];
 						}
 						WindowSystem.Show<WaitingScreen>(lastMatchingParameters);

@@ -23,6 +23,7 @@ using MW2.UI.Gameplay.Gameplay;
 using MW2.UI.Gameplay.HUD;
 using UnityEngine;
 using UnityEngine.UI.Windows;
+using SkillItem = MW2.Database.EnergySkills.SkillItem;
 
 namespace MW2.Gameplay {
 
@@ -1420,7 +1421,7 @@ namespace MW2.Gameplay {
             
             if (this.isLocalNotBot || this.isBot == true && botServer == true && this.isLocal == true) {
 
-                this.battle.Quit( false, disconnected: true );
+                this.battle.Quit( false );
 
             }
         }
@@ -2617,7 +2618,7 @@ namespace MW2.Gameplay {
             Action action = (Action)upgradeAction;
             // An ally exists only in COOP mode. A gift without an ally is dropped before any point
             // is touched.
-            var ally = this.battle.parameters.common.mode != Mode.COOP ? null : this.battle.players.GetAllies( this ).FirstOrDefault();
+            var ally = this.battle.parameters.common.mode != Database.Map.Mode.COOP ? null : this.battle.players.GetAllies( this ).FirstOrDefault();
             if (action == Action.COOPGift && ally == null) {
 
                 return;
@@ -2827,7 +2828,7 @@ namespace MW2.Gameplay {
 
             }
             AudioManager.Play( this.race.audioUnitsGo );
-            AudioManager.Play( AudioManager.StateKey.GameplayGo );
+            AudioManager.Play( AudioManager.StateKey.UnitsGo );
             this.RPC<List<int>, List<int>, int>( this.MoveUnits_RPC, indexes, values, pointTo.index );
             return true;
 

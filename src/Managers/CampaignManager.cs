@@ -12,7 +12,6 @@ using MW2.Gameplay.Modules.Mods;
 using MW2.Managers.Analytics;
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData.Campaign;
 using MW2.Managers.SocialPlatforms.Mobile;
 using MW2.Menu.CampaignTab.Components.Map;
 using MW2.Network;
@@ -74,7 +73,7 @@ namespace MW2.Managers
         public override IEnumerator InitializeAfterAuth(Action callback)
         {
             var singleMapLoaded = false;    
-            Managers.NetworkManager.GetCampaignSeasonData(response =>
+            MW2.Managers.NetworkManager.GetCampaignSeasonData(response =>
             {
                 if (response.WithError() == false)
                 {
@@ -761,7 +760,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
             {
                 if (result.WithError() == false)
                 {
-                    if (SocialUtils.GetActive().GetLocalProfileForEdit().binData.campaign.SetCompleted(campaignMapInfo.groupId, mapInfo, complexity) == true)
+                    if (SocialUtils.GetActive().GetLocalProfileForEdit().binData.campaign.SetCompleted(campaignMapInfo.groupId, mapInfo, complexity, false) == true)
                     {
                         SocialUtils.GetActive().GetLocalProfileForEdit().SaveBinData();
                     }
@@ -787,7 +786,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
             return SocialUtils.GetActive().GetLocalProfile().binData.campaign.IsCompleted(campaignMapInfo);
         }
 
-        public static bool IsCompleted(CampaignMapInfo campaignMapInfo, MapBaseInfo mapInfo, AIComplexity complexity)
+        public static bool IsCompleted(CampaignMapInfo campaignMapInfo, MapBaseInfo mapInfo, AIComplexity complexity = AIComplexity.Any)
         {
             return SocialUtils.GetActive().GetLocalProfile().binData.campaign.IsCompleted(mapInfo, complexity);
         }
@@ -799,7 +798,7 @@ public static bool IsOpened(CampaignMapInfo campaignMapInfo, PointComponent poin
 
         public static HeroInfo GetLastCampaignHeroInfo()
         {
-            return Managers.HeroesManager.GetInfo(BaseManager<CampaignManager>.instance.heroId, BaseManager<CampaignManager>.instance.heroLevel);
+            return MW2.Managers.HeroesManager.GetInfo(BaseManager<CampaignManager>.instance.heroId, BaseManager<CampaignManager>.instance.heroLevel);
         }
 
         public static CampaignMapInfo GetLastCampaignMapInfo()

@@ -20,6 +20,7 @@ namespace MW2.Managers
     using Notifications;
     using SocialPlatforms;
     using UI;
+    using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
     public class ChatManager : BaseManager<ChatManager>
     {
@@ -348,7 +349,7 @@ namespace MW2.Managers
             {
             }
 
-            if (type == ServerApi.Chat.Type.Message)
+            if (type == ServerApi.Chat.Type.OnMsg)
             {
                 var msg = this.Deserialize<ChatMsg>(data);
                 this.onMessage.Invoke(msg);

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using MW2.Database;
 using MW2.Gameplay;
-using MW2.Gameplay.Battle;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers.Input;
 using MW2.Managers.Multiplayer;
@@ -27,6 +26,7 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 using Debug = UnityEngine.Debug;
 using Result = MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 using CustomUpdate = MW2.Managers.Multiplayer.MultiplayerManager.Matching.CustomUpdate;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.Managers
 {

@@ -1,7 +1,7 @@
 using ME;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Network;
-using MW2.Gameplay.Modules.PlayersModule;
+using static MW2.Gameplay.Modules.PlayersModule;
 using System;
 using System.Collections.Generic;
 using Unity.Profiling;
@@ -470,7 +470,7 @@ namespace MW2.Database.Skills {
 
 			var tick = battle.GetTick();
 			var deltaTick = tick - this.startTick;
-			var time = deltaTick.GetTimeFromTick();
+			var time = MW2.Gameplay.Modules.Network.Module.GetTimeFromTick(deltaTick);
 			// The time limit is measured in battle ticks, not frame time, and is extended by
 			// delayAfterDie.
 			if (time < this.timeLimit + delayAfterDie) return;

@@ -3,7 +3,7 @@ namespace MW2.Gameplay.Modules {
     using Assets.Scripts.ProfilerTools;
 	using MW2.Assets.Scripts.Utilities;
 	using MW2.Database;
-	using MW2.Database.EnergySkills.Modificators.PointsHypnosis;
+	using static MW2.Database.EnergySkills.Modificators.PointsHypnosis;
 	using MW2.Database.Managers;
 	using MW2.Database.Map;
 	using MW2.Gameplay.Modules.AI;
@@ -15,7 +15,7 @@ namespace MW2.Gameplay.Modules {
 	using MW2.Managers;
 	using MW2.Managers.Input;
 	using MW2.Managers.Multiplayer;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
+	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.Gameplay.Gameplay;
 	using Scripts.Utilities;
@@ -127,7 +127,7 @@ using UnityEngine.UI.Windows.Plugins.Flow;
 				// Fixed AI settings apply in campaign, in skirmish, or when a specific complexity
 				// was chosen. The fallbacks go from the point's own info, to a random info of the
 				// point's complexity, to a random info of any complexity.
-				if (CampaignManager.IsActive() == true || CampaignManager.IsSkirmishActive() == true || battle.matchingParameters.GetAIComplexity() != AIComplexity.Randomize) {
+				if (CampaignManager.IsActive() == true || CampaignManager.IsSkirmishActive() == true || battle.matchingParameters.GetAIComplexity() != AIComplexity.Any) {
 					
 					var aiComplexity = battle.matchingParameters.GetAIComplexity();
 					var playerComplexity = localCopy.GetComplexityInfo(aiComplexity);

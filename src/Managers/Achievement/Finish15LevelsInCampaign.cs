@@ -1,9 +1,8 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.ServerApi;
-using MW2.ServerApi.HistoryListTO;
+using static MW2.ServerApi.HistoryListTO;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
 
 
 namespace MW2.Managers.Achievement {
@@ -18,7 +17,7 @@ namespace MW2.Managers.Achievement {
             var info = CampaignManager.GetCampaignMapInfoGroups();
             foreach (var campaignMapInfo in info) {
                 if (campaignMapInfo.enabled == false) continue;
-                var value = campaign.GetCompleteCount(campaignMapInfo);
+                var value = campaign.GetCompleteCount(campaignMapInfo, AIComplexity.Any);
                 if (value >= 15) {
                     // Activates here and then again in Process when true is returned, so the
                     // profile gets two items for this achievement.

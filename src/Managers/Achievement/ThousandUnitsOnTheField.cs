@@ -1,9 +1,8 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.ServerApi;
-using MW2.ServerApi.HistoryListTO;
+using static MW2.ServerApi.HistoryListTO;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.SocialPlatforms.BinData;
 using UnityEngine;
 
 namespace MW2.Managers.Achievement {
@@ -14,7 +13,7 @@ namespace MW2.Managers.Achievement {
             var battle = Gameplay.Battle.current;
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
-            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.BestUnitCount);
+            var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxUnitsOnTheField);
             var result = value >= 1000f;
             return result;
         }

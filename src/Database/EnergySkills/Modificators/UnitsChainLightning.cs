@@ -2,7 +2,6 @@ using MW2.Database.EnergySkills.Modificators;
 using UnityEngine;
 using MW2.Database.Skills;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 
@@ -103,7 +102,7 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                     if (!unit.Kill(PlayerStatistic.Key.UnitsDeadBySkills, false, false, false, UnitSoulDrawer.EffectType.ElectroShock)) continue;
 
-                    this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilled, 1);
+                    this.skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, 1);
                     
                     this.counter++;
 

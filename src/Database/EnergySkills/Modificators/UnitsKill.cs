@@ -85,14 +85,14 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                     if (unit.Kill(
                         PlayerStatistic.Key.UnitsDeadBySkills, 
-                        noCoinForKilling: false, 
-                        inHome: false, 
+                        noSoul: false, 
+                        noDecrease: false, 
                         noPuff: this.unitsKillInfo.noPuff,
-                        killEffectType: this.unitsKillInfo.killEffectType) == false) {
+                        effectType: this.unitsKillInfo.killEffectType) == false) {
                         continue;
                     }
                     
-                    skillElement.owner.stats.Add(PlayerStatistic.Key.SkillKilled, 1f);
+                    skillElement.owner.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, 1f);
                     ++this.killedCount;
                     Battle.current.skills.AddAffectedUnitsCount(1);
 

@@ -19,6 +19,8 @@ using MW2.Gameplay.Scene;
 using MW2.Managers;
 using UnityEngine;
 using Logger = MW2.Tools.Logger;
+using Map = MW2.Database.Map;
+using SkillItem = MW2.Database.EnergySkills.SkillItem;
 
 namespace MW2.Gameplay.Modules.Gameplay
 {
@@ -55,7 +57,8 @@ namespace MW2.Gameplay.Modules.Gameplay
 		{
 			None = 0,
 			Shown = 1,
-			Immediatly = 2
+			Immediatly = 2,
+			BuildingChange = 4
 		}
 
 		/// <summary>

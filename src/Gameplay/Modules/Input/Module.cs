@@ -26,6 +26,7 @@ using MW2.UI.Gameplay.HUD.Battle;
 using MW2.UI.Gameplay.Shop.Buildings;
 using MW2.UI.Gameplay.Shop.Skills;
 using needle;
+using Action = System.Action;
 
 namespace MW2.Gameplay.Modules.Input {
     [Serializable]
@@ -1097,7 +1098,7 @@ namespace MW2.Gameplay.Modules.Input {
         }
 
         private bool TryUpgradePoints(JoystickEventData eventData) {
-            if (this.battle == null || this.battle.status != Battles.Battle.Status.Started) {
+            if (this.battle == null || this.battle.status != Battle.Status.Started) {
                 return false;
             }
             
@@ -1413,7 +1414,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnDoubleTouch(Player actor, Vector2 position, int fingerId) {
             
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1423,7 +1424,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchDown(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1433,7 +1434,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchUp(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }
@@ -1443,7 +1444,7 @@ namespace MW2.Gameplay.Modules.Input {
 
         public void OnTouchDrag(Player actor, Vector2 position, int fingerId) {
 
-            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch, log:true);
+            JoystickInputModule.SetLastInputSource(actor.localIndex, InputSource.Touch);
             if (this.touchHandlers == null) {
                 return;
             }

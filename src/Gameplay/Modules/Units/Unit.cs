@@ -4,7 +4,6 @@ using ME;
 using MW2.Database;
 using MW2.Database.EnergySkills;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.EnergySkills.Modificators.Magnet;
 using MW2.Database.Map;
 using MW2.Extensions;
 using MW2.Gameplay.Modules.AI;
@@ -21,9 +20,9 @@ using MW2.Gameplay.Scene;
 using MW2.Managers;
 using MW2.Render;
 using MW2.Render.Drawers;
-using MW2.SpriteRender.Utilities;
 using UnityEngine;
 using Rect = MW2.SpriteRender.Utilities.Rect;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Units {
 public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
@@ -939,10 +938,10 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
         targeted = false;
         group.OnKill(this);
         if (deathKey == PlayerStatistic.Key.UnitsDeadByTower) {
-            AudioManager.Play(AudioManager.StateKey.UnitDeathByTower);
+            AudioManager.Play(AudioManager.StateKey.UnitKilledByTower);
             AudioManager.Play(owner.race.audioUnitDeath);
         } else {
-            AudioManager.Play(AudioManager.StateKey.UnitDeath);
+            AudioManager.Play(AudioManager.StateKey.UnitKilledByOther);
             AudioManager.Play(owner.race.audioUnitDeath);
         }
 
@@ -951,7 +950,7 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
                 owner.stats.Add(deathKey);
             }
             owner.OnUnitLost(1, deathKey, true);
-            owner.SubtractUnits();
+            owner.SubtractUnits(1);
         }
         return true;
     }

@@ -15,6 +15,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
+    using Random = MW2.Gameplay.Modules.Random;
 
     public class BaseModule : PointInfo.Module
     {
@@ -452,7 +453,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (((byte)battle.parameters.common.winMode & (byte)ModType.Domination) == 0)
                 return null;
             
-            return this.GetOwner().GetBuildingInfo(PointInfo.Type.DominationPoint, 1);
+            return this.GetOwner().GetBuildingInfo(PointInfo.Type.Domination, 1);
         }
 
         public BuildingInfo GetKingOfTheHillModeInfo()
@@ -465,7 +466,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (((byte)battle.parameters.common.winMode & (byte)ModType.KingOfTheHill) == 0)
                 return null;
             
-            return this.GetOwner().GetBuildingInfo(PointInfo.Type.KingOfTheHillPoint, 1);
+            return this.GetOwner().GetBuildingInfo(PointInfo.Type.KingOfTheHill, 1);
         }
 
         public BuildingInfo ExchangeBuildingInfoByMode(BuildingInfo buildingInfo)
@@ -664,7 +665,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (rand > plagueInfo.infectionChancePercent)
                 return;
 
-            plague.ActivateAt(this.pointInfo, netCommand: true);
+            plague.ActivateAt(this.pointInfo);
         }
 
         /// <summary>
@@ -794,8 +795,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 return;
 
             data.isAttacking = true;
-            this.GetOwner().stats.Add(PlayerStatistic.Key.EnemyAttackEnergyPoint, 1f);
-            player.stats.Add(PlayerStatistic.Key.OwnAttackEnergyPoint, 1f);
+            this.GetOwner().stats.Add(PlayerStatistic.Key.DefenseCount, 1f);
+            player.stats.Add(PlayerStatistic.Key.AttackCount, 1f);
         }
 
         /// <summary>
@@ -819,8 +820,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 }
                 
                 data.isAttacking = false;
-                player.stats.Add(PlayerStatistic.Key.OwnTimoutEnemyAttackEnergyPoint, 1f);
-                this.GetOwner().stats.Add(PlayerStatistic.Key.EnemyTimeoutAttackEnergyPoint, 1f);
+                player.stats.Add(PlayerStatistic.Key.AttackFailCount, 1f);
+                this.GetOwner().stats.Add(PlayerStatistic.Key.DefenseSuccessCount, 1f);
             }
         }
 
@@ -991,7 +992,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 AudioManager.Play(this.GetBattle().map.audio.kingOfTheHill100Points);
             }
 
-            if (this.GetBattle().parameters.common.mode != Mode.COOP)
+            if (this.GetBattle().parameters.common.mode != Database.Map.Mode.COOP)
                 return;
 
             var teams = this.GetBattle().players.teams;
@@ -1092,9 +1093,9 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var newOwnerStats = newOwner.stats;
             // Reads the maximum and the current count before the statistics below change, so the
             // snapshot reflects the state before the capture.
-            var maxPointsCount = newOwnerStats.Get(PlayerStatistic.Key.MaxPointsCount);
+            var maxPointsCount = newOwnerStats.Get(PlayerStatistic.Key.PointsCount);
             var newOwnerPointsCount = newOwner.GetPointsCount(this.pointInfo);
-            newOwnerStats.Add(PlayerStatistic.Key.PointsWasCaptured, 1f);
+            newOwnerStats.Add(PlayerStatistic.Key.PointsCount, 1f);
             if (newOwnerPointsCount < maxPointsCount)
             {
                 newOwnerStats.Set(PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched, newOwnerPointsCount);
@@ -1103,14 +1104,14 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             // SetOwner has to run before the morale lines, because they use oldOwner, which was
             // captured above, and the new owner's building parameters.
             this.SetOwner(newOwner);
-            oldOwner.SubtractMoralePoints(this.buildingInfo.parameters.moraleLostPoints, spawnEffect: false);
+            oldOwner.SubtractMoralePoints(this.buildingInfo.parameters.moraleLostPoints);
 
             var grantedMorale = oldOwner == battle.players.neutral
                 ? this.buildingInfo.parameters.moraleCatchNeutralPoints
                 : this.buildingInfo.parameters.moraleCatchEnemyPoints;
             newOwner.AddMoralePoints(grantedMorale);
             newOwner.AddBattlePoints(grantedMorale);
-            newOwnerStats.Add(PlayerStatistic.Key.PointsCaptured, 1f);
+            newOwnerStats.Add(PlayerStatistic.Key.PointsCatched, 1f);
 
             var oldOwnerStats = oldOwner.stats;
             oldOwnerStats.Add(PlayerStatistic.Key.PointsLost, 1f);
@@ -1122,8 +1123,8 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var attackData = this.values.attackers[newOwner.index];
             if (attackData.isAttacking == true)
             {
-                newOwner.stats.Add(PlayerStatistic.Key.OwnAttackEnergyPointSuccess, 1f);
-                oldOwner.stats.Add(PlayerStatistic.Key.EnemyAttackEnergyPointSuccess, 1f);
+                newOwner.stats.Add(PlayerStatistic.Key.AttackSuccessCount, 1f);
+                oldOwner.stats.Add(PlayerStatistic.Key.DefenseFailCount, 1f);
                 attackData.isAttacking = false;
             }
 
@@ -1172,7 +1173,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     AudioManager.Play(newOwner.race.audioCatchTower);
                 }
 
-                AudioManager.Play(AudioManager.StateKey.EventAttack);
+                AudioManager.Play(AudioManager.StateKey.BuildingCatch);
             }
             
             this.GetBattle().gameplay.onPointCatched.Invoke(oldOwner, this.pointInfo.viewController);
@@ -1468,7 +1469,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (newOwner.isLocalNotBot == true)
             {
                 AudioManager.Play(newOwner.race.audioPointUpgradeBegin);
-                AudioManager.Play(AudioManager.StateKey.EventSmithyUpgrade);
+                AudioManager.Play(AudioManager.StateKey.BuildingUpgradeBegin);
             }
 
             this.GetBattle().gameplay.onPointConvertBegin.Invoke(this.pointInfo.viewController, this.type, this.values.upgradeResult.parameters.type);
@@ -1524,7 +1525,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     if (newOwner.isLocalNotBot == true)
                     {
                         AudioManager.Play(newOwner.race.audioPointUpgradeEnd);
-                        AudioManager.Play(AudioManager.StateKey.EventSmithyUpgradeEnd);
+                        AudioManager.Play(AudioManager.StateKey.BuildingUpgradeEnd);
                     }
 
                     if (oldOwner != newOwner)
@@ -1539,7 +1540,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     // upgrade apart from a conversion.
                     if (this.type == this.values.upgradeResult.parameters.type)
                     {
-                        this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedLevel, 1f);
+                        this.GetOwner().stats.Add(PlayerStatistic.Key.PointsUpgraded, 1f);
                     }
                     else
                     {
@@ -1548,7 +1549,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                             case PointInfo.Type.House: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToHouse, 1f); break;
                             case PointInfo.Type.Tower: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToTower, 1f); break;
                             case PointInfo.Type.Smithy: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSmithy, 1f); break;
-                            case PointInfo.Type.Special1: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSpecial, 1f); break;
+                            case PointInfo.Type.Special1: this.GetOwner().stats.Add(PlayerStatistic.Key.PointsConvertedToSpecial1, 1f); break;
                         }
                     }
 
@@ -1693,7 +1694,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             defender.AddMoralePoints(defenderTotalMorale);
             defender.AddBattlePoints(defenderBuildingMoralePoints);
 
-            attacker.SubtractMoralePoints(attackerLost * coefficient, spawnEffect: false);
+            attacker.SubtractMoralePoints(attackerLost * coefficient);
 
             var radius = this.GetSoulsRadius();
             var offset = this.GetPosition() + this.GetSoulsOffset();
@@ -1748,16 +1749,16 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             // records defender losses, under the sabotage keys.
             if (sourceModificator == null)
             {
-                attacker.stats.Add(PlayerStatistic.Key.OwnUnitsLostAtEnemyPoint, attackerLost);
-                defender.stats.Add(PlayerStatistic.Key.EnemyUnitsLost, attackerLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsDeadByAttack, attackerLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerDefense, attackerLost);
 
-                attacker.stats.Add(PlayerStatistic.Key.EnemyUnitsLostAtEnemyPoint, defenderLost);
-                defender.stats.Add(PlayerStatistic.Key.OwnUnitsLost, defenderLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerAttack, defenderLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsDeadByDefense, defenderLost);
             }
             else
             {
-                attacker.stats.Add(PlayerStatistic.Key.SabotageEnemyUnitsLost, defenderLost);
-                defender.stats.Add(PlayerStatistic.Key.SabotageOwnUnitsLost, defenderLost);
+                attacker.stats.Add(PlayerStatistic.Key.UnitsKilledByPlayerSkills, defenderLost);
+                defender.stats.Add(PlayerStatistic.Key.UnitsDeadBySkills, defenderLost);
             }
         }
 

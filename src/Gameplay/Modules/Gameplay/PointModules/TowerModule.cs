@@ -1,8 +1,6 @@
-using MW2.Database.EnergySkills.Modificators.PointsChargeTower;
-using MW2.Database.EnergySkills.Modificators.PointsStopTower;
 using MW2.Gameplay.Modules.Gameplay.PointModules;
 using MW2.Gameplay.Modules.Routes;
-using MW2.Gameplay.Modules.Routes.Module;
+using static MW2.Gameplay.Modules.Routes.Module;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 using MW2.Managers;
@@ -242,13 +240,13 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     var t2 = (-b - disc)/a;
 
                     // A root qualifies only if the predicted spot is in range and the unit will
-                    // not be on a bridge then.
+                    // not be in a blind zone then.
                     if (t1 > 0 && t1 <= timeToPoint)
                     {
                         if (IsPointInRange(towerModule, unit.position + unitDirection * t1))
                         {
                             var unitPositionInTime = unit.GetPositionInTime(t1, out position, out var state);
-                            if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                            if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                             {
                                 return true;
                             }
@@ -261,7 +259,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                         if (IsPointInRange(towerModule, unit.position + unitDirection * t2))
                         {
                             var unitPositionInTime = unit.GetPositionInTime(t2, out position, out var state);
-                            if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                            if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                             {
                                 return true;
                             }
@@ -281,7 +279,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     if (IsPointInRange(towerModule, unit.position + unitDirection * t1))
                     {
                         var unitPositionInTime = unit.GetPositionInTime(t1, out position, out var state);
-                        if (unitPositionInTime && (state & Database.Map.ZoneType.Bridge) != Database.Map.ZoneType.Bridge)
+                        if (unitPositionInTime && (state & Database.Map.ZoneType.BlindZone) != Database.Map.ZoneType.BlindZone)
                         {
                             return true;
                         }

@@ -1,4 +1,5 @@
 using MW2.Database;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods.Impl {
     public class Conquest : ModBase {
@@ -38,7 +39,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                     continue;
                 }
 
-                gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
             }
         }
 
@@ -85,7 +86,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 for(int j = 0; j < team.Length; j++) {
                     var player = team[j];
 
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }

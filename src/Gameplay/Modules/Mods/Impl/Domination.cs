@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using MW2.Database;
 using MW2.Gameplay.Modules.Gameplay;
+using Map = MW2.Database.Map;
 
 namespace MW2.Gameplay.Modules.Mods.Impl {
     public class Domination : ModBase {
@@ -76,7 +77,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 }
 
                 if(playersToDefeat[player]) {
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }
@@ -147,7 +148,7 @@ namespace MW2.Gameplay.Modules.Mods.Impl {
                 for(int j = 0; j < losers.Length; j++) {
                     var player = losers[j];
                     playersToDefeat[player] = true;
-                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Defeat);
+                    gameplayControl.Defeat(player, Battle.Results.DefeatStatus.Lose);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System.Linq;
 using MW2.Database;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
-using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Chat;
 using MW2.UI.Consoles.Common.Chat;
@@ -12,6 +11,7 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Modules;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Components;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection {
 

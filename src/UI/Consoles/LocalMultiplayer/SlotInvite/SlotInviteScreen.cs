@@ -4,7 +4,8 @@ using System.Linq;
 using MW2.Audio;
 using MW2.Game;
 using MW2.Managers;
-using MW2.Managers.Multiplayer.MultiplayerManager;
+using MW2.Managers.SocialPlatforms;
+using MW2.Managers.Multiplayer;
 using MW2.Texts;
 using MW2.UI.Consoles.Common.Friends;
 using MW2.UI.Consoles.LocalMultiplayer.SlotInvite.Components;
@@ -64,8 +65,8 @@ namespace MW2.UI.Consoles.LocalMultiplayer.SlotInvite
             
             // Listeners are added on show and removed on hide, so the list rebuilds while a
             // controller is plugged in or out only while the screen is visible.
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.AddListener(this.OnJoystickConnected);
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.AddListener(this.OnJoystickDisconnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.AddListener(this.OnJoystickConnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.AddListener(this.OnJoystickDisconnected);
 
             this.UpdateInfo();
 
@@ -89,8 +90,8 @@ namespace MW2.UI.Consoles.LocalMultiplayer.SlotInvite
         {
             base.OnHideBegin();
             
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.RemoveListener(this.OnJoystickConnected);
-            Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.RemoveListener(this.OnJoystickDisconnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickConnected.RemoveListener(this.OnJoystickConnected);
+            MW2.Gameplay.Modules.Input.JoystickInputModule.onJoystickDisconnected.RemoveListener(this.OnJoystickDisconnected);
         }
 
         private void OnJoystickConnected(Player player)

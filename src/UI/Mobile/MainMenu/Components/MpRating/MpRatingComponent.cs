@@ -2,11 +2,11 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 {
 	using MW2.Database;
 	using MW2.Gameplay;
-	using MW2.Gameplay.Battle;
+	using static MW2.Gameplay.Battle;
 	using MW2.Gameplay.Modules.Mods;
 	using MW2.Gameplay.Scene;
 	using MW2.Managers;
-	using MW2.Managers.Multiplayer.MultiplayerManager.Matching;
+	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.BattlePreparing.Waiting;
 	using MW2.UI.Mobile;
@@ -25,6 +25,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 	using UnityEngine.UI.Windows.Components;
 	using UnityEngine.UI.Windows.Plugins.GameData;
 	using UnityEngine.UI.Windows.Plugins.Localization;
+	using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 	/// <summary>
 	/// Carousel panel that picks a hero and starts a ranked or two-versus-two match, gating the
 	/// start behind offline, tutorial, chest-slot and energy checks.

@@ -5,8 +5,8 @@ using MW2.Database.Map;
 using MW2.Gameplay.Helper;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
-using MW2.Managers.Input.Manager;
-using MW2.Managers.Multiplayer.MultiplayerManager;
+using static MW2.Managers.Input.Manager;
+using MW2.Managers.Multiplayer;
 using MW2.Managers.Multiplayer.MultiplayerManager.Networking;
 using MW2.Managers.PoolCore;
 using MW2.Managers.SocialPlatforms;
@@ -18,6 +18,7 @@ using UnityEngine.UI.Windows.Components;
 using MW2.UI.Menu;
 using MW2.Gameplay.Modules.Mods;
 using MW2.UI.Input;
+using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 	/// <summary>
@@ -549,8 +550,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 						if (mapId == 0) mapId = maps[0].mapId;
 						
 						var mapBaseInfo = MapsManager.instance.LoadMap(mapId,
-							onPreviewLoaded: null,
-							runtimeTexturesLoaded: null,
+							callback: null,
+							onFailed: null,
 							AIComplexity.Any,
 							MW2.Gameplay.Battle.Mode.Default
 						);
@@ -570,8 +571,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 				} else {
 					
 					var mapBaseInfo = MapsManager.instance.LoadMap(room.matchingResult.mapId,
-						onPreviewLoaded: null,
-						runtimeTexturesLoaded: null,
+						callback: null,
+						onFailed: null,
 						AIComplexity.Any,
 						MW2.Gameplay.Battle.Mode.Default
 					);

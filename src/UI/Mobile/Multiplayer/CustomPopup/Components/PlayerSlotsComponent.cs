@@ -7,6 +7,7 @@ using UnityEngine.UI;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using MW2.Database.Map;
+using MW2.Database;
 using MW2.Other.Coroutine_System;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
@@ -111,7 +112,7 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 			}
 		}
 
-		public void SetCallbacks(Action<int> onInvite, Action<int> onCancel, Action<int, int> onSwitchSlots) {
+		public void SetCallbacks(Action<int> onInvite = null, Action<int> onCancel = null, Action<int, int> onSwitchSlots = null) {
 			this.onInvite = onInvite;
 			this.onCancel = onCancel;
             this.onSwitchSlots = onSwitchSlots;
