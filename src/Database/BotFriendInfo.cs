@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using Rewired.Utils.Libraries.TinyJson;
-using MW2.Database.Containers;
 using MW2.Database.Managers;
 using MW2.Database;
 using ME;

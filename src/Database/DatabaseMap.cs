@@ -7,15 +7,12 @@ namespace MW2.Database {
     using System.Linq;
     using Assets.Scripts;
     using Assets.Scripts.ProfilerTools;
-    using MW2.Gameplay.AwardInfo;
     using MW2.Gameplay.Modules.Mods;
     using MW2.Managers;
-    using MW2.Managers.Twitch;
     using MW2.UI;
     using MW2.UI.Gameplay;
     using MW2.UI.Gameplay.HUD;
     using ME;
-    using MW2.Gameplay.Modules.Units.Mono;
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Components;
     using UnityEngine.UI.Windows.Plugins.Localization;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using Rewired.Utils.Libraries.TinyJson;
-using MW2.Database.Containers;
 using MW2.Database.Managers;
 using MW2.Database;
 using ME;
@@ -43,8 +41,6 @@ namespace MW2.Managers {
     using MW2.Database.Managers;
     using MW2.Database;
     using MW2.Managers.SocialPlatforms;
-    using MW2.Gameplay.UI;
-    using MW2.Gameplay.UI.Components;
 
     public class FirstStartManager : BaseManager<FirstStartManager> {
 

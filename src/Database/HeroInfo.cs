@@ -1,11 +1,7 @@
-using MW2.GameState.InGame;
-using UI.Components;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Extensions;
 using UnityEngine.UI.Windows.Plugins.GameData;
-using UnityEngine.UI.Windows.ToolTips;
-using Utilities;
 
 namespace MW2.Database {
     /// <summary>

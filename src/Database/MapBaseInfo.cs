@@ -4,7 +4,6 @@ using System;
 using UnityEngine;
 using Mode = MW2.Gameplay.Battle.Mode;
 using MW2.Managers;
-using MW2.Utils.Attributes;
 using System.Linq;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Extensions;

@@ -18,8 +18,6 @@ namespace MW2.Database
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Plugins.Localization;
     using EnergySkills;
-    using MW2.UI.Gameplay.Map;
-    using SerializedInfo = UnityEngine.UI.Windows.Components.ComponentBase;
     using System.Linq;
 	using MW2.Database.Shadows;
 

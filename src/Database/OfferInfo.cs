@@ -1,6 +1,4 @@
 using UnityEngine;
-using Game.Cards;
-using Assets.Scripts.Utils.Prefabs;
 using MW2.Managers;
 
 namespace MW2.Database

@@ -3,7 +3,6 @@ namespace MW2.Database {
 	using UnityEngine;
 	using UnityEngine.UI.Windows;
 	using UnityEngine.UI.Windows.Plugins.GameData;
-	using MW2.Views;
 	
 	/// <summary>
 	/// Per-player presentation data; color selects which RaceInfo.ColorItem is used for this

@@ -4,19 +4,11 @@ namespace MW2.Database {
     using UnityEngine;
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Plugins.GameData;
-    using MW2.Database.LevelLogic;
     using MW2.Gameplay;
     using MW2.Gameplay.Modules.Gameplay;
-    using MW2.Logic;
-    using MW2.Logic.Actions;
     using MW2.Managers;
-    using MW2.Views;
     using System.Collections.Generic;
     using System.Linq;
-    using Basics;
-    using Database.Items;
-    using Gameplay.Modules.Main;
-    using Gameplay.Units;
 
     public class RaceInfo : DatabaseServerItemInfo<RaceInfo>, IRaceInfo, IManualEvent {
 

@@ -1,6 +1,5 @@
 namespace MW2.Database {
 	using MW2.Gameplay;
-	using MW2.Gameplay.Pathfinding;
 	using MW2.Gameplay.Scene;
 	using System;
 	using UnityEngine;

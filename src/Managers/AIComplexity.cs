@@ -1,8 +1,4 @@
 using MW2.Gameplay;
-using MW2.Gameplay.AI;
-using MW2.Gameplay.Console.Commands;
-using MW2.Gameplay.Data;
-using MW2.Gameplay.Pathfinding;
 using MW2.ServerApi;
 using UnityEngine;
 

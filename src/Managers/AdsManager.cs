@@ -4,7 +4,6 @@ using UnityEngine.UI.Windows.Plugins.Analytics;
 namespace MW2.Managers {
     using System;
     using System.Collections;
-    using UnityEngine.UI.Windows.Plugins.Ads.Events;
     using Database;
     using Database.Managers;
     using UnityEngine;

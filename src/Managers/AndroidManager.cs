@@ -4,7 +4,6 @@ namespace MW2.Managers {
     using SocialPlatforms;
     using System.Collections;
     using UnityEngine;
-    using UnityEngine.UI.Windows.Plugins.Log;
     
     public class AndroidManager : AuthManager<AndroidManager> {
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 namespace MW2.Managers {
-    using MW2.Modules.TimeModule.TimeProviders.Services;
     using UnityEngine;
     using UnityEngine.Serialization;
     using UnityEngine.SocialPlatforms;

@@ -1,12 +1,7 @@
 using MW2.Database;
 using MW2.ServerApi;
 using UnityEngine;
-using Packets = MW2.ServerApi.Packets;
-using UnityEngine.UI.Windows.Plugins.Services.ModalManager;
-using UnityEngine.UI.Windows.Plugins.Services.PopupService;
-using UnityEngine.UI.Windows.Plugins.Services.RewardService;
 using UnityEngine.UI.Windows.Plugins.Services;
-using MW2.UI.Mobile.Services.MobilePopup;
 using MW2.Gameplay;
 using UnityEngine.UI.Windows.Plugins.Localization;
 

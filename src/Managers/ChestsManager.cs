@@ -5,8 +5,6 @@ namespace MW2.Managers
 	using Database;
 	using UI.Mobile.Craft.OpenChest;
 	using UI.Mobile.Craft.StartChest;
-	using UI.Mobile.CurrencyCarrier;
-	using UI.Windows.Screens.Dialogs.DialogYesNoNew;
 	using System;
 	using System.Collections;
 	using System.Linq;

@@ -1,10 +1,8 @@
 using Assets.Scripts.ProfilerTools;
 using MW2.Managers.SocialPlatforms;
-using MW2.Solo;
 using MW2.ServerApi;
 using MW2.UI.Other.Gifts;
 using MW2.ServerApi.Gifts;
-using MW2.Solo.Hero;
 using UnityEngine.UI.Windows;
 using System;
 using System.Collections;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using MW2.Managers.Friends;
 using MW2.ServerApi;
 using MW2.Database.Managers;
 using MW2.Managers.SocialPlatforms;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Rewired;
-using Rewired.Platforms;
 using MW2.Managers.SocialPlatforms;
 using UnityEngine.SocialPlatforms;
 using UnityEngine;

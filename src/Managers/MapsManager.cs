@@ -1,11 +1,9 @@
 using Assets.Scripts.ProfilerTools;
 using JetBrains.Annotations;
 using MW2.Database;
-using MW2.Database.Interfaces;
 using MW2.Database.Managers;
 using MW2.Gameplay;
 using MW2.Managers.SocialPlatforms;
-using MW2.Multiplayer;
 using MW2.User;
 using System;
 using System.Collections;

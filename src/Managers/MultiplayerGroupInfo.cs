@@ -2,8 +2,6 @@ namespace MW2.Managers {
 	using System.Collections.Generic;
 	using UnityEngine;
 	using ME;
-	using MW2.Network;
-	using MW2.Network.Messages;
 	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 	
 	/// <summary>

@@ -1,22 +1,10 @@
-using Facebook.Unity;
-using MW2.Utilities;
-using MW2.Chat;
 using MW2.Database;
 using MW2.Database.Managers;
-using MW2.Hud.Battle;
 using MW2.Managers;
 using MW2.Managers.Multiplayer;
-using MW2.Managers.Multiplayer.CreationMatch;
-using MW2.Managers.Multiplayer.Network;
-using MW2.Managers.Multiplayer.Network.Broadcast;
-using MW2.Managers.Multiplayer.Network.RPC;
 using MW2.Managers.Replays;
 using MW2.Managers.SocialPlatforms;
 using static MW2.Managers.SocialPlatforms.BinData.Campaign;
-using MW2.Managers.SocialPlatforms.BinData.GameParameters;
-using MW2.Managers.SocialPlatforms.BinData.Inventory;
-using MW2.Managers.SocialPlatforms.BinData.RatingToday;
-using MW2.Managers.SocialPlatforms.BinData.Selector;
 using MW2.ServerApi;
 using MW2.UI.Social.Login;
 using Rewired;
@@ -28,9 +16,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.GameData;
-using UnityEngine.UI.Windows.Plugins.Services.FacebookService;
 using Steamworks;
-using UnityEngine.UI.Windows.Plugins.Networking;
 
 namespace MW2.Managers
 {

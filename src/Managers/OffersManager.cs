@@ -17,7 +17,6 @@ using MW2.UI.Mobile.Offers.SecondEpisode;
 using MW2.UI.Mobile.Offers.StarterPack;
 using MW2.UI.Mobile.Offers.WarmUpPack;
 using MW2.UI.Mobile.ShopBuyGems;
-using MW2.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

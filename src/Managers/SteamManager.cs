@@ -1,6 +1,5 @@
 using System.Collections;
 using Rewired;
-using Rewired.Platforms;
 using System.Collections.Generic;
 using UnityEngine.SocialPlatforms;
 using MW2.Managers.SocialPlatforms;

@@ -5,7 +5,6 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.GameData;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using MW2.RTS.Mechanics.Profile;
 using MW2.ServerApi;
 using Assets.Scripts.ProfilerTools;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using System.Collections;
 using Rewired;
-using Rewired.Platforms;
 using MW2.Managers.SocialPlatforms;
 using UnityEngine.SocialPlatforms;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Timers;
 using MW2.Extensions;
-using MW2.Platform;
 using MW2.ServerApi;
 using Timer=System.Timers.Timer;
 using MW2.Managers.Multiplayer;

@@ -1,4 +1,3 @@
-using MW2.ServerApi.Pvp;
 
 namespace MW2.ServerApi
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using MW2.Gameplay;
 using MW2.Database.Map;
-using MW2.Database.Hero;
 using MW2.Managers;
 using MW2.Managers.Replays;
 using MW2.Managers.SocialPlatforms;

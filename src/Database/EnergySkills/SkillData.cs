@@ -1,34 +1,25 @@
 using System.Linq;
 using MW2.Extensions;
-using MW2.Gameplay.Modules.Common;
 using MW2.Gameplay.Modules.Gameplay;
 using static MW2.Gameplay.Modules.PlayersModule;
-using SFX;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Extensions;
 using UnityEngine.UI.Windows.Plugins.GameData;
 using UnityEngine.UI.Windows.Plugins.Localization;
 using UnityEngine;
-using MW2.UI.Gameplay.Windows.StatsPreviewWindow.Components;
 using MW2.Database;
 using MW2.Managers;
 using System;
 using ME;
 using MW2.Gameplay.Modules.AI;
-using MW2.Gameplay.Services;
 using MW2.Database.Map;
 
 namespace MW2.Database.EnergySkills {
 
-    using EnergySkills.Status;
-    using MW2.Constants;
     using MW2.Database.Skills;
     using MW2.Gameplay;
-    using MW2.Gameplay.BattleState_ProjectDependent;
     using MW2.Gameplay.Modules;
-    using MW2.Gameplay.Services.Notifications;
-    using MW2.Gameplay.Statistics_ProjectDependent;
     using MW2.UI.Gameplay.Gameplay.Components;
     using static MW2.Gameplay.Modules.AI.AISkillAssistant;
 

@@ -5,7 +5,6 @@ using MessagePack;
 using MW2.Database.EnergySkills.Conditions;
 using MW2.Database.EnergySkills.Filters;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.EnergySkills.Modificators.Conditional;
 using MW2.Database.Skills;
 using MW2.Extensions;
 using MW2.Gameplay;

@@ -1,4 +1,3 @@
-using MW2.Gameplay.BattleState_ProjectDependent;
 using ME;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -14,8 +13,6 @@ namespace MW2.Database.EnergySkills {
     using Gameplay.Modules.Gameplay;
     using Gameplay.Modules.VisualEffects;
     using MW2.Database.Skills;
-    using UI.Gameplay.Windows.GameplayWindow.Components;
-    using UI.Gameplay.Windows.GameplayWindow.Components.EnergyActivator;
 
     /// <summary>
     /// Runtime instance of a skill for one player; its persisted state lives in the battle state so

@@ -1,6 +1,3 @@
-using MW2.Gameplay.Modules.Debug;
-using MW2.Managers.Analytics;
-using UI.Components;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 

@@ -2,8 +2,6 @@ using UnityEngine;
 using ME;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.GameData;
-using MW2.Logic;
-using MW2.Views;
 using MW2.Managers.Input;
 
 namespace MW2.Database.Input {

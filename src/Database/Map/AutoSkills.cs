@@ -1,9 +1,6 @@
 namespace MW2.Database.Map
 {
     using System.Collections.Generic;
-    using MW2.Gameplay.Modules.EnemyWay.Data;
-    using Scene;
-    using SerializedInfo = UnityEngine.UI.Windows.Components.ComponentBase;
     using UnityEngine;
     using System;
 

@@ -1,7 +1,5 @@
 using MW2;
 using MW2.Managers;
-using MW2.Managers.Audio;
-using MW2.Utils.Attributes;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI.Windows;

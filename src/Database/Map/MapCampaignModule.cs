@@ -1,9 +1,7 @@
 using MW2.Database;
-using MW2.Database.Heroes;
 using MW2.Database.Map;
 using MW2.Gameplay.Scene;
 using MW2.Managers;
-using MW2.UI.Windows.Placeholder.Protocols;
 using UnityEngine.UI.Windows;
 
 namespace MW2.Database.Map

@@ -1,6 +1,5 @@
 using MW2.Database.EnergySkills;
 using MW2.Gameplay.Scene;
-using MW2.Gameplay.Inventory.Skills;
 using MW2.Managers;
 using System;
 using UnityEngine;

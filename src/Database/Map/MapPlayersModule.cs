@@ -1,10 +1,8 @@
 using MW2.Managers;
-using MW2.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI.Windows;
 
 namespace MW2.Database.Map

@@ -7,7 +7,6 @@ using MW2.Managers;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 
-using Zenject;
 
 namespace MW2.Database.Map
 {

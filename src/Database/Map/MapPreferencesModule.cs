@@ -4,9 +4,7 @@ using MW2.Gameplay.Modules.AI;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.UI.Windows;
-using Zenject;
 
 namespace MW2.Database.Map
 {

@@ -4,10 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.UI.Windows;
 
-using Zenject;
 
 namespace MW2.Database.Map
 {

@@ -1,4 +1,3 @@
-using MW2.Database.Maps;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.AI;
 using MW2.Managers;

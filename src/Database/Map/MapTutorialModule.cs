@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using MW2.Database.Input;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Input;
-using MW2.Gameplay.Modules.Tutorial;
 using MW2.UI.GameplayTutorial;
 using UnityEngine;
 using UnityEngine.Extensions;
 using UnityEngine.UI.Windows;
-using Zenject;
 
 
 namespace MW2.Database.Map

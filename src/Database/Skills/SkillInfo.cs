@@ -1,9 +1,6 @@
-using MW2.Gameplay.Modules.AttackersAndDefenders;
-using MW2.Gameplay.Pathfinding;
 using System;
 using UnityEngine;
 using UnityEngine.Extensions;
-using UnityEngine.Profiling;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Audio;
 using UnityEngine.UI.Windows.Components;

@@ -1,4 +1,3 @@
-using MW2.Gameplay.Modules.AttackersAndDefenders;
 namespace MW2.Database.Skills {
 	/// <summary>
 	/// Generic base for element types; T is constrained only and not otherwise used.

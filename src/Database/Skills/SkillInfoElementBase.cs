@@ -1,4 +1,3 @@
-using MW2.Gameplay.Modules.AttackersAndDefenders;
 namespace MW2.Database.Skills {
 
 	using System.Collections.Generic;

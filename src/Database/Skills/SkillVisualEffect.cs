@@ -4,10 +4,8 @@ using MW2.Gameplay.Modules.Network;
 using static MW2.Gameplay.Modules.PlayersModule;
 using System;
 using System.Collections.Generic;
-using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.Extensions;
-using UnityEngine.Profiling;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 

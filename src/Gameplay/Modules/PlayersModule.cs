@@ -1,24 +1,20 @@
 namespace MW2.Gameplay.Modules {
 
     using Assets.Scripts.ProfilerTools;
-	using MW2.Assets.Scripts.Utilities;
 	using MW2.Database;
 	using static MW2.Database.EnergySkills.Modificators.PointsHypnosis;
 	using MW2.Database.Managers;
 	using MW2.Database.Map;
 	using MW2.Gameplay.Modules.AI;
-	using MW2.Gameplay.Modules.Common;
 	using MW2.Gameplay.Modules.Gameplay;
 	using MW2.Gameplay.Modules.Units;
 	using MW2.Gameplay.Scene;
-	using MW2.Gameplay.UI;
 	using MW2.Managers;
 	using MW2.Managers.Input;
 	using MW2.Managers.Multiplayer;
 	using static MW2.Managers.Multiplayer.MultiplayerManager.Matching.Result;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.Gameplay.Gameplay;
-	using Scripts.Utilities;
 	using Serialization;
 	using System;
 	using System.Collections.Generic;

@@ -23,11 +23,7 @@ using MW2.Database.Managers;
 using MW2.Gameplay.Modules;
 using MW2.Gameplay.Modules.DestructibleObjects;
 using MW2.Gameplay.Scene;
-using MW2.Gameplay.Scene.Effects.OtherObjects;
-using MW2.Gameplay.Units;
 using MW2.UI.Gameplay.Gameplay;
-using MW2.UI.Modals.BattleLogs;
-using MW2.Gameplay.Game;
 
 namespace MW2.Gameplay.Modules
 {

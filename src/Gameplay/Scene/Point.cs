@@ -1,19 +1,11 @@
 namespace MW2.Gameplay.Scene {
-    using global::Gameplay.Helpers;
     using MW2.Database;
-    using MW2.Database.Configs;
     using MW2.Database.EnergySkills.Modificators;
-    using MW2.Database.EnergySkills.Modificators.PointsHSSpeedyRepair;
     using MW2.Database.Map;
-    using MW2.Database.UnitParameters.Modificators;
-    using MW2.Gameplay.GameplayParameters;
     using MW2.Gameplay.HUD;
-    using MW2.Gameplay.MessageSystem;
     using MW2.Gameplay.Modules;
     using MW2.Gameplay.Modules.Gameplay;
     using MW2.Gameplay.Scene.Components;
-    using MW2.Gameplay.Tutorial;
-    using MW2.Gameplay.Tutorial.Conditions;
     using System.Text;
     using UnityEngine;
     using UnityEngine.EventSystems;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gameplay.Helpers.Pools;
 using MW2.Database;
 using MW2.Gameplay.Scene.Components;
 using UnityEngine;

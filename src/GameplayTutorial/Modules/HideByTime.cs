@@ -3,7 +3,6 @@ using UnityEngine.UI.Windows;
 using MW2.UI.Gameplay.HUD;
 using MW2.Gameplay;
 using MW2.Gameplay.Scene;
-using MW2.UI.Gameplay.HUD.Menu;
 
 namespace MW2.GameplayTutorial.Modules
 {

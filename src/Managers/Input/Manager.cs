@@ -1,5 +1,4 @@
 using MW2.Database;
-using MW2.Database.Helpers;
 using MW2.Database.Input;
 using MW2.Gameplay.Modules.Input;
 using Rewired;

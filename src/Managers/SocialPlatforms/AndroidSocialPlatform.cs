@@ -4,7 +4,6 @@ using MW2.UI.Social.Login;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI.Windows.Plugins.Flow;
-using UnityEngine.UI.Windows.Plugins.Log;
 
 namespace MW2.Managers.SocialPlatforms {
     public class AndroidSocialPlatform : BaseSocialPlatform {

@@ -1,4 +1,3 @@
-using MW2.Data.Scriptables.NetworkInfo;
 using MW2.Database.Managers;
 using MW2.Managers.Notifications;
 using MW2.ServerApi;
@@ -8,7 +7,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.Loaders;
 using UnityEngine.UI.Windows.Plugins.Localization;
 using UnityEngine.UI.Windows.Types;
 

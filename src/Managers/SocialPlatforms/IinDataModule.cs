@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.Linq;
-using MW2.Menu.CampaignTab.Components.Map.PathBuilder;
 using MW2.Menu.CampaignTab;
 
 namespace MW2.Managers.SocialPlatforms

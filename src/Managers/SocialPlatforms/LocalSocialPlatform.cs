@@ -4,13 +4,10 @@ using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows.Animations;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.Loaders;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Plugins.PlayerPrefsStream;
 using UnityEngine.UI.Windows.Types;
 using UnityEngine.UI.Windows.Utilities;
-using MW2.Data.Scriptables.NetworkInfo;
 
 namespace MW2.Managers.SocialPlatforms {
 

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
-using Core.Cache;
-using I2.Loc;
 using ME;
 using MW2.Database;
-using MW2.Game;
-using MW2.Game.User;
 using MW2.Managers.Multiplayer;
 using MW2.ServerApi;
 using Rewired;

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using Core;
-using Core.Cache;
-using I2.Loc;
 using ME;
-using MW2.Game;
-using MW2.Game.User;
 using MW2.ServerApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

@@ -1,5 +1,4 @@
 using System;
-using MW2.Components;
 using MW2.Managers;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using MW2.Components;
 using MW2.Database;
 using UnityEngine;
 using UnityEngine.UI.Windows;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI.Collections;
 using UnityEngine.UI.Windows;
 
 namespace MW2.UI.BattlePreparing

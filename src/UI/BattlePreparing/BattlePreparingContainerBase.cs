@@ -1,6 +1,4 @@
-using MW2.UI.App;
 using UnityEngine;
-using UnityEngine.UI.Collections;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Extensions;
 

@@ -1,4 +1,3 @@
-using MW2.Connectivity;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.ServerApi;

@@ -1,5 +1,4 @@
 using UnityEngine.UI.Windows;
-using Screen = UnityEngine.UI.Windows.Screen;
 
 namespace MW2.UI.Gameplay
 {

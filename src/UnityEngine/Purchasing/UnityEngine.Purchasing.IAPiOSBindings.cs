@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Purchasing.MiniJSON;
 
 namespace UnityEngine.Purchasing
 {

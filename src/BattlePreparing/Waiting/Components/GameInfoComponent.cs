@@ -1,7 +1,5 @@
-using MW2.Database.Components;
 using MW2.Database.Managers;
 using MW2.Extensions;
-using MW2.Gameplay.Helpers.Optimization;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
 using static MW2.Managers.Multiplayer.MultiplayerManager.Matching;

@@ -7,9 +7,7 @@ using UnityEngine.EventSystems;
 using MW2.Database;
 using MW2.Gameplay;
 using static MW2.Gameplay.Battle;
-using MW2.Gameplay.Modules.Skills;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.MapModule;
 using MW2.Database.EnergySkills.Filters;
 
 namespace MW2.Database.EnergySkills.Conditions

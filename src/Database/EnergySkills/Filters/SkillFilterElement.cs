@@ -11,7 +11,6 @@ using static MW2.Gameplay.Battle;
 using MW2.Gameplay.Modules.Gameplay;
 using PlayersModule = MW2.Gameplay.Modules.PlayersModule;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.SkillsFilters;
 
 namespace MW2.Database.EnergySkills.Filters
 {

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using MW2.Database.Map;
 using MW2.Gameplay;
-using MW2.Gameplay.Modules.Routes.Module.Spline;
 using MW2.Gameplay.Modules.Units;
 using UnityEngine;
 using UnityEngine.Serialization;
-using Math = MW2.Extensions.Math;
+using Math = MW2.Math;
 
 namespace MW2.Database.EnergySkills.Filters {
    using MW2.Database.Skills;

@@ -1,20 +1,12 @@
 using System;
 using System.Collections.Generic;
-using MW2.Database.Charms;
 using MW2.Database.EnergySkills.Filters;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.Gameplay;
-using MW2.Database.Localization;
 using MW2.Database.Skills;
-using MW2.Database.Units;
 using MW2.Database.Values;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.Terrains;
 using MW2.Gameplay.Modules.Units;
-using MW2.UI.HUD;
-using MW2.Utilities.Geometry.Bezier;
-using ME.ECS;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using MW2.Database.Skills;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using UnityEngine.Scripting;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators {

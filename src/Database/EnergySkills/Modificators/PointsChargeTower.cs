@@ -7,7 +7,6 @@ using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Modules.VisualEffects;
 using MW2.Gameplay.Scene;
-using UnityEngine.Scripting;
 using UnityEngine.UI.Windows;
 
 namespace MW2.Database.EnergySkills.Modificators {

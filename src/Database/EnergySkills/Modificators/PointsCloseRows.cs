@@ -1,6 +1,5 @@
 using MW2.Database.Skills;
 using MW2.Gameplay;
-using UnityEngine.Scripting;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Units;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Routes;
-using UnityEngine.Scripting;
 using UnityEngine;
 using MW2.Gameplay.Modules.Units;
 using MW2.Database.Skills;

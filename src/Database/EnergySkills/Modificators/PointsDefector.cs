@@ -4,7 +4,6 @@ using MW2.Gameplay.Modules.Gameplay;
 using static MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Routes;
 using MW2.Gameplay.Modules.Units;
-using UnityEngine.Scripting;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators {

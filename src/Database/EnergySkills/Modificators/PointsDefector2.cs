@@ -3,7 +3,6 @@ using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
 using static MW2.Gameplay.Modules.PlayersModule;
 using MW2.Gameplay.Modules.Routes;
-using UnityEngine.Scripting;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators {

@@ -4,7 +4,6 @@ using MW2.Database.Skills;
 using MW2.Database.Values;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules;
-using MW2.Gameplay.Modules.Effects;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;

@@ -1,13 +1,9 @@
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Modules.Gameplay.PointModules;
-using MW2.Gameplay.Modules.Gameplay.UnitLines;
-using MW2.Database.Continent.Points;
 using MW2.Gameplay;
 using MW2.Database.Skills;
 using MW2.Database.Values;
-using MW2.Database.Key;
-using MW2.Gameplay.Modules.UnitsConverting;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators

@@ -4,18 +4,11 @@ using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Modules.Routes;
 using MW2.Gameplay.Modules.Gameplay.PointModules;
-using MW2.Gameplay.Modules.Gameplay.UnitLines;
-using MW2.Database.Continent.Points;
 using MW2.Gameplay;
-using MW2.Gameplay.Skills.Conditions;
-using MW2.Database.Effects;
-using MW2.Gameplay.Modules.Effects;
 using MW2.Database.EnergySkills.Filters;
 using MW2.Database.Skills;
 using MW2.Database.Values;
 using MW2.Gameplay.Scene;
-using MW2.Gameplay.Scene.Remote;
-using MW2.Database.Key;
 using UnityEngine;
 using UnityEngine.Extensions;
 

@@ -9,7 +9,6 @@ using MW2.Gameplay.Scene;
 
 namespace MW2.Database.EnergySkills.Modificators
 {
-    using MW2.Gameplay.Modules.Effects;
     using UnityEngine;
     using UnityEngine.UI.Windows.Plugins.GameData;
     

@@ -4,7 +4,6 @@ namespace MW2.Database.EnergySkills.Modificators
     using MW2.Gameplay.Modules;
     using MW2.Gameplay.Modules.Gameplay;
     using MW2.Gameplay.Modules.Routes;
-    using MW2.Gameplay.Modules.Scene;
     using MW2.Gameplay.Modules.Units;
 
     [System.Serializable]

@@ -1,15 +1,10 @@
 using System.Collections.Generic;
-using MW2.Database.Charms;
 using MW2.Database.EnergySkills.Filters;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.Gameplay;
 using MW2.Database.Skills;
-using MW2.Database.Units;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.Terrains;
 using MW2.Gameplay.Modules.Units;
-using MW2.UI.HUD;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators

@@ -1,19 +1,12 @@
 using System;
 using System.Linq;
-using MW2.Database.Charms;
 using MW2.Database.EnergySkills.Filters;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Database.Gameplay;
 using MW2.Database.Skills;
-using MW2.Database.Units;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
 using static MW2.Gameplay.Modules.PlayersModule;
-using MW2.Gameplay.Modules.Terrains;
 using MW2.Gameplay.Modules.Units;
-using MW2.Gameplay.Pooling;
-using ME.ECS;
-using MW2.UI.HUD;
 using UnityEngine;
 
 namespace MW2.Database.EnergySkills.Modificators

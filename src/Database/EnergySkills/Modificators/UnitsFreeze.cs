@@ -2,7 +2,6 @@ using C5;
 using MW2.Database.Skills;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
-using MW2.Gameplay.Modules.Projectiles;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Managers.Input;
-using MW2.UI.Screens.Gameplay.ScreenArgs;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

@@ -1,5 +1,4 @@
 using MW2.Managers;
-using MW2.Managers.Notification;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI.Windows;

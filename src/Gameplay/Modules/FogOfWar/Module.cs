@@ -6,7 +6,6 @@ namespace MW2.Gameplay.Modules.FogOfWar
     using System.Collections.Generic;
     using UnityEngine;
     using Extensions;
-    using UI.HUD;
     using Gameplay;
 
     [Serializable]

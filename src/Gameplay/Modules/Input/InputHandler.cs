@@ -6,7 +6,6 @@ using Rewired;
 
 using UnityEngine;
 
-using MW2.Gameplay.Serialization;
 
 using MW2.Managers.Input;
 

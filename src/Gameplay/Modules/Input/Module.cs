@@ -1,31 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
-using MemoryPack;
 using MW2.Database;
 using MW2.Database.Input;
-using MW2.Gameplay.Battles.Serializer;
 using MW2.Gameplay.Scene;
 using MW2.UI.Gameplay.Gameplay;
-using UnityAsync;
 using UnityEngine;
-using UnityEngine.AddressableAssets;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Point = MW2.Gameplay.Scene.Point;
 using MW2.Database.EnergySkills;
 using MW2.Database.EnergySkills.Modificators;
-using MW2.Gameplay.Battles;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Managers;
-using MW2.Managers.Groups;
 using MW2.UI.Gameplay.Selection;
-using MW2.UI.Gameplay.HUD.Battle;
-using MW2.UI.Gameplay.Shop.Buildings;
-using MW2.UI.Gameplay.Shop.Skills;
-using needle;
 using Action = System.Action;
 
 namespace MW2.Gameplay.Modules.Input {

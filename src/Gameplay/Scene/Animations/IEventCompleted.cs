@@ -1,5 +1,3 @@
-using MW2.Gameplay.Actions;
-using MW2.Gameplay.Console.Commands;
 using UnityEngine;
 
 namespace MW2.Gameplay.Scene.Animations

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using MW2.Managers.Console.SubModules;
-using MW2.Managers.Console.Implementation.Console;
 
 namespace MW2.Managers.Console.SubModules
 {

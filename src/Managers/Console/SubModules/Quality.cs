@@ -4,8 +4,6 @@ using UnityEngine.SceneManagement;
 
 using MW2.ServerApi;
 using MW2.ServerApi.Gifts;
-using MW2.UI.Windows.Console;
-using MW2.Solo;
 using MW2.Managers.SocialPlatforms;
 
 namespace MW2.Managers.Console.SubModules {

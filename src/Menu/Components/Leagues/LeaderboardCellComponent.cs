@@ -1,5 +1,4 @@
 using System;
-using MW2.Managers.UserSettings;
 using MW2.Extensions;
 using MW2.Managers;
 using UnityEngine;

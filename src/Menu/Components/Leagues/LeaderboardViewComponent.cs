@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MW2.Managers.UserSettings;
 using MW2.Extensions;
 using MW2.Database;
 using MW2.Managers;

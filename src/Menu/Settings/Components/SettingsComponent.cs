@@ -9,7 +9,6 @@ using MW2.ServerApi;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.Menu.Settings.Components;
-using MW2.Features;
 using MW2.UI.Functions.InfoFunction.Info;
 using MW2.UI.Mobile.RequestPopup;
 using MW2.UI.Other.FullscreenVideo;

@@ -2,7 +2,6 @@ using System;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.UserSettings;
 using UserScore = MW2.ServerApi.BoardTO.UserScore;
 using UnityEngine;
 using UnityEngine.UI.Windows;

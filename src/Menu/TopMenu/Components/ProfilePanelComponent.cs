@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using MW2.Managers;
-using MW2.Managers.UserSettings;
 using MW2.Menu.ProfilePopup.Components.Statistic;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Menu.Components;

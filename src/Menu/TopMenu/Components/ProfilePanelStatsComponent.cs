@@ -1,5 +1,4 @@
 using MW2.Managers;
-using MW2.Managers.UserSettings;
 using MW2.Menu.ProfilePopup.Components.Statistic;
 using MW2.Managers.SocialPlatforms;
 using UnityEngine.UI.Windows;

@@ -5,11 +5,9 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 
-using UI.PopupPrice.Components;
 
 using MW2.Managers;
 using MW2.Menu.ProfilePopup.Components;
-using MW2.Misc;
 using MW2.ServerApi;
 
 namespace MW2.Other.AvatarsShop.Components

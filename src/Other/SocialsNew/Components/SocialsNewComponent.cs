@@ -2,8 +2,6 @@ using ME;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.UI.Window;
-using MW2.UI.Scroller;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,12 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Plugins.SpriteAnimations;
-using MW2.Managers.CharactersManagerDefinition;
 using MW2.ServerApi;
-using MW2.UI.Scroller.Components;
-using MW2.UI.Windows.Components;
-using UnityEngine.UI.Windows.WindowComponents;
 using Image = UnityEngine.UI.Image;
 
 namespace MW2.Other.SocialsNew.Components

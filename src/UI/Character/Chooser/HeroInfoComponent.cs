@@ -3,7 +3,6 @@ using MW2.Database;
 using MW2.UI.Gameplay.HUD;
 using MW2.UI.Input;
 using MW2.UI.Menu.Components;
-using MW2.UI.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;

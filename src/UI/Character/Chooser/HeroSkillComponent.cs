@@ -1,6 +1,4 @@
 using System;
-using Engine.Input;
-using Engine.Managers;
 using MW2.Database;
 using MW2.Database.Input;
 using MW2.Gameplay;

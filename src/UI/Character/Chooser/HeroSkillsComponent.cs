@@ -7,7 +7,6 @@ using MW2.Gameplay;
 using MW2.Gameplay.HUD.Components;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
-using MW2.Misc;
 using UnityEngine;
 using UnityEngine.UI.Windows.Components;
 using Input = UnityEngine.Input;

@@ -2,8 +2,6 @@ using System;
 using MW2.Database;
 using MW2.Managers;
 using MW2.UI.Consoles.Background;
-using MW2.UI.Consoles.ErrorConsole;
-using MW2.UI.Consoles.LoadingConsole;
 using MW2.UI.Consoles.MainConsole.Components;
 using MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection;
 using MW2.UI.Menu;
@@ -14,12 +12,7 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Modules;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Plugins.Notifications;
-using UnityEngine.UI.Windows.Plugins.Ratings;
-using UnityEngine.UI.Windows.Plugins.Save;
 using UnityEngine.UI.Windows.Utilities;
-using UnityEngine.UI.Windows.Utilities.Editor;
-using UnityEngine.UI.Windows.Utilities.StateMachine;
 using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Consoles.MainConsole

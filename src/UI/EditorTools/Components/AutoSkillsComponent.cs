@@ -1,4 +1,3 @@
-using Assets.Scripts.MW2.Managers;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

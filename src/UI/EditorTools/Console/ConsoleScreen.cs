@@ -10,7 +10,6 @@ namespace MW2.UI.EditorTools.Console
     using Assets.Tools;
     using Database;
     using Gameplay;
-    using Gameplay.Modules.Environment;
     using MW2.UI.EditorTools;
     using MW2.UI.EditorTools.Console.Components;
     using UnityEngine;
@@ -18,7 +17,6 @@ namespace MW2.UI.EditorTools.Console
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Components;
     using UnityEngine.UI.Windows.Plugins.Analytics;
-    using Assets.Scripts.MW2.Gameplay.Players;
 
     /// <summary>
     /// Developer console: echoes typed commands and buffered messages into a scrolling queue, keeps

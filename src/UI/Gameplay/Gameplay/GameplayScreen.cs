@@ -2,7 +2,6 @@ using ME;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using FSG.MeshAnimator;
 using System;
 using UnityEngine.Extensions;
 using UnityEngine.SocialPlatforms;
@@ -21,7 +20,6 @@ using MW2.UI.Mobile.Multiplayer.EndMatch;
 using MW2.Managers.Notifications;
 using MW2.UI.Mobile.Multiplayer.Match2x2Popup;
 using MW2.UI.BattlePreparing.Waiting;
-using MW2.UI.TvOS.Multi.ModeSelect;
 using MW2.UI.EditorTools.EditorHUD;
 using MW2.UI.GameplayTutorial;
 

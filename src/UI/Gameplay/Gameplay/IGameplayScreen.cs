@@ -1,6 +1,4 @@
 using MW2.Gameplay.Modules.AI;
-using MW2.Gameplay.Modules.Interactions;
-using MW2.Gameplay.Serializers;
 using MW2.Managers.Console;
 using MW2.UI.Gameplay;
 using MW2.UI.Gameplay.HUD;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI.Windows;
-using MW2.UI.Windows;
 using MW2.Gameplay;
-using MW2.Localization;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using MW2.UI.Components;
 using MW2.UI.Character.Chooser;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;
-using MW2.UI.Windows;
 using MW2.Gameplay;
-using MW2.Localization;
 using MW2.Gameplay.Scene;
 using UnityEngine.UI.Windows.Plugins.Flow;
 

@@ -5,7 +5,6 @@ using MW2.UI.Menu.ArenaTabHero;
 using MW2.UI.Menu.Components;
 using MW2.UI.Menu.ArenaTab.Components;
 using MW2.Menu.Components.Leagues;
-using MW2.Menu.ArenaTab.Components;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Menu.TopMenu;

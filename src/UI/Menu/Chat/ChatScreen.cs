@@ -3,11 +3,9 @@ namespace MW2.UI.Menu.Chat {
 	using UnityEngine;
 	using UnityEngine.SocialPlatforms;
 	using UnityEngine.UI.Windows;
-	using MW2.Menu.Notifications.Components;
 	using MW2.UI.Menu.TopMenu.Components;
 	using MW2.UI.Menu.Chat.Components;
 	using MW2.ServerApi.Chat;
-	using MW2.ServerApi.Messages;
 
 	/// <summary>
 	/// Chat screen that reloads the whole history each time it is shown.

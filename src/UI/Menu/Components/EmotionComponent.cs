@@ -3,9 +3,7 @@ using System;
 
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Types;
-using UnityEngine.UI.Windows.Plugins.Assets;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.ListGenerator;
 
 using UnityEngine.UI;
 
@@ -17,7 +15,6 @@ namespace MW2.UI.Menu.Components {
 
     using MW2.Database;
     using MW2.Gameplay.HUD;
-    using MW2.Gameplay.Modules.Bot;
     using MW2.UI.Input;
 
     public class EmotionComponent : ButtonComponent {

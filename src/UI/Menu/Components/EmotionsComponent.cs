@@ -3,9 +3,7 @@ using System.Linq;
 
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Types;
-using UnityEngine.UI.Windows.Plugins.Assets;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.ListGenerator;
 
 using UnityEngine.UI;
 

@@ -4,9 +4,7 @@ using System.Linq;
 
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Types;
-using UnityEngine.UI.Windows.Plugins.Assets;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.ListGenerator;
 
 using UnityEngine.UI;
 
@@ -18,7 +16,6 @@ using Rewired;
 
 namespace MW2.UI.Menu.Components {
     using MW2.Database;
-    using MW2.Gameplay.Modules.Bot;
     using MW2.UI.Input;
 
     /// <summary>

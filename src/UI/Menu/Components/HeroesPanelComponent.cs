@@ -2,9 +2,7 @@ using UnityEngine;
 
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Types;
-using UnityEngine.UI.Windows.Plugins.Assets;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.ListGenerator;
 
 namespace MW2.UI.Menu.Components {
     using MW2.UI.Menu.TopMenu.Components;

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Plugins.Services.PopupService;
-using BaseObject = UnityEngine.UI.Windows.BaseObject;
 
 namespace MW2.UI.Menu.MultiplayerCustomTab
 {

@@ -12,7 +12,6 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 
 namespace MW2.UI.Menu.NotificationsPopup {
 
-    using Managment;
 
     /// <summary>
     /// Popup listing warning notifications. It also asks the player to confirm profile merges and

@@ -10,7 +10,6 @@ using MW2.Menu.CampaignTab.Components.Map;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Other.CarouselMovies;
-using MW2.UI.Consoles.Profile.ChestShow;
 
 namespace MW2.UI.Mobile.Campaign
 {

@@ -1,4 +1,3 @@
-using MW2.UI.HUD;
 using UnityEngine.UI.Windows;
 
 #pragma warning disable

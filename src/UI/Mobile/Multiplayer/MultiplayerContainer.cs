@@ -1,6 +1,4 @@
 using MW2.UI.Menu;
-using MW2.UI.Mobile.MainMenu.Containers;
-using MW2.UI.Mobile.Multiplayer.MultiplayerMenu;
 using UnityEngine.UI.Windows.Components;
 
 namespace MW2.UI.Mobile.Multiplayer {

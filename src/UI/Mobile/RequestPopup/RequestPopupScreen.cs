@@ -15,7 +15,6 @@ namespace MW2.UI.Mobile.RequestPopup
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Confirmation popup with up to two buttons. The callback gets the pressed button, or

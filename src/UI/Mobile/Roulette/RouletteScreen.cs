@@ -19,7 +19,6 @@ namespace MW2.UI.Mobile.Roulette
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Roulette screen: a press asks the server to spin, and the wheel stops on the returned index.

@@ -18,7 +18,6 @@ namespace MW2.UI.Mobile.Roulette
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Generated base class; screen logic belongs in RouletteScreen.

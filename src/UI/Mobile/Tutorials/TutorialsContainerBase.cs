@@ -4,8 +4,6 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Types;
 using UnityEngine.UI.Extensions;
-using UnityEngine.UI.Extensions.ExtensionFunctions;
-using UnityEngine.UI.Windows.Plugins.Flow.AdditionalData;
 
 namespace MW2.UI.Mobile.Tutorials
 {

@@ -1,6 +1,5 @@
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.Video;
 
 namespace MW2.UI.Other.FullscreenVideo
 {

@@ -1,6 +1,5 @@
 namespace MW2.UI.Other.SocialsNew
 {
-	using UltimateSurvival;
 	using UnityEngine.UI.Windows;
 	using UnityEngine.UI.Windows.Plugins.Flow;
 	using UnityEngine.UI.Windows.Plugins.Localization;

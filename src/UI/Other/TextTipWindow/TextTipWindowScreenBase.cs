@@ -1,6 +1,5 @@
 namespace MW2.UI.Other.TextTipWindow
 {
-	using UltimateSurvival;
 	using MW2.Managers;
 	using UnityEngine.UI.Windows;
 	using UnityEngine.UI.Windows.Plugins.Flow;

@@ -1,13 +1,11 @@
 namespace MW2.UI.Other.TutorialWaitForClick
 {
-    using AppsFlyerSDK;
     using MW2.Database;
     using UnityEngine;
     using UnityEngine.EventSystems;
     using UnityEngine.UI.Windows;
     using MW2.UI.Other.TutorialWaitForClick.Components;
     using UnityEngine.UI.Windows.Components;
-    using UnityEngine.UI.Windows.WindowComponents;
     using Rect = UnityEngine.Rect;
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace MW2.UI.Other.UserTipWindow
 {
-	using MW2.UI.Windows;
 	using UnityEngine.UI.Windows;
 
 	/// <summary>

@@ -1,20 +1,14 @@
 namespace MW2.UI.Social.GuestLogin
 {
-    using MW2.UI.Social.Registration;
-    using UI.Coroutine;
     using MW2.Database;
     using MW2.Database.Managers;
     using MW2.Managers;
     using UnityEngine;
     using UnityEngine.UI.Windows;
     using UnityEngine.UI.Windows.Plugins.Flow;
-    using UnityEngine.UI.Windows.Composite;
     using UnityEngine.UI.Windows.Events;
     using UnityEngine.UI.Windows.Components;
-    using UnityEngine.UI.Windows.Components.Other;
     using UnityEngine.UI.Windows.Plugins.Localization;
-    using ScreenComponents = UnityEngine.UI.Windows.WindowComponents;
-    using UltimateSurvival;
 
 
     /// <summary>

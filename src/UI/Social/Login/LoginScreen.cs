@@ -1,19 +1,13 @@
 using System;
 using System.Text.RegularExpressions;
-using AppsFlyerSDK;
-using MW2.Analytics;
-using MW2.Audio;
-using MW2.Configurations;
 using MW2.Database;
 using MW2.Database.Managers;
 using static MW2.Gameplay.Battle;
-using MW2.Localization;
 using MW2.Managers;
 using MW2.ServerApi;
 using MW2.UI.Functions.InfoFunction.Info;
 using MW2.UI.Social.Login.Components;
 using MW2.UI.Other.FullscreenVideo;
-using MW2.UserState;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 
@@ -21,15 +15,11 @@ namespace MW2.UI.Social.Login
 {
     using System.Collections;
     using System.Collections.Generic;
-    using MW2.Debugging;
     using MW2.Managers.Network;
-    using MW2.Managers.Network.Dispatchers;
     using MW2.UI.Mobile.Offers;
-    using UnityEngine.UI.Windows.Composite;
     using UnityEngine.UI.Windows.Events;
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
-    using UnityEngine.UI.Windows.WindowComponents;
 
     /// <summary>
     /// Entry screen: tries platform login, then guest or e-mail login, loads the profile and

@@ -1,52 +1,22 @@
-using ME2.Backend.StoreAPI;
-using ME2.Backend.StoreAPI.Facebook;
-using ME2.Extensions;
-using MW2.Companion.Backend;
-using MW2.Companion.Backend.Mailbox;
-using MW2.Companion.Backend.Routers;
-using MW2.Companion.ObjectParsing;
 using MW2.Database;
-using MW2.Database.Heroes;
-using MW2.Database.Iaps;
-using MW2.Database.KillStreaks;
-using MW2.Database.Leagues;
 using MW2.Managers;
 using MW2.Managers.Multiplayer;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UIWindows;
 
 namespace MW2.UI.Social.Username {
-    using MW2.Backend.Encrypted;
-    using ME.WebAPI;
     using System;
     using UnityEngine.UI.Windows.Components;
     using UnityEngine.Events;
-    using ME2.Backend.WebAPI;
     using UnityEngine.EventSystems;
-    using MW2.Menu.Generics;
-    using MW2.Menu.Generics.Components;
-    using MW2.Menu.Generics.Components.HeroItem;
-    using MW2.Menu.Multiplayer.Core;
     using UnityEngine.UI.Windows.Extensions;
-    using MW2.Multiplayer.Core.Room;
-    using MW2.Menu.HeroChooserScreen.Components;
-    using MW2.Menu.HeroChooserScreen.Components.Skills;
-    using MW2.Menu.HeroChooserScreen.Components.HeroModel;
-    using MW2.Menu.HeroChooserScreen;
-    using MW2.Menu.HeroChooserScreen.Components.Grid;
-    using MW2.Menu.HeroChooserScreen.Components.CustomSlots;
     using MW2.TvOS.HeroChooserFunction.HeroChooser.Components.Skills;
     using MW2.Menu.MultiplayerRatingTab.Components;
-    using MW2.Fade.Components;
-    using MW2.Menu.TopMenu.Components.Profile;
     using MW2.Menu.TopMenu.Components;
     using UnityEngine.UI.Windows.Modules;
     using UnityEngine.UI.Windows.Plugins.Flow;
-    using MW2.UI.Effects;
-    using MW2.Menu.MainWindowFlow;
     using MW2.UI.Social.Username.Components;
 
     /// <summary>

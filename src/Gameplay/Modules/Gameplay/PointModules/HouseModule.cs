@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using MW2.Cheats;
 using MW2.Database;
-using MW2.Database.EnergySkills.Modificators.PointsLightsource;
 using UnityEngine;
 
 namespace MW2.Gameplay.Modules.Gameplay.PointModules

@@ -1,7 +1,5 @@
 using System;
 using MW2.Database;
-using MW2.Database.EnergySkills.Modificators.PointsStopProduction;
-using MW2.Gameplay.Modules.Combos;
 using MW2.Gameplay.Modules.Units;
 using MW2.Gameplay.Scene;
 using MW2.Managers;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MW2.Database;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Managers;
-using MW2.Utilities;
 using UnityEngine;
 using Map = MW2.Database.Map;
 

@@ -3,7 +3,6 @@ namespace MW2.Menu.CampaignTab.Components.Map {
 	using MW2.Managers;
 	using UnityEngine;
 	using UnityEngine.UI.Windows;
-	using MW2.Database.Preferences;
 
 	/// <summary>
 	/// Skirmish point whose heroes, maps and difficulties come from the maps entry indexed by the

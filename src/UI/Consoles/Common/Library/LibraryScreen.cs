@@ -3,8 +3,6 @@ namespace MW2.UI.Consoles.Common.Library
 	using UnityEngine;
 	using UnityEngine.UI.Windows;
 	using UnityEngine.UI.Windows.Modules;
-	using MW2.UI.Consoles.Gameplay;
-	using MW2.UI.BattlePreparing.Preparation.HeroSelection;
 	using MW2.UI.BattlePreparing;
 	using MW2.Managers.Replays;
 	using MW2.UI.Gameplay.Gameplay;

@@ -7,9 +7,6 @@ namespace MW2.UI.Consoles.Common.Settings
 	using MW2.Managers;
 	using MW2.UI.Gameplay.Gameplay;
 	using UnityEngine.UI.Windows.Components;
-	using MW2.UI.Main;
-	using MW2.UI.Mobile.Main;
-	using MW2.UI.Mobile.Common.Components;
 	using MW2.User;
 	
 	/// <summary>

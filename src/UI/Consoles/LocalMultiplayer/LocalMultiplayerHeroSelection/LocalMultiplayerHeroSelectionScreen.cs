@@ -3,8 +3,6 @@ using MW2.Database;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.UI.Chat;
-using MW2.UI.Consoles.Common.Chat;
 using MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection.Components;
 using MW2.UI.Menu;
 using UnityEngine.UI.Windows;

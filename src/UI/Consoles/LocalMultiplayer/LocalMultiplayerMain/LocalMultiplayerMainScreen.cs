@@ -1,14 +1,9 @@
-using ICSharpCode.SharpZipLib.Zip;
 using MW2.Database.Map;
-using MW2.Gameplay.Battle.States.Results;
-using MW2.Gameplay.Modules.Input.KeyCodeComponent;
 using MW2.Managers;
 using MW2.UI.BattlePreparing;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Consoles.Common.Friends;
-using MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerPopup;
 using MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection;
-using MW2.UI.Consoles.Multiplayer.MultiplayerSidebar;
 using MW2.UI.Menu;
 using MW2.UI.Mobile.Multiplayer.CustomPopup.Components;
 using UnityEngine;

@@ -1,10 +1,6 @@
 using System;
 using MW2.Database;
 using MW2.Managers;
-using MW2.Texts;
-using MW2.UI.Consoles.Multiplayer.MultiplayerMapSelectionMenu.Components;
-using MW2.Audio;
-using MW2.Utilities;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

@@ -1,4 +1,3 @@
-using MW2.UI.Modules.FunctionIterator.Iterations;
 using UnityEngine.UI.Windows;
 
 namespace MW2.UI.Consoles.LocalMultiplayer.MapsChooser

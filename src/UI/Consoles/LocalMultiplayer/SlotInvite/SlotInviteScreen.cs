@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MW2.Audio;
-using MW2.Game;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.Managers.Multiplayer;
-using MW2.Texts;
 using MW2.UI.Consoles.Common.Friends;
 using MW2.UI.Consoles.LocalMultiplayer.SlotInvite.Components;
 using MW2.UI.Menu.Components;
-using MW2.UI.Modules.FunctionIterator.Iterations;
-using MW2.Utilities;
 using Rewired;
 using UnityEngine;
 using UnityEngine.UI.Windows;

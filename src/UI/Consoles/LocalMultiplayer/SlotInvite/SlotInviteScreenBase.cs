@@ -1,6 +1,4 @@
-using MW2.Game;
 using MW2.UI.Consoles.LocalMultiplayer.AddLocalPlayer;
-using MW2.UI.Modules.FunctionIterator.Iterations;
 using System;
 using UnityEngine.UI.Windows;
 

@@ -2,7 +2,6 @@ using System;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.ServerApi;
-using MW2.UI.Common;
 using MW2.UI.Consoles.Common.Friends;
 using MW2.UI.Consoles.Profile.Avatars;
 using MW2.UI.Consoles.Profile.Leagues;

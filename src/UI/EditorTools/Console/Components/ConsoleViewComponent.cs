@@ -1,4 +1,3 @@
-using MW2.Controller.Keyboard;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

@@ -3,7 +3,6 @@ using MW2.Database;
 using MW2.Extensions;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.UserSettings;
 using MW2.Menu;
 using MW2.Menu.MultiplayerCustomTab.Components;
 using MW2.ServerApi;

@@ -1,5 +1,4 @@
 using MW2.Database;
-using MW2.Network;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

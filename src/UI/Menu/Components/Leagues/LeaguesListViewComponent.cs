@@ -2,7 +2,6 @@ using MW2.Database;
 using MW2.Extensions;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.UserSettings;
 using MW2.ServerApi;
 using UnityEngine;
 using UnityEngine.Extensions;

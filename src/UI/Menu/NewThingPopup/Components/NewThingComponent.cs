@@ -1,4 +1,3 @@
-using MW2.Community.ThingsRewards;
 using MW2.Managers;
 using static MW2.Managers.SocialPlatforms.ProfileThings;
 using UnityEngine.UI.Windows;

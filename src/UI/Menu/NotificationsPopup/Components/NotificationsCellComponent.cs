@@ -2,8 +2,6 @@ using System;
 using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.Notifications;
-using MW2.Managers.Utils;
-using MW2.Scenes.Strategy.Skills;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

@@ -7,9 +7,6 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 
 namespace MW2.UI.Mobile.Campaign.Defeat
 {
-	using UnityEngine.UI.Windows.Plugins.Localization.Backends;
-	using UnityEngine.UI.Windows.Plugins.Localization.Platforms;
-	using UnityEngine.UI.Windows.Plugins.Localization.Masters;
 
 	public class DefeatScreen : DefeatScreenBase
 	{

@@ -5,7 +5,6 @@ using MW2.Managers;
 using MW2.UI.Menu.FriendsPopup.Components;
 using MW2.ServerApi;
 using MW2.UI.Mobile.Components;
-using MW2.Localization;
 using MW2.Managers.SocialPlatforms;
 using Rewired;
 using UnityEngine;

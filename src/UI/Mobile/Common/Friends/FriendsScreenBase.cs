@@ -1,4 +1,3 @@
-using MW2.Translations;
 
 namespace MW2.UI.Mobile.Common.Friends
 {

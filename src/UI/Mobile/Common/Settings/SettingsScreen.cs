@@ -1,10 +1,7 @@
 using System;
-using Facebook.Unity;
 using MW2.Database;
 using MW2.Managers;
-using MW2.Menu.MainTab.Data;
 using MW2.ServerApi;
-using MW2.Menu.Popups;
 using MW2.Menu.Settings.Components;
 using MW2.User;
 using Rewired;
@@ -13,7 +10,6 @@ using UnityEngine.UI;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Modules;
-using UnityEngine.UI.Windows.Plugins.StoreService;
 using Keyboard = Rewired.Keyboard;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;

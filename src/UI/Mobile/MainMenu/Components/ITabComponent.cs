@@ -2,8 +2,6 @@ using MW2.Gameplay;
 using MW2.Managers.Notifications;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Components;
-using MW2.UI.Gameplay.Interface;
-using MW2.UI.ControlsObjects;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI.Windows;

@@ -4,8 +4,6 @@ using MW2.Database.Map;
 using MW2.Managers;
 using MW2.Managers.Input;
 using MW2.Managers.Multiplayer;
-using MW2.Managers.Sound;
-using MW2.UI.Game.Touch_controls;
 using MW2.UI.Menu;
 using MW2.UI.Mobile.Common.Friends;
 using MW2.UI.Mobile.Multiplayer.CustomPopup.Components;
@@ -15,10 +13,8 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Events;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Protocols;
 using UnityEngine.UI.Windows.Types;
 using UnityEngine.UI.Windows.Utilities;
-using Localization = UnityEngine.UI.Windows.Plugins.Localization.Localization;
 using MultiplayerCustomTab = MW2.UI.Menu.MultiplayerCustomTab;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup 

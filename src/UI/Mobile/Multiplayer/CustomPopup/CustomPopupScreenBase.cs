@@ -1,5 +1,3 @@
-using MW2.Managers.PopupsManager;
-using MW2.Other.Coroutine_System;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Types;

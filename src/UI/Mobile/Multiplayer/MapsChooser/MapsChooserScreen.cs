@@ -1,5 +1,4 @@
 using MW2.Database;
-using MW2.Database.Location;
 using MW2.Managers;
 using MW2.Managers.Multiplayer;
 using MW2.ServerApi;

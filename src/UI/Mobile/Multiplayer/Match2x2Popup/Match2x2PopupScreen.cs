@@ -1,4 +1,3 @@
-using HttpLibrary;
 using MW2.UI.Menu;
 using System;
 using MW2.Managers;

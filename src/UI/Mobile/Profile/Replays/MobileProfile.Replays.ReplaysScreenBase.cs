@@ -1,6 +1,3 @@
-using MW2.Managers.Settings;
-using MW2.UI.Mobile.Common.Account;
-using MW2.UI.Mobile.Common.Legal;
 using MW2.UI.Mobile.Components;
 using UnityEngine.UI.Windows;
 using UnityEngine.Events;

@@ -1,11 +1,8 @@
 using MW2.Database;
 using MW2.Database.Map;
 using MW2.Database.Managers;
-using MW2.Database.Types;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Platform;
-using MW2.UI.Mobile.Common.Playlists;
 using MW2.UI.Mobile.Profile.Statistics.Components;
 using UnityEngine.UI.Windows;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using MW2.UI.Mobile.Common.Playlists;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;

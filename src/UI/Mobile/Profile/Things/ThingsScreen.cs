@@ -19,7 +19,6 @@ namespace MW2.UI.Mobile.Profile.Things
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Profile things screen; the profile must be passed before it is shown.

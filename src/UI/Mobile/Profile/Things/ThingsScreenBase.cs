@@ -10,7 +10,6 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Modules;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using MW2.UI.Profile.Viewer.Sections;
 
 namespace MW2.UI.Mobile.Profile.Things
 {
@@ -19,7 +18,6 @@ namespace MW2.UI.Mobile.Profile.Things
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Generated base class; screen logic belongs in ThingsScreen.

@@ -13,7 +13,6 @@ namespace MW2.UI.Mobile.Roulette.Components
     using UnityEngine.UI.Windows.Plugins.Flow;
     using UnityEngine.UI.Windows.Plugins.Localization;
 
-    using Action0 = UnityEngine.UI.Action;
 
     /// <summary>
     /// Reward wheel: the carousel spins freely until Stop names the prize index from the server.

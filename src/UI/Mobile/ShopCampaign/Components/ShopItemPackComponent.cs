@@ -5,7 +5,6 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Extensions;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.Flow;
-using UnityEngine.UI.Windows.Plugins.Timer;
 using UnityEngine.UI.Windows.Plugins.Localization;
 using UnityEngine.UI.Windows.Plugins.Services;
 

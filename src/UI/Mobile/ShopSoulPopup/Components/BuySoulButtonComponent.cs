@@ -8,14 +8,11 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Extensions;
 using UnityEngine.UI.Windows.Modules;
 using UnityEngine.UI.Windows.Plugins.Flow;
-using UnityEngine.UI.Windows.Plugins.Timer;
 using UnityEngine.UI.Windows.Plugins.Localization;
 using UnityEngine.UI.Windows.Plugins.Services;
-using UnityEngine.UI.Windows.Plugins.Tween;
 
 using MW2.Database;
 using MW2.Managers;
-using MW2.Unsafe;
 
 namespace MW2.UI.Mobile.ShopSoulPopup.Components {
     /// <summary>

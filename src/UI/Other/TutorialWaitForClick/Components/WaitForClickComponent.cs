@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.WindowComponents;
 using Image = UnityEngine.UI.Image;
 
 namespace MW2.UI.Other.TutorialWaitForClick.Components
@@ -13,7 +12,6 @@ namespace MW2.UI.Other.TutorialWaitForClick.Components
     using UnityEngine.UI.Windows;
     using MW2.Menu;
     using MW2.Menu.Components;
-    using MW2.Menu.Components.QuestTutorials;
 
     /// <summary>
     /// Tutorial overlay that follows a target element with a HUD item and cuts a mask window over

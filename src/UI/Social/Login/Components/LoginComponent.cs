@@ -1,35 +1,20 @@
 using System;
-using MW2.Analytics;
-using MW2.Audio;
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Managers;
-using MW2.PlayfabServerApi;
 using MW2.UI.Functions.InfoFunction.Info;
-using MW2.UI.Functions.Popup;
-using MW2.UI.Social.Registration;
-using MW2.UI.Windows;
-using ScreenSystem.DataType;
-using UI.Coroutine;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Plugins.Flow;
-using UnityEngine.UI.Windows.Composite;
 using UnityEngine.UI.Windows.Events;
 using UnityEngine.UI.Windows.Components;
-using UnityEngine.UI.Windows.Components.Other;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using ScreenComponents = UnityEngine.UI.Windows.WindowComponents;
-using UltimateSurvival;
 
 namespace MW2.UI.Social.Login.Components
 {
-    using MW2.Configurations;
-    using MW2.Localization;
     using MW2.ServerApi;
     using MW2.UI.Other.FullscreenVideo;
     using Application = UnityEngine.Application;
-    using UnityEngine.UI.Windows.WindowComponents;
 
     /// <summary>
     /// E-mail and password form. Clicks and the Enter key are passed on to the callbacks the login

@@ -1,20 +1,9 @@
-using MW2.Menu.Generics.Components;
 using ME;
-using ME.WebAPI;
-using MW2.Backend.Encrypted;
-using MW2.Components;
 using MW2.Database;
-using MW2.Database.Heroes;
-using MW2.Database.Iaps;
-using MW2.Database.Leagues;
-using MW2.Database.Upgrades;
 using MW2.Extensions;
 using MW2.Managers;
-using MW2.Managers.Analytics;
 using MW2.Managers.Multiplayer;
-using MW2.Managers.Rpc;
 using MW2.Managers.SocialPlatforms;
-using MW2.TvOS.HeroChooserFunction.HeroChooser.Components.HeroModel;
 using MW2.UI.Menu;
 using MW2.UI.Menu.Components;
 using UnityEngine;
@@ -27,16 +16,9 @@ using UnityEngine.UI.Windows.Plugins.Flow;
 using UnityEngine.UI.Windows.Plugins.Localization;
 
 namespace MW2.UI.TvOS.HeroChooserFunction.HeroChooser {
-    using Menu.HeroChooserScreen;
-    using Menu.HeroChooserScreen.Components;
-    using Menu.HeroChooserScreen.Components.Grid;
-    using Menu.HeroChooserScreen.Components.Skills;
-    using MW2.Menu.HeroChooserScreen.Components.CustomSlots;
     using System;
     using MW2.TvOS.HeroChooserFunction.HeroChooser.Components.Skills;
     using MW2.Menu.MultiplayerRatingTab.Components;
-    using Fade.Components;
-    using MW2.Menu.TopMenu.Components.Profile;
     using MW2.Menu.TopMenu.Components;
 
     /// <summary>

@@ -17,8 +17,7 @@ namespace UnityEngine.UI.Windows.Modules {
 
 		    Horizontal = 0,
 		    Vertical = 1,
-		    Both = 2,
-		    HORIZONTAL = Horizontal, Y = Vertical, Up = Vertical, Down = Vertical, MENU = Vertical, HorizontalAndVertical = Both, All = Both
+		    Both = 2
 
 	    };
 

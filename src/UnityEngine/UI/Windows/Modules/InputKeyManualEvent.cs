@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Profiling;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

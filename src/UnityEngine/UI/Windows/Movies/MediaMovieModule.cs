@@ -8,7 +8,6 @@ using UnityEngine.Extensions;
 namespace UnityEngine.UI.Windows.Movies {
 
     using UI.Windows.Components;
-    using Action = System.Action;
 
     /// <summary>
     /// Keeps one pooled player per stream path, so repeated loads of the same movie reuse the same

@@ -1,11 +1,7 @@
-using MW2.Analytics;
-using MW2.Audio;
 using MW2.Database;
 using MW2.Database.Managers;
-using MW2.Database.Structs;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using UltimateSurvival;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;
@@ -17,18 +13,10 @@ namespace UnityEngine.UI.Windows.Types
     using MW2.Menu.Components;
     using MW2.Menu.Components.Leagues;
     using MW2.Menu.TopMenu.Components;
-    using MW2.UI.Leagues;
-    using MW2.Menu.Components.UI.Commands;
     using MW2.ServerApi;
-    using MW2.Managers.CharactersManagerDefinition;
-    using MW2.Localization;
-    using MW2.UserState;
-    using ScreenSystem.DataType;
     using UI;
     using UnityEngine.UI.Windows.Events;
     using UnityEngine.UI.Windows.Plugins.Localization;
-    using UnityEngine.UI.Windows.WindowComponents;
-    using UI.Tooltips;
     using UnityEngine.Events;
 
     /// <summary>

@@ -1,7 +1,5 @@
-using MW2.Components;
 using MW2.Database;
 using MW2.Database.EnergySkills;
-using ME2.Extensions;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

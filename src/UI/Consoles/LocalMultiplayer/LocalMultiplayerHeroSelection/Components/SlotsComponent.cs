@@ -3,9 +3,7 @@ namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Compone
 	using UnityEngine.UI.Windows.Components;
 	using MW2.Managers;
 	using MW2.Database;
-	using MW2.UI.InGameStore.Session.Parts.Dialogs.Components;
 	using MW2.Menu;
-	using MW2.Gameplay.Abilities;
 	
 	public class SlotsComponent : ListComponent
 	{

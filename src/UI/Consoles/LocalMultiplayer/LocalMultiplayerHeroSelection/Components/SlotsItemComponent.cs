@@ -5,7 +5,6 @@ namespace MW2.UI.Consoles.LocalMultiplayer.LocalMultiplayerHeroSelection.Compone
 	using UnityEngine.UI.Windows.Components;
 	using MW2.UI.Input;
 	using UnityEngine;
-	using MW2.Menu.Common.Components;
 	using MW2.Managers;
 	using MW2.UI.Menu.Components;
 	

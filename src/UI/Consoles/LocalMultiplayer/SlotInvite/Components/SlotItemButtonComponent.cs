@@ -1,7 +1,5 @@
-using MW2.Game;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.Texts;
 using MW2.UI.Menu.Components;
 using System;
 using UnityEngine;

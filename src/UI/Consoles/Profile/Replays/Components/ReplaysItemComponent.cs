@@ -11,7 +11,6 @@ using UnityEngine.UI.Windows.Plugins.Localization;
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Gameplay.Modules.Mods;
-using MW2.Gameplay.Maps;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.ServerApi;

@@ -1,10 +1,8 @@
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using MW2.UI.HUD;
 using MW2.UI.Mobile.MainMenu;
 using MW2.UI.Mobile.MainMenu.Components.MpRating;
-using MW2.UI.Mobile.MainMenu.Components.MpSocial;
 using MW2.UI.Mobile.ShopBuyGold;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;

@@ -1,6 +1,5 @@
 namespace MW2.UI.Mobile.MainMenu.Components.Profile
 {
-	using MW2.Gameplay.Modules.Things;
 	using MW2.Managers.SocialPlatforms;
 	using MW2.UI.Mobile.Profile.Things.Components;
 	using System;

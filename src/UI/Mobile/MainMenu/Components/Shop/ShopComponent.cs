@@ -1,10 +1,7 @@
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.ServerApi;
-using MW2.UI.Components.ModalBlueprints.OfferDialog;
-using MW2.UI.Mobile.MainMenu.Components.MainMenu;
 using MW2.UI.Mobile.MainMenu.Components.MpRating;
-using MW2.UI.Mobile.MainMenuScreen;
 using MW2.UI.Mobile.ShopCardPopup;
 using MW2.UI.Mobile.ShopConfirmation;
 using MW2.UI.Mobile.ShopSoulPopup;
@@ -14,7 +11,6 @@ using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Extensions;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Plugins.Services.Locking;
 
 namespace MW2.UI.Mobile.MainMenu.Components.Shop 
 {

@@ -1,9 +1,7 @@
 using MW2.Managers;
 using MW2.ServerApi;
-using MW2.UI.Components.ModalBlueprints.OfferDialog;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using UnityEngine.UI.Windows.Plugins.Services.Locking;
 
 namespace MW2.UI.Mobile.MainMenu.Components.Shop 
 {

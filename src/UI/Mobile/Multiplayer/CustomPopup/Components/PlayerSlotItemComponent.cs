@@ -1,12 +1,8 @@
 using MW2.Database;
 using MW2.Database.Map;
-using MW2.Gameplay.PlayerManagement.Sound;
 using MW2.Managers;
 using MW2.Managers.Input;
 using MW2.Managers.SocialPlatforms;
-using MW2.Managers.Sound;
-using MW2.Other.Coroutine_System;
-using MW2.Other.Menu;
 using MW2.UI.Input;
 using MW2.UI.Menu.Components;
 using System;

@@ -8,7 +8,6 @@ using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using MW2.Database.Map;
 using MW2.Database;
-using MW2.Other.Coroutine_System;
 
 namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 	/// <summary>

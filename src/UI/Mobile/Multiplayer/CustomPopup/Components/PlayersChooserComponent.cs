@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MW2.Database;
-using MW2.Gameplay.Helper;
 using MW2.Gameplay.Modules.Input;
 using MW2.Managers;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;
-using Localization = UnityEngine.UI.Windows.Plugins.Localization.Localization;
 
 namespace MW2.UI.Mobile.Multiplayer.EndMatch.Components {
 	public class HintComponent : WindowComponent 

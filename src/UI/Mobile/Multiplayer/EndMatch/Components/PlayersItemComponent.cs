@@ -1,7 +1,6 @@
 using MW2.Database;
 using MW2.Database.Managers;
 using MW2.Managers;
-using MW2.Managers.Database;
 using static MW2.ServerApi.HistoryListTO;
 using MW2.UI.Menu.Components;
 using UnityEngine;

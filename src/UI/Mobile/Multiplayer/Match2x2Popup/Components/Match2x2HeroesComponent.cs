@@ -1,22 +1,17 @@
 using System;
-using MW2.Db.Responses;
 using MW2.Database.Map;
-using MW2.Database.Rooms;
 using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
 using MW2.Managers.Multiplayer;
 using MW2.ServerApi;
-using MW2.UI.CustomGame;
 using MW2.UI.Mobile.Craft.Craft.Components;
 using MW2.UI.Mobile.MainMenu.Components.MpRating;
-using MW2.Utilities.Helpers;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Modules;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.BattlePreparing.Waiting;
-using MW2.UI.BattlePreparing.EventQueue;
 using MW2.UI.Mobile.Multiplayer.HeroChooser.Components;
 
 namespace MW2.UI.Mobile.Multiplayer.Match2x2Popup.Components {

@@ -6,7 +6,6 @@ using MW2.Managers;
 using MW2.Managers.Multiplayer;
 using MW2.Managers.SocialPlatforms;
 using MW2.UI.Mobile.Craft.Craft.Components;
-using MW2.UI.Mobile.RechargeMenu.Components;
 
 namespace MW2.UI.Mobile.Multiplayer.RechargeVariants.Components {
 	/// <summary>

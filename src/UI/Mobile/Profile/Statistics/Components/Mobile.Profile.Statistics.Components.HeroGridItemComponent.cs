@@ -1,8 +1,6 @@
 using MW2.Database;
-using MW2.Database.Types;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
-using MW2.UI.Mobile.Common.Store.Marketplace.Item;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;

@@ -3,7 +3,6 @@ using MW2.Gameplay;
 using MW2.Managers;
 using MW2.Managers.Notifications;
 using MW2.Managers.SocialPlatforms;
-using MW2.UI.Mobile.CustomRoom.Components;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -4,15 +4,10 @@ using System;
 
 namespace MW2.UI.Mobile.Profile.Things.Components.Types {
 
-    using MW2.Constants.View;
-    using MW2.Managers.Analytics;
     using UnityEngine;
     using UnityEngine.UI.Windows;
-    using MW2.UI.Windows.Components;
-    using MW2.UI.Windows.Screens.Screens.Extensions.Parameters;
     using UnityEngine.UI.Windows.Components;
     using UnityEngine.UI.Windows.Plugins.Localization;
-    using UnityEngine.UI.Windows.Utilities.Extensions;
     using UnityEngine.UI.Windows.Plugins.Services;
     using MW2.Managers;
 
