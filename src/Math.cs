@@ -199,7 +199,7 @@ namespace MW2 {
 
         }
 
-        public static int GetLevelFromExperience(int experience) {
+        public static int GetLevelFromExperience(this int experience) {
 
             return GetLevelFromExperience(experience, out _, out _);
 

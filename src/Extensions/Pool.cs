@@ -4,23 +4,23 @@ namespace MW2.Extensions {
     using System.Collections.Generic;
 
     /// <summary>
-    /// Pools of plain objects (IPoolItem), one per item type. Items come back through Recycle and
+    /// Pools of plain objects, one per item type. IPoolItem items come back through Recycle and
     /// are handed out again by Spawn; Clear drops every pool when a battle ends.
     /// </summary>
     public static class Pool {
 
-        private static readonly Dictionary<Type, Stack<IPoolItem>> pools = new Dictionary<Type, Stack<IPoolItem>>();
+        private static readonly Dictionary<Type, Stack<object>> pools = new Dictionary<Type, Stack<object>>();
 
         /// <summary>
         /// Makes sure the pool of T holds at least count free items.
         /// </summary>
-        public static void CreatePool<T>(int count) where T : class, IPoolItem, new() {
+        public static void CreatePool<T>(int count) where T : class, new() {
 
             var pool = GetPool(typeof(T));
             while (pool.Count < count) {
 
                 var item = new T();
-                item.OnNewPool();
+                (item as IPoolItem)?.OnNewPool();
                 Push(pool, item);
 
             }
@@ -58,11 +58,11 @@ namespace MW2.Extensions {
 
         }
 
-        private static Stack<IPoolItem> GetPool(Type type) {
+        private static Stack<object> GetPool(Type type) {
 
             if (pools.TryGetValue(type, out var pool) == false) {
 
-                pool = new Stack<IPoolItem>();
+                pool = new Stack<object>();
                 pools.Add(type, pool);
 
             }
@@ -71,10 +71,14 @@ namespace MW2.Extensions {
 
         }
 
-        private static void Push(Stack<IPoolItem> pool, IPoolItem item) {
+        private static void Push(Stack<object> pool, object item) {
 
-            item.inPool = true;
-            item.poolIndex = pool.Count;
+            if (item is IPoolItem poolItem) {
+
+                poolItem.inPool = true;
+                poolItem.poolIndex = pool.Count;
+
+            }
             pool.Push(item);
 
         }

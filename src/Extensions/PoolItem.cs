@@ -33,7 +33,7 @@ namespace MW2.Extensions {
 
         }
 
-        public static void CreatePool<T>(int count) where T : class, IPoolItem, new() {
+        public static void CreatePool<T>(int count) where T : class, new() {
 
             Pool.CreatePool<T>(count);
 

@@ -248,7 +248,7 @@ namespace MW2.Managers
                 var seconds = (DateTime.UtcNow - this.connectDT).TotalSeconds;
                 // Failures double the delay up to maxDelay, for example 5, 10, 20 ... 320, 640,
                 // 640. Any success resets it to minDelay.
-                this.reconnectDelay = !b ? Math.Min(this.reconnectDelay * 2, this.maxDelay) : this.minDelay;
+                this.reconnectDelay = !b ? System.Math.Min(this.reconnectDelay * 2, this.maxDelay) : this.minDelay;
 
                 if (b == true)
                 {

@@ -10,6 +10,16 @@ namespace ME {
         /// <summary>(x, y, y): y doubles as depth.</summary>
         public static Vector3 XYY(this Vector2 value) => new Vector3(value.x, value.y, value.y);
 
+        /// <summary>The point turned by angle degrees around axis through pivot.</summary>
+        public static Vector3 RotateAround(this Vector3 point, Vector3 pivot, float angle, Vector3 axis) {
+
+            var half = angle * Mathf.Deg2Rad * 0.5f;
+            var n = axis.normalized * Mathf.Sin(half);
+            var rotation = new Quaternion(n.x, n.y, n.z, Mathf.Cos(half));
+            return rotation * (point - pivot) + pivot;
+
+        }
+
     }
 
     public static class TextureExtensions {

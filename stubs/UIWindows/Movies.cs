@@ -127,3 +127,12 @@ namespace UnityEngine.UI.Windows.Audio {
     }
 
 }
+
+namespace UnityEngine.UI.Windows.Audio.Data {
+
+    /// <summary>One audio state of the framework's audio data (an asset's inspector entry).</summary>
+    [Serializable]
+    public class State {
+    }
+
+}

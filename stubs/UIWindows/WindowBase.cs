@@ -234,7 +234,7 @@ namespace UnityEngine.UI.Windows {
             var wasTop = (WindowSystem.GetCurrentWindow() == this);
             this.OnHideBegin();
             this.layout.DoHideBegin();
-            this.ForModules(x => x.OnHideBegin());
+            this.ForModules(x => { x.state = WindowObjectState.Hidden; x.OnHideBegin(); });
             this.events.Raise(WindowEventType.OnHideBegin);
 
             this.layout.DoHideEnd();
@@ -303,7 +303,7 @@ namespace UnityEngine.UI.Windows {
             this.OnPreInit();
             this.OnInit();
             this.layout.DoInit();
-            this.ForModules(x => x.OnInit());
+            this.ForModules(x => { x.inited = true; x.OnInit(); });
             this.OnWindowLayoutComplete();
 
         }
@@ -328,7 +328,7 @@ namespace UnityEngine.UI.Windows {
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
-            this.ForModules(x => x.OnShowBegin());
+            this.ForModules(x => { x.state = WindowObjectState.Shown; x.OnShowBegin(); });
             beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 

@@ -217,20 +217,11 @@ namespace UnityEngine.UI.Windows {
     }
 
     /// <summary>Behaviour attached to a window object; GetModule finds it, and it follows the window's life cycle.</summary>
-    public class WindowModule : WindowObject {
+    public class WindowModule : WindowObjectElement {
 
         public virtual bool IsInstantiate() { return false; }
         public virtual bool IsDestroyable() { return true; }
         public virtual bool IsSupported() { return true; }
-
-        public virtual void OnInit() { }
-        public virtual void OnDeinit(Action callback) { if (callback != null) callback(); }
-        public virtual void OnShowBegin() { }
-        public virtual void OnShowEnd() { }
-        public virtual void OnHideBegin() { }
-        public virtual void OnHideEnd() { }
-        public virtual void OnWindowActive() { }
-        public virtual void OnWindowInactive() { }
 
     }
 
@@ -263,6 +254,13 @@ namespace UnityEngine.UI.Windows.Types {
 
             if (this.currentLayout == null) this.currentLayout = new Layout() { window = this, layoutPreferences = WindowSystem.customLayoutPreferences };
             return this.currentLayout;
+
+        }
+
+        /// <summary>The size of the window's layout.</summary>
+        public Vector2 GetSize() {
+
+            return this.GetCurrentLayout().GetLayoutInstance().GetSize();
 
         }
 

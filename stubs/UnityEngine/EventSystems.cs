@@ -40,6 +40,9 @@ namespace UnityEngine.EventSystems
         protected readonly EventSystem m_EventSystem;
 
         public BaseEventData(EventSystem eventSystem) { this.m_EventSystem = eventSystem; }
+
+        /// <summary>Makes the data ready for the next event; this stand-in keeps no per-event state here.</summary>
+        public virtual void Reset() { }
     }
 
     public class PointerEventData : BaseEventData

@@ -40,6 +40,58 @@ namespace UnityEngine
             this.m_Format = textureFormat;
         }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear) : this(width, height, textureFormat, mipChain) { }
+
+        /// <summary>The pixels as a PNG image (8-bit RGBA, rows bottom-up as the engine stores them).</summary>
+        public byte[] EncodeToPNG()
+        {
+            var raw = new System.IO.MemoryStream();
+            for (int y = this.m_Height - 1; y >= 0; --y)
+            {
+                raw.WriteByte(0);
+                for (int x = 0; x < this.m_Width; ++x)
+                {
+                    Color32 c = this.Pixels[y * this.m_Width + x];
+                    raw.WriteByte(c.r); raw.WriteByte(c.g); raw.WriteByte(c.b); raw.WriteByte(c.a);
+                }
+            }
+            var packed = new System.IO.MemoryStream();
+            using (var z = new System.IO.Compression.ZLibStream(packed, System.IO.Compression.CompressionLevel.Optimal, true)) raw.WriteTo(z);
+            var png = new System.IO.MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+            var header = new byte[13];
+            WriteBigEndian(header, 0, this.m_Width);
+            WriteBigEndian(header, 4, this.m_Height);
+            header[8] = 8; header[9] = 6;
+            WritePngChunk(png, "IHDR", header);
+            WritePngChunk(png, "IDAT", packed.ToArray());
+            WritePngChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WritePngChunk(System.IO.Stream png, string type, byte[] data)
+        {
+            var head = new byte[8];
+            WriteBigEndian(head, 0, data.Length);
+            for (int i = 0; i < 4; ++i) head[4 + i] = (byte)type[i];
+            png.Write(head, 0, 8);
+            png.Write(data, 0, data.Length);
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; ++i)
+            {
+                crc ^= i < 8 ? head[i] : data[i - 8];
+                for (int k = 0; k < 8; ++k) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var tail = new byte[4];
+            WriteBigEndian(tail, 0, (int)~crc);
+            png.Write(tail, 0, 4);
+        }
+
+        static void WriteBigEndian(byte[] buffer, int offset, int value)
+        {
+            buffer[offset] = (byte)(value >> 24); buffer[offset + 1] = (byte)(value >> 16); buffer[offset + 2] = (byte)(value >> 8); buffer[offset + 3] = (byte)value;
+        }
+
         public TextureFormat format { get { return this.m_Format; } }
 
         Color[] Pixels { get { return this.m_Pixels ?? (this.m_Pixels = new Color[Math.Max(0, this.m_Width * this.m_Height)]); } }
@@ -297,6 +349,12 @@ namespace UnityEngine
         public int cullingMask { get { return this.m_CullingMask; } set { this.m_CullingMask = value; } }
         public CameraClearFlags clearFlags { get { return this.m_ClearFlags; } set { this.m_ClearFlags = value; } }
         public int eventMask { get { return this.m_EventMask; } set { this.m_EventMask = value; } }
+
+        /// <summary>Screen pixels to 0..1 over the whole screen (the camera covers the screen).</summary>
+        public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
+
+        /// <summary>Renders the camera once; the stand-in draws nothing.</summary>
+        public void Render() { }
     }
 
     public sealed class Canvas : Behaviour
@@ -380,5 +438,11 @@ namespace UnityEngine
         [SerializeField] internal Mesh m_Mesh;
 
         public Mesh mesh { get { return this.m_Mesh ?? (this.m_Mesh = new Mesh()); } set { this.m_Mesh = value; } }
+    }
+
+    /// <summary>Screen capture: nothing is drawn headless, so a capture is a blank image of the screen's size.</summary>
+    public static class ScreenCapture
+    {
+        public static Texture2D CaptureScreenshotAsTexture() { return new Texture2D(Screen.width, Screen.height); }
     }
 }

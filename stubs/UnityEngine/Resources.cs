@@ -151,7 +151,7 @@ namespace UnityEngine
             return t;
         }
 
-        static Object FromDocument(JsonObject doc, string path, string name, Type wanted)
+        internal static Object FromDocument(JsonObject doc, string path, string name, Type wanted)
         {
             Type type = doc.TryGetPropertyValue("$type", out JsonNode tn) && tn != null ? FindType(tn.GetValue<string>()) : wanted;
             if (type == typeof(GameObject))

@@ -73,6 +73,26 @@ namespace UnityEngine.UI
         {
             if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(this.gameObject);
         }
+
+        [SerializeField] internal Navigation m_Navigation;
+
+        /// <summary>The neighbours a gamepad move goes to (set in the data).</summary>
+        public Navigation navigation { get { return this.m_Navigation; } set { this.m_Navigation = value; } }
+
+        protected bool isPointerInside { get; set; }
+
+        public virtual void OnPointerEnter(PointerEventData eventData) { this.isPointerInside = true; }
+
+        public virtual void OnPointerExit(PointerEventData eventData) { this.isPointerInside = false; }
+    }
+
+    [Serializable]
+    public struct Navigation
+    {
+        public Selectable selectOnUp;
+        public Selectable selectOnDown;
+        public Selectable selectOnLeft;
+        public Selectable selectOnRight;
     }
 
     public class Button : Selectable

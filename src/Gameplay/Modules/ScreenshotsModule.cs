@@ -42,7 +42,7 @@ namespace MW2.Gameplay.Modules {
         }
 
         /// <summary>
-        /// The last capture as JPG bytes; captured now if none was taken yet.
+        /// The last capture as PNG bytes; captured now if none was taken yet.
         /// </summary>
         public byte[] GetScreenshot() {
 
@@ -66,7 +66,7 @@ namespace MW2.Gameplay.Modules {
             var texture = ScreenCapture.CaptureScreenshotAsTexture();
             if (texture == null) return;
 
-            this.screenshot = texture.EncodeToJPG();
+            this.screenshot = texture.EncodeToPNG();
             UnityEngine.Object.Destroy(texture);
 
         }

@@ -186,14 +186,14 @@ namespace MW2.Managers.Multiplayer
 		/// <summary>
 		/// Leaves the server on purpose: no disconnect callback runs.
 		/// </summary>
-		public static void Disconnect(Action callback, bool immediately = false)
+		public static void Disconnect(Action callback, bool noCheck = false)
 		{
 			var manager = instance;
 			manager.connected = false;
 			manager.onConnected = null;
 			manager.onConnectionLost = null;
 			manager.pings.Clear();
-			manager.connector.Close(immediately, callback);
+			manager.connector.Close(noCheck, callback);
 		}
 
 		/// <summary>

@@ -52,10 +52,10 @@ namespace UnityEngine.UI.Windows.Components {
         }
 
         /// <summary>The bar follows the function's value (read every frame).</summary>
-        public void SetValue(Func<float> source) {
+        public void SetValue(Func<float> source, bool immediately = true) {
 
             this.source = source;
-            if (source != null) this.SetValue(source(), true);
+            if (source != null) this.SetValue(source(), immediately);
 
         }
 

@@ -261,24 +261,24 @@ namespace UnityEngine.UI.Windows.Components {
         [NonSerialized] private bool playing;
         [NonSerialized] private int playId;
 
-        public void SetImage(Sprite sprite, Action onDataLoaded = null, Action onComplete = null, Action onFailed = null) {
+        public void SetImage(Sprite sprite, Action onLoaded = null, Action onComplete = null, Action onFailed = null) {
 
             this.movie = null;
-            this.data.Set(sprite, null, onDataLoaded, onComplete, onFailed);
+            this.data.Set(sprite, null, onLoaded, onComplete, onFailed);
 
         }
 
-        public void SetImage(Texture texture, Action onDataLoaded = null, Action onComplete = null, Action onFailed = null) {
+        public void SetImage(Texture texture, Action onLoaded = null, Action onComplete = null, Action onFailed = null) {
 
             this.movie = null;
-            this.data.Set(null, texture, onDataLoaded, onComplete, onFailed);
+            this.data.Set(null, texture, onLoaded, onComplete, onFailed);
 
         }
 
-        public void SetImage(ResourceAuto resource, Action onDataLoaded = null, Action onComplete = null, Action onFailed = null) {
+        public void SetImage(ResourceAuto resource, Action onLoaded = null, Action onComplete = null, Action onFailed = null) {
 
             this.movie = null;
-            this.data.Set(resource, onDataLoaded, onComplete, onFailed);
+            this.data.Set(resource, onLoaded, onComplete, onFailed);
 
         }
 

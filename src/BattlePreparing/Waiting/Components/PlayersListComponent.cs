@@ -14,7 +14,7 @@ namespace MW2.BattlePreparing.Waiting.Components
         /// <summary>
         /// At most playersCount entries are shown.
         /// </summary>
-        public void SetPlayers(MapInfo.Mode mode, int playersCount, List<PlayersGroup> groups)
+        public void SetPlayers(MW2.Database.Map.Mode mode, int playersCount, List<PlayersGroup> groups)
         {
             var players = new List<Managers.Multiplayer.MultiplayerManager.Matching.Result.PlayerConnectionInfo>();
             for (int i = 0; i < groups.Count; ++i)

@@ -193,7 +193,7 @@ namespace MW2.Gameplay.Modules.Environment
         // No new attack starts while an explosion is running.
         if (this.isExploding || (this.target = this.FindTarget()) == null)
           return;
-        this.target.boss = (BossBase) this;
+        this.target.boss = this;
         this.attackState = Toad.AttackState.Attacking;
         this.attackTimer = this.toadConfig.attackDuration;
         this.toadVisualizer.ShowAttack();

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Components;
 using MW2.Gameplay;
 using UnityEngine.UI.Windows.Plugins.Flow;
 using MW2.UI.Components;

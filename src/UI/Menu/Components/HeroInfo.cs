@@ -98,7 +98,7 @@ namespace MW2.UI.Menu.Components {
                 }
                 
                 // Passes whether the hero changed, so the show can choose to replay its animation.
-                this.Show(changed: changed);
+                this.Show(AppearanceParameters.Default().ReplaceResetAnimation(changed));
 
             } else {
 

@@ -146,7 +146,7 @@ namespace MW2.UI.Menu.NotificationsPopup {
 
                         var first = this.view.GetFirstSelectable();
                         if (first != null) {
-                            console.AddSelector(first, ConsoleKeys.Axis.Y);
+                            console.AddSelector(first, ConsoleKeys.Axis.Vertical);
                         }
 
                     } else {

@@ -57,11 +57,6 @@ namespace MW2.UI.Menu.TopMenu
             WindowSystem.Show<ProfilePopupScreen>();
         }
 
-        public Vector2 GetSize()
-        {
-            return this.GetCurrentLayout().GetLayoutInstance().GetSize();
-        }
-
         public override void OnHideBegin()
         {
             base.OnHideBegin();

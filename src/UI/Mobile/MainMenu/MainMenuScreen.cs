@@ -100,7 +100,7 @@ namespace MW2.UI.Mobile.MainMenu {
 
             WindowSystem.Show<UI.Mobile.RequestPopup.RequestPopupScreen>((screen) => {
                 screen.OnParametersPass(
-                    UI.Mobile.RequestPopup.RequestPopupScreen.Buttons.ButtonYesNo,
+                    UI.Mobile.RequestPopup.RequestPopupScreen.Buttons.Button1 | UI.Mobile.RequestPopup.RequestPopupScreen.Buttons.Button2,
                     this.keyQuitHeader, this.keyQuitText,
                     this.keyQuitButtonYes, this.keyQuitButtonNo,
                     (result) => {

@@ -136,7 +136,7 @@ namespace MW2.UI.Mobile.RequestPopup
             var consoleKeys = this.GetModule<ConsoleKeys>();
             if (consoleKeys != null)
             {
-                consoleKeys.Clear(clearActions: true);
+                consoleKeys.Clear(true);
 
                 // Actions are cleared first so no bindings remain from the previous screen. Input
                 // focus then goes to the default selector.
@@ -144,7 +144,7 @@ namespace MW2.UI.Mobile.RequestPopup
 
                 consoleKeys.RegisterInput(() =>
                 {
-                    consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.HORIZONTAL);
+                    consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Horizontal);
                 });
 
                 consoleKeys.RegisterNoInput(() =>

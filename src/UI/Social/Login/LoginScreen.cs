@@ -10,6 +10,7 @@ using MW2.UI.Social.Login.Components;
 using MW2.UI.Other.FullscreenVideo;
 using UnityEngine;
 using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Components;
 
 namespace MW2.UI.Social.Login
 {

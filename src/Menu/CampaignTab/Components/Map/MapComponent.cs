@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Extensions;
 using MW2.Database;
 using MW2.Managers;

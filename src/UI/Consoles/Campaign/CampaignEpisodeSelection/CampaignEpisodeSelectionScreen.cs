@@ -53,7 +53,7 @@ namespace MW2.UI.Consoles.Campaign.CampaignEpisodeSelection
                     keys.RegisterInput(() =>
                     {
                         // The selector starts on the first list item and moves only vertically.
-                        keys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Up | ConsoleKeys.Axis.Down);
+                        keys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Vertical);
                     });
                     keys.RegisterNoInput(() =>
                     {

@@ -83,7 +83,7 @@ namespace MW2.UI.Consoles.Common.Friends
 				consoleKeys.AddAction();
 				consoleKeys.AddBackButton();
 				consoleKeys.RegisterInput(() => {
-					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.MENU);
+					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Vertical);
 				});
 				
 				consoleKeys.RegisterNoInput(() => {

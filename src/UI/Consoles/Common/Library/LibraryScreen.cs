@@ -64,7 +64,7 @@ namespace MW2.UI.Consoles.Common.Library
 				consoleKeys.AddBackButton();
 
 				consoleKeys.RegisterInput(() => {
-					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.MENU);
+					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Vertical);
 				});
 				
 				consoleKeys.RegisterNoInput(() => {

@@ -44,7 +44,7 @@ namespace MW2.UI.Consoles.Common.Replays
 				consoleKeys.AddBackButton();
 
 				consoleKeys.RegisterInput(() => {
-					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.MENU);
+					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Vertical);
 					// The selector shows only once input is present; it starts hidden below.
 					consoleKeys.ShowSelector(this.GetNavigationDefault(), false);
 				});

@@ -82,7 +82,7 @@ namespace MW2.UI.Consoles.Common.Settings
 				consoleKeys.AddBackButton();
 
 				consoleKeys.RegisterInput(() => {
-					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.MENU);
+					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Vertical);
 				});
 				
 				consoleKeys.RegisterNoInput(() => {

@@ -89,13 +89,13 @@ namespace MW2.UI.Consoles.MainConsole.Components
             
             this.mpButton1.SetCallback(() =>
             {
-                // Both online buttons open the same flow and differ only in hero selection mode:
-                // Free or Locked.
-                onMultiplayer.Invoke(Multiplayer.MultiplayerHeroSelection.MultiplayerHeroSelectionScreen.Mode.Free);
+                // Both online buttons open the same flow and differ only in its mode: unranked 2x2
+                // or rating.
+                onMultiplayer.Invoke(Multiplayer.MultiplayerHeroSelection.MultiplayerHeroSelectionScreen.Mode.Unranked2x2);
             });
             this.mpButton2.SetCallback(() =>
             {
-                onMultiplayer.Invoke(Multiplayer.MultiplayerHeroSelection.MultiplayerHeroSelectionScreen.Mode.Locked);
+                onMultiplayer.Invoke(Multiplayer.MultiplayerHeroSelection.MultiplayerHeroSelectionScreen.Mode.Rating);
             });
 
             this.mpButton1.SetCallbackHover(this.OnMultiplayerHoverTrigger);
@@ -105,21 +105,21 @@ namespace MW2.UI.Consoles.MainConsole.Components
             
             this.localButton2Players.SetCallback(() =>
             {
-                onLocalMultiplayer.Invoke(2, MW2.Database.Map.Mode.Multiplayer);
+                onLocalMultiplayer.Invoke(2, MW2.Database.Map.Mode.FFA);
             });
             this.localButton3Players.SetCallback(() =>
             {
-                onLocalMultiplayer.Invoke(3, MW2.Database.Map.Mode.Multiplayer);
+                onLocalMultiplayer.Invoke(3, MW2.Database.Map.Mode.FFA);
             });
             this.localButton4Players.SetCallback(() =>
             {
-                onLocalMultiplayer.Invoke(4, MW2.Database.Map.Mode.Multiplayer);
+                onLocalMultiplayer.Invoke(4, MW2.Database.Map.Mode.FFA);
             });
             this.localButtonCoop.SetCallback(() =>
             {
                 // Co-op is sent as 4 players on PVE maps, while the other buttons use competitive
                 // maps.
-                onLocalMultiplayer.Invoke(4, MW2.Database.Map.Mode.PVE);
+                onLocalMultiplayer.Invoke(4, MW2.Database.Map.Mode.COOP);
             });
             
             this.localButton2Players.SetCallbackHover(this.OnLocalMultiplayerHoverTrigger);

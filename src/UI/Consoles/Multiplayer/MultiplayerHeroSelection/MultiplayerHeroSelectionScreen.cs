@@ -115,7 +115,7 @@ namespace MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection
 				// hero.
 				consoleKeys.RegisterInput(() => {
 					this.UpdateAll();
-					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.All);
+					consoleKeys.AddSelector(this.GetNavigationDefault(), ConsoleKeys.Axis.Both);
 				});
 
 				consoleKeys.RegisterNoInput(() => {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using MW2.Managers;
 

@@ -66,7 +66,7 @@ namespace MW2.UI.Mobile.Common.Settings
                 // nothing.
                 consoleKeys.RegisterInput(() =>
                 {
-                    consoleKeys.AddSelector(this.settings.GetNavigationDefault(), ConsoleKeys.Axis.HorizontalAndVertical);
+                    consoleKeys.AddSelector(this.settings.GetNavigationDefault(), ConsoleKeys.Axis.Both);
                 });
                 consoleKeys.RegisterNoInput(() =>
                 {

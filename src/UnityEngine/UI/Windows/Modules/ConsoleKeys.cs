@@ -348,7 +348,7 @@ namespace UnityEngine.UI.Windows.Modules {
 
         }
 
-        public void AddSelector(IWindowNavigation navigationSelected, Axis axis) {
+        public void AddSelector(IWindowNavigation navigationSelected, Axis axis = Axis.Both) {
 
             this.axis = axis;
 

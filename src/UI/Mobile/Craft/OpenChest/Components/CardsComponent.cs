@@ -3,6 +3,7 @@ using MW2.Database;
 using MW2.Managers;
 using MW2.Managers.SocialPlatforms;
 using MW2.ServerApi;
+using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
 using UnityEngine.UI.Windows.Plugins.Localization;

@@ -534,8 +534,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 						var players = x.GetPlayers();
 						// A map qualifies only if its player count matches and it has more
 						// positions than the highest occupied slot index, so no seated player
-						// loses a slot. Mode.Empty matches any mode.
-						return players.Count == room.matchingResult.players && (room.matchingResult.mode == Mode.Empty || x.preferences.HasMode(room.matchingResult.mode)) && x.preferences.multiplayer && players.Count > CustomGameManager.GetLastOccupiedSlotIndex();
+						// loses a slot. Mode.Any matches any mode.
+						return players.Count == room.matchingResult.players && (room.matchingResult.mode == Mode.Any || x.preferences.HasMode(room.matchingResult.mode)) && x.preferences.multiplayer && players.Count > CustomGameManager.GetLastOccupiedSlotIndex();
 
 					});
 					if (maps.Length > 0) {

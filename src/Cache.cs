@@ -1,4 +1,4 @@
-namespace MW2.Gameplay.Modules {
+namespace MW2 {
 
     using System;
     using System.Collections.Generic;
