@@ -215,12 +215,12 @@ namespace MW2.Managers
         }
 
         /// <summary>
-        /// Aborts a connect still in progress, so a quick reconnect does not run two connect
-        /// threads.
+        /// Interrupts a connect still in progress (.NET cannot abort a thread); the old thread ends
+        /// once its blocking connect returns.
         /// </summary>
         private void CloseThread() {
             if (thread.IsAlive) {
-                thread.Abort();
+                thread.Interrupt();
             }
             thread = null;
         }
