@@ -44,12 +44,6 @@ namespace MW2.UI.Functions.InfoFunction.Info {
 
         }
 
-        public MessageType GetMessageType() {
-
-            return this.type;
-
-        }
-
         /// <summary>
         /// May be called before or after the window is shown.
         /// </summary>
