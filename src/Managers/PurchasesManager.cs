@@ -3,7 +3,6 @@ using MW2.Database;
 using MW2.Database.Managers;
 using MW2.ServerApi;
 using MW2.UI.Mobile.ShopBuyGems;
-using Stores;
 using System;
 using System.Collections;
 using System.Collections.Generic;
