@@ -7,7 +7,7 @@ namespace MW2.Menu.MainTab.Components
 
     /// <summary>
     /// One news entry: header, date and text, and a button opening the full story when the entry
-    /// has a link. A missing entry hides the component.
+    /// has a link.
     /// </summary>
     public class NewsItemComponent : WindowComponent
     {
@@ -18,12 +18,6 @@ namespace MW2.Menu.MainTab.Components
 
         public void SetInfo(NewsResponseItemTO news)
         {
-            if (news == null)
-            {
-                this.Hide();
-                return;
-            }
-
             this.header.SetText(news.header);
             this.date.SetText(news.date);
             this.text.SetText(news.text);

@@ -6,7 +6,7 @@ namespace UnityEngine.UI.Windows {
     /// the game data through GameDataSystem.SetVersion.
     /// </summary>
     [System.Serializable]
-    public class Version : System.IComparable<Version> {
+    public class Version {
 
         public int major;
         public int minor;
@@ -25,7 +25,7 @@ namespace UnityEngine.UI.Windows {
         /// <summary>
         /// Any version is greater than null.
         /// </summary>
-        public int CompareTo(Version other) {
+        private int CompareTo(Version other) {
 
             if (ReferenceEquals(other, null) == true) return 1;
             if (this.major != other.major) return this.major.CompareTo(other.major);

@@ -42,7 +42,7 @@ namespace MW2.UI.Menu.TopMenu.Components {
 
         }
 
-        public void Select(int mainIndex, int subIndex) {
+        private void Select(int mainIndex, int subIndex) {
 
             this.chosen = true;
             if (this.callback != null) this.callback(mainIndex, subIndex);
