@@ -7,9 +7,10 @@ namespace MW2.UI.Menu.NotificationsReceiver
     using UnityEngine.UI.Windows;
 
     /// <summary>
-    /// Window without content that stays open from login on and listens for incoming
-    /// notifications: when one the notifications popup acts on arrives (a profile merge, a console
-    /// action or a warning text) and the popup is not open, it opens the popup, which handles it.
+    /// Window without content that the login screen opens; while it is open it listens for
+    /// incoming notifications: when one the notifications popup acts on arrives (a profile merge,
+    /// a console action or a warning text) and the popup is not open, it opens the popup, which
+    /// handles it.
     /// </summary>
     public class NotificationsReceiverScreen : MenuContainer
     {

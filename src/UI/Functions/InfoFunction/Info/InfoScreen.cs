@@ -6,7 +6,7 @@ namespace MW2.UI.Functions.InfoFunction.Info {
 
     /// <summary>
     /// Function window with a header chosen by the message type, a text and one button. The
-    /// button hides the window and returns from the function (route 0).
+    /// button (or back) hides the window and returns from the function (route 0).
     /// </summary>
     public class InfoScreen : Container {
 
@@ -63,6 +63,7 @@ namespace MW2.UI.Functions.InfoFunction.Info {
             this.GetLayoutComponent(out this.button);
 
             this.button.SetCallback(this.OnOk);
+            this.events.backButtonBehaviour.SetCallback(this.OnOk);
 
         }
 
