@@ -9,8 +9,6 @@ namespace UnityEngine.UI.Windows.Modules {
         public bool showOnStart = true;
         public GameObject lockObject;
 
-        private bool visible;
-
         public override void OnInit() {
 
             base.OnInit();
@@ -33,8 +31,7 @@ namespace UnityEngine.UI.Windows.Modules {
 
         private void SetVisible(bool state) {
 
-            this.visible = state;
-            if (this.lockObject != null) this.lockObject.SetActive(this.visible);
+            if (this.lockObject != null) this.lockObject.SetActive(state);
 
         }
 
