@@ -11,12 +11,14 @@ namespace ME {
             public IEnumerator<byte> enumerator;
             public object owner;
             public bool stopped;
+            public int frame;
         }
 
         private struct Call {
             public object owner;
             public Delegate action;
             public object[] args;
+            public int frame;
         }
 
         private sealed class Runner : MonoBehaviour {
@@ -45,14 +47,14 @@ namespace ME {
         public static void Run(IEnumerator<byte> routine, object owner = null) {
             if (routine == null) return;
             EnsureRunner();
-            var item = new Routine { enumerator = routine, owner = owner };
+            var item = new Routine { enumerator = routine, owner = owner, frame = Time.frameCount };
             if (Step(item) == true) routines.Add(item);
         }
 
         public static void RunNextFrame(Action action) {
             if (action == null) return;
             EnsureRunner();
-            nextFrame.Add(new Call { action = action });
+            nextFrame.Add(new Call { action = action, frame = Time.frameCount });
         }
 
         /// <summary>Queues each delegate for the next frame with args, once per owner and delegate however often it is asked.</summary>
@@ -62,7 +64,7 @@ namespace ME {
             foreach (var action in actions) {
                 if (action == null) continue;
                 if (nextFrame.Exists(x => ReferenceEquals(x.owner, owner) && Equals(x.action, action))) continue;
-                nextFrame.Add(new Call { owner = owner, action = action, args = args });
+                nextFrame.Add(new Call { owner = owner, action = action, args = args, frame = Time.frameCount });
             }
         }
 
@@ -82,6 +84,7 @@ namespace ME {
 
         private static bool Step(Routine routine) {
             if (routine.stopped == true) return false;
+            routine.frame = Time.frameCount;
             try {
                 if (routine.enumerator.MoveNext() == true) return true;
             } catch (Exception e) {
@@ -91,13 +94,19 @@ namespace ME {
             return false;
         }
 
+        /// <summary>Runs what was queued and steps what yielded on an earlier frame; work of this frame waits for the next.</summary>
         private static void Pump() {
+            var frame = Time.frameCount;
             var calls = nextFrame;
             nextFrame = running;
             running = calls;
+            foreach (var call in calls) {
+                if (call.frame == frame) nextFrame.Add(call);
+            }
             pumping = true;
             try {
                 foreach (var call in calls) {
+                    if (call.frame == frame) continue;
                     try {
                         if (call.action is Action action && call.args == null) {
                             action.Invoke();
@@ -109,9 +118,9 @@ namespace ME {
                     }
                 }
 
-                // Routines started during this pass take their next step on the next frame.
-                var count = routines.Count;
-                for (int i = 0; i < count; ++i) Step(routines[i]);
+                for (int i = 0; i < routines.Count; ++i) {
+                    if (routines[i].frame != frame) Step(routines[i]);
+                }
             } finally {
                 calls.Clear();
                 pumping = false;
