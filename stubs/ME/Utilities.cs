@@ -9,10 +9,10 @@ namespace ME {
     public static class Utilities {
 
         /// <summary>
-        /// Calls each(item, done) for every item, then callback once every item called done. In parallel all items
-        /// start at once; otherwise an item starts only after the previous one called done.
+        /// Calls each(item, done) for every item, then callback once every item called done. By default an item
+        /// starts only after the previous one called done; in parallel all items start at once.
         /// </summary>
-        public static void CallInSequence<T>(Action callback, IEnumerable<T> collection, Action<T, Action> each, bool parallel = true) {
+        public static void CallInSequence<T>(Action callback, IEnumerable<T> collection, Action<T, Action> each, bool parallel = false) {
             var items = collection == null ? new List<T>() : collection.ToList();
             if (parallel == false) {
                 CallNext(callback, items, each, 0);
@@ -34,8 +34,8 @@ namespace ME {
             }
         }
 
-        public static void CallInSequence<T>(Action callback, Action<T, Action> each, IEnumerable<T> collection, bool parallel = true) {
-            CallInSequence(callback, collection, each, parallel);
+        public static void CallInSequence<T>(Action callback, Action<T, Action> each, IEnumerable<T> collection) {
+            CallInSequence(callback, collection, each);
         }
 
         /// <summary>The items given in place; with waitPrevious each one waits for the previous one's done.</summary>
