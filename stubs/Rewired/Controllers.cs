@@ -16,7 +16,7 @@ namespace Rewired {
         public readonly string name;
         public readonly string hardwareName;
         public readonly ControllerType type;
-        public bool isConnected { get; internal set; } = true;
+        public bool isConnected => true;
 
         protected Controller(int id, string name, ControllerType type) {
             this.id = id;
@@ -41,25 +41,20 @@ namespace Rewired {
 
     }
 
+    /// <summary>None is ever connected here; the type is what the game's joystick code names.</summary>
     public sealed class Joystick : Controller {
 
-        public readonly Guid hardwareTypeGuid;
+        public Guid hardwareTypeGuid { get; }
 
-        public Joystick(int id, string name, Guid hardwareTypeGuid) : base(id, name, ControllerType.Joystick) {
-            this.hardwareTypeGuid = hardwareTypeGuid;
-        }
+        private Joystick() : base(0, "Joystick", ControllerType.Joystick) { }
 
     }
 
     public class ControllerStatusChangedEventArgs : EventArgs {
 
-        public readonly int controllerId;
-        public readonly ControllerType controllerType;
+        public int controllerId { get; }
 
-        public ControllerStatusChangedEventArgs(int controllerId, ControllerType controllerType) {
-            this.controllerId = controllerId;
-            this.controllerType = controllerType;
-        }
+        public ControllerType controllerType { get; }
 
     }
 

@@ -7,8 +7,6 @@ namespace Rewired {
 
     public enum UpdateLoopType {
         Update = 0,
-        FixedUpdate = 1,
-        OnGUI = 2,
     }
 
     public enum InputActionEventType {

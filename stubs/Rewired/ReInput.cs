@@ -13,8 +13,9 @@ namespace Rewired {
         public static readonly ControllerHelper controllers = new ControllerHelper();
         public static readonly MappingHelper mapping = new MappingHelper();
 
-        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
-        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
+        /// <summary>Never raised: no joystick is connected or disconnected here.</summary>
+        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent { add { } remove { } }
+        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent { add { } remove { } }
 
         static ReInput() {
             var first = players.GetPlayer(0);
@@ -50,34 +51,14 @@ namespace Rewired {
 
             public readonly Keyboard Keyboard = new Keyboard();
             public readonly Mouse Mouse = new Mouse();
-            private readonly List<Controller> joysticks = new List<Controller>();
 
-            private IEnumerable<Controller> All => new Controller[] { this.Keyboard, this.Mouse }.Concat(this.joysticks);
+            private IEnumerable<Controller> All => new Controller[] { this.Keyboard, this.Mouse };
 
             public Controller[] GetControllers(ControllerType type) => this.All.Where(x => x.type == type).ToArray();
 
             public Controller GetController(ControllerType type, int controllerId) => this.All.FirstOrDefault(x => x.type == type && x.id == controllerId);
 
             public T GetController<T>(int controllerId) where T : Controller => this.All.OfType<T>().FirstOrDefault(x => x.id == controllerId);
-
-            /// <summary>Plugs a joystick in (none is by default): it goes to the first player without one, then ControllerConnectedEvent.</summary>
-            public void ConnectJoystick(Joystick joystick) {
-                if (this.joysticks.Contains(joystick) == true) return;
-                joystick.isConnected = true;
-                this.joysticks.Add(joystick);
-                var player = players.Players.FirstOrDefault(x => x.controllers.joystickCount == 0);
-                player?.controllers.AddController(joystick, true);
-                ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
-            }
-
-            /// <summary>Unplugs a joystick: ControllerPreDisconnectEvent while it is still assigned, then it leaves every player.</summary>
-            public void DisconnectJoystick(Joystick joystick) {
-                if (this.joysticks.Contains(joystick) == false) return;
-                ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
-                joystick.isConnected = false;
-                this.joysticks.Remove(joystick);
-                foreach (var player in players.AllPlayers) player.controllers.RemoveController(joystick);
-            }
 
         }
 
