@@ -3,10 +3,7 @@ using System;
 
 namespace C5 {
 
-    public enum EnumerationDirection {
-        Forwards = 0,
-        Backwards = 1,
-    }
+    public enum EnumerationDirection { }
 
     public interface ICollectionValue<T> { }
 

@@ -8,15 +8,7 @@ namespace C5 {
     public class TreeDictionary<K, V> : IEnumerable<KeyValuePair<K, V>> {
 
         private readonly List<KeyValuePair<K, V>> items = new List<KeyValuePair<K, V>>();
-        private readonly IComparer<K> comparer;
-
-        public TreeDictionary() : this(Comparer<K>.Default) { }
-
-        public TreeDictionary(IComparer<K> comparer) {
-            this.comparer = comparer;
-        }
-
-        public int Count => this.items.Count;
+        private readonly IComparer<K> comparer = Comparer<K>.Default;
 
         /// <summary>Values in key order.</summary>
         public IEnumerable<V> Values => this.items.Select(x => x.Value);

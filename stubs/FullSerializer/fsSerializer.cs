@@ -16,8 +16,6 @@ namespace FullSerializer {
             this.token = token ?? JValue.CreateNull();
         }
 
-        public override string ToString() => fsJsonPrinter.CompressedJson(this);
-
     }
 
     public static class fsJsonParser {

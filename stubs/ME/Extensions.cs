@@ -24,7 +24,7 @@ namespace ME {
 
     public static class TextureExtensions {
 
-        /// <summary>The engine's instance id (negative for textures made at run time, as the engine numbers them).</summary>
+        /// <summary>The engine's instance id.</summary>
         public static int GetID(this Texture texture) => texture.GetInstanceID();
 
         /// <summary>A new texture with the pixels flipped left-right and/or top-bottom.</summary>

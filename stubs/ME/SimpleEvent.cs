@@ -74,7 +74,6 @@ namespace ME.Events {
 
     public class SimpleEvent<T1, T2, T3, T4, T5> : SimpleEventBase {
         public void AddListener(Action<T1, T2, T3, T4, T5> listener) => this.Add(listener);
-        public void RemoveListener(Action<T1, T2, T3, T4, T5> listener) => this.Remove(listener);
         public void Invoke(T1 a1, T2 a2, T3 a3, T4 a4, T5 a5) {
             foreach (var d in this.Snapshot()) ((Action<T1, T2, T3, T4, T5>)d).Invoke(a1, a2, a3, a4, a5);
         }
@@ -84,7 +83,6 @@ namespace ME.Events {
     public static class SimpleEventDebug {
 
         public struct Item {
-            public SimpleEventBase @event;
             public Delegate action;
         }
 
@@ -103,7 +101,7 @@ namespace ME.Events {
             var result = new List<Item>();
             foreach (var reference in events) {
                 if (reference.TryGetTarget(out var e) == false) continue;
-                foreach (var d in e.GetListeners()) result.Add(new Item { @event = e, action = d });
+                foreach (var d in e.GetListeners()) result.Add(new Item { action = d });
             }
             return result;
         }

@@ -10,7 +10,6 @@ namespace ME {
         public struct TypeCount {
             public string type;
             public int count;
-            public override string ToString() => this.type + ": " + this.count;
         }
 
         private struct Entry {
