@@ -1,4 +1,4 @@
-// Stand-in for the pool and transform helpers (UnityEngine.Extensions plug-in): object pools keyed by source object, reparenting and transform copying.
+// Stand-in for the pool and transform helpers (UnityEngine.Extensions plug-in): object pools keyed by source object, reparenting, transform copying and a memoizing function wrapper.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Extensions;
