@@ -384,14 +384,14 @@ namespace MW2.Gameplay
 			}
 		}
 
-		/// <summary>
-		/// Skill items of the players, by their index; entries are made on first use.
-		/// </summary>
 		public class VisualEffects
 		{
 			public readonly Modules.VisualEffects.VisualEffectsModule.Values values = new Modules.VisualEffects.VisualEffectsModule.Values();
 		}
 
+		/// <summary>
+		/// Skill items of the players, by their index; entries are made on first use.
+		/// </summary>
 		public class Skills
 		{
 			public class Skill

@@ -171,7 +171,17 @@ namespace MW2.Gameplay.Modules.VisualEffects {
 
             }
 
-            this.holders.RemoveAll(x => x.isDead == true);
+            // A holder may die without its view reporting it (a fadeout with no view, an expired
+            // restore), so its values leave the state here too.
+            for (int i = this.holders.Count - 1; i >= 0; --i) {
+
+                var holder = this.holders[i];
+                if (holder.isDead == false) continue;
+
+                this.values.holderValues.Remove(holder.values);
+                this.holders.RemoveAt(i);
+
+            }
 
         }
 
