@@ -37,7 +37,6 @@ public class DirectionVisualizerComponent : WindowComponent {
     public ArrowMode mode { get; private set; }
     public Vector2 from { get; private set; }
     public Vector2 to { get; private set; }
-    public bool isShown { get; private set; }
 
     public void InitFromSource(DirectionVisualizerComponent source) {
 
@@ -98,7 +97,6 @@ public class DirectionVisualizerComponent : WindowComponent {
     /// </summary>
     public void HideArrow(bool immediately) {
 
-        this.isShown = false;
         this.mode = ArrowMode.None;
         this.owner = null;
         this.pointFrom = null;
@@ -137,7 +135,6 @@ public class DirectionVisualizerComponent : WindowComponent {
         this.from = from;
         this.to = to;
         this.mode = arrowMode;
-        this.isShown = true;
         this.gameObject.SetActive(true);
 
         this.ClearPath();

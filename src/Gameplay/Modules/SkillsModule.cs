@@ -28,14 +28,7 @@ namespace MW2.Gameplay.Modules {
         /// </summary>
         public class SkillItem {
 
-            public readonly Player player;
             public readonly List<EnergySkillItem> skillItems = new List<EnergySkillItem>();
-
-            public SkillItem(Player player) {
-
-                this.player = player;
-
-            }
 
         }
 
@@ -479,7 +472,7 @@ namespace MW2.Gameplay.Modules {
 
             if (this.items.TryGetValue(player, out var entry) == false) {
 
-                entry = new SkillItem(player);
+                entry = new SkillItem();
                 this.items.Add(player, entry);
 
             }

@@ -61,7 +61,6 @@ namespace MW2.Gameplay.Modules.Routes {
 
         }
 
-        public readonly int index;
         public SubSpline[] subSplines = new SubSpline[0];
         public float length;
         /// <summary>
@@ -86,10 +85,12 @@ namespace MW2.Gameplay.Modules.Routes {
 
         }
 
+        /// <summary>
+        /// index is the route's own; the spline does not need it.
+        /// </summary>
         public Spline(Module.Route route, int index, Vector2[] points, Offset[] offsets, ZoneType[] zoneFlags, float[] slowdownCoefficients) : this(ROUTE_SUB_SPLINES_COUNT) {
 
             this.route = route;
-            this.index = index;
             this.SetPoints(points, offsets, zoneFlags, slowdownCoefficients);
             this.Recalculate();
 
@@ -154,7 +155,9 @@ namespace MW2.Gameplay.Modules.Routes {
             this.aiLength = 0f;
             for (int i = 0; i < count - 1; ++i) {
 
-                var slowdown = this.GetSlowdown(this.GetNearestPoint(centerLane, i, 0.5f));
+                // As the tower coverage scan does: only points flagged as slowdown zones weigh.
+                var point = this.GetNearestPoint(centerLane, i, 0.5f);
+                var slowdown = (this.GetZone(point) & ZoneType.Slowdown) == ZoneType.Slowdown ? this.GetSlowdown(point) : 0f;
                 this.aiLength += (centerLane.distances[i + 1] - centerLane.distances[i]) * (slowdown > 0f ? slowdown : 1f);
 
             }
