@@ -459,7 +459,7 @@ namespace MW2.Gameplay
 
 		/// <summary>
 		/// Call on the battle's currentState after copying a snapshot into it: skills first, as
-		/// players and towers find their modificators through them.
+		/// players, points and towers find their modificators through them.
 		/// </summary>
 		public void RestoreState(Battle battle)
 		{
@@ -471,6 +471,15 @@ namespace MW2.Gameplay
 			}
 
 			battle.players.RestoreState(this.players);
+
+			// Points read their values from the state already; they drop the modificators they
+			// cached and refresh their views.
+			var points = battle.gameplay.points;
+			for (var i = 0; i < points.Count; ++i)
+			{
+				points[i].baseModule.OnAfterRestore();
+			}
+
 			battle.units.RestoreGroups(this.groups.list);
 			battle.units.RestoreSouls(this.souls.list);
 			battle.towers.RestoreState(this.towerModules);
