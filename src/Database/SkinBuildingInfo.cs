@@ -4,7 +4,6 @@ namespace MW2.Database {
 	using System;
 	using UnityEngine;
 	using UnityEngine.UI.Windows;
-	using UnityEngine.Extensions;
 
 	/// <summary>
 	/// Building skin: keeps one hidden spawned view instance, reused until it is unloaded.

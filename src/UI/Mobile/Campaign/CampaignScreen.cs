@@ -8,7 +8,7 @@ using MW2.UI.Menu;
 using MW2.Menu.CampaignTab.Components.Map;
 using MW2.Managers;
 using MW2.Database;
-using MW2.UI.Mobile.Campaign.CampaignMapInfo;
+using MW2.UI.Consoles.Campaign.CampaignMapInfo;
 using MW2.UI.Mobile.CampaignMapShop;
 using UnityEngine.UI.Windows.Plugins.Analytics;
 using MW2.Managers.SocialPlatforms;

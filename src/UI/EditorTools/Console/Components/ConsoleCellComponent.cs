@@ -6,7 +6,6 @@ using UnityEngine.UI.Windows.Modules;
 
 namespace MW2.UI.EditorTools.Console.Components {
     using Input = UnityEngine.Input;
-
     /// <summary>
     /// One line of the developer console; reusable lines can be clicked to run their command again.
     /// </summary>
