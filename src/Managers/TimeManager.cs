@@ -1,4 +1,5 @@
 using System;
+using MW2.Managers.Network;
 
 namespace MW2.Managers
 {
@@ -7,8 +8,6 @@ namespace MW2.Managers
 	/// </summary>
 	public class TimeManager : BaseManager<TimeManager>
 	{
-		private static readonly DateTime Jan1st1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
 		public TimeManager() : base()
 		{
 		}
@@ -18,7 +17,7 @@ namespace MW2.Managers
 		/// </summary>
 		public static DateTime JavaTimeStampToDateTime(long javaTimeStamp)
 		{
-			return Jan1st1970.AddMilliseconds(javaTimeStamp).ToLocalTime();
+			return TimeSyncCore.Jan1st1970.AddMilliseconds(javaTimeStamp).ToLocalTime();
 		}
 
 		/// <summary>

@@ -266,7 +266,7 @@ namespace MW2.Managers.Multiplayer
 
 		public static long DateTimeToJavaTimeStamp(DateTime dateTime)
 		{
-			return (long)(dateTime.ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+			return (long)(dateTime.ToUniversalTime() - Network.TimeSyncCore.Jan1st1970).TotalMilliseconds;
 		}
 
 		#endregion
