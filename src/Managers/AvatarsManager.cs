@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MW2.Database.Managers;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using UnityEngine.UI.Windows.Components;
@@ -8,7 +7,7 @@ namespace MW2.Managers
 {
 	/// <summary>
 	/// Puts avatar and avatar border images on components. Avatars (Avatar, Image) are the
-	/// database's avatar textures, numbered from 1. Borders come as Border (profile), Medium (battle
+	/// platform's built-in avatars, numbered from 1. Borders come as Border (profile), Medium (battle
 	/// HUD) and Frame (gift) images, from the resources at Avatars/&lt;Type&gt;/&lt;id&gt;. Made
 	/// sprites are kept for reuse.
 	/// </summary>
@@ -50,8 +49,7 @@ namespace MW2.Managers
 		{
 			if (type == Type.Avatar || type == Type.Image)
 			{
-				var avatars = DatabaseManager.GetSource(db => db.avatars);
-				return avatars != null && id >= 1 && id <= avatars.Length ? avatars[id - 1] : null;
+				return SocialUtils.GetActive().GetAvatar(id, null);
 			}
 			return WindowSystemResources.Load<Texture2D>(string.Format("Avatars/{0}/{1}", type, id));
 		}
