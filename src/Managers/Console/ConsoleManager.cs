@@ -371,8 +371,8 @@ namespace MW2.Managers.Console
 			foreach (var method in module.commands)
 			{
 				var help = method.GetCustomAttribute<HelpAttribute>();
-				var parameters = string.Join(" ", method.GetParameters().Select(x => x.IsOptional == true ? "[" + x.Name + "]" : "<" + x.Name + ">"));
-				builder.AppendFormat("\n  {0} {1}{2}", method.Name.ToLowerInvariant(), parameters, help != null ? ": " + help.comment : string.Empty);
+				var parameters = method.GetParameters().Select(x => x.IsOptional == true ? " [" + x.Name + "]" : " <" + x.Name + ">");
+				builder.AppendFormat("\n  {0}{1}{2}", method.Name.ToLowerInvariant(), string.Concat(parameters), help != null ? ": " + help.comment : string.Empty);
 			}
 			this.AddLine(builder.ToString());
 		}
