@@ -13,14 +13,12 @@ namespace MW2.Database.Skills {
         public enum State : byte {
 
             Begin = 0,
-            Loop = 1,
-            End = 2
+            End = 1
 
         }
 
         public Animator animator;
         public string beginTrigger = "Begin";
-        public string loopTrigger = "Loop";
         public string endTrigger = "End";
         /// <summary>
         /// Seconds the end animation runs.
@@ -99,7 +97,7 @@ namespace MW2.Database.Skills {
             }
 
             if (this.animator == null) return;
-            this.animator.SetTrigger(state == State.Begin ? this.beginTrigger : state == State.Loop ? this.loopTrigger : this.endTrigger);
+            this.animator.SetTrigger(state == State.Begin ? this.beginTrigger : this.endTrigger);
 
         }
 
