@@ -11,9 +11,9 @@ namespace MW2 {
         /// <summary>
         /// Samples a Catmull-Rom curve through every control point with slices nodes per segment.
         /// segmentsLength gets the sampled length of each segment and segmentIndices the node
-        /// index where each segment after the first begins (the first begins at node 0). A loop
-        /// adds the closing segment from the last point back to the first. Fewer than two points
-        /// give the points themselves.
+        /// index where each segment ends, which is where the next one begins (the first begins at
+        /// node 0). A loop adds the closing segment from the last point back to the first. Fewer
+        /// than two points give the points themselves.
         /// </summary>
         public static List<Vector2> NewCatmullRom(Vector2[] points, out float[] segmentsLength, int slices, bool loop, out int[] segmentIndices) {
 
