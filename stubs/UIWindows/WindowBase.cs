@@ -234,12 +234,13 @@ namespace UnityEngine.UI.Windows {
             var wasTop = (WindowSystem.GetCurrentWindow() == this);
             this.OnHideBegin();
             this.layout.DoHideBegin();
-            this.ForModules(x => { x.state = WindowObjectState.Hidden; x.OnHideBegin(); });
+            // A module hidden by itself (module.Hide()) is not hidden again.
+            this.ForModules(x => { if (x.state == WindowObjectState.Shown) x.DoHideBegin(); });
             this.events.Raise(WindowEventType.OnHideBegin);
 
             this.layout.DoHideEnd();
             this.OnHideEnd();
-            this.ForModules(x => x.OnHideEnd());
+            this.ForModules(x => { if (x.state == WindowObjectState.Shown) x.DoHideEnd(); });
             this.state = WindowObjectState.Hidden;
             this.hiding = false;
             this.showEnd = null;
@@ -303,7 +304,7 @@ namespace UnityEngine.UI.Windows {
             this.OnPreInit();
             this.OnInit();
             this.layout.DoInit();
-            this.ForModules(x => { x.inited = true; x.OnInit(); });
+            this.ForModules(x => x.DoInit());
             this.OnWindowLayoutComplete();
 
         }
@@ -328,7 +329,7 @@ namespace UnityEngine.UI.Windows {
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
-            this.ForModules(x => { x.state = WindowObjectState.Shown; x.OnShowBegin(); });
+            this.ForModules(x => x.DoShowBegin());
             beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
@@ -339,7 +340,7 @@ namespace UnityEngine.UI.Windows {
             this.showEnd = null;
             this.OnShowEnd();
             this.layout.DoShowEnd();
-            this.ForModules(x => x.OnShowEnd());
+            this.ForModules(x => x.DoShowEnd());
             this.events.Raise(WindowEventType.OnShowEnd);
             WindowSystem.OnShown(this);
             if (this.state != WindowObjectState.Shown) return;
@@ -384,7 +385,7 @@ namespace UnityEngine.UI.Windows {
             this.inited = false;
             this.OnDeinit(null);
             this.layout.DoDeinit();
-            this.ForModules(x => x.OnDeinit(null));
+            this.ForModules(x => x.DoDeinit());
 
         }
 
@@ -540,18 +541,7 @@ namespace UnityEngine.UI.Windows.Events {
         public void OnClick(WindowBase window) {
 
             if (window == null || this.backAction == BackAction.None) return;
-            var behaviour = window.events.backButtonBehaviour;
-            if (behaviour == this) {
-
-                var callback = this.callback;
-                this.callback = null;
-                try { this.Call(); } finally { this.callback = callback; }
-
-            } else {
-
-                behaviour.Call();
-
-            }
+            window.events.backButtonBehaviour.Call();
 
         }
 
