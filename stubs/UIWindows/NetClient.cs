@@ -1,6 +1,7 @@
 // Stand-in for the window framework (UnityEngine.UI.Windows): its TCP message client. A frame on the wire is a
 // 4-byte big-endian length of what follows, a 2-byte big-endian message type, then the payload. Connecting and
-// reading run on background threads; the connect callback and onRecMsg run on the caller's thread in ReceiveMsg.
+// reading run on background threads; the connect callback and onRecMsg run on the caller's thread in ReceiveMsg,
+// and Connected() turns true as the connect callback runs.
 using System;
 using System.Collections.Concurrent;
 using System.Net.Sockets;
@@ -38,17 +39,20 @@ namespace UnityEngine.UI.Windows.Extensions.Net {
             this.client = c;
             new Thread(() => {
 
-                bool ok;
+                NetworkStream s = null;
                 try {
                     c.Connect(host, port);
-                    this.stream = c.GetStream();
-                    ok = true;
+                    s = c.GetStream();
                 } catch (Exception e) {
                     Debug.LogWarning(string.Format("{0}: cannot connect to {1}:{2}: {3}", this.clientName, host, port, e.Message));
-                    ok = false;
                 }
-                this.received.Enqueue(() => { if (onResult != null) onResult(ok); });
-                if (ok == true) this.Read(c);
+                this.received.Enqueue(() => {
+                    // Closed (or reconnected) meanwhile: the attempt failed.
+                    var ok = (s != null && this.client == c);
+                    if (ok == true) this.stream = s;
+                    if (onResult != null) onResult(ok);
+                });
+                if (s != null) this.Read(c, s);
 
             }) { IsBackground = true, Name = this.clientName }.Start();
 
@@ -89,10 +93,9 @@ namespace UnityEngine.UI.Windows.Extensions.Net {
 
         }
 
-        private void Read(TcpClient c) {
+        private void Read(TcpClient c, NetworkStream s) {
 
             try {
-                var s = c.GetStream();
                 var head = new byte[4];
                 while (ReadExactly(s, head, 4) == true) {
                     int length = (head[0] << 24) | (head[1] << 16) | (head[2] << 8) | head[3];
