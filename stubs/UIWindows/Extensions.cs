@@ -87,18 +87,3 @@ namespace UnityEngine.UI.Windows.Plugins.Flow {
     public class FlowData : ScriptableObject { }
 
 }
-
-namespace UnityEngine.UI.Windows {
-
-    public static class TextureExtensions {
-
-        /// <summary>The texture's instance id (negative for textures made at run time).</summary>
-        public static int GetID(this Texture texture) {
-
-            return texture.GetInstanceID();
-
-        }
-
-    }
-
-}

@@ -20,7 +20,6 @@ namespace UnityEngine.UI.Windows {
             public WindowComponent element;
             public List<WindowComponent> alsoAllowed;
             public Action callback;
-            public int waitId;
         }
 
         public static ComponentEvent onAnyPointerDown = new ComponentEvent();
@@ -41,7 +40,7 @@ namespace UnityEngine.UI.Windows {
         public static void WaitForClickOnElement(WindowComponent element, IEnumerable<WindowComponent> alsoAllowed, Action callback, int waitId = 0) {
 
             WindowSystem.Runner();
-            wait = new Wait() { element = element, alsoAllowed = (alsoAllowed != null ? new List<WindowComponent>(alsoAllowed) : new List<WindowComponent>()), callback = callback, waitId = waitId };
+            wait = new Wait() { element = element, alsoAllowed = (alsoAllowed != null ? new List<WindowComponent>(alsoAllowed) : new List<WindowComponent>()), callback = callback };
 
         }
 
@@ -103,12 +102,6 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        public static IInteractableComponent GetSelected() {
-
-            return selected;
-
-        }
-
         /// <summary>Per frame: raises the pointer and key events from the engine's input.</summary>
         internal static void Update() {
 
@@ -149,13 +142,9 @@ namespace UnityEngine.UI.Windows {
     /// <summary>The window system's input module: gives the raycast under each pointer (nothing is hit headless).</summary>
     public class WindowSystemInputModule : BaseInputModule {
 
-        private readonly Dictionary<int, RaycastResult> raycasts = new Dictionary<int, RaycastResult>();
-
         public RaycastResult GetCurrentRaycast(int pointerId) {
 
-            RaycastResult result;
-            this.raycasts.TryGetValue(pointerId, out result);
-            return result;
+            return default(RaycastResult);
 
         }
 
@@ -165,11 +154,7 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        public override void Process() {
-
-            this.raycasts.Clear();
-
-        }
+        public override void Process() { }
 
     }
 

@@ -120,13 +120,6 @@ namespace UnityEngine.UI.Windows {
 
         public ResourceAuto() { }
 
-        /// <summary>A reference to the given object.</summary>
-        public ResourceAuto(Object obj) {
-
-            this.Validate(obj, true);
-
-        }
-
         /// <summary>A reference to what the given reference points to.</summary>
         public ResourceAuto(ResourceBase source) {
 

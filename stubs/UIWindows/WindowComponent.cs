@@ -149,12 +149,8 @@ namespace UnityEngine.UI.Windows {
 
             if (this.IsNavigationControlSide(side) == true) {
 
-                switch (side) {
-                    case NavigationSide.Left: this.OnNavigateLeft(); break;
-                    case NavigationSide.Right: this.OnNavigateRight(); break;
-                    case NavigationSide.Up: this.OnNavigateUp(); break;
-                    case NavigationSide.Down: this.OnNavigateDown(); break;
-                }
+                if (side == NavigationSide.Left) this.OnNavigateLeft();
+                else if (side == NavigationSide.Right) this.OnNavigateRight();
                 return false;
 
             }
@@ -216,8 +212,6 @@ namespace UnityEngine.UI.Windows {
 
         public virtual void OnNavigateLeft() { }
         public virtual void OnNavigateRight() { }
-        public virtual void OnNavigateUp() { }
-        public virtual void OnNavigateDown() { }
 
         public virtual void OnNavigationEnter() {
 

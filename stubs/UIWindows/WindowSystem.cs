@@ -546,27 +546,15 @@ namespace UnityEngine.UI.Windows {
         #endregion
 
         #region Loader
-        private static bool asyncLoader;
-
-        /// <summary>Shows the loading overlay; the callback runs once it is shown.</summary>
+        /// <summary>Shows the loading overlay (nothing is drawn headless); the callback runs once it is shown.</summary>
         public static void ShowAsyncLoader(Action callback = null) {
 
-            asyncLoader = true;
             if (callback != null) callback();
 
         }
 
-        public static void HideAsyncLoader() {
-
-            asyncLoader = false;
-
-        }
-
-        internal static bool IsAsyncLoaderShown() {
-
-            return asyncLoader;
-
-        }
+        /// <summary>Hides the loading overlay (nothing is drawn headless).</summary>
+        public static void HideAsyncLoader() { }
         #endregion
 
         #region Audio

@@ -23,13 +23,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public IButtonComponent AddCallback(Action callback) {
-
-            if (callback != null) this.callbacks.Add(callback);
-            return this as IButtonComponent;
-
-        }
-
         public IButtonComponent RemoveCallback(Action callback) {
 
             this.callbacks.Remove(callback);
@@ -222,13 +215,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public ITextComponent SetValue(double value, TextValueFormat format = TextValueFormat.None) {
-
-            this.label.SetText(TextComponent.FormatValue(value, format));
-            return this;
-
-        }
-
         public void SetHyphenSymbol() {
 
             this.label.SetText(TextComponent.GetHyphenSymbol());
@@ -238,12 +224,6 @@ namespace UnityEngine.UI.Windows.Components {
         public float GetContentHeight(string text, Vector2 size) {
 
             return TextComponent.MeasureHeight(text, size);
-
-        }
-
-        public void SetTextColor(Color color) {
-
-            this.label.color = color;
 
         }
 
@@ -271,12 +251,6 @@ namespace UnityEngine.UI.Windows.Components {
         public void SetImage(Sprite sprite, Action onDataLoaded = null, Action onComplete = null, Action onFailed = null) {
 
             this.image.Set(sprite, null, onDataLoaded, onComplete, onFailed);
-
-        }
-
-        public void SetImage(Texture texture, Action onDataLoaded = null, Action onComplete = null, Action onFailed = null) {
-
-            this.image.Set(null, texture, onDataLoaded, onComplete, onFailed);
 
         }
 
@@ -447,7 +421,7 @@ namespace UnityEngine.UI.Windows.Components {
 
     }
 
-    /// <summary>A button with a text tip.</summary>
+    /// <summary>A button with a text tip (kept; the tip is drawn on hover, and nothing is drawn headless).</summary>
     public class ButtonWithTipComponent : ButtonComponent {
 
         [NonSerialized] private Plugins.Localization.LocalizationKey tipText;
@@ -458,12 +432,6 @@ namespace UnityEngine.UI.Windows.Components {
 
             this.tipText = key;
             this.tipParameters = parameters;
-
-        }
-
-        internal string GetTipText() {
-
-            return Plugins.Localization.LocalizationSystem.Get(this.tipText, this.tipParameters);
 
         }
 

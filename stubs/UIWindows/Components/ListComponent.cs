@@ -29,12 +29,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public WindowComponent Get() {
-
-            return this.Get<WindowComponent>();
-
-        }
-
         public void Get<T>(ref T component) where T : class {
 
             component = this.Get<T>();
@@ -287,12 +281,6 @@ namespace UnityEngine.UI.Windows.Components {
             }
 
             return result;
-
-        }
-
-        public List<WindowComponent> GetItems() {
-
-            return new List<WindowComponent>(this.list);
 
         }
 

@@ -76,12 +76,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public float GetValue() {
-
-            return this.value;
-
-        }
-
         public float GetValueNormalized() {
 
             return this.value;

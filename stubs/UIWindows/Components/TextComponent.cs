@@ -268,13 +268,6 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
-        public void SetImage(Texture texture, Action onLoaded = null, Action onComplete = null, Action onFailed = null) {
-
-            this.movie = null;
-            this.data.Set(null, texture, onLoaded, onComplete, onFailed);
-
-        }
-
         public void SetImage(ResourceAuto resource, Action onLoaded = null, Action onComplete = null, Action onFailed = null) {
 
             this.movie = null;
