@@ -1,9 +1,11 @@
 // Stand-in for the window framework (UnityEngine.UI.Windows): game data (tuning values by key, with defaults).
 //
 // Data source: the GameDataSettings asset at Resources "MW2.Modules/GameData/GameDataSettings" (keys and
-// their values, the data version id, the server url). TryToLoadCache fills it from the cache when there is
-// one: a CSV file at Application.persistentDataPath/UIWindows/GameData.csv with a "version,<id>" row, then
-// "<key>,<value>" rows; the game's GD* fields read a key and fall back to their own default value.
+// their values, the data version id, the server url: a format string whose {0} UsersManager replaces with
+// the host). GameDataManager sets the version, then calls TryToLoadCache, which fills the asset from the
+// cache when there is one: a CSV file at Application.persistentDataPath/UIWindows/GameData.csv with a
+// "version,<id>" row, then "<key>,<value>" rows (invariant numbers). Get/HasKey read the keys; the game's
+// GD* fields read their key and fall back to their own default value.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

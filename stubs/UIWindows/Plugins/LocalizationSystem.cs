@@ -2,13 +2,14 @@
 //
 // Data source: the LocalizationSettings asset (src's data structure: keys, and per language a row of
 // texts, values[(int)language].values[keyIndex]; the languages list; the current and default language).
-// It is the asset the game loads with WindowSystemResources.Load<LocalizationSettings>(
-// "MW2.Modules/Localization/LocalizationSettings"), i.e. the engine's Resources at that path (same object).
-// TryToLoadCache fills it from the cache when there is one: a CSV file (what the game's LocalizationService
-// delivers and CSVParser reads) at Application.persistentDataPath/UIWindows/Localization.csv, header row
-// "Key,<SystemLanguage name>,...", then one row per key. A service's data (LocalizationService.GetData)
-// is applied the same way and written to the cache. Texts are string.Format patterns ({0}...); a text
-// with declension holds its forms split by '|' (one|few|many, chosen by the first number parameter).
+// It is the asset LocalizationManager loads with WindowSystemResources.Load<LocalizationSettings>(
+// "MW2.Modules/Localization/LocalizationSettings"), i.e. the engine's Resources at that path (same object),
+// and whose url it sets before TryToLoadCache. TryToLoadCache fills it from the cache when there is one:
+// a CSV file (what the game's LocalizationService delivers and CSVParser reads) at
+// Application.persistentDataPath/UIWindows/Localization.csv, header row "Key,<SystemLanguage name>,...",
+// then one row per key. A service's data (LocalizationService.GetData) is applied the same way and written
+// to the cache. Texts are string.Format patterns ({0}...); a text with declension holds its forms split
+// by '|' (one|few|many, chosen by the first number parameter).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -344,7 +345,6 @@ namespace UnityEngine.UI.Windows.Plugins.Localization {
                 case "koreana": return SystemLanguage.Korean;
                 case "brazilian": return SystemLanguage.Portuguese;
                 case "latam": return SystemLanguage.Spanish;
-                case "czech": return SystemLanguage.Czech;
                 default:
                     SystemLanguage language;
                     return (Enum.TryParse(steamLanguage, true, out language) == true ? language : SystemLanguage.English);
