@@ -329,7 +329,7 @@ namespace UnityEngine.UI.Windows {
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
-            this.ForModules(x => x.DoShowBegin());
+            this.ForModules(x => { if (x.showOnStart == true) x.DoShowBegin(); });
             beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 

@@ -2,36 +2,25 @@ namespace UnityEngine.UI.Windows.Modules {
 
     /// <summary>
     /// Window module that covers what lies behind the window (e.g. a running battle) with a
-    /// blocking layer while it is shown. showOnStart sets whether it starts shown.
+    /// blocking layer while it is shown. showOnStart sets whether it shows with the window.
     /// </summary>
     public class BackgroundLock : WindowModule {
 
-        public bool showOnStart = true;
         public GameObject lockObject;
 
-        public override void OnInit() {
+        public override void OnShowBegin() {
 
-            base.OnInit();
+            base.OnShowBegin();
 
-            this.SetVisible(this.showOnStart);
-
-        }
-
-        public void Show() {
-
-            this.SetVisible(true);
+            if (this.lockObject != null) this.lockObject.SetActive(true);
 
         }
 
-        public void Hide() {
+        public override void OnHideBegin() {
 
-            this.SetVisible(false);
+            base.OnHideBegin();
 
-        }
-
-        private void SetVisible(bool state) {
-
-            if (this.lockObject != null) this.lockObject.SetActive(state);
+            if (this.lockObject != null) this.lockObject.SetActive(false);
 
         }
 
