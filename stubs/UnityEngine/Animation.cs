@@ -12,33 +12,15 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value) { this.time = time; this.value = value; this.inTangent = 0f; this.outTangent = 0f; }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
     public class AnimationCurve
     {
+        // Keys in time order, as the data holds them.
         internal Keyframe[] m_Curve = new Keyframe[0];
 
-        public AnimationCurve() { }
-
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])this.m_Curve.Clone(); }
-            set
-            {
-                this.m_Curve = (Keyframe[])value.Clone();
-                Array.Sort(this.m_Curve, (a, b) => a.time.CompareTo(b.time));
-            }
-        }
+        public Keyframe[] keys { get { return (Keyframe[])this.m_Curve.Clone(); } }
 
         public int length { get { return this.m_Curve.Length; } }
 
@@ -86,17 +68,12 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { this.parameters[StringToHash(name)] = true; }
         public void SetTrigger(int id) { this.parameters[id] = true; }
-        public void ResetTrigger(string name) { this.parameters[StringToHash(name)] = false; }
         public void ResetTrigger(int id) { this.parameters[id] = false; }
         public void SetBool(string name, bool value) { this.parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { this.parameters[id] = value; }
-        public bool GetBool(string name) { return this.parameters.TryGetValue(StringToHash(name), out object v) && v is bool b && b; }
         public void SetInteger(string name, int value) { this.parameters[StringToHash(name)] = value; }
         public void SetInteger(int id, int value) { this.parameters[id] = value; }
         public int GetInteger(string name) { return this.parameters.TryGetValue(StringToHash(name), out object v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { this.parameters[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { this.parameters[id] = value; }
-        public float GetFloat(string name) { return this.parameters.TryGetValue(StringToHash(name), out object v) && v is float f ? f : 0f; }
 
         public void Play(string stateName) { }
         public void StopPlayback() { }

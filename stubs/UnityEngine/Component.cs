@@ -24,21 +24,13 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return this.m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return this.m_GameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return this.m_GameObject.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return this.m_GameObject.GetComponents(type); }
         public void GetComponents<T>(List<T> results) { this.m_GameObject.GetComponents(results); }
         public T GetComponentInChildren<T>() { return this.m_GameObject.GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { return this.m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return this.m_GameObject.GetComponentInChildren(type, false); }
         public T[] GetComponentsInChildren<T>() { return this.m_GameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return this.m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(List<T> results) { this.m_GameObject.GetComponentsInChildren(false, results); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { this.m_GameObject.GetComponentsInChildren(includeInactive, result); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return this.m_GameObject.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return this.m_GameObject.GetComponentInParent<T>(false); }
-        public T[] GetComponentsInParent<T>() { return this.m_GameObject.GetComponentsInParent<T>(false); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return this.m_GameObject.GetComponentsInParent<T>(includeInactive); }
 
         internal override void DestroyNow()
         {
@@ -83,14 +75,12 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + this.name + "' is inactive!");
                 return null;
             }
-            return Coroutine.Start(this, routine, null);
+            return Coroutine.Start(this, routine);
         }
-
-        public void StopCoroutine(IEnumerator routine) { Coroutine.Stop(this, c => c.m_Routine == routine); }
 
         public void StopCoroutine(Coroutine routine) { Coroutine.Stop(this, c => c == routine); }
 
-        public void StopAllCoroutines() { Coroutine.Stop(this, c => true); }
+        public void StopAllCoroutines() { Coroutine.Stop(this, null); }
 
         // Calls the named method (private included) after `time` seconds of game time.
         public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time); }

@@ -32,24 +32,9 @@ namespace UnityEngine
 
         public bool isDone { get { return this.IsDone(); } }
 
-        public float progress { get { return this.IsDone() ? 1f : 0f; } }
-
         internal virtual bool IsDone() { return this.done; }
 
-        public event Action<AsyncOperation> completed
-        {
-            add { if (this.IsDone()) value(this); else this.onCompleted += value; }
-            remove { this.onCompleted -= value; }
-        }
-
-        Action<AsyncOperation> onCompleted;
-
-        internal void Complete()
-        {
-            if (this.done) return;
-            this.done = true;
-            this.onCompleted?.Invoke(this);
-        }
+        internal void Complete() { this.done = true; }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -60,7 +45,6 @@ namespace UnityEngine
 
         readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal readonly IEnumerator m_Routine;
         readonly List<Coroutine> waiters = new List<Coroutine>();
         bool done;
         Wait wait;
@@ -71,11 +55,10 @@ namespace UnityEngine
         Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.m_Routine = routine;
             this.stack.Push(routine);
         }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, Coroutine unused)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine c = new Coroutine(owner, routine);
             running.Add(c);

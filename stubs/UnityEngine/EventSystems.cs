@@ -12,17 +12,13 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler { }
 
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
@@ -30,16 +26,13 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return this.isActiveAndEnabled; }
     }
 
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { this.m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
 
         /// <summary>Makes the data ready for the next event; this stand-in keeps no per-event state here.</summary>
         public virtual void Reset() { }
@@ -53,7 +46,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
         public int pointerId { get; set; }
     }
 
@@ -116,7 +108,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] internal readonly List<Delegate> m_Listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() { this.m_Listeners.Clear(); }
-
         internal void Add(Delegate d) { if (d != null) this.m_Listeners.Add(d); }
 
         internal void Remove(Delegate d)

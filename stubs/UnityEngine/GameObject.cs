@@ -12,8 +12,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_IsAsset;
         [NonSerialized] internal Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         public GameObject(string name, params Type[] components) : this(name, false)
@@ -76,10 +74,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (t != null && this.GetComponent(t) == null) this.AddComponent(t);
-                }
+                if (this.GetComponent(req.m_Type0) == null) this.AddComponent(req.m_Type0);
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             SerializedFields.FillDefaults(c);
@@ -123,16 +118,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in this.m_Components)
-            {
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            }
-            return list.ToArray();
-        }
-
         public void GetComponents<T>(List<T> results)
         {
             results.Clear();
@@ -142,48 +127,23 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInChildren<T>() { return this.GetComponentInChildren<T>(false); }
-
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)this.GetComponentInChildren(typeof(T), includeInactive);
         }
 
-        public Component GetComponentInChildren(Type type) { return this.GetComponentInChildren(type, false); }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
+        Component GetComponentInChildren(Type type, bool includeInactive)
         {
             List<Component> list = new List<Component>();
             CollectInChildren(this, type, includeInactive, list, true);
             return list.Count > 0 ? list[0] : null;
         }
 
-        public T[] GetComponentsInChildren<T>() { return this.GetComponentsInChildren<T>(false); }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            List<T> list = new List<T>();
-            this.GetComponentsInChildren(includeInactive, list);
-            return list.ToArray();
-        }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
         {
             List<Component> list = new List<Component>();
             CollectInChildren(this, typeof(T), includeInactive, list, false);
-            result.Clear();
-            foreach (Component c in list) result.Add((T)(object)c);
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) { this.GetComponentsInChildren(false, results); }
-
-        public Component[] GetComponentsInChildren(Type type) { return this.GetComponentsInChildren(type, false); }
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list, false);
-            return list.ToArray();
+            return list.ConvertAll(c => (T)(object)c).ToArray();
         }
 
         static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> list, bool firstOnly)
@@ -204,8 +164,6 @@ namespace UnityEngine
                 if (firstOnly && list.Count > 0) return;
             }
         }
-
-        public T GetComponentInParent<T>() { return this.GetComponentInParent<T>(false); }
 
         public T GetComponentInParent<T>(bool includeInactive)
         {

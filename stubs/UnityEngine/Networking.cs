@@ -27,7 +27,8 @@ namespace UnityEngine.Networking
             Timeout = System.Threading.Timeout.InfiniteTimeSpan
         };
 
-        internal static Task<HttpResult> Send(string method, string url, byte[] body, string contentType, IEnumerable<KeyValuePair<string, string>> headers, int timeoutSeconds)
+        // A request that gets no answer within a minute ends with "The request timed out." (as the engine reports it).
+        internal static Task<HttpResult> Send(string method, string url, byte[] body, string contentType, IEnumerable<KeyValuePair<string, string>> headers)
         {
             return Task.Run(async () =>
             {
@@ -52,8 +53,7 @@ namespace UnityEngine.Networking
                         if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) continue;
                         request.Headers.TryAddWithoutValidation(h.Key, h.Value);
                     }
-                    using System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource(
-                        timeoutSeconds > 0 ? TimeSpan.FromSeconds(timeoutSeconds) : TimeSpan.FromSeconds(60));
+                    using System.Threading.CancellationTokenSource cts = new System.Threading.CancellationTokenSource(TimeSpan.FromSeconds(60));
                     using HttpResponseMessage response = await client.SendAsync(request, cts.Token);
                     result.code = (long)response.StatusCode;
                     result.status = response.ReasonPhrase;
@@ -80,12 +80,10 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UploadHandler : IDisposable
+    public class UploadHandler
     {
         internal byte[] m_Data;
         internal string m_ContentType;
-
-        public void Dispose() { }
     }
 
     public sealed class UploadHandlerRaw : UploadHandler
@@ -93,42 +91,34 @@ namespace UnityEngine.Networking
         public UploadHandlerRaw(byte[] data) { this.m_Data = data; }
     }
 
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] m_Data = new byte[0];
 
-        public byte[] data { get { return this.m_Data; } }
-
         public string text { get { return System.Text.Encoding.UTF8.GetString(this.m_Data); } }
-
-        public void Dispose() { }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest m_Request;
 
-        public UnityWebRequest webRequest { get { return this.m_Request; } }
-
         internal override bool IsDone() { return this.m_Request.Finish(); }
     }
 
     public class UnityWebRequest : IDisposable
     {
-        readonly string method;
+        readonly string url, method;
         readonly List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
         Task<HttpResult> task;
         HttpResult result;
         UnityWebRequestAsyncOperation operation;
 
-        public UnityWebRequest(string url, string method)
+        UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
         }
 
-        public string url { get; set; }
-        public int timeout { get; set; }
         public UploadHandler uploadHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
 
@@ -155,7 +145,7 @@ namespace UnityEngine.Networking
             {
                 if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = h.Value;
             }
-            this.task = Http.Send(this.method, this.url, this.uploadHandler?.m_Data, contentType, this.headers, this.timeout);
+            this.task = Http.Send(this.method, this.url, this.uploadHandler?.m_Data, contentType, this.headers);
             this.operation = new UnityWebRequestAsyncOperation { m_Request = this };
             return this.operation;
         }
@@ -171,11 +161,8 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public bool isDone { get { return this.Finish(); } }
         public string error { get { return this.Finish() ? this.result.error : null; } }
         public bool isNetworkError { get { return this.Finish() && this.result.networkError; } }
-        public bool isHttpError { get { return this.Finish() && !this.result.networkError && this.result.code >= 400; } }
-        public long responseCode { get { return this.Finish() ? this.result.code : 0; } }
 
         public void Dispose() { }
     }
@@ -188,6 +175,7 @@ namespace UnityEngine
     // The older web request: starts at once (GET, or POST with postData); a coroutine may yield it until it is done.
     public class WWW : CustomYieldInstruction, IDisposable
     {
+        readonly string url;
         readonly Task<HttpResult> task;
         HttpResult result;
         Texture2D texture_;
@@ -199,10 +187,8 @@ namespace UnityEngine
             this.url = url;
             headers = headers ?? new Dictionary<string, string>();
             headers.TryGetValue("Content-Type", out string contentType);
-            this.task = Http.Send(postData == null ? "GET" : "POST", url, postData, contentType ?? "application/x-www-form-urlencoded", headers, 0);
+            this.task = Http.Send(postData == null ? "GET" : "POST", url, postData, contentType ?? "application/x-www-form-urlencoded", headers);
         }
-
-        public string url { get; }
 
         HttpResult Result { get { return this.result ?? (this.result = this.task.GetAwaiter().GetResult()); } }
 
@@ -219,23 +205,9 @@ namespace UnityEngine
             }
         }
 
-        public byte[] bytes { get { return this.Result.data; } }
         public string text { get { return System.Text.Encoding.UTF8.GetString(this.Result.data); } }
 
-        // The image's size is read from PNG data; nothing is decoded.
-        public Texture2D texture
-        {
-            get
-            {
-                if (this.texture_ == null)
-                {
-                    byte[] d = this.Result.data;
-                    bool png = d.Length >= 24 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G';
-                    this.texture_ = new Texture2D(png ? (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19] : 8, png ? (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23] : 8);
-                }
-                return this.texture_;
-            }
-        }
+        public Texture2D texture { get { return this.texture_ ?? (this.texture_ = Texture2D.FromPng(this.Result.data)); } }
 
         public AudioClip GetAudioClip() { return new AudioClip { name = System.IO.Path.GetFileNameWithoutExtension(this.url) }; }
 

@@ -60,23 +60,9 @@ namespace UnityEngine
 
         // Instantiate makes a real copy: a GameObject with its components (serialized field values) and children,
         // references inside the copied hierarchy pointing to the copies; a ScriptableObject with its fields.
-        public static Object Instantiate(Object original) { return Cloning.Clone(original, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloning.Clone(original, parent, false); }
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloning.Clone(original, parent, instantiateInWorldSpace); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloning.Clone(original, parent, false, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloning.Clone(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloning.Clone(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloning.Clone(original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Instantiate(original, position, rotation, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloning.Clone(original, parent, false, position, rotation);
-        }
 
         // Inside a frame the object goes at the end of the frame (as the engine does); outside the frame loop at once.
         public static void Destroy(Object obj) { Destroy(obj, 0f); }

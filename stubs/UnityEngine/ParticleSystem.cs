@@ -88,19 +88,17 @@ namespace UnityEngine
         internal float m_StartSize = 1f;
         [NonSerialized] readonly List<Particle> particles = new List<Particle>();
         [NonSerialized] readonly Dictionary<ParticleSystemCustomData, List<Vector4>> customData = new Dictionary<ParticleSystemCustomData, List<Vector4>>();
-        [NonSerialized] bool playing;
 
         public MainModule main { get { return new MainModule(this); } }
-        public bool isPlaying { get { return this.playing; } }
-        public int particleCount { get { return this.particles.Count; } }
 
-        public void Play() { this.playing = true; }
-        public void Play(bool withChildren) { this.playing = true; }
-        public void Stop() { this.playing = false; }
-        public void Stop(bool withChildren) { this.playing = false; }
+        // Nothing plays headless: particles come only from Emit and SetParticles.
+        public void Play() { }
+        public void Play(bool withChildren) { }
+        public void Stop() { }
+        public void Stop(bool withChildren) { }
+        public void Pause(bool withChildren) { }
         public void Clear() { this.particles.Clear(); }
         public void Clear(bool withChildren) { this.particles.Clear(); }
-        public void Pause(bool withChildren) { this.playing = false; }
 
         // Nothing is simulated: particles keep their state; a restart clears them.
         public void Simulate(float t, bool withChildren, bool restart)

@@ -62,7 +62,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
@@ -146,7 +145,5 @@ namespace UnityEngine.Purchasing
                 this.pending.Remove(product);
             }
         }
-
-        public void ConfirmPendingPurchase(Product product) { this.pending.Remove(product); }
     }
 }

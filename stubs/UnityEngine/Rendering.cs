@@ -94,6 +94,13 @@ namespace UnityEngine
 
         public TextureFormat format { get { return this.m_Format; } }
 
+        // A texture of the PNG image's size (read from its header; nothing is decoded), or 8x8 as the engine's placeholder for other data.
+        internal static Texture2D FromPng(byte[] d)
+        {
+            bool png = d.Length >= 24 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G';
+            return png ? new Texture2D((d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19], (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23]) : new Texture2D(8, 8);
+        }
+
         Color[] Pixels { get { return this.m_Pixels ?? (this.m_Pixels = new Color[Math.Max(0, this.m_Width * this.m_Height)]); } }
 
         public void SetPixels(Color[] colors) { Array.Copy(colors, this.Pixels, Math.Min(colors.Length, this.Pixels.Length)); }
@@ -141,14 +148,7 @@ namespace UnityEngine
         }
     }
 
-    public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.m_Width = width;
-            this.m_Height = height;
-        }
-    }
+    public class RenderTexture : Texture { }
 
     public sealed class Sprite : Object
     {
@@ -157,17 +157,13 @@ namespace UnityEngine
         internal Vector2 m_Pivot;
         internal float m_PixelsPerUnit = 100f;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
+            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot };
         }
 
         public Texture2D texture { get { return this.m_Texture; } }
-        public Rect rect { get { return this.m_Rect; } }
         public Rect textureRect { get { return this.m_Rect; } }
-        public Vector2 pivot { get { return new Vector2(this.m_Pivot.x * this.m_Rect.width, this.m_Pivot.y * this.m_Rect.height); } }
 
         // In world units: the rect scaled by pixelsPerUnit, centred on the pivot.
         public Bounds bounds
@@ -197,8 +193,7 @@ namespace UnityEngine
     {
         internal Shader m_Shader;
         internal Texture m_MainTexture;
-        internal Color m_Color = Color.white;
-        [NonSerialized] internal Dictionary<string, object> m_Properties = new Dictionary<string, object>();
+        [NonSerialized] internal Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
         public Material(Shader shader) { this.m_Shader = shader; }
 
@@ -206,21 +201,13 @@ namespace UnityEngine
         {
             this.m_Shader = source.m_Shader;
             this.m_MainTexture = source.m_MainTexture;
-            this.m_Color = source.m_Color;
-            this.m_Properties = new Dictionary<string, object>(source.m_Properties);
+            this.m_Textures = new Dictionary<string, Texture>(source.m_Textures);
             this.name = source.name;
         }
 
-        public Shader shader { get { return this.m_Shader; } set { this.m_Shader = value; } }
         public Texture mainTexture { get { return this.m_MainTexture; } set { this.m_MainTexture = value; } }
-        public Color color { get { return this.m_Color; } set { this.m_Color = value; } }
 
-        public void SetTexture(string name, Texture value) { this.m_Properties[name] = value; }
-        public Texture GetTexture(string name) { return this.m_Properties.TryGetValue(name, out object v) ? v as Texture : null; }
-        public void SetFloat(string name, float value) { this.m_Properties[name] = value; }
-        public float GetFloat(string name) { return this.m_Properties.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void SetColor(string name, Color value) { this.m_Properties[name] = value; }
-        public Color GetColor(string name) { return this.m_Properties.TryGetValue(name, out object v) && v is Color c ? c : default(Color); }
+        public void SetTexture(string name, Texture value) { this.m_Textures[name] = value; }
     }
 
     public sealed class Mesh : Object
@@ -312,15 +299,12 @@ namespace UnityEngine
     {
         internal Vector3[] m_Positions = new Vector3[2];
 
-        public int positionCount
+        // The positions the data gives (two by default); an index past them is logged, as the engine does.
+        public void SetPosition(int index, Vector3 position)
         {
-            get { return this.m_Positions.Length; }
-            set { Array.Resize(ref this.m_Positions, Math.Max(0, value)); }
+            if (index < 0 || index >= this.m_Positions.Length) Debug.LogError("LineRenderer.SetPosition index out of bounds!");
+            else this.m_Positions[index] = position;
         }
-
-        public void SetPosition(int index, Vector3 position) { this.m_Positions[index] = position; }
-
-        public Vector3 GetPosition(int index) { return this.m_Positions[index]; }
     }
 
     public sealed class TrailRenderer : Renderer

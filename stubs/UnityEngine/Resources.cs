@@ -14,8 +14,9 @@
 //   own transform (fields m_LocalPosition, m_LocalScale, m_AnchoredPosition, m_SizeDelta, m_AnchorMin/Max, m_Pivot);
 //   "m_Enabled": false disables a behaviour. A prefab is an asset: no messages until it is instantiated.
 //   Other engine assets (Sprite, Material, AudioClip, ...) list the stand-in's fields the same way.
-// * Any other file is a TextAsset (text and bytes) when a TextAsset is asked for; a .png is a Texture2D (its size read from
-//   the file), or a Sprite over the whole texture when a Sprite is asked for.
+// * When a TextAsset is asked for, the file (whatever its extension) is a TextAsset of its bytes. Otherwise a .png is a Texture2D
+//   of the image's size (nothing is decoded), or a Sprite over the whole texture when a Sprite is asked for; any other file is a
+//   TextAsset.
 // Load<T> gives null when the asset is missing or not a T; a component type asked of a prefab gives the root's component.
 using System;
 using System.Collections.Generic;
@@ -36,11 +37,7 @@ namespace UnityEngine
     {
         internal byte[] m_Bytes = new byte[0];
 
-        public string text { get { return System.Text.Encoding.UTF8.GetString(this.m_Bytes); } }
-
         public byte[] bytes { get { return this.m_Bytes; } }
-
-        public override string ToString() { return this.text; }
     }
 
     public static class Resources
@@ -71,8 +68,6 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
         public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
 
@@ -110,20 +105,13 @@ namespace UnityEngine
             }
             if (file == null) return null;
             Object asset;
-            if (text)
-            {
-                asset = new TextAsset { m_Bytes = File.ReadAllBytes(file) };
-            }
-            else if (file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
+            if (!text && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
             {
                 return FromDocument(JsonNode.Parse(File.ReadAllText(file)).AsObject(), path, name, wanted);
             }
-            else if (file.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
+            else if (!text && file.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             {
-                byte[] png = File.ReadAllBytes(file);
-                int w = png.Length >= 24 ? (png[16] << 24) | (png[17] << 16) | (png[18] << 8) | png[19] : 0;
-                int h = png.Length >= 24 ? (png[20] << 24) | (png[21] << 16) | (png[22] << 8) | png[23] : 0;
-                asset = new Texture2D(w, h);
+                asset = Texture2D.FromPng(File.ReadAllBytes(file));
             }
             else
             {
@@ -168,12 +156,12 @@ namespace UnityEngine
                 }
                 return root;
             }
-            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
+            if (type.IsAbstract || type == typeof(Object) || !typeof(Object).IsAssignableFrom(type) || typeof(Component).IsAssignableFrom(type))
             {
                 throw new InvalidOperationException("Resources: '" + path + "' needs a \"$type\" naming a concrete asset class");
             }
             Object asset = typeof(ScriptableObject).IsAssignableFrom(type)
-                ? ScriptableObject.Create(type, false)
+                ? ScriptableObject.Create(type)
                 : (Object)Activator.CreateInstance(type, true);
             asset.name = name;
             cache[path] = asset;

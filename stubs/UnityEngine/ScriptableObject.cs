@@ -5,16 +5,12 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) { return Create(type, true); }
-
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)Create(typeof(T), true); }
-
-        internal static ScriptableObject Create(Type type, bool awake)
+        // Awake/OnEnable follow once its fields are read (Awake below).
+        internal static ScriptableObject Create(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
             SerializedFields.FillDefaults(so);
             PlayerLoop.Register(so);
-            if (awake) Awake(so);
             return so;
         }
 

@@ -131,12 +131,12 @@ namespace UnityEngine
 
     internal static class Cloning
     {
-        internal static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position = null, Quaternion? rotation = null)
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is ScriptableObject so)
             {
-                ScriptableObject copy = ScriptableObject.Create(so.GetType(), false);
+                ScriptableObject copy = ScriptableObject.Create(so.GetType());
                 SerializedFields.CopyFields(so, copy, x => x, 0);
                 SerializedFields.FillDefaults(copy);
                 copy.name = so.name + "(Clone)";
@@ -163,11 +163,6 @@ namespace UnityEngine
                 if (from is Behaviour b) ((Behaviour)to).m_Enabled = b.m_Enabled;
             }
             if (parent != null) root.m_Transform.SetParent(parent, worldPositionStays);
-            if (position.HasValue)
-            {
-                root.m_Transform.position = position.Value;
-                root.m_Transform.rotation = rotation.Value;
-            }
             PlaceInScene(root);
             PlayerLoop.RefreshHierarchy(root);
             return map[original];

@@ -9,7 +9,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get { return (float)time_; } }
-        public static float unscaledTime { get { return (float)unscaledTime_; } }
         public static float realtimeSinceStartup { get { return (float)unscaledTime_; } }
         public static int frameCount { get; private set; }
 

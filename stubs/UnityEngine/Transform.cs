@@ -1,11 +1,10 @@
 // Stand-in for the game engine (UnityEngine): Transform and RectTransform, a real hierarchy with local/world placement.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform m_Parent;
         [NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
@@ -85,16 +84,6 @@ namespace UnityEngine
             set { this.SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get
-            {
-                Transform t = this;
-                while (t.m_Parent != null) t = t.m_Parent;
-                return t;
-            }
-        }
-
         public int childCount { get { return this.m_Children.Count; } }
 
         public Transform GetChild(int index) { return this.m_Children[index]; }
@@ -129,23 +118,12 @@ namespace UnityEngine
             if (!this.m_GameObject.m_IsAsset) PlayerLoop.RefreshHierarchy(this.m_GameObject);
         }
 
-        public int GetSiblingIndex() { return this.m_Parent == null ? 0 : this.m_Parent.m_Children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (this.m_Parent == null) return;
             List<Transform> list = this.m_Parent.m_Children;
             list.Remove(this);
             list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-        }
-
-        public void SetAsFirstSibling() { this.SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { this.SetSiblingIndex(int.MaxValue); }
-
-        public IEnumerator GetEnumerator()
-        {
-            for (int i = 0; i < this.m_Children.Count; i++) yield return this.m_Children[i];
         }
     }
 

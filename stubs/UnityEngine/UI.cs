@@ -16,11 +16,9 @@ namespace UnityEngine.UI
     {
         [SerializeField] internal Color m_Color = Color.white;
         [SerializeField] internal Material m_Material;
-        [SerializeField] internal bool m_RaycastTarget = true;
 
         public virtual Color color { get { return this.m_Color; } set { this.m_Color = value; } }
         public virtual Material material { get { return this.m_Material; } set { this.m_Material = value; } }
-        public virtual bool raycastTarget { get { return this.m_RaycastTarget; } set { this.m_RaycastTarget = value; } }
         public RectTransform rectTransform { get { return this.transform as RectTransform; } }
     }
 
@@ -35,14 +33,7 @@ namespace UnityEngine.UI
         public float fillAmount { get { return this.m_FillAmount; } set { this.m_FillAmount = Mathf.Clamp01(value); } }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] internal Texture m_Texture;
-        [SerializeField] internal Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
-
-        public Texture texture { get { return this.m_Texture; } set { this.m_Texture = value; } }
-        public Rect uvRect { get { return this.m_UVRect; } set { this.m_UVRect = value; } }
-    }
+    public class RawImage : MaskableGraphic { }
 
     public class Text : MaskableGraphic
     {
@@ -161,7 +152,6 @@ namespace UnityEngine.UI
         [SerializeField] internal ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
         public RectTransform content { get { return this.m_Content; } set { this.m_Content = value; } }
-        public RectTransform viewport { get { return this.m_Viewport; } set { this.m_Viewport = value; } }
         public bool horizontal { get { return this.m_Horizontal; } set { this.m_Horizontal = value; } }
         public bool vertical { get { return this.m_Vertical; } set { this.m_Vertical = value; } }
         public ScrollRectEvent onValueChanged { get { return this.m_OnValueChanged; } set { this.m_OnValueChanged = value; } }
