@@ -47,8 +47,8 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public float normalizedTime { get; internal set; }
-        public float length { get; internal set; }
+        public float normalizedTime { get; }
+        public float length { get; }
     }
 
     public sealed class Animator : Behaviour

@@ -73,5 +73,17 @@ namespace UnityEngine
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
         }
+
+        // A fresh player: no log listeners, nothing asked, the default device.
+        internal static void Reset()
+        {
+            logMessageReceived = null;
+            openedURLs.Clear();
+            quitRequested = false;
+            platform_ = RuntimePlatform.LinuxPlayer;
+            systemLanguage_ = SystemLanguage.English;
+            reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            targetFrameRate = -1;
+        }
     }
 }

@@ -44,14 +44,14 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
         public Vector2 delta { get; set; }
-        public int pointerId { get; set; }
+        public int pointerId { get; }
     }
 
     public struct RaycastResult
     {
-        public GameObject gameObject { get; set; }
+        public GameObject gameObject { get; }
     }
 
     public abstract class BaseInputModule : UIBehaviour
@@ -66,15 +66,7 @@ namespace UnityEngine.EventSystems
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
 
-        public static EventSystem current
-        {
-            get { return systems.Count > 0 ? systems[0] : null; }
-            set
-            {
-                systems.Remove(value);
-                if (value != null) systems.Insert(0, value);
-            }
-        }
+        public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
 
         public BaseInputModule currentInputModule
         {

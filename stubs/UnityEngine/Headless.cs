@@ -2,11 +2,12 @@
 //
 // UnityEngine.Headless plays the engine's player: nothing runs by itself.
 //   Frame(deltaTime)              runs one frame: time advances by deltaTime (scaled by Time.timeScale for game time), pending Start,
-//                                 Update, due Invokes, coroutines (null / WaitForSeconds / operations), LateUpdate,
-//                                 WaitForEndOfFrame coroutines, then the objects Destroy()ed during the frame go.
+//                                 Update, due Invokes, coroutines (null / WaitForSeconds / operations), LateUpdate, then the objects
+//                                 Destroy()ed during the frame go, then WaitForEndOfFrame coroutines.
 //   RunUntil(cond, max, dt)       runs frames until cond() holds (checked before each frame); false if it still fails after max frames.
 //   ApplicationPause/Focus/Quit   send OnApplicationPause(bool)/OnApplicationFocus(bool)/OnApplicationQuit to the active behaviours.
-//   Reset()                       destroys every object and clears time, input, logs of URLs/quit, caches and settings to defaults.
+//   Reset()                       destroys every object and clears time, input, log listeners, records of URLs/quit, caches and
+//                                 settings to defaults.
 //   Folders                       PlayerPrefsFolder, PersistentDataFolder (Application.persistentDataPath), TemporaryCacheFolder
 //                                 (Application.temporaryCachePath), ResourcesFolder (Resources.Load); unset ones default to folders
 //                                 under the system temp folder (the resources folder to "Resources" beside the program).
@@ -57,17 +58,12 @@ namespace UnityEngine
             Cursor.lockState = CursorLockMode.None;
             Debug.unityLogger.logEnabled = true;
             Debug.unityLogger.filterLogType = LogType.Log;
-            Application.targetFrameRate = -1;
+            Application.Reset();
             Random.InitState(0);
             PlayerPrefs.Reload();
             Resources.Reset();
             Social.Active = null;
             Purchasing.Billing.approved.Clear();
-            Application.openedURLs.Clear();
-            Application.quitRequested = false;
-            Application.platform_ = RuntimePlatform.LinuxPlayer;
-            Application.systemLanguage_ = UnityEngine.SystemLanguage.English;
-            Application.reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         public static string PlayerPrefsFolder

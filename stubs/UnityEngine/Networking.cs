@@ -120,7 +120,7 @@ namespace UnityEngine.Networking
         }
 
         public UploadHandler uploadHandler { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandler();
+        public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         // Form-encoded like the engine; the game may replace the upload handler before sending.
         public static UnityWebRequest Post(string uri, string postData)
@@ -156,7 +156,7 @@ namespace UnityEngine.Networking
             if (this.result != null) return true;
             if (this.task == null) return false;
             this.result = this.task.GetAwaiter().GetResult();
-            if (this.downloadHandler != null) this.downloadHandler.m_Data = this.result.data;
+            this.downloadHandler.m_Data = this.result.data;
             this.operation.Complete();
             return true;
         }

@@ -47,12 +47,12 @@ namespace UnityEngine
 
             internal MainModule(ParticleSystem system) { this.system = system; }
 
-            public float duration { get { return this.system.m_Duration; } set { this.system.m_Duration = value; } }
-            public bool loop { get { return this.system.m_Loop; } set { this.system.m_Loop = value; } }
-            public MinMaxCurve startDelay { get { return this.system.m_StartDelay; } set { this.system.m_StartDelay = value; } }
-            public MinMaxCurve startLifetime { get { return this.system.m_StartLifetime; } set { this.system.m_StartLifetime = value.constant; } }
+            public float duration { get { return this.system.m_Duration; } }
+            public bool loop { get { return this.system.m_Loop; } }
+            public MinMaxCurve startDelay { get { return this.system.m_StartDelay; } }
+            public MinMaxCurve startLifetime { get { return this.system.m_StartLifetime; } }
             public MinMaxGradient startColor { get { return this.system.m_StartColor; } set { this.system.m_StartColor = value; } }
-            public int maxParticles { get { return this.system.m_MaxParticles; } set { this.system.m_MaxParticles = value; } }
+            public int maxParticles { get { return this.system.m_MaxParticles; } }
             public ParticleSystemSimulationSpace simulationSpace { get { return this.system.m_SimulationSpace; } set { this.system.m_SimulationSpace = value; } }
         }
 

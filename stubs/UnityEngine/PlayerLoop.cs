@@ -224,14 +224,15 @@ namespace UnityEngine
                     MonoBehaviour b = behaviours[i];
                     if (b.m_Started && Runs(b)) Messages.Send(b, "LateUpdate");
                 }
-                phase = Phase.EndOfFrame;
-                Coroutine.ResumeAll(true);
+                // Destroyed objects go after the update loop, before the frame ends (as the engine does).
                 foreach (var d in destroyQueue.ToArray())
                 {
                     if (d.time > Time.time) continue;
                     destroyQueue.Remove(d);
                     if (d.obj != null) d.obj.DestroyNow();
                 }
+                phase = Phase.EndOfFrame;
+                Coroutine.ResumeAll(true);
             }
             finally
             {

@@ -28,16 +28,16 @@ namespace UnityEngine.Purchasing
     // Prices are not known to the stand-in: a nominal 0.01 USD.
     public class ProductMetadata
     {
-        public string localizedPriceString { get; internal set; } = "$0.01";
-        public decimal localizedPrice { get; internal set; } = 0.01m;
-        public string isoCurrencyCode { get; internal set; } = "USD";
+        public string localizedPriceString { get; } = "$0.01";
+        public decimal localizedPrice { get; } = 0.01m;
+        public string isoCurrencyCode { get; } = "USD";
     }
 
     public class Product
     {
         public ProductDefinition definition { get; internal set; }
-        public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
-        public bool availableToPurchase { get; internal set; } = true;
+        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public bool availableToPurchase { get; } = true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
     }

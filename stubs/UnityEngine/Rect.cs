@@ -16,7 +16,7 @@ namespace UnityEngine
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
 
-        public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
+        public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } }
         public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
 
         public Vector2 center
@@ -28,10 +28,10 @@ namespace UnityEngine
         public Vector2 min { get { return new Vector2(this.xMin, this.yMin); } }
         public Vector2 max { get { return new Vector2(this.xMax, this.yMax); } }
 
-        public float xMin { get { return m_XMin; } set { float oldxmax = this.xMax; m_XMin = value; m_Width = oldxmax - m_XMin; } }
-        public float yMin { get { return m_YMin; } set { float oldymax = this.yMax; m_YMin = value; m_Height = oldymax - m_YMin; } }
-        public float xMax { get { return m_Width + m_XMin; } set { m_Width = value - m_XMin; } }
-        public float yMax { get { return m_Height + m_YMin; } set { m_Height = value - m_YMin; } }
+        public float xMin { get { return m_XMin; } }
+        public float yMin { get { return m_YMin; } }
+        public float xMax { get { return m_Width + m_XMin; } }
+        public float yMax { get { return m_Height + m_YMin; } }
 
         public bool Contains(Vector2 point)
         {
@@ -54,8 +54,8 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public Vector3 center { get { return m_Center; } }
+        public Vector3 size { get { return m_Extents * 2f; } }
         public Vector3 min { get { return m_Center - m_Extents; } }
         public Vector3 max { get { return m_Center + m_Extents; } }
 

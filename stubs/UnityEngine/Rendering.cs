@@ -17,8 +17,8 @@ namespace UnityEngine
     {
         internal int m_Width, m_Height;
 
-        public virtual int width { get { return this.m_Width; } set { this.m_Width = value; } }
-        public virtual int height { get { return this.m_Height; } set { this.m_Height = value; } }
+        public virtual int width { get { return this.m_Width; } }
+        public virtual int height { get { return this.m_Height; } }
 
         // No graphics device: no native texture.
         public IntPtr GetNativeTexturePtr() { return IntPtr.Zero; }
@@ -222,7 +222,7 @@ namespace UnityEngine
         public Vector3[] vertices { get { return (Vector3[])this.m_Vertices.Clone(); } set { this.m_Vertices = (Vector3[])value.Clone(); } }
         public Vector3[] normals { get { return (Vector3[])this.m_Normals.Clone(); } set { this.m_Normals = (Vector3[])value.Clone(); } }
         public Vector2[] uv { get { return (Vector2[])this.m_UV.Clone(); } set { this.m_UV = (Vector2[])value.Clone(); } }
-        public Bounds bounds { get { return this.m_Bounds; } set { this.m_Bounds = value; } }
+        public Bounds bounds { get { return this.m_Bounds; } }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
@@ -276,7 +276,6 @@ namespace UnityEngine
                 }
                 return this.m_Material;
             }
-            set { this.m_Material = value; this.m_OwnMaterial = true; }
         }
 
         [NonSerialized] bool m_OwnMaterial;

@@ -3,9 +3,9 @@ namespace UnityEngine
 {
     public struct Resolution
     {
-        public int width { get; set; }
-        public int height { get; set; }
-        public int refreshRate { get; set; }
+        public int width { get; }
+        public int height { get; }
+        public int refreshRate { get; }
     }
 
     public static class Screen

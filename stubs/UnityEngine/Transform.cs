@@ -52,11 +52,7 @@ namespace UnityEngine
             set { this.localRotation = this.m_Parent == null ? value : Quaternion.Inverse(this.m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return this.rotation.eulerAngles; }
-            set { this.rotation = Quaternion.Euler(value); }
-        }
+        public Vector3 eulerAngles { get { return this.rotation.eulerAngles; } }
 
         public Vector3 lossyScale
         {
@@ -78,11 +74,7 @@ namespace UnityEngine
 
         public Vector3 InverseTransformPoint(Vector3 position) { return this.worldToLocalMatrix.MultiplyPoint3x4(position); }
 
-        public Transform parent
-        {
-            get { return this.m_Parent; }
-            set { this.SetParent(value, true); }
-        }
+        public Transform parent { get { return this.m_Parent; } }
 
         public int childCount { get { return this.m_Children.Count; } }
 

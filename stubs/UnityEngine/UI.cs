@@ -68,13 +68,12 @@ namespace UnityEngine.UI
         [SerializeField] internal Navigation m_Navigation;
 
         /// <summary>The neighbours a gamepad move goes to (set in the data).</summary>
-        public Navigation navigation { get { return this.m_Navigation; } set { this.m_Navigation = value; } }
+        public Navigation navigation { get { return this.m_Navigation; } }
 
-        protected bool isPointerInside { get; set; }
+        // Nothing is pointed at headless; the game's overrides do the work.
+        public virtual void OnPointerEnter(PointerEventData eventData) { }
 
-        public virtual void OnPointerEnter(PointerEventData eventData) { this.isPointerInside = true; }
-
-        public virtual void OnPointerExit(PointerEventData eventData) { this.isPointerInside = false; }
+        public virtual void OnPointerExit(PointerEventData eventData) { }
     }
 
     [Serializable]
@@ -93,7 +92,7 @@ namespace UnityEngine.UI
 
         [SerializeField] internal ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return this.m_OnClick; } set { this.m_OnClick = value; } }
+        public ButtonClickedEvent onClick { get { return this.m_OnClick; } }
     }
 
     public class ButtonExtended : Button { }
@@ -151,10 +150,10 @@ namespace UnityEngine.UI
         [SerializeField] internal bool m_Vertical = true;
         [SerializeField] internal ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
-        public RectTransform content { get { return this.m_Content; } set { this.m_Content = value; } }
-        public bool horizontal { get { return this.m_Horizontal; } set { this.m_Horizontal = value; } }
-        public bool vertical { get { return this.m_Vertical; } set { this.m_Vertical = value; } }
-        public ScrollRectEvent onValueChanged { get { return this.m_OnValueChanged; } set { this.m_OnValueChanged = value; } }
+        public RectTransform content { get { return this.m_Content; } }
+        public bool horizontal { get { return this.m_Horizontal; } }
+        public bool vertical { get { return this.m_Vertical; } }
+        public ScrollRectEvent onValueChanged { get { return this.m_OnValueChanged; } }
 
         RectTransform View { get { return this.m_Viewport != null ? this.m_Viewport : this.transform as RectTransform; } }
 
