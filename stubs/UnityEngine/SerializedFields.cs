@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): the engine serializer's rules (which fields are serialized, their default fill, copies)
-// shared by AddComponent, ScriptableObject.CreateInstance, Instantiate, JsonUtility and Resources.
+// shared by AddComponent, ScriptableObject.Create, Instantiate, JsonUtility and Resources.
 using System;
 using System.Collections;
 using System.Collections.Generic;
