@@ -70,7 +70,7 @@ namespace UnityEngine.UI
         /// <summary>The neighbours a gamepad move goes to (set in the data).</summary>
         public Navigation navigation { get { return this.m_Navigation; } }
 
-        // Nothing is pointed at headless; the game's overrides do the work.
+        // Hovering only changes how the widget is drawn: nothing to do headless.
         public virtual void OnPointerEnter(PointerEventData eventData) { }
 
         public virtual void OnPointerExit(PointerEventData eventData) { }
