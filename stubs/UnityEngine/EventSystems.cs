@@ -12,17 +12,13 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler { }
 
-    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-
-    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
-
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
+    public interface ICancelHandler : IEventSystemHandler { }
 
     public abstract class UIBehaviour : MonoBehaviour
     {
@@ -30,16 +26,13 @@ namespace UnityEngine.EventSystems
         protected virtual void OnEnable() { }
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
-        protected virtual void OnDestroy() { }
 
         public virtual bool IsActive() { return this.isActiveAndEnabled; }
     }
 
     public class BaseEventData
     {
-        protected readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { this.m_EventSystem = eventSystem; }
+        public BaseEventData(EventSystem eventSystem) { }
 
         /// <summary>Makes the data ready for the next event; this stand-in keeps no per-event state here.</summary>
         public virtual void Reset() { }
@@ -51,15 +44,14 @@ namespace UnityEngine.EventSystems
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public Vector2 position { get; set; }
+        public Vector2 position { get; }
         public Vector2 delta { get; set; }
-        public InputButton button { get; set; }
-        public int pointerId { get; set; }
+        public int pointerId { get; }
     }
 
     public struct RaycastResult
     {
-        public GameObject gameObject { get; set; }
+        public GameObject gameObject { get; }
     }
 
     public abstract class BaseInputModule : UIBehaviour
@@ -74,15 +66,7 @@ namespace UnityEngine.EventSystems
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
 
-        public static EventSystem current
-        {
-            get { return systems.Count > 0 ? systems[0] : null; }
-            set
-            {
-                systems.Remove(value);
-                if (value != null) systems.Insert(0, value);
-            }
-        }
+        public static EventSystem current { get { return systems.Count > 0 ? systems[0] : null; } }
 
         public BaseInputModule currentInputModule
         {
@@ -116,7 +100,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    public class EventTrigger : MonoBehaviour
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData> { }

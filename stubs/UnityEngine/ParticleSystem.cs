@@ -47,12 +47,12 @@ namespace UnityEngine
 
             internal MainModule(ParticleSystem system) { this.system = system; }
 
-            public float duration { get { return this.system.m_Duration; } set { this.system.m_Duration = value; } }
-            public bool loop { get { return this.system.m_Loop; } set { this.system.m_Loop = value; } }
-            public MinMaxCurve startDelay { get { return this.system.m_StartDelay; } set { this.system.m_StartDelay = value; } }
-            public MinMaxCurve startLifetime { get { return this.system.m_StartLifetime; } set { this.system.m_StartLifetime = value.constant; } }
+            public float duration { get { return this.system.m_Duration; } }
+            public bool loop { get { return this.system.m_Loop; } }
+            public MinMaxCurve startDelay { get { return this.system.m_StartDelay; } }
+            public MinMaxCurve startLifetime { get { return this.system.m_StartLifetime; } }
             public MinMaxGradient startColor { get { return this.system.m_StartColor; } set { this.system.m_StartColor = value; } }
-            public int maxParticles { get { return this.system.m_MaxParticles; } set { this.system.m_MaxParticles = value; } }
+            public int maxParticles { get { return this.system.m_MaxParticles; } }
             public ParticleSystemSimulationSpace simulationSpace { get { return this.system.m_SimulationSpace; } set { this.system.m_SimulationSpace = value; } }
         }
 
@@ -88,19 +88,17 @@ namespace UnityEngine
         internal float m_StartSize = 1f;
         [NonSerialized] readonly List<Particle> particles = new List<Particle>();
         [NonSerialized] readonly Dictionary<ParticleSystemCustomData, List<Vector4>> customData = new Dictionary<ParticleSystemCustomData, List<Vector4>>();
-        [NonSerialized] bool playing;
 
         public MainModule main { get { return new MainModule(this); } }
-        public bool isPlaying { get { return this.playing; } }
-        public int particleCount { get { return this.particles.Count; } }
 
-        public void Play() { this.playing = true; }
-        public void Play(bool withChildren) { this.playing = true; }
-        public void Stop() { this.playing = false; }
-        public void Stop(bool withChildren) { this.playing = false; }
+        // Nothing plays headless: particles come only from Emit and SetParticles.
+        public void Play() { }
+        public void Play(bool withChildren) { }
+        public void Stop() { }
+        public void Stop(bool withChildren) { }
+        public void Pause(bool withChildren) { }
         public void Clear() { this.particles.Clear(); }
         public void Clear(bool withChildren) { this.particles.Clear(); }
-        public void Pause(bool withChildren) { this.playing = false; }
 
         // Nothing is simulated: particles keep their state; a restart clears them.
         public void Simulate(float t, bool withChildren, bool restart)
