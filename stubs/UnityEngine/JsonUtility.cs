@@ -31,6 +31,12 @@ namespace UnityEngine
             Json.Read(JsonNode.Parse(json).AsObject(), obj, null);
             return obj;
         }
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite)
+        {
+            if (string.IsNullOrEmpty(json)) return;
+            Json.Read(JsonNode.Parse(json).AsObject(), objectToOverwrite, null);
+        }
     }
 
     internal static class Json

@@ -5,6 +5,10 @@ namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
+        public static ScriptableObject CreateInstance(Type type) { ScriptableObject so = Create(type); Awake(so); return so; }
+
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
         // Awake/OnEnable follow once its fields are read (Awake below).
         internal static ScriptableObject Create(Type type)
         {
