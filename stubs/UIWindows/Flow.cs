@@ -10,7 +10,7 @@ namespace UnityEngine.UI.Windows {
         /// <summary>
         /// Opens T (the ids of the flow graph are only reported to onTransition), passing the parameters
         /// through onParametersPassCall and giving the instance to onInstance. With hide, the source window is
-        /// hidden too: before T opens when hideWait is set, after otherwise. Nothing loads headless, so async
+        /// hidden too: before T opens when hideWait is set, after otherwise (and only when T opened). Nothing loads headless, so async
         /// opens at once too.
         /// </summary>
         public static T DoFlow<T>(IFunctionIteration from, int fromId, int toId, bool hide, bool hideWait, Action<T> onParametersPassCall, Action<T> onInstance, bool async = false) where T : WindowBase {
@@ -31,7 +31,7 @@ namespace UnityEngine.UI.Windows {
             } else {
 
                 open();
-                if (hide == true && source != null && source != window) source.Hide();
+                if (hide == true && source != null && window != null && source != window) source.Hide();
 
             }
 

@@ -289,8 +289,20 @@ namespace UnityEngine.UI.Windows {
                 if (field.IsPublic == false && field.IsDefined(typeof(SerializeField), true) == false) continue;
                 var fieldType = field.FieldType;
                 if (typeof(WindowObjectElement).IsAssignableFrom(fieldType) == false || fieldType.IsAbstract == true || fieldType.ContainsGenericParameters == true) continue;
-                if (field.GetValue(this) as Object != null) continue;
-                var element = root.CreateChild(fieldType);
+                var linked = field.GetValue(this) as WindowObjectElement;
+                if (linked != null) {
+
+                    // An element of the window's prefab joins the tree with what it holds.
+                    if (linked.rootComponent == null && linked.transform.IsChildOf(this.transform) == true) {
+
+                        root.RegisterSubComponent(linked);
+                        WindowObject.FillNested(linked, new List<Type>());
+
+                    }
+                    continue;
+
+                }
+                var element = root.CreateChild(fieldType, field.Name);
                 field.SetValue(this, element);
 
             }
@@ -338,10 +350,13 @@ namespace UnityEngine.UI.Windows {
         private void DoShowEnd(AppearanceParameters parameters) {
 
             this.showEnd = null;
+            // The top window is active when its show ends (the game checks it in OnShowEnd).
+            WindowSystem.Activate();
             this.OnShowEnd();
             this.layout.DoShowEnd();
             this.ForModules(x => x.DoShowEnd());
             this.events.Raise(WindowEventType.OnShowEnd);
+            if (this.state != WindowObjectState.Shown) return;
             WindowSystem.OnShown(this);
             if (this.state != WindowObjectState.Shown) return;
             this.OnWindowOpen();

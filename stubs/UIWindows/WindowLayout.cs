@@ -124,9 +124,9 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        internal WindowObjectElement CreateChild(Type type) {
+        internal WindowObjectElement CreateChild(Type type, string name = null) {
 
-            var element = WindowObject.CreateElement(type, this.transform);
+            var element = WindowObject.CreateElement(type, this.transform, name);
             this.RegisterSubComponent(element);
             return element;
 
@@ -149,13 +149,35 @@ namespace UnityEngine.UI.Windows {
     /// <summary>A container of a window's layout (found by tag), holding the layout components.</summary>
     public class WindowLayoutElement : WindowLayoutBase {
 
-        /// <summary>The component of that type in the container; created (with its nested components) when missing.</summary>
+        /// <summary>
+        /// The component of that type in the container: the one there, else one of the window's prefab that no
+        /// other part holds yet (it moves into the container), else a new one (with its nested components).
+        /// </summary>
         internal T GetOrCreate<T>() where T : class {
 
             for (int i = 0; i < this.subComponents.Count; ++i) {
 
                 var item = this.subComponents[i] as T;
                 if (item != null) return item;
+
+            }
+
+            var window = this.GetWindow();
+            if (window != null) {
+
+                foreach (var element in window.GetComponentsInChildren<WindowObjectElement>(true)) {
+
+                    if (element is T == false || element == window || element.rootComponent != null || element.transform.IsChildOf(window.layout.transform) == true) continue;
+                    // In the prefab, what goes in a tagged container may stand below an object named after the tag (e.g. "Tag4").
+                    var tagged = element.transform.parent;
+                    while (tagged != window.transform && Enum.IsDefined(typeof(LayoutTag), tagged.name) == false) tagged = tagged.parent;
+                    if (tagged != window.transform && tagged.name != this.name) continue;
+                    element.transform.SetParent(this.transform, false);
+                    this.RegisterSubComponent(element);
+                    WindowObject.FillNested(element, new List<Type>());
+                    return element as T;
+
+                }
 
             }
 

@@ -12,8 +12,9 @@ namespace UnityEngine.UI.Windows {
     using Action = System.Action;
 
     /// <summary>
-    /// Opens and closes windows. A window is a component on a new object (or a copy of a registered
-    /// source); one instance per type: showing a type that is open passes the parameters to the open
+    /// Opens and closes windows. A window is a copy of its source (a registered one, or its prefab in the
+    /// engine's Resources at "Windows/" + its type's full name), or a component on a new object when it
+    /// has none; one instance per type: showing a type that is open passes the parameters to the open
     /// instance and shows it again. The last shown window is the current (active) one.
     /// </summary>
     public static class WindowSystem {
@@ -37,6 +38,10 @@ namespace UnityEngine.UI.Windows {
 
         /// <summary>Called with each window whose show has ended.</summary>
         public static event Action<WindowBase> onWindowOpened;
+        /// <summary>Called with each window whose show begins.</summary>
+        public static event Action<WindowBase> onWindowShowBegin;
+        /// <summary>Called with each window whose hide has ended.</summary>
+        public static event Action<WindowBase> onWindowHidden;
         /// <summary>Asked before a window opens; a false answer keeps it closed (Show returns null).</summary>
         public static event Func<WindowBase, bool> onShowValidation;
         /// <summary>Raised on each flow transition: (index, fromId, toId, hide).</summary>
@@ -151,12 +156,7 @@ namespace UnityEngine.UI.Windows {
 
         private static T CreateInstance<T>(T source, Type type) where T : WindowBase {
 
-            if (source == null) {
-
-                WindowBase registered;
-                if (sources.TryGetValue(type, out registered) == true && registered != null) source = registered as T;
-
-            }
+            if (source == null) source = GetPrefab(type) as T;
 
             T window;
             if (source != null) {
@@ -227,11 +227,13 @@ namespace UnityEngine.UI.Windows {
             if (window.layout == null) window.Construct();
             if (opened.Contains(window) == false) opened.Add(window);
             if (window.inited == false) window.DoInit();
+            if (onWindowShowBegin != null) onWindowShowBegin(window);
             window.DoShow(parameters ?? AppearanceParameters.Default());
 
         }
 
-        internal static void OnShown(WindowBase window) {
+        /// <summary>The top window becomes the active one, the others inactive.</summary>
+        internal static void Activate() {
 
             var top = GetCurrentWindow();
             foreach (var item in opened.ToArray()) {
@@ -240,6 +242,12 @@ namespace UnityEngine.UI.Windows {
 
             }
             if (top != null) top.SetActive(true);
+
+        }
+
+        internal static void OnShown(WindowBase window) {
+
+            Activate();
             AddToHistory(window, WindowObjectState.Shown, false);
             if (onWindowOpened != null) onWindowOpened(window);
 
@@ -249,6 +257,7 @@ namespace UnityEngine.UI.Windows {
 
             opened.Remove(window);
             RemoveFromHistory(window);
+            if (onWindowHidden != null) onWindowHidden(window);
             if (wasTop == true && batch == false) {
 
                 var top = GetCurrentWindow();
@@ -266,6 +275,25 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>
+        /// The window's source: the one registered for its type, else its prefab in the engine's Resources at
+        /// "Windows/" + the type's full name (e.g. Windows/MW2.UI.Social.Login.LoginScreen), else none.
+        /// </summary>
+        private static WindowBase GetPrefab(Type type) {
+
+            WindowBase source;
+            if (sources.TryGetValue(type, out source) == false) {
+
+                var prefab = UnityEngine.Resources.Load<GameObject>("Windows/" + type.FullName);
+                source = (prefab != null ? prefab.GetComponent(type) as WindowBase : null);
+                sources[type] = source;
+
+            }
+
+            return source;
+
+        }
+
         /// <summary>Registers a window source: Show of its type opens a copy of it.</summary>
         public static void RegisterWindow(WindowBase source) {
 
@@ -276,8 +304,8 @@ namespace UnityEngine.UI.Windows {
         /// <summary>The registered source of that type, or a template instance (never shown) whose flows work.</summary>
         public static T GetSource<T>() where T : WindowBase {
 
-            WindowBase source;
-            if (sources.TryGetValue(typeof(T), out source) == true && source != null) return (T)source;
+            var source = GetPrefab(typeof(T));
+            if (source != null) return (T)source;
             if (templates.TryGetValue(typeof(T), out source) == true && source != null) return (T)source;
 
             var go = new GameObject(typeof(T).Name + " (source)", typeof(RectTransform));

@@ -128,7 +128,8 @@ namespace UnityEngine
             t = Type.GetType(name) ?? typeof(Object).Assembly.GetType("UnityEngine." + name);
             if (t == null)
             {
-                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                // The game's assemblies are the ones loaded beside the engine.
+                foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(Object).Assembly).Assemblies)
                 {
                     t = a.GetType(name);
                     if (t != null) break;

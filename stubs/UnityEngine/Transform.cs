@@ -80,6 +80,13 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return this.m_Children[index]; }
 
+        // True for the transform itself and for any transform below it.
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
+            return false;
+        }
+
         public void SetParent(Transform p) { this.SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)

@@ -60,6 +60,16 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
+        /// <summary>A click on the engine button (its onClick) presses the component.</summary>
+        internal override void OnInitElement() {
+
+            base.OnInitElement();
+            this.OnCreated();
+            this.button.onClick.RemoveListener(this.Click);
+            this.button.onClick.AddListener(this.Click);
+
+        }
+
         [NonSerialized] private bool onState;
         [NonSerialized] private bool valueAnimate;
 

@@ -156,7 +156,8 @@ namespace UnityEngine.UI.Windows.Components {
     /// </summary>
     public class ListComponent : WindowComponent {
 
-        [NonSerialized] public WindowComponent source;
+        /// <summary>The item template (from the prefab), or none.</summary>
+        public WindowComponent source;
         public GameObject content;
         public Extensions.ScrollRect scrollRect;
         /// <summary>Hints shown when the list scrolls further up or down.</summary>
@@ -235,6 +236,8 @@ namespace UnityEngine.UI.Windows.Components {
 
             }
 
+            // Items are named by their place in the list.
+            item.name = "Item" + this.list.Count;
             this.list.Add(item);
             this.RegisterSubComponent(item);
             return item;

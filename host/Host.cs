@@ -1,0 +1,319 @@
+// The start program: plays the engine player's part for the game, headless.
+//
+// It sets the engine stand-in's folders and platform, creates what the first scene held (the event system object with the
+// game's input modules), shows MainLoaderScreen and runs frames at a steady rate (30 a second, on the wall clock) until the
+// game quits or standard input ends. It prints each window shown or hidden; the engine stand-in's log prints what the game
+// logs (errors and exceptions to standard error). Typed lines stand for the screen, mouse and keyboard:
+//   list                          the shown windows, with their buttons, input fields and texts (object paths from the window)
+//   press WINDOW PATH             clicks a button (PATH: its object path as listed, or the end of it)
+//   type WINDOW PATH TEXT         types TEXT into an input field and ends the edit
+//   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
+//   click X Y                     a mouse click (left button) at a screen point
+//   wait SECONDS                  runs frames for that long
+//   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
+//   quit                          ends the program
+// Options: --platform NAME (a RuntimePlatform name; LinuxPlayer by default, Android gives the Mobile UI), --data DIR (PlayerPrefs,
+// persistent data and cache; ./hostdata by default), --cwd DIR (the working directory, where the game reads local.xml).
+// The exit code is 0 when the main menu (Mobile) or the main console (desktop) was reached with no exception logged before it.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using MW2.Gameplay.Modules.Input;
+using MW2.UI.Other.MainLoader;
+using UnityEngine;
+using UnityEngine.UI.Windows;
+using UnityEngine.UI.Windows.Components;
+
+public sealed class Host {
+
+    public const float FrameTime = 1f / 30f;
+
+    private readonly TextWriter output;
+    private readonly Stopwatch clock = Stopwatch.StartNew();
+    private double nextFrame;
+
+    /// <summary>Errors and exceptions the game logged, in order.</summary>
+    public readonly List<string> errors = new List<string>();
+    /// <summary>Exceptions logged before the main menu or main console was reached.</summary>
+    public int exceptionsBeforeMain;
+    public bool mainReached;
+
+    private Host(TextWriter output) {
+
+        this.output = output;
+
+    }
+
+    public static int Main(string[] args) {
+
+        var host = Start(args, Console.Out);
+        var lines = new System.Collections.Concurrent.BlockingCollection<string>();
+        var reader = new Thread(() => {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true };
+        reader.Start();
+
+        var running = true;
+        while (running == true && Headless.QuitRequested == false) {
+
+            if (lines.TryTake(out var line) == true) {
+
+                running = host.Execute(line);
+
+            } else if (lines.IsCompleted == true) {
+
+                break;
+
+            } else {
+
+                host.Frame();
+
+            }
+
+        }
+
+        Headless.ApplicationQuit();
+        var ok = (host.mainReached == true && host.exceptionsBeforeMain == 0);
+        if (ok == false) Console.Error.WriteLine(host.mainReached == false ? "host: the main menu was not reached" : "host: an exception was logged before the main menu");
+        return (ok == true ? 0 : 1);
+
+    }
+
+    /// <summary>Sets the player up as the options say and shows the first window.</summary>
+    public static Host Start(string[] args, TextWriter output) {
+
+        var platform = RuntimePlatform.LinuxPlayer;
+        var data = Path.Combine(Directory.GetCurrentDirectory(), "hostdata");
+        for (int i = 0; i + 1 < args.Length; i += 2) {
+
+            switch (args[i]) {
+                case "--platform": platform = Enum.Parse<RuntimePlatform>(args[i + 1], true); break;
+                case "--data": data = Path.GetFullPath(args[i + 1]); break;
+                case "--cwd": Directory.SetCurrentDirectory(args[i + 1]); break;
+                default: throw new ArgumentException("unknown option " + args[i]);
+            }
+
+        }
+
+        var host = new Host(output);
+        Headless.Platform = platform;
+        Headless.ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        Headless.PlayerPrefsFolder = Path.Combine(data, "prefs");
+        Headless.PersistentDataFolder = Path.Combine(data, "persistent");
+        Headless.TemporaryCacheFolder = Path.Combine(data, "cache");
+        Application.logMessageReceived += host.OnLog;
+        WindowSystem.onWindowShowBegin += x => host.output.WriteLine("shown " + x.GetType().Name);
+        WindowSystem.onWindowHidden += x => host.output.WriteLine("hidden " + x.GetType().Name);
+
+        // The first scene: the event system with the game's input modules (their Awake sets their instances).
+        new GameObject("EventSystem", typeof(AdvancedEventSystem), typeof(JoystickInputModule), typeof(MouseInputModule));
+        WindowSystem.Show<MainLoaderScreen>();
+        host.Frame();
+        return host;
+
+    }
+
+    private void OnLog(string condition, string stackTrace, LogType type) {
+
+        if (type != LogType.Error && type != LogType.Exception && type != LogType.Assert) return;
+        this.errors.Add(condition);
+        if (type == LogType.Exception && this.mainReached == false) ++this.exceptionsBeforeMain;
+
+    }
+
+    /// <summary>Runs one frame, at most 30 a second on the wall clock.</summary>
+    public void Frame() {
+
+        var wait = this.nextFrame - this.clock.Elapsed.TotalSeconds;
+        if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
+        this.nextFrame = Math.Max(this.nextFrame, this.clock.Elapsed.TotalSeconds - FrameTime) + FrameTime;
+        Headless.Frame(FrameTime);
+        if (this.mainReached == false && (WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>() != null || WindowSystem.FindOpened<MW2.UI.Consoles.MainConsole.MainConsoleScreen>() != null)) {
+
+            this.mainReached = true;
+
+        }
+
+    }
+
+    public void Frames(float seconds) {
+
+        for (int i = 0, count = (int)Math.Ceiling(seconds / FrameTime); i < count && Headless.QuitRequested == false; ++i) this.Frame();
+
+    }
+
+    /// <summary>Runs frames until the condition holds, for at most that many seconds.</summary>
+    public bool RunUntil(Func<bool> condition, float seconds) {
+
+        for (int i = 0, count = (int)Math.Ceiling(seconds / FrameTime); i < count && Headless.QuitRequested == false; ++i) {
+
+            if (condition() == true) return true;
+            this.Frame();
+
+        }
+
+        return condition();
+
+    }
+
+    /// <summary>Runs one typed line; false when it asks to quit.</summary>
+    public bool Execute(string line) {
+
+        var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
+        try {
+
+            switch (words[0]) {
+
+                case "quit": return false;
+                case "list": this.List(); break;
+                case "wait": this.Frames(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                case "await":
+                    var seconds = (words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 30f);
+                    if (this.RunUntil(() => FindWindow(words[1]) != null, seconds) == false) this.output.WriteLine("not shown: " + words[1]);
+                    break;
+                case "press": this.Press(words[1], words[2]); break;
+                case "type":
+                    var parts = words[2].Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+                    this.Type(words[1], parts[0], (parts.Length > 1 ? parts[1] : string.Empty));
+                    break;
+                case "key": this.Key(words[1], true); this.Frame(); this.Key(words[1], false); this.Frame(); break;
+                case "down": this.Key(words[1], true); this.Frame(); break;
+                case "up": this.Key(words[1], false); this.Frame(); break;
+                case "click":
+                    Headless.MousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f);
+                    Headless.SetMouseButton(0, true); this.Frame(); Headless.SetMouseButton(0, false); this.Frame();
+                    break;
+                default: this.output.WriteLine("unknown command: " + words[0]); break;
+
+            }
+
+        } catch (IndexOutOfRangeException) {
+
+            this.output.WriteLine("missing argument: " + line);
+
+        } catch (FormatException) {
+
+            this.output.WriteLine("not a number: " + line);
+
+        }
+
+        return true;
+
+    }
+
+    private void Key(string name, bool pressed) {
+
+        if (Enum.TryParse<KeyCode>(name, true, out var key) == false) {
+
+            this.output.WriteLine("unknown key: " + name);
+            return;
+
+        }
+        Headless.SetKey(key, pressed);
+
+    }
+
+    /// <summary>A shown window by its type name (short or full).</summary>
+    public static WindowBase FindWindow(string name) {
+
+        return WindowSystem.GetCurrentList().FindLast(x => x != null && x.IsVisible() == true && (x.GetType().Name == name || x.GetType().FullName == name));
+
+    }
+
+    /// <summary>A button or field of a shown window by its object path as listed, or the end of that path.</summary>
+    private T Find<T>(string window, string path) where T : Component {
+
+        var found = FindWindow(window);
+        if (found == null) {
+
+            this.output.WriteLine("no shown window " + window);
+            return null;
+
+        }
+
+        foreach (var item in found.GetComponentsInChildren<T>(false)) {
+
+            var itemPath = PathOf(item.transform, found.transform);
+            if (itemPath == path || itemPath.EndsWith("/" + path, StringComparison.Ordinal) == true) return item;
+
+        }
+
+        this.output.WriteLine("no " + typeof(T).Name + " " + path + " in " + window);
+        return null;
+
+    }
+
+    private void Press(string window, string path) {
+
+        var button = this.Find<ButtonComponent>(window, path);
+        if (button == null) return;
+        // What a click reaches: the engine button's click event, when the button is shown and can be pressed.
+        if (button.IsVisible() == false || button.button.IsInteractable() == false) {
+
+            this.output.WriteLine("not pressable: " + path);
+            return;
+
+        }
+        button.button.onClick.Invoke();
+        this.Frame();
+
+    }
+
+    private void Type(string window, string path, string text) {
+
+        var field = this.Find<InputFieldComponent>(window, path);
+        if (field == null) return;
+        field.SetFocus();
+        field.Type(text);
+        field.EndEdit();
+        this.Frame();
+
+    }
+
+    /// <summary>Prints each shown window with its visible buttons, input fields and texts.</summary>
+    public void List() {
+
+        foreach (var window in WindowSystem.GetCurrentList()) {
+
+            if (window == null || window.IsVisible() == false) continue;
+            this.output.WriteLine(window.GetType().Name + (WindowSystem.GetCurrentWindow() == window ? " (current)" : string.Empty));
+            foreach (var element in window.GetComponentsInChildren<WindowComponent>(false)) {
+
+                if (element.IsVisible() == false) continue;
+                var path = PathOf(element.transform, window.transform);
+                if (element is ButtonComponent button) {
+
+                    var text = button.GetText();
+                    this.output.WriteLine("  button " + path + (string.IsNullOrEmpty(text) ? string.Empty : " \"" + text + "\"") + (button.IsInteractable() == false ? " (disabled)" : string.Empty));
+
+                } else if (element is InputFieldComponent field) {
+
+                    this.output.WriteLine("  field " + path + " \"" + field.GetText() + "\"");
+
+                } else if (element is TextComponent label && string.IsNullOrEmpty(label.GetText()) == false) {
+
+                    this.output.WriteLine("  text " + path + " \"" + label.GetText() + "\"");
+
+                }
+
+            }
+
+        }
+
+    }
+
+    private static string PathOf(Transform item, Transform root) {
+
+        var path = item.name;
+        for (var t = item.parent; t != null && t != root; t = t.parent) path = t.name + "/" + path;
+        return path;
+
+    }
+
+}
