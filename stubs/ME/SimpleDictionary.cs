@@ -42,8 +42,9 @@ namespace ME {
 
         public bool ContainsKey(TKey key) => this.indexes.ContainsKey(key);
 
+        /// <summary>A null key is never held: false.</summary>
         public bool TryGetValue(TKey key, out TValue value) {
-            if (this.indexes.TryGetValue(key, out var index) == true) {
+            if (key != null && this.indexes.TryGetValue(key, out var index) == true) {
                 value = this.values[index];
                 return true;
             }

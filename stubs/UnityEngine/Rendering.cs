@@ -195,6 +195,9 @@ namespace UnityEngine
         internal Texture m_MainTexture;
         [NonSerialized] internal Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
+        // A material read from a document (Resources) starts with no shader.
+        Material() { }
+
         public Material(Shader shader) { this.m_Shader = shader; }
 
         public Material(Material source)

@@ -75,7 +75,8 @@ namespace UnityEngine
             return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t);
         }
 
-        // As the engine leaves them after creating an object: no null array/list, an instance in every [Serializable] class field.
+        // As the engine leaves them after creating an object: no null array/list, an instance in every [Serializable] class field
+        // and array/list element.
         internal static void FillDefaults(object obj) { FillDefaults(obj, 0); }
 
         static void FillDefaults(object obj, int depth)
@@ -84,9 +85,21 @@ namespace UnityEngine
             {
                 Type t = f.FieldType;
                 object value = f.GetValue(obj);
-                if (ElementType(t) != null)
+                Type e = ElementType(t);
+                if (e != null)
                 {
                     if (value == null) f.SetValue(obj, EmptyCollection(t));
+                    else if (IsComposite(e) && depth < MaxDepth)
+                    {
+                        // Elements of [Serializable] classes get their defaults too.
+                        IList list = (IList)value;
+                        for (int i = 0; i < list.Count; i++)
+                        {
+                            object item = list[i] ?? NewInstance(e);
+                            FillDefaults(item, depth + 1);
+                            list[i] = item;
+                        }
+                    }
                 }
                 else if (IsComposite(t) && depth < MaxDepth)
                 {
