@@ -4,11 +4,13 @@
 // game's input modules), shows MainLoaderScreen and runs frames at a steady rate (30 a second, on the wall clock) until the
 // game quits or standard input ends. It prints each window shown or hidden; the engine stand-in's log prints what the game
 // logs (errors and exceptions to standard error). Typed lines stand for the screen, mouse and keyboard:
-//   list                          the shown windows, with their buttons, input fields and texts (object paths from the window)
+//   list                          the shown windows, with their buttons, input fields, texts and battle objects (object paths
+//                                 from the window; battle objects with their screen points)
 //   press WINDOW PATH             clicks a button (PATH: its object path as listed, or the end of it)
 //   type WINDOW PATH TEXT         types TEXT into an input field and ends the edit
 //   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
-//   click X Y                     a mouse click (left button) at a screen point
+//   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
+//                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
 //   wait SECONDS                  runs frames for that long
 //   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
 //   quit                          ends the program
@@ -165,17 +167,34 @@ public sealed class Host {
     public bool Execute(string line) {
 
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+        var arguments = (words.Length > 2 ? words[2].Split((char[])null, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
+        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" => 1, "press" or "type" or "click" or "move" => 2, _ => 0 };
+        if (words.Length <= needs) {
+
+            this.output.WriteLine("missing argument: " + line);
+            return true;
+
+        }
+        float x = 0f, y = 30f;
+        var point = (words[0] == "click" || words[0] == "move");
+        if ((words[0] == "wait" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
+            || words[0] == "await" && words.Length > 2 && Number(words[2], out y) == false) {
+
+            this.output.WriteLine("not a number: " + line);
+            return true;
+
+        }
+
         try {
 
             switch (words[0]) {
 
                 case "quit": return false;
                 case "list": this.List(); break;
-                case "wait": this.Frames(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                case "wait": this.Frames(x); break;
                 case "await":
-                    var seconds = (words.Length > 2 ? float.Parse(words[2], CultureInfo.InvariantCulture) : 30f);
-                    if (this.RunUntil(() => FindWindow(words[1]) != null, seconds) == false) this.output.WriteLine("not shown: " + words[1]);
+                    if (this.RunUntil(() => FindWindow(words[1]) != null, y) == false) this.output.WriteLine("not shown: " + words[1]);
                     break;
                 case "press": this.Press(words[1], words[2]); break;
                 case "type":
@@ -186,24 +205,30 @@ public sealed class Host {
                 case "down": this.Key(words[1], true); this.Frame(); break;
                 case "up": this.Key(words[1], false); this.Frame(); break;
                 case "click":
-                    Headless.MousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0f);
-                    Headless.SetMouseButton(0, true); this.Frame(); Headless.SetMouseButton(0, false); this.Frame();
+                    var button = (arguments.Length > 1 && arguments[1] == "right" ? 1 : 0);
+                    Headless.MousePosition = new Vector3(x, y, 0f);
+                    this.Frame();
+                    Headless.SetMouseButton(button, true); this.Frame(); Headless.SetMouseButton(button, false); this.Frame();
                     break;
+                case "move": Headless.MousePosition = new Vector3(x, y, 0f); this.Frame(); break;
                 default: this.output.WriteLine("unknown command: " + words[0]); break;
 
             }
 
-        } catch (IndexOutOfRangeException) {
+        } catch (Exception e) {
 
-            this.output.WriteLine("missing argument: " + line);
-
-        } catch (FormatException) {
-
-            this.output.WriteLine("not a number: " + line);
+            // What a click or a key runs may throw: the engine logs it and the player goes on.
+            UnityEngine.Debug.LogException(e);
 
         }
 
         return true;
+
+    }
+
+    private static bool Number(string text, out float value) {
+
+        return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
 
     }
 
@@ -285,7 +310,7 @@ public sealed class Host {
             this.output.WriteLine(window.GetType().Name + (WindowSystem.GetCurrentWindow() == window ? " (current)" : string.Empty));
             foreach (var element in window.GetComponentsInChildren<WindowComponent>(false)) {
 
-                if (element.IsVisible() == false) continue;
+                if (element.IsVisible() == false && element is MW2.Gameplay.Scene.SceneObject == false) continue;
                 var path = PathOf(element.transform, window.transform);
                 if (element is ButtonComponent button) {
 
@@ -295,6 +320,16 @@ public sealed class Host {
                 } else if (element is InputFieldComponent field) {
 
                     this.output.WriteLine("  field " + path + " \"" + field.GetText() + "\"");
+
+                } else if (element is MW2.Gameplay.Scene.SceneObject sceneObject) {
+
+                    // What the battle shows: its objects at their screen points, with the text they carry (e.g. a point's units).
+                    var text = (sceneObject as MW2.Gameplay.Scene.Point)?.hud?.text;
+                    var at = sceneObject.transform.position;
+                    var point = sceneObject.info as MW2.Gameplay.Modules.Gameplay.PointInfo;
+                    this.output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  object {0} at {1:0} {2:0}{3}{4}", path, at.x, at.y,
+                        text == null ? string.Empty : " \"" + text.GetText() + "\"",
+                        point == null ? string.Empty : " " + point.GetOwner().info.color + " " + point.baseModule.type + " " + point.baseModule.level));
 
                 } else if (element is TextComponent label && string.IsNullOrEmpty(label.GetText()) == false) {
 

@@ -1,4 +1,5 @@
-// Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; no joysticks.
+// Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; no joysticks;
+// the mouse buttons play the click actions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,38 @@ namespace Rewired {
             var first = players.GetPlayer(0);
             first.controllers.AddController(controllers.Keyboard, false);
             first.controllers.AddController(controllers.Mouse, false);
+            UnityEngine.Object.DontDestroyOnLoad(new UnityEngine.GameObject("Rewired", typeof(MouseActions)));
+        }
+
+        /// <summary>
+        /// Each frame, the mouse buttons of the engine's Input play the actions their players' maps give them: button 0
+        /// "LeftClick", button 1 "RightClick" (pressed, pressed again within DoublePressTime as a double press, released).
+        /// </summary>
+        internal sealed class MouseActions : UnityEngine.MonoBehaviour {
+
+            private const float DoublePressTime = 0.3f;
+            private static readonly string[] actions = { "LeftClick", "RightClick" };
+            private readonly float[] lastPress = { float.MinValue, float.MinValue };
+
+            private void Update() {
+                for (int button = 0; button < actions.Length; ++button) {
+                    var pressed = UnityEngine.Input.GetMouseButtonDown(button);
+                    var released = UnityEngine.Input.GetMouseButtonUp(button);
+                    if (pressed == false && released == false) continue;
+                    var now = UnityEngine.Time.realtimeSinceStartup;
+                    foreach (var player in players.AllPlayers) {
+                        if (player.controllers.hasMouse == false) continue;
+                        if (pressed == true) {
+                            player.RaiseAction(actions[button], InputActionEventType.ButtonPressed, 1f);
+                            if (now - this.lastPress[button] <= DoublePressTime) player.RaiseAction(actions[button], InputActionEventType.ButtonDoublePressed, 1f);
+                        } else {
+                            player.RaiseAction(actions[button], InputActionEventType.ButtonJustReleased, 0f);
+                        }
+                    }
+                    if (pressed == true) this.lastPress[button] = now;
+                }
+            }
+
         }
 
         public sealed class PlayerHelper {

@@ -279,7 +279,12 @@ namespace UnityEngine.UI.Windows {
             }
 
             this.modules.AddRange(Array.FindAll(this.GetComponents<WindowModule>(), x => x.IsSupported() == true));
-            foreach (var module in this.modules) module.window = this;
+            foreach (var module in this.modules) {
+
+                module.window = this;
+                WindowObject.FillNested(module, new List<Type>());
+
+            }
 
             // Element fields on the window itself (what its prefab would link) live in the default container.
             var root = this.layout.GetContainer((int)LayoutTag.None);
@@ -295,8 +300,8 @@ namespace UnityEngine.UI.Windows {
                     // An element of the window's prefab joins the tree with what it holds.
                     if (linked.rootComponent == null && linked.transform.IsChildOf(this.transform) == true) {
 
-                        root.RegisterSubComponent(linked);
                         WindowObject.FillNested(linked, new List<Type>());
+                        root.RegisterSubComponent(linked);
 
                     }
                     continue;

@@ -14,8 +14,10 @@ namespace UnityEngine.UI.Windows {
         public UnityEngine.UI.CanvasScaler canvasScaler;
         [NonSerialized] private readonly Dictionary<int, WindowLayoutElement> containers = new Dictionary<int, WindowLayoutElement>();
 
+        /// <summary>The layout's canvas covers the screen: its centre is the screen's centre (screen points are pixels from the bottom left).</summary>
         internal void Build() {
 
+            this.transform.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
             var rootObject = new GameObject("Root", typeof(RectTransform));
             rootObject.transform.SetParent(this.transform, false);
             this.root = rootObject.AddComponent<WindowLayoutRoot>();
@@ -93,6 +95,7 @@ namespace UnityEngine.UI.Windows {
 
                 instance = Object.Instantiate(source, this.transform, false);
                 instance.gameObject.SetActive(true);
+                WindowObject.FillNested(instance, new List<Type>());
 
             } else {
 
@@ -138,8 +141,10 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>The loaded component; a container with none loaded takes the one its window's prefab holds below its tag.</summary>
         public T GetCurrentComponent<T>() where T : class {
 
+            if (this.currentComponent == null && this is WindowLayoutElement element) this.currentComponent = element.Adopt<WindowComponent>(true);
             return this.currentComponent as T;
 
         }
@@ -150,9 +155,31 @@ namespace UnityEngine.UI.Windows {
     public class WindowLayoutElement : WindowLayoutBase {
 
         /// <summary>
-        /// The component of that type in the container: the one there, else one of the window's prefab that no
-        /// other part holds yet (it moves into the container), else a new one (with its nested components).
+        /// An element of that type from the window's prefab that no other part holds yet, moved into this container;
+        /// in the prefab, what goes in a tagged container may stand below an object named after the tag (e.g. "Tag4").
         /// </summary>
+        internal T Adopt<T>(bool taggedOnly = false) where T : class {
+
+            var window = this.GetWindow();
+            if (window == null) return null;
+            foreach (var element in window.GetComponentsInChildren<WindowObjectElement>(true)) {
+
+                if (element is T == false || element == window || element.rootComponent != null || element.transform.IsChildOf(window.layout.transform) == true) continue;
+                var tagged = element.transform.parent;
+                while (tagged != window.transform && Enum.IsDefined(typeof(LayoutTag), tagged.name) == false) tagged = tagged.parent;
+                if (tagged == window.transform ? taggedOnly : tagged.name != this.name) continue;
+                element.transform.SetParent(this.transform, false);
+                WindowObject.FillNested(element, new List<Type>());
+                this.RegisterSubComponent(element);
+                return element as T;
+
+            }
+
+            return null;
+
+        }
+
+        /// <summary>The component of that type in the container: the one there, else one the prefab holds (Adopt), else a new one (with its nested components).</summary>
         internal T GetOrCreate<T>() where T : class {
 
             for (int i = 0; i < this.subComponents.Count; ++i) {
@@ -162,24 +189,8 @@ namespace UnityEngine.UI.Windows {
 
             }
 
-            var window = this.GetWindow();
-            if (window != null) {
-
-                foreach (var element in window.GetComponentsInChildren<WindowObjectElement>(true)) {
-
-                    if (element is T == false || element == window || element.rootComponent != null || element.transform.IsChildOf(window.layout.transform) == true) continue;
-                    // In the prefab, what goes in a tagged container may stand below an object named after the tag (e.g. "Tag4").
-                    var tagged = element.transform.parent;
-                    while (tagged != window.transform && Enum.IsDefined(typeof(LayoutTag), tagged.name) == false) tagged = tagged.parent;
-                    if (tagged != window.transform && tagged.name != this.name) continue;
-                    element.transform.SetParent(this.transform, false);
-                    this.RegisterSubComponent(element);
-                    WindowObject.FillNested(element, new List<Type>());
-                    return element as T;
-
-                }
-
-            }
+            var adopted = this.Adopt<T>();
+            if (adopted != null) return adopted;
 
             var type = Components.LinkerComponent.DefaultType(typeof(T));
             if (type.IsAbstract == true || typeof(WindowObjectElement).IsAssignableFrom(type) == false) return null;

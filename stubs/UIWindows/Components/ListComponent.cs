@@ -7,14 +7,14 @@ namespace UnityEngine.UI.Windows.Components {
     using Action = System.Action;
 
     /// <summary>
-    /// Holds one linked component: a copy of prefabNoResource, of the prefab prefabResource points to,
-    /// or (no prefab headless) a new component of the type asked for. It is made when first asked for
+    /// Holds one linked component: a copy of prefabNoResource, of the prefab prefabResource points to
+    /// (set in the data), or a new component of the type asked for. It is made when first asked for
     /// and lives as a sub-component.
     /// </summary>
     public class LinkerComponent : WindowComponent {
 
         [NonSerialized] public WindowComponent prefabNoResource;
-        [NonSerialized] public ResourceAuto prefabResource;
+        public ResourceAuto prefabResource;
         [NonSerialized] private WindowComponent instance;
 
         public T Get<T>(bool forceSearch = false) where T : class {
