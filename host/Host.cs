@@ -4,9 +4,10 @@
 // game's input modules), shows MainLoaderScreen and runs frames at a steady rate (30 a second, on the wall clock) until the
 // game quits or standard input ends. It prints each window shown or hidden; the engine stand-in's log prints what the game
 // logs (errors and exceptions to standard error). Typed lines stand for the screen, mouse and keyboard:
-//   list                          the shown windows, with their buttons, input fields and texts (object paths from the window)
+//   list                          the shown windows, with their buttons, input fields, sliders and texts (object paths from the window)
 //   press WINDOW PATH             clicks a button (PATH: its object path as listed, or the end of it)
 //   type WINDOW PATH TEXT         types TEXT into an input field and ends the edit
+//   slide WINDOW PATH VALUE       drags a slider (progress bar) to VALUE (0..1)
 //   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
 //   click X Y                     a mouse click (left button) at a screen point
 //   wait SECONDS                  runs frames for that long
@@ -182,6 +183,12 @@ public sealed class Host {
                     var parts = words[2].Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
                     this.Type(words[1], parts[0], (parts.Length > 1 ? parts[1] : string.Empty));
                     break;
+                case "slide":
+                    var slider = words[2].Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+                    var progress = this.Find<ProgressComponent>(words[1], slider[0]);
+                    if (progress != null) progress.SetValueByUser(float.Parse(slider[1], CultureInfo.InvariantCulture));
+                    this.Frame();
+                    break;
                 case "key": this.Key(words[1], true); this.Frame(); this.Key(words[1], false); this.Frame(); break;
                 case "down": this.Key(words[1], true); this.Frame(); break;
                 case "up": this.Key(words[1], false); this.Frame(); break;
@@ -276,7 +283,7 @@ public sealed class Host {
 
     }
 
-    /// <summary>Prints each shown window with its visible buttons, input fields and texts.</summary>
+    /// <summary>Prints each shown window with its visible buttons, input fields, sliders and texts.</summary>
     public void List() {
 
         foreach (var window in WindowSystem.GetCurrentList()) {
@@ -295,6 +302,10 @@ public sealed class Host {
                 } else if (element is InputFieldComponent field) {
 
                     this.output.WriteLine("  field " + path + " \"" + field.GetText() + "\"");
+
+                } else if (element is ProgressComponent progress) {
+
+                    this.output.WriteLine("  slider " + path + " " + progress.GetValueNormalized().ToString(CultureInfo.InvariantCulture));
 
                 } else if (element is TextComponent label && string.IsNullOrEmpty(label.GetText()) == false) {
 

@@ -338,10 +338,11 @@ namespace UnityEngine.UI.Windows {
                 if (this.showWaitCounter == 0 && beginning == false && this.showEnd != null) this.showEnd();
             });
 
+            // Modules begin first: the window's OnShowBegin sets them up for this show (e.g. NoConsoleKeys' back callback).
+            this.ForModules(x => { if (x.showOnStart == true) x.DoShowBegin(); });
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
-            this.ForModules(x => { if (x.showOnStart == true) x.DoShowBegin(); });
             beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
