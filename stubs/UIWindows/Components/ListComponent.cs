@@ -14,7 +14,7 @@ namespace UnityEngine.UI.Windows.Components {
     public class LinkerComponent : WindowComponent {
 
         [NonSerialized] public WindowComponent prefabNoResource;
-        [NonSerialized] public ResourceAuto prefabResource;
+        public ResourceAuto prefabResource;
         [NonSerialized] private WindowComponent instance;
 
         public T Get<T>(bool forceSearch = false) where T : class {

@@ -290,6 +290,14 @@ namespace UnityEngine.UI.Windows.Components {
 
         }
 
+        /// <summary>The items placed below the carousel in its prefab are its items.</summary>
+        internal override void OnInitElement() {
+
+            base.OnInitElement();
+            if (this.list.Count == 0) this.list.AddRange(this.subComponents.FindAll(x => x is WindowComponent && x != this.source && x != this.top && x != this.bottom && x.transform.parent == this.transform).ConvertAll(x => (WindowComponent)x));
+
+        }
+
         public void MoveTo(int index, bool immediately = false) {
 
             this.value = index;
