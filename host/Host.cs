@@ -167,6 +167,13 @@ public sealed class Host {
 
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
+        var needed = (words[0] == "quit" || words[0] == "list" ? 1 : words[0] == "press" || words[0] == "type" || words[0] == "slide" || words[0] == "click" ? 3 : 2);
+        if (words.Length < needed || (words[0] == "slide" && words[2].IndexOf(' ') < 0)) {
+
+            this.output.WriteLine("missing argument: " + line);
+            return true;
+
+        }
         try {
 
             switch (words[0]) {
@@ -200,13 +207,14 @@ public sealed class Host {
 
             }
 
-        } catch (IndexOutOfRangeException) {
-
-            this.output.WriteLine("missing argument: " + line);
-
         } catch (FormatException) {
 
             this.output.WriteLine("not a number: " + line);
+
+        } catch (Exception exception) {
+
+            // What the engine's event system does with an exception thrown by what the input reached: it logs it.
+            UnityEngine.Debug.LogException(exception);
 
         }
 
