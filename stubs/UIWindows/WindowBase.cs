@@ -315,9 +315,30 @@ namespace UnityEngine.UI.Windows {
             this.inited = true;
             this.OnPreInit();
             this.OnInit();
+            this.AdoptPlaced();
             this.layout.DoInit();
             this.ForModules(x => x.DoInit());
             this.OnWindowLayoutComplete();
+
+        }
+
+        /// <summary>The elements of the window's prefab that the window did not ask for join the layout too (in their tagged container).</summary>
+        private void AdoptPlaced() {
+
+            foreach (var element in this.GetComponentsInChildren<WindowObjectElement>(true)) {
+
+                if (element == this || element is WindowModule || element.rootComponent != null || element.transform.IsChildOf(this.layout.transform) == true) continue;
+                var above = element.transform.parent;
+                while (above != this.transform && above.GetComponent<WindowObjectElement>() == null) above = above.parent;
+                if (above != this.transform) continue;
+                var tagged = element.transform.parent;
+                while (tagged != this.transform && Enum.IsDefined(typeof(LayoutTag), tagged.name) == false) tagged = tagged.parent;
+                var container = this.layout.GetContainer(tagged == this.transform ? (int)LayoutTag.None : (int)Enum.Parse<LayoutTag>(tagged.name));
+                element.transform.SetParent(container.transform, false);
+                container.RegisterSubComponent(element);
+                WindowObject.FillNested(element, new List<Type>());
+
+            }
 
         }
 
