@@ -37,11 +37,25 @@ namespace UnityEngine.UI.Windows {
             WindowLayoutElement container;
             if (this.containers.TryGetValue(tag, out container) == true && container != null) return container;
 
-            var go = new GameObject(tag < 1000 ? ((LayoutTag)tag).ToString() : ((WindowLayoutLayer)(tag - 1000)).ToString(), typeof(RectTransform));
-            go.transform.SetParent(this.root.transform, false);
+            var name = (tag < 1000 ? ((LayoutTag)tag).ToString() : ((WindowLayoutLayer)(tag - 1000)).ToString());
+            // In the window's prefab a tag object may stand inside another one: its container is inside that one's.
+            WindowObjectElement parent = this;
+            foreach (var placed in this.window.GetComponentsInChildren<Transform>(true)) {
+
+                if (placed.name != name || placed.IsChildOf(this.transform) == true) continue;
+                for (var above = placed.parent; above != null && above != this.window.transform; above = above.parent) {
+
+                    if (Enum.IsDefined(typeof(LayoutTag), above.name) == true) { parent = this.GetContainer((int)Enum.Parse<LayoutTag>(above.name)); break; }
+
+                }
+                break;
+
+            }
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent == this ? this.root.transform : parent.transform, false);
             container = go.AddComponent<WindowLayoutElement>();
             this.containers[tag] = container;
-            this.RegisterSubComponent(container);
+            parent.RegisterSubComponent(container);
             return container;
 
         }

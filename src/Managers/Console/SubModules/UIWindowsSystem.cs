@@ -119,7 +119,7 @@ namespace MW2.Managers.Console.SubModules {
             screen.AddLine(string.Empty);
             screen.AddLine("Cleanup:");
             WindowSystem.HideAllAndClean(callback: () => {
-                BaseManager<ConsoleManager>.instance.OnCommand("gc cleanfull");
+                BaseManager<ConsoleManager>.instance.OnCommand("gc clean");
                 screen.AddLine("After Cleanup State:");
                 BaseManager<ConsoleManager>.instance.OnCommand("gc memory");
                 screen.AddLine("-----------------------------------------------------------");
