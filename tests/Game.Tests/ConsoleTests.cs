@@ -37,7 +37,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("commandLine", output.ToString().Substring(closed));
 		});
 
-		// With a developer key in local.xml the admin modules run.
+		// With a developer key in local.xml the admin modules (time, window system) run.
 		[Fact]
 		public void AdminCommandsRunWithADeveloperKey() => Isolated.Run(() =>
 		{
@@ -52,6 +52,11 @@ namespace Game.Tests
 			host.Execute("list");
 			Assert.Contains("Current: 2", output.ToString());
 			Assert.Equal(2f, Time.timeScale);
+			// The window-system module's restart: every window goes and the default ones (the main console) come back.
+			var mark = output.ToString().Length;
+			host.Execute("type ConsoleScreen commandLine uiws restart");
+			Assert.Contains("hidden MainConsoleScreen", output.ToString().Substring(mark));
+			Assert.NotNull(WindowSystem.FindOpened<MW2.UI.Consoles.MainConsole.MainConsoleScreen>());
 		});
 	}
 }
