@@ -10,7 +10,8 @@ namespace Game.Tests
 	// loaded anew in a load context of their own, so every static of the game starts fresh (the game starts once a process).
 	public static class Isolated
 	{
-		private static readonly string[] own = { "UnityEngine", "Plugins", "Assembly-CSharp", "Host", "Game.Tests" };
+		// The binary formatter too: it keeps the types it has bound, which would be the first context's game types.
+		private static readonly string[] own = { "UnityEngine", "Plugins", "Assembly-CSharp", "Host", "Game.Tests", "System.Runtime.Serialization.Formatters" };
 
 		private class Context : AssemblyLoadContext
 		{
