@@ -10,9 +10,10 @@ namespace UnityEngine.UI.Windows {
     using Action = System.Action;
 
     /// <summary>
-    /// A window: created by WindowSystem on a new object (no prefab), with a layout whose containers and
-    /// components are made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then components)
-    /// → OnWindowLayoutComplete → OnShowBegin → OnShowEnd (held while a show wait counter is open) →
+    /// A window: created by WindowSystem from its prefab (or on a new object), with a layout whose containers and
+    /// components are adopted from the prefab or made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then
+    /// components) → OnWindowLayoutComplete → OnShowBegin (modules, window, components) → OnShowEnd (held while a show wait
+    /// counter is open) →
     /// OnWindowActive/OnWindowOpen; Hide: OnHideBegin → OnHideEnd → OnDeinit (next frame, then destroyed).
     /// </summary>
     public class WindowBase : WindowObject, IWindow, IFunctionIteration {
