@@ -4,10 +4,11 @@
 // game's input modules), shows MainLoaderScreen and runs frames at a steady rate (30 a second, on the wall clock) until the
 // game quits or standard input ends. It prints each window shown or hidden; the engine stand-in's log prints what the game
 // logs (errors and exceptions to standard error). Typed lines stand for the screen, mouse and keyboard:
-//   list                          the shown windows, with their buttons, input fields, texts and battle objects (object paths
-//                                 from the window; battle objects with their screen points)
+//   list                          the shown windows, with their buttons, input fields, sliders, texts and battle objects (object
+//                                 paths from the window; battle objects with their screen points)
 //   press WINDOW PATH             clicks a button (PATH: its object path as listed, or the end of it)
 //   type WINDOW PATH TEXT         types TEXT into an input field and ends the edit
+//   slide WINDOW PATH VALUE       drags a slider (progress bar) to VALUE (0..1)
 //   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
 //                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
@@ -169,7 +170,7 @@ public sealed class Host {
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
         var arguments = (words.Length > 2 ? words[2].Split((char[])null, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
-        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" => 1, "press" or "type" or "click" or "move" => 2, _ => 0 };
+        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" => 1, "press" or "type" or "click" or "move" or "slide" => 2, _ => 0 };
         if (words.Length <= needs) {
 
             this.output.WriteLine("missing argument: " + line);
@@ -179,6 +180,7 @@ public sealed class Host {
         float x = 0f, y = 30f;
         var point = (words[0] == "click" || words[0] == "move");
         if ((words[0] == "wait" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
+            || words[0] == "slide" && (arguments.Length < 2 || Number(arguments[1], out x) == false)
             || words[0] == "await" && words.Length > 2 && Number(words[2], out y) == false) {
 
             this.output.WriteLine("not a number: " + line);
@@ -197,6 +199,10 @@ public sealed class Host {
                     if (this.RunUntil(() => FindWindow(words[1]) != null, y) == false) this.output.WriteLine("not shown: " + words[1]);
                     break;
                 case "press": this.Press(words[1], words[2]); break;
+                case "slide":
+                    var progress = this.Find<ProgressComponent>(words[1], arguments[0]);
+                    if (progress != null) progress.SetValueByUser(x);
+                    break;
                 case "type":
                     var parts = words[2].Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
                     this.Type(words[1], parts[0], (parts.Length > 1 ? parts[1] : string.Empty));
@@ -320,6 +326,10 @@ public sealed class Host {
                 } else if (element is InputFieldComponent field) {
 
                     this.output.WriteLine("  field " + path + " \"" + field.GetText() + "\"");
+
+                } else if (element is ProgressComponent progress) {
+
+                    this.output.WriteLine("  slider " + path + " " + progress.GetValueNormalized().ToString(CultureInfo.InvariantCulture));
 
                 } else if (element is MW2.Gameplay.Scene.SceneObject sceneObject) {
 

@@ -10,9 +10,10 @@ namespace UnityEngine.UI.Windows {
     using Action = System.Action;
 
     /// <summary>
-    /// A window: created by WindowSystem on a new object (no prefab), with a layout whose containers and
-    /// components are made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then components)
-    /// → OnWindowLayoutComplete → OnShowBegin → OnShowEnd (held while a show wait counter is open) →
+    /// A window: created by WindowSystem from its prefab (or on a new object), with a layout whose containers and
+    /// components are adopted from the prefab or made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then
+    /// components) → OnWindowLayoutComplete → OnShowBegin (modules, window, components) → OnShowEnd (held while a show wait
+    /// counter is open) →
     /// OnWindowActive/OnWindowOpen; Hide: OnHideBegin → OnHideEnd → OnDeinit (next frame, then destroyed).
     /// </summary>
     public class WindowBase : WindowObject, IWindow, IFunctionIteration {
@@ -320,9 +321,30 @@ namespace UnityEngine.UI.Windows {
             this.inited = true;
             this.OnPreInit();
             this.OnInit();
+            this.AdoptPlaced();
             this.layout.DoInit();
             this.ForModules(x => x.DoInit());
             this.OnWindowLayoutComplete();
+
+        }
+
+        /// <summary>The elements of the window's prefab that the window did not ask for join the layout too (in their tagged container).</summary>
+        private void AdoptPlaced() {
+
+            foreach (var element in this.GetComponentsInChildren<WindowObjectElement>(true)) {
+
+                if (element == this || element is WindowModule || element.rootComponent != null || element.transform.IsChildOf(this.layout.transform) == true) continue;
+                var above = element.transform.parent;
+                while (above != this.transform && above.GetComponent<WindowObjectElement>() == null) above = above.parent;
+                if (above != this.transform) continue;
+                var tagged = element.transform.parent;
+                while (tagged != this.transform && Enum.IsDefined(typeof(LayoutTag), tagged.name) == false) tagged = tagged.parent;
+                var container = this.layout.GetContainer(tagged == this.transform ? (int)LayoutTag.None : (int)Enum.Parse<LayoutTag>(tagged.name));
+                element.transform.SetParent(container.transform, false);
+                WindowObject.FillNested(element, new List<Type>());
+                container.RegisterSubComponent(element);
+
+            }
 
         }
 
@@ -343,10 +365,11 @@ namespace UnityEngine.UI.Windows {
                 if (this.showWaitCounter == 0 && beginning == false && this.showEnd != null) this.showEnd();
             });
 
+            // Modules begin first: the window's OnShowBegin sets them up for this show (e.g. NoConsoleKeys' back callback).
+            this.ForModules(x => { if (x.showOnStart == true) x.DoShowBegin(); });
             this.OnShowBegin();
             this.OnShowBegin(showParameters);
             this.layout.DoShowBegin();
-            this.ForModules(x => { if (x.showOnStart == true) x.DoShowBegin(); });
             beginning = false;
             if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
