@@ -12,6 +12,7 @@
 //   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
 //                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
+//   scroll STEPS                  turns the mouse wheel (positive up)
 //   wait SECONDS                  runs frames for that long
 //   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
 //   quit                          ends the program
@@ -170,7 +171,7 @@ public sealed class Host {
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
         var arguments = (words.Length > 2 ? words[2].Split((char[])null, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
-        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" => 1, "press" or "type" or "click" or "move" or "slide" => 2, _ => 0 };
+        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" or "scroll" => 1, "press" or "type" or "click" or "move" or "slide" => 2, _ => 0 };
         if (words.Length <= needs) {
 
             this.output.WriteLine("missing argument: " + line);
@@ -179,7 +180,7 @@ public sealed class Host {
         }
         float x = 0f, y = 30f;
         var point = (words[0] == "click" || words[0] == "move");
-        if ((words[0] == "wait" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
+        if ((words[0] == "wait" || words[0] == "scroll" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
             || words[0] == "slide" && (arguments.Length < 2 || Number(arguments[1], out x) == false)
             || words[0] == "await" && words.Length > 2 && Number(words[2], out y) == false) {
 
@@ -217,6 +218,7 @@ public sealed class Host {
                     Headless.SetMouseButton(button, true); this.Frame(); Headless.SetMouseButton(button, false); this.Frame();
                     break;
                 case "move": Headless.MousePosition = new Vector3(x, y, 0f); this.Frame(); break;
+                case "scroll": Headless.ScrollMouse(x); this.Frame(); break;
                 default: this.output.WriteLine("unknown command: " + words[0]); break;
 
             }

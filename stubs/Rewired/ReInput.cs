@@ -1,5 +1,5 @@
 // Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; no joysticks;
-// the mouse buttons play the click actions.
+// the mouse wheel and buttons play the wheel and click actions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,8 +26,9 @@ namespace Rewired {
         }
 
         /// <summary>
-        /// Each frame, the mouse buttons of the engine's Input play the actions their players' maps give them: button 0
-        /// "LeftClick", button 1 "RightClick" (pressed, pressed again within DoublePressTime as a double press, released).
+        /// Each frame, the mouse of the engine's Input plays the actions their players' maps give it: the wheel "MouseWheel"
+        /// (active while it turns), button 0 "LeftClick", button 1 "RightClick" (pressed, pressed again within DoublePressTime
+        /// as a double press, released).
         /// </summary>
         internal sealed class MouseActions : UnityEngine.MonoBehaviour {
 
@@ -36,6 +37,12 @@ namespace Rewired {
             private readonly float[] lastPress = { float.MinValue, float.MinValue };
 
             private void Update() {
+                var scroll = UnityEngine.Input.mouseScrollDelta.y;
+                if (scroll != 0f) {
+                    foreach (var player in players.AllPlayers) {
+                        if (player.controllers.hasMouse == true) player.RaiseAction("MouseWheel", InputActionEventType.AxisActive, scroll);
+                    }
+                }
                 for (int button = 0; button < actions.Length; ++button) {
                     var pressed = UnityEngine.Input.GetMouseButtonDown(button);
                     var released = UnityEngine.Input.GetMouseButtonUp(button);

@@ -11,7 +11,7 @@
 //   Folders                       PlayerPrefsFolder, PersistentDataFolder (Application.persistentDataPath), TemporaryCacheFolder
 //                                 (Application.temporaryCachePath), ResourcesFolder (Resources.Load); unset ones default to folders
 //                                 under the system temp folder (the resources folder to "Resources" beside the program).
-//   Device state                  Platform, SystemLanguage, InternetReachability; SetKey, SetMouseButton, MousePosition, SetTouches
+//   Device state                  Platform, SystemLanguage, InternetReachability; SetKey, SetMouseButton, MousePosition, ScrollMouse, SetTouches
 //                                 (read by Input from the next frame on); QuitRequested and OpenedURLs record what the game asked.
 //   ApprovePurchase(productId)    the store stand-in declines every payment; this lets one purchase of that product succeed.
 using System;
@@ -105,6 +105,9 @@ namespace UnityEngine
         public static void SetMouseButton(int button, bool pressed) { Input.SetKey(KeyCode.Mouse0 + button, pressed); }
 
         public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition_ = value; } }
+
+        // The wheel turned by that many steps (positive up), seen in the next frame.
+        public static void ScrollMouse(float steps) { Input.mouseScrollDelta_ = new Vector2(0f, steps); }
 
         public static void SetTouches(params Touch[] touches) { Input.touches_ = touches ?? new Touch[0]; }
 

@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> frameHeld = new HashSet<KeyCode>();
         internal static Vector3 mousePosition_;
+        internal static Vector2 mouseScrollDelta_, frameScroll;
         internal static Touch[] touches_ = new Touch[0];
 
         internal static void SetKey(KeyCode key, bool pressed)
@@ -41,6 +42,9 @@ namespace UnityEngine
             heldLastFrame.UnionWith(frameHeld);
             frameHeld.Clear();
             frameHeld.UnionWith(held);
+            // A scroll the host set lasts one frame.
+            frameScroll = mouseScrollDelta_;
+            mouseScrollDelta_ = Vector2.zero;
         }
 
         internal static void Reset()
@@ -49,6 +53,7 @@ namespace UnityEngine
             heldLastFrame.Clear();
             frameHeld.Clear();
             mousePosition_ = Vector3.zero;
+            mouseScrollDelta_ = frameScroll = Vector2.zero;
             touches_ = new Touch[0];
         }
 
@@ -61,6 +66,7 @@ namespace UnityEngine
         public static bool anyKeyDown { get { foreach (KeyCode key in frameHeld) if (!heldLastFrame.Contains(key)) return true; return false; } }
 
         public static Vector3 mousePosition { get { return mousePosition_; } }
+        public static Vector2 mouseScrollDelta { get { return frameScroll; } }
         public static int touchCount { get { return touches_.Length; } }
         public static Touch GetTouch(int index) { return touches_[index]; }
     }
