@@ -13,6 +13,7 @@
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
 //                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
 //   scroll STEPS                  turns the mouse wheel (positive up)
+//   background | foreground       the program leaves the screen (loses focus, pauses) or comes back
 //   wait SECONDS                  runs frames for that long
 //   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
 //   quit                          ends the program
@@ -219,6 +220,8 @@ public sealed class Host {
                     break;
                 case "move": Headless.MousePosition = new Vector3(x, y, 0f); this.Frame(); break;
                 case "scroll": Headless.ScrollMouse(x); this.Frame(); break;
+                case "background": Headless.ApplicationFocus(false); Headless.ApplicationPause(true); this.Frame(); break;
+                case "foreground": Headless.ApplicationPause(false); Headless.ApplicationFocus(true); this.Frame(); break;
                 default: this.output.WriteLine("unknown command: " + words[0]); break;
 
             }

@@ -27,7 +27,8 @@ namespace UnityEngine.UI.Windows {
         public int windowId;
         public Camera workCamera;
         public AudioInfo audio = new AudioInfo();
-        [NonSerialized] public WindowEvents events = new WindowEvents();
+        /// <summary>The window's events; its back button behaviour is set in its prefab.</summary>
+        public WindowEvents events = new WindowEvents();
 
         [NonSerialized] internal bool inited;
         [NonSerialized] internal bool hiding;
@@ -460,6 +461,7 @@ namespace UnityEngine.UI.Windows {
     }
 
     /// <summary>The events of one window instance.</summary>
+    [Serializable]
     public class WindowEvents {
 
         /// <summary>Listeners that stay registered across shows of the instance.</summary>
@@ -490,7 +492,7 @@ namespace UnityEngine.UI.Windows {
         }
 
         public BackButtonBehaviour backButtonBehaviour;
-        public EveryInstance onEveryInstance = new EveryInstance();
+        [NonSerialized] public EveryInstance onEveryInstance = new EveryInstance();
         private readonly List<KeyValuePair<WindowEventType, UnityAction>> once = new List<KeyValuePair<WindowEventType, UnityAction>>();
 
         internal WindowEvents() {

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Return = 13, Escape = 27, LeftBracket = 91, Backslash = 92, RightBracket = 93,
         BackQuote = 96, A = 97, C = 99, D = 100, Q = 113, Delete = 127, Keypad0 = 256, Keypad1 = 257, KeypadEnter = 271,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Home = 278,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Home = 278, F10 = 291,
         RightControl = 305, LeftControl = 306, RightCommand = 309, LeftCommand = 310,
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
     }

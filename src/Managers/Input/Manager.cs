@@ -196,6 +196,7 @@ namespace MW2.Managers.Input
 		public override System.Collections.IEnumerator Initialize(System.Action callback)
 		{
 			JoystickInputModule.Initialize();
+			JoystickInputModule.ListenKeyboard();
 			MouseInputModule.Initialize();
 
             return base.Initialize(callback);

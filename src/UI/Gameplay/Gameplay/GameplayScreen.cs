@@ -921,7 +921,7 @@ namespace MW2.UI.Gameplay.Gameplay {
                     
                 }
                 
-                if (Managers.CampaignManager.IsActive() == true) {
+                if (Managers.CampaignManager.IsActive() == true && forced == false) {
                     
                     this.EndCampaign((p) => { playerScreen = p; }, unload, unloadPost);
                     
