@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using MW2.Gameplay;
+using MW2.Gameplay.Modules.Gameplay;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using Xunit;
@@ -11,6 +14,9 @@ namespace Game.Tests
 	// Starts the game as the program does (Host.Start) with its own data folder; run it once in an Isolated body.
 	public static class GameStart
 	{
+		// The data folder a test passes to its isolated bodies (they capture nothing).
+		public const string DataVariable = "GAME_TESTS_DATA";
+
 		public static Host Run(string platform, StringWriter output = null, string data = null)
 		{
 			data = data ?? NewDataFolder();
@@ -28,5 +34,67 @@ namespace Game.Tests
 		{
 			return WindowSystem.FindOpened<T>();
 		}
+
+		// Runs typed lines as the program reads them.
+		public static void Type(this Host host, params string[] lines)
+		{
+			foreach (var line in lines) host.Execute(line);
+		}
+
+		// From the main console (or the campaign map): the campaign, its first episode and a map of its view, started at the first
+		// difficulty.
+		public static void StartCampaignMap(this Host host, string point)
+		{
+			if (Host.FindWindow("CampaignMapScreen") == null) host.Type("await MainConsoleScreen", "press MainConsoleScreen campaignButton", "press CampaignEpisodeSelectionScreen Item0");
+			host.Type("press CampaignMapScreen " + point + "/button", "press CampaignMapInfoScreen actionButton", "await HUDScreen 20", "wait 0.5");
+			Assert.Equal(Battle.Status.Started, Battle.current.status);
+		}
+
+		// The screen point of a battle point, as the host lists it ("X Y").
+		public static string At(int point)
+		{
+			var position = Battle.current.gameplay.points[point].viewController.transform.position;
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0} {1:0}", position.x, position.y);
+		}
+
+		public static PointInfo Point(int point)
+		{
+			return Battle.current.gameplay.points[point];
+		}
+
+		// The battle's clock runs on: its start moves back, and the next frames compute the ticks of that time (they catch up
+		// over a few frames).
+		public static void Skip(this Host host, float seconds)
+		{
+			var battle = Battle.current;
+			var target = battle.GetTick() + (long)(seconds * 30f);
+			battle.gameStartTime -= (long)(seconds * 1000f);
+			host.RunUntil(() => battle.GetTick() >= target || battle.status != Battle.Status.Started, 10f);
+		}
+
+		// A player who has won the tutorial and the first campaign map: played once (CampaignTests), then copied for each test.
+		private static string afterFirstMaps;
+
+		public static string AfterFirstMaps()
+		{
+			if (afterFirstMaps == null)
+			{
+				var folder = NewDataFolder();
+				Environment.SetEnvironmentVariable(DataVariable, folder);
+				Isolated.Run(CampaignTests.WinTheTutorialAndTheFirstMap);
+				afterFirstMaps = folder;
+			}
+			var copy = NewDataFolder();
+			foreach (var file in Directory.GetFiles(afterFirstMaps, "*", SearchOption.AllDirectories))
+			{
+				var target = Path.Combine(copy, Path.GetRelativePath(afterFirstMaps, file));
+				Directory.CreateDirectory(Path.GetDirectoryName(target));
+				File.Copy(file, target);
+			}
+			Environment.SetEnvironmentVariable(DataVariable, copy);
+			return copy;
+		}
+
+		public static string Data => Environment.GetEnvironmentVariable(DataVariable);
 	}
 }
