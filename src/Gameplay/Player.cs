@@ -2835,6 +2835,15 @@ namespace MW2.Gameplay {
         }
 
         /// <summary>
+        /// Sends the given count from each source, as a bot does (it has no percent chooser).
+        /// </summary>
+        public void MoveUnits(List<int> pointIndexes, List<int> pointValues, int toIndex) {
+
+            this.RPC<List<int>, List<int>, int>( this.MoveUnits_RPC, pointIndexes, pointValues, toIndex );
+
+        }
+
+        /// <summary>
         /// Returns true when an amulet on the target blocks units coming from the source, according
         /// to owner relations. An unsent freeze wave on the source ends the check as not blocked.
         /// </summary>
@@ -3008,6 +3017,15 @@ namespace MW2.Gameplay {
         public void ActivateSkillElement(SkillElement skillElement, Vector2 position) {
 
             this.RPC( this.ActivateSkillElement_RPC, skillElement.skillItem.skillData.id, (byte)skillElement.index, position.x, position.y );
+
+        }
+
+        /// <summary>
+        /// Activates an element of the skill at the position, as a bot does (it has no element of its own).
+        /// </summary>
+        public void ActivateSkillElement(SkillItem skillItem, int elementIndex, Vector2 position) {
+
+            this.RPC( this.ActivateSkillElement_RPC, skillItem.skillData.id, (byte)elementIndex, position.x, position.y );
 
         }
 
