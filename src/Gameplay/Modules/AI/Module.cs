@@ -3,7 +3,6 @@ namespace MW2.Gameplay.Modules.AI {
     using System;
     using System.Collections.Generic;
     using MW2.Database;
-    using MW2.Database.EnergySkills;
     using MW2.Gameplay.Modules.Gameplay;
     using MW2.UI.Gameplay.Gameplay;
     using UnityEngine;
