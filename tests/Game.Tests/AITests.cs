@@ -18,15 +18,15 @@ namespace Game.Tests
 	// 2 a neutral house (10001) or smithy (10002), 3 a neutral tower.
 	public class AITests
 	{
-		// The user's way to the battle (map 10002 opens once 10001 is completed in the local progress); the moves are
+		// The user's way to the battle (a map opens once the maps before it are completed in the local progress); the moves are
 		// recorded from the battle's creation on.
 		static Battle StartCampaignBattle(Host host, StringWriter output, int mapId, out List<string> moves)
 		{
 			Assert.True(host.RunUntil(() => host.mainReached, 30f));
-			if (mapId == 10002)
+			var campaign = DatabaseManager.GetFilteredFirst<CampaignMapInfo>();
+			foreach (var item in campaign.maps.TakeWhile(x => x.mapId != mapId))
 			{
-				var campaign = DatabaseManager.GetFilteredFirst<CampaignMapInfo>();
-				var completed = BaseManager<MapsManager>.instance.GetMap(10001);
+				var completed = BaseManager<MapsManager>.instance.GetMap(item.mapId);
 				SocialUtils.GetActive().GetLocalProfileForEdit().binData.campaign.SetCompleted(campaign.groupId, completed, AIComplexity.Easy, true);
 			}
 			host.Execute("press MainConsoleScreen campaignButton");
@@ -42,16 +42,19 @@ namespace Game.Tests
 			return battle;
 		}
 
-		// That many seconds of battle time by the battle's own code, each frame to the next multiple of `step` ticks: just
-		// before the frame its start time moves back to make that tick the current one.
+		// That many seconds of battle time by the battle's own code, `step` ticks a frame.
 		static void Play(Battle battle, float seconds, int step = 15)
 		{
 			var end = battle.GetTick() + (long)(seconds * 30f);
-			while (Battle.current == battle && battle.status == Battle.Status.Started && battle.GetTick() < end)
-			{
-				battle.gameStartTime = battle.network.GetCurrentTime() - (battle.GetTick() / step + 1) * step * MW2.Gameplay.Modules.Network.Module.ONE_TICK_TIME_MS;
-				Headless.Frame(Host.FrameTime);
-			}
+			while (Battle.current == battle && battle.status == Battle.Status.Started && battle.GetTick() < end) Step(battle, step);
+		}
+
+		// A frame that takes the battle to the next multiple of `step` ticks: just before it the battle's start time moves
+		// back to make that tick the current one.
+		static void Step(Battle battle, int step)
+		{
+			battle.gameStartTime = battle.network.GetCurrentTime() - (battle.GetTick() / step + 1) * step * MW2.Gameplay.Modules.Network.Module.ONE_TICK_TIME_MS;
+			Headless.Frame(Host.FrameTime);
 		}
 
 		// Every new group and conversion with its tick: "tick owner from>to units targetOwner" / "tick owner point Type>Type".
@@ -63,11 +66,19 @@ namespace Game.Tests
 			return moves;
 		}
 
-		static void HumanSends(Host host, int fromX, int fromY, int toX, int toY)
+		// The human selects its point and sends its units with a right click, the mouse as the host plays it, a tick a frame.
+		static void HumanSends(Battle battle, float fromX, float fromY, float toX, float toY)
 		{
-			host.Execute($"click {fromX} {fromY}");
-			host.Execute($"click {toX} {toY} right");
-			Assert.True(Battle.current.players.players[0].hasAnyActionComplete);
+			foreach (var (x, y, button) in new[] { (fromX, fromY, 0), (toX, toY, 1) })
+			{
+				Headless.MousePosition = new Vector3(x, y, 0f);
+				Step(battle, 1);
+				Headless.SetMouseButton(button, true);
+				Step(battle, 1);
+				Headless.SetMouseButton(button, false);
+				Step(battle, 1);
+			}
+			Assert.True(battle.players.players[0].hasAnyActionComplete);
 		}
 
 		// Bishop: once the human sends the house's units to the neutral house, the bot takes the neutral tower, converts it and
@@ -80,7 +91,7 @@ namespace Game.Tests
 			var battle = StartCampaignBattle(host, output, 10001, out var moves);
 			Assert.IsType<Bishop>(battle.ai.bots.Single());
 
-			HumanSends(host, 180, 270, 480, 470);
+			HumanSends(battle, 180, 270, 480, 470);
 			Play(battle, 50f);
 			var bot = moves.Where(x => x.Split(' ')[1] == "1").ToList();
 			Assert.True(bot.Any(x => x.EndsWith(" 2") && x.Contains(">3 ")), string.Join("\n", moves));
@@ -99,7 +110,7 @@ namespace Game.Tests
 
 			Play(battle, 20f);
 			Assert.Empty(moves);
-			HumanSends(host, 180, 270, 480, 470);
+			HumanSends(battle, 180, 270, 480, 470);
 			Play(battle, 5f);
 			Assert.Contains(moves, x => x.Split(' ')[1] == "1");
 		});
@@ -114,35 +125,46 @@ namespace Game.Tests
 			DatabaseManager.GetFilteredFirst<AIBishopComplexityInfo>().disablePointsConvertation = true;
 			var battle = StartCampaignBattle(host, output, 10001, out var moves);
 
-			HumanSends(host, 180, 270, 480, 470);
+			HumanSends(battle, 180, 270, 480, 470);
 			Play(battle, 50f);
 			Assert.True(moves.Any(x => x.Split(' ')[1] == "1" && x.Contains(">3 ") && x.EndsWith(" 2")), string.Join("\n", moves));
 			Assert.DoesNotContain(moves, x => x.Contains("Tower>"));
 		});
 
-		// ChaseyLain: it ranks the points (kept per bot), takes the neutral tower and attacks the human's emptied house.
+		// ChaseyLain (map 10001's bot switched in the loaded map to the algorithm and the data's AI6 profile): it ranks the points
+		// (kept per bot), takes the neutral tower and attacks the human's emptied house.
 		[Fact]
 		public void ChaseyLainBotTakesANeutralPointAndAttacks() => Isolated.Run(() =>
 		{
 			var output = new StringWriter();
 			var host = GameStart.Run("LinuxPlayer", output);
-			var battle = StartCampaignBattle(host, output, 10002, out var moves);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			var map = BaseManager<MapsManager>.instance.GetMap(10001);
+			map.preferences.aiAlgorithm = Algorithm.ChaseyLain;
+			var blue = map.players.players[1];
+			foreach (var info in new[] { blue.easyComplexityInfo, blue.normalComplexityInfo, blue.hardComplexityInfo, blue.expertComplexityInfo })
+			{
+				info.aiComplexityInfo = DatabaseManager.GetFilteredFirst<AI6ComplexityInfo>();
+			}
+			var battle = StartCampaignBattle(host, output, 10001, out var moves);
 			var bot = Assert.IsType<ChaseyLain>(battle.ai.bots.Single());
 
-			HumanSends(host, 180, 270, 480, 470);
-			Play(battle, 30f);
-			var sends = moves.Where(x => x.Split(' ')[1] == "1").ToList();
-			Assert.True(sends.Any(x => x.EndsWith(" 2") && x.Contains(">3 ")), string.Join("\n", moves));
-			Assert.Equal(battle.players.players[1], battle.gameplay.GetPointInfo(3).GetOwner());
-			Assert.True(sends.Any(x => x.EndsWith(" 0") && x.Contains(">0 ")), string.Join("\n", moves));
-			// The last decision's ranks: the human's smithy is a target, the bot's own points are ranked for relocation.
-			Assert.NotNull(bot.pointInfos[2].attackRank);
-			Assert.True(bot.pointInfos[2].attackNeed > 0);
+			HumanSends(battle, 180, 270, 480, 470);
+			Play(battle, 10f);
+			// The last decision's ranks: the human's house is a target, the bot's own house is ranked for relocation only.
+			Assert.NotNull(bot.pointInfos[0].attackRank);
+			Assert.True(bot.pointInfos[0].attackNeed > 0);
 			Assert.NotNull(bot.pointInfos[1].relocationRank);
 			Assert.Null(bot.pointInfos[1].attackRank);
+
+			Play(battle, 80f);
+			var sends = moves.Where(x => x.Split(' ')[1] == "1").ToList();
+			Assert.True(sends.Any(x => x.EndsWith(" 2") && x.Contains(">3 ")), string.Join("\n", moves));
+			Assert.True(sends.Any(x => x.EndsWith(" 0") && x.Contains(">0 ")), string.Join("\n", moves));
 		});
 
-		// Two runs of the same bot battle (the human idle) make the same moves at the same ticks.
+		// Two runs of the same bot battle (map 10002, whose bot plays ChaseyLain; the human idle) make the same moves at the same
+		// ticks.
 		[Fact]
 		public void ABotBattleRepeatsTheSameMovesForTheSameSeed()
 		{
@@ -154,11 +176,12 @@ namespace Game.Tests
 					var output = new StringWriter();
 					var host = GameStart.Run("LinuxPlayer", output);
 					var battle = StartCampaignBattle(host, output, 10002, out var moves);
+					Assert.IsType<ChaseyLain>(battle.ai.bots.Single());
 							Play(battle, 20f, 10);
 					moves.Add(string.Join(" ", battle.gameplay.points.Select(x => x.GetOwner().index + ":" + x.GetValue())));
 					var previous = Environment.GetEnvironmentVariable("GAME_TESTS_AI_MOVES");
 					Environment.SetEnvironmentVariable("GAME_TESTS_AI_MOVES", string.Join("\n", moves));
-					Assert.True(moves.Count > 3);
+					Assert.True(moves.Count > 3, string.Join("\n", moves));
 					if (previous != null) Assert.Equal(previous, string.Join("\n", moves));
 				});
 			}
