@@ -16,7 +16,7 @@ using Xunit;
 namespace Game.Tests
 {
 	// A campaign battle from the host's typed lines: its clock, units sent with the chosen share, capture, production, towers,
-	// the building menu, the hero's skill, the win rules, pause, surrender and quit. Map 10001: Red house (0), Blue house (1),
+	// the building menu, the hero's skill, the win rules, pause, surrender and quit (the bots idle: AITests has their play). Map 10001: Red house (0), Blue house (1),
 	// neutral house (2), neutral tower (3); map 10002 has a neutral smithy (2, domination) and a neutral tower (3, the hill).
 	public class BattleTests
 	{
@@ -24,8 +24,17 @@ namespace Game.Tests
 		{
 			var host = GameStart.Run("LinuxPlayer", output, GameStart.Data);
 			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			IdleBots();
 			host.StartCampaignMap(map);
 			return host;
+		}
+
+		// The bots' profiles (loaded assets) changed so that they do nothing in these battles: the human's jobs alone.
+		private static void IdleBots()
+		{
+			MW2.Database.Managers.DatabaseManager.GetFilteredFirst<AIBishopComplexityInfo>().firstActionDelay = 1e6f;
+			var shared = MW2.Database.Managers.DatabaseManager.GetFilteredFirst<AI6ComplexityInfo>().shared;
+			shared.minDelay = shared.maxDelay = 1e6f;
 		}
 
 		private static RaceInfo.PlayerColor Owner(int point) => GameStart.Point(point).GetOwner().info.color;
@@ -202,6 +211,7 @@ namespace Game.Tests
 			var host = GameStart.Run("LinuxPlayer", null, GameStart.Data);
 			Assert.True(host.RunUntil(() => host.mainReached, 30f));
 			MapsManager.instance.GetMap(10002).preferences.gameMode = rule;
+			IdleBots();
 			host.StartCampaignMap("Map10002");
 			Assert.True(Battle.current.HasWinMode(rule));
 			return host;

@@ -24,6 +24,13 @@ namespace Game.Tests
 			}
 		}
 
+		// A body that starts with the player's data in that folder (GameStart.Data).
+		public static void Run(string data, Action body)
+		{
+			Environment.SetEnvironmentVariable(GameStart.DataVariable, data);
+			Run(body);
+		}
+
 		// The body is a lambda that captures nothing: the same method of the fresh copy of this assembly runs.
 		public static void Run(Action body)
 		{
