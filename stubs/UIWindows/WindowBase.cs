@@ -23,7 +23,14 @@ namespace UnityEngine.UI.Windows {
             public int id;
         }
 
+        /// <summary>Set in the window's prefab: a window kept out of the history (an overlay without content) never becomes the current window.</summary>
+        [Serializable]
+        public class Preferences {
+            public bool addInHistory = true;
+        }
+
         public int windowId;
+        public Preferences preferences = new Preferences();
         public Camera workCamera;
         public AudioInfo audio = new AudioInfo();
         [NonSerialized] public WindowEvents events = new WindowEvents();

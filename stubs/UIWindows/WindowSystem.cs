@@ -374,12 +374,12 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        /// <summary>The top window: the last one shown that is still open.</summary>
+        /// <summary>The top window: the last one shown that is still open (and goes in the history).</summary>
         public static WindowBase GetCurrentWindow() {
 
             for (int i = opened.Count - 1; i >= 0; --i) {
 
-                if (opened[i] != null && opened[i].state == WindowObjectState.Shown) return opened[i];
+                if (opened[i] != null && opened[i].state == WindowObjectState.Shown && opened[i].preferences.addInHistory == true) return opened[i];
 
             }
 
@@ -494,7 +494,7 @@ namespace UnityEngine.UI.Windows {
         #region History
         public static void AddToHistory(WindowBase window, WindowObjectState state, bool forced) {
 
-            if (window == null) return;
+            if (window == null || window.preferences.addInHistory == false) return;
             if (forced == false && history.Exists(x => x.window == window) == true) return;
             history.Add(new HistoryItem() { window = window, state = state });
 

@@ -1,0 +1,112 @@
+// Stand-in for the game's servers: the catalog (see Stand.cs). What the game's own data holds is read from it
+// (Resources/Database: the items of DatabaseMap's header, in its order): the heroes, chests and leagues by their
+// client ids and rating ranges, the campaign's groups and maps. What only a server holds (craft costs, chest drops,
+// a new account's start, news, tasks, campaign seasons, the fair, prices) is ServerData.json beside it, written in
+// the game's own transfer objects.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using MW2.Managers;
+using MW2.ServerApi;
+using Newtonsoft.Json.Linq;
+
+namespace Server {
+
+    internal sealed class Data {
+
+        public class Start {
+            public int gold;
+            public int gems;
+            public int rating;
+            public int heroClientId;
+            public ProfileResponseTO.HeroClientTO[] heroes = new ProfileResponseTO.HeroClientTO[0];
+            public ChestsTO.SlotTO[] slots = new ChestsTO.SlotTO[0];
+        }
+
+        public class Season {
+            public int id;
+            public int stars;
+            public CampaignSeasonDataTO.ChestTO[] chests = new CampaignSeasonDataTO.ChestTO[0];
+            /// <summary>The season's maps: ranges of map ids, [first, last].</summary>
+            public int[][] mapIds = new int[0][];
+        }
+
+        public class Arena {
+            public int conditions;
+            public float hours = 24f;
+        }
+
+        public class Roulette {
+            public int items;
+            public int[] gems = new int[] { 0 };
+        }
+
+        public string[] guestPlatforms = new string[0];
+        public string defaultName = "Player {0}";
+        public int testVariant;
+        public Start start = new Start();
+        public HeroResponseTO.Hero[] heroes = new HeroResponseTO.Hero[0];
+        public CraftDataTO.ItemTO[] craft = new CraftDataTO.ItemTO[0];
+        public ChestDataTO chests = new ChestDataTO();
+        public int chargesMax;
+        public int goldPerGem;
+        public int campaignGoldPerStar;
+        public Season[] seasons = new Season[0];
+        public int boardSize = 100;
+        public Arena arena = new Arena();
+        public Roulette roulette = new Roulette();
+        public NewsResponseItemTO[] news = new NewsResponseItemTO[0];
+        public ProfileResponseTO.TaskTO[] tasks = new ProfileResponseTO.TaskTO[0];
+        public FairDataTO fair = new FairDataTO();
+
+    }
+
+    internal sealed class Catalog {
+
+        public readonly Data data;
+        /// <summary>Client ids of the heroes, chests and leagues of the game's data (leagues in the game's order).</summary>
+        public readonly List<int> heroes = new List<int>();
+        public readonly List<int> chests = new List<int>();
+        public readonly List<(int from, int to)> leagues = new List<(int, int)>();
+        /// <summary>Campaign maps by id, with the most stars (the hardest AI) each gives.</summary>
+        public readonly Dictionary<int, int> campaignMaps = new Dictionary<int, int>();
+
+        public Catalog(string folder) {
+
+            this.data = JSON.Deserialize<Data>(File.ReadAllText(Path.Combine(folder, "ServerData.json"))) ?? throw new InvalidDataException("ServerData.json");
+            var resources = Path.Combine(folder, "Resources");
+            var map = JObject.Parse(File.ReadAllText(Path.Combine(resources, "Database", "DatabaseMap.json")));
+            foreach (var header in map["headerResources"]) {
+
+                var item = JObject.Parse(File.ReadAllText(Path.Combine(resources, (string)header["resourcesPath"] + ".json")));
+                switch ((string)item["$type"]) {
+                    case "MW2.Database.HeroInfo": this.heroes.Add((int)item["clientId"]); break;
+                    case "MW2.Database.ChestInfo": this.chests.Add((int)item["clientId"]); break;
+                    case "MW2.Database.LeagueInfo": this.leagues.Add(((int?)item["fromValue"]?["value"] ?? 0, (int?)item["toValue"]?["value"] ?? int.MaxValue)); break;
+                    case "MW2.Database.CampaignMapInfo":
+                        foreach (var m in item["maps"] ?? new JArray()) this.campaignMaps[(int)m["mapId"]] = (int?)m["aiMaxComplexity"] ?? 0;
+                        break;
+                }
+
+            }
+
+        }
+
+        /// <summary>The league whose rating range holds the rating (the first one when none does).</summary>
+        public int LeagueIndex(int rating) {
+
+            var index = this.leagues.FindIndex(x => rating >= x.from && rating <= x.to);
+            return Math.Max(0, index);
+
+        }
+
+        public ChestDataTO.Chest Chest(int clientId) {
+
+            return this.data.chests.chests.FirstOrDefault(x => x.id == clientId);
+
+        }
+
+    }
+
+}
