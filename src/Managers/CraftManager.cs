@@ -179,6 +179,13 @@ namespace MW2.Managers {
 			yield return base.InitializeLate(callback);
 		}
 
+		// Loaded again after each login, as HeroesManager does with the heroes: a game started offline holds the offline
+		// tables until it logs in online.
+		public override IEnumerator InitializeAfterAuth(Action callback) {
+			yield return InitializeCraftData();
+			yield return base.InitializeAfterAuth(callback);
+		}
+
 		IEnumerator InitializeCraftData() {
 
 			// Both requests start at once. The loop below waits until both flags are set. After an

@@ -49,6 +49,9 @@ namespace Server {
         public HeroResponseTO.Hero[] heroes = new HeroResponseTO.Hero[0];
         public CraftDataTO.ItemTO[] craft = new CraftDataTO.ItemTO[0];
         public ChestDataTO chests = new ChestDataTO();
+        /// <summary>The chest kinds (client ids, negative as the game has them) of the free chests and of the wins chest.</summary>
+        public int freeChest;
+        public int winsChest;
         public int chargesMax;
         public int goldPerGem;
         public int campaignGoldPerStar;
@@ -67,6 +70,8 @@ namespace Server {
         public readonly Data data;
         /// <summary>Client ids of the heroes, chests and leagues of the game's data (leagues in the game's order).</summary>
         public readonly List<int> heroes = new List<int>();
+        /// <summary>How many skills (card kinds) each hero has.</summary>
+        public readonly Dictionary<int, int> heroSkills = new Dictionary<int, int>();
         public readonly List<int> chests = new List<int>();
         public readonly List<(int from, int to)> leagues = new List<(int, int)>();
         /// <summary>Campaign maps by id, with the most stars (the hardest AI) each gives.</summary>
@@ -81,11 +86,17 @@ namespace Server {
 
                 var item = JObject.Parse(File.ReadAllText(Path.Combine(resources, (string)header["resourcesPath"] + ".json")));
                 switch ((string)item["$type"]) {
-                    case "MW2.Database.HeroInfo": this.heroes.Add((int)item["clientId"]); break;
+                    case "MW2.Database.HeroInfo":
+                        this.heroes.Add((int)item["clientId"]);
+                        this.heroSkills[(int)item["clientId"]] = (item["skillsContainer"]?["items"] as JArray)?.Count ?? 0;
+                        break;
                     case "MW2.Database.ChestInfo": this.chests.Add((int)item["clientId"]); break;
                     case "MW2.Database.LeagueInfo": this.leagues.Add(((int?)item["fromValue"]?["value"] ?? 0, (int?)item["toValue"]?["value"] ?? int.MaxValue)); break;
                     case "MW2.Database.CampaignMapInfo":
-                        foreach (var m in item["maps"] ?? new JArray()) this.campaignMaps[(int)m["mapId"]] = (int?)m["aiMaxComplexity"] ?? 0;
+                        foreach (var m in item["maps"] ?? new JArray()) {
+                            var max = m["aiMaxComplexity"];
+                            this.campaignMaps[(int)m["mapId"]] = (max == null ? 0 : max.Type == JTokenType.String ? (int)Enum.Parse<AIComplexity>((string)max) : (int)max);
+                        }
                         break;
                 }
 

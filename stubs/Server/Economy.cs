@@ -20,6 +20,31 @@ namespace Server {
 
         }
 
+        // The free chests (a negative id, the game's free chest kind): one more each time its hours pass, up to the capacity.
+        private ChestsTO.FreeTO FreeChest(User user) {
+
+            var id = this.catalog.data.freeChest;
+            var seconds = this.ChestSeconds(id);
+            var max = this.catalog.data.chests.capacity.free;
+            var now = DateTime.UtcNow;
+            while (user.freeChests < max && user.freeChestAt <= now) {
+                ++user.freeChests;
+                user.freeChestAt = (user.freeChests < max ? user.freeChestAt.AddSeconds(seconds) : DateTime.MaxValue);
+            }
+            var left = (user.freeChests < max ? (int)Math.Ceiling((user.freeChestAt - now).TotalSeconds) : 0);
+            return new ChestsTO.FreeTO { id = id, clientId = id, ready = (user.freeChests > 0), count = user.freeChests, countMax = max, sec = left, secMax = seconds };
+
+        }
+
+        // The wins chest (the game's wins chest kind): ready once the player has won its capacity of games.
+        private ChestsTO.WinsTO WinsChest(User user) {
+
+            var id = this.catalog.data.winsChest;
+            var max = this.catalog.data.chests.capacity.wins;
+            return new ChestsTO.WinsTO { id = id, clientId = id, ready = (max > 0 && user.wins >= max), count = Math.Min(user.wins, max), countMax = max, secMax = this.ChestSeconds(id) };
+
+        }
+
         private int Roll(ChestDataTO.Range range) {
 
             return (range == null || range.max < range.min ? 0 : this.random.Next(range.min, range.max + 1));
@@ -44,7 +69,7 @@ namespace Server {
                 if (locked.Count > 0) drop.souls = new ChestDropResponseTO.CardTO { heroId = locked[this.random.Next(locked.Count)].clientId, count = this.Roll(chest.souls) };
 
             }
-            var owned = user.heroes.Where(x => x.level > 0).ToList();
+            var owned = user.heroes.Where(x => x.level > 0 && this.catalog.heroSkills[x.clientId] > 0).ToList();
             var count = this.Roll(chest.cards);
             if (owned.Count > 0 && count > 0) {
 
@@ -53,7 +78,8 @@ namespace Server {
                 for (int i = 0; i < kinds; ++i) {
 
                     var share = count / kinds + (i < count % kinds ? 1 : 0);
-                    cards.Add(new ChestDropResponseTO.CardTO { heroId = owned[this.random.Next(owned.Count)].clientId, skillId = this.random.Next(1, 5), count = share });
+                    var hero = owned[this.random.Next(owned.Count)].clientId;
+                    cards.Add(new ChestDropResponseTO.CardTO { heroId = hero, skillId = this.random.Next(1, Math.Min(4, this.catalog.heroSkills[hero]) + 1), count = share });
 
                 }
                 drop.cards = cards.ToArray();
@@ -110,6 +136,17 @@ namespace Server {
             });
             // By gems: one gem for each gemSeconds left (rounded up), the time left being the whole time of a slot not started.
             this.On<OpenChestTO>("v/profile/openchest", (user, to) => {
+                if (to.id == this.catalog.data.freeChest) {
+                    var free = this.FreeChest(user);
+                    if (free.count == 0) throw new ApiError(ErrorCode.NOT_AVAILABLE);
+                    if (user.freeChests-- == free.countMax) user.freeChestAt = DateTime.UtcNow.AddSeconds(free.secMax);
+                    return this.Drop(user, free.id);
+                }
+                if (to.id == this.catalog.data.winsChest) {
+                    if (this.WinsChest(user).ready == false) throw new ApiError(ErrorCode.NOT_AVAILABLE);
+                    user.wins = 0;
+                    return this.Drop(user, this.catalog.data.winsChest);
+                }
                 var slot = this.GetSlot(user, to.id);
                 var left = (slot.started == true ? (slot.readyAt - DateTime.UtcNow).TotalSeconds : this.ChestSeconds(slot.clientId));
                 if (left > 0) {

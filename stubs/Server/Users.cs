@@ -56,6 +56,9 @@ namespace Server {
         public readonly List<CargoTO> cargoes = new List<CargoTO>();
         public readonly Dictionary<string, string> values = new Dictionary<string, string>();
         public readonly Dictionary<long, int> fairSteps = new Dictionary<long, int>();
+        public int freeChests;
+        public DateTime freeChestAt;
+        public int wins;
         public DateTime rouletteDay;
         public int rouletteSpins;
 
@@ -148,8 +151,14 @@ namespace Server {
             user.name = string.Format(this.catalog.data.defaultName, user.id);
             foreach (var clientId in this.catalog.heroes) {
 
-                var level = start.heroes.FirstOrDefault(x => x.clientId == clientId)?.level ?? 0;
-                user.heroes.Add(new Hero { clientId = clientId, level = level, charges = this.catalog.data.chargesMax });
+                var hero = new Hero { clientId = clientId, charges = this.catalog.data.chargesMax };
+                var given = start.heroes.FirstOrDefault(x => x.clientId == clientId);
+                if (given != null) {
+                    hero.level = given.level;
+                    hero.souls = given.souls;
+                    if (given.cards != null) hero.cards = given.cards.ToArray();
+                }
+                user.heroes.Add(hero);
 
             }
             foreach (var slot in start.slots) user.slots.Add(new Slot { slotId = slot.slotId, clientId = slot.clientId });
@@ -171,8 +180,8 @@ namespace Server {
                 gold = user.gold,
                 gems = user.gems,
                 chests = new ChestsTO {
-                    free = new ChestsTO.FreeTO(),
-                    wins = new ChestsTO.WinsTO(),
+                    free = this.FreeChest(user),
+                    wins = this.WinsChest(user),
                     slotsMax = this.catalog.data.chests.capacity.slots,
                     slots = user.slots.Select(x => new ChestsTO.SlotTO {
                         id = x.slotId,

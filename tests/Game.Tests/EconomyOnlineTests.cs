@@ -43,7 +43,6 @@ namespace Game.Tests
 			var profile = SocialUtils.GetActive().GetLocalProfile();
 			var slot = profile.chests.GetSlotChests().Single();
 			var gold = profile.resources.gold;
-			UnityEngine.Application.logMessageReceived += (c, st, t) => { if (t == UnityEngine.LogType.Exception) System.Console.Error.WriteLine(c + st); };
 
 			ChestsManager.OpenChest(slot.slotId, result => { });
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<StartChestScreen>() != null, 5f), output.ToString());
