@@ -63,5 +63,55 @@ namespace Game.Tests
 			Assert.Equal(server.gems, profile.resources.gems);
 			Assert.Equal(server.heroes.Single(x => x.clientId == 1).cards, profile.GetHeroItem(1).cards);
 		});
+
+		// The new account's hero (level 1, two cards of each skill): crafted from its screen with enough cards; then it has
+		// too few for the next level, the button is off and the server refuses the craft.
+		[Fact]
+		public void CraftWithEnoughCardsRaisesTheLevelAndWithTooFewIsRefused() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = Start(online, output);
+			var profile = SocialUtils.GetActive().GetLocalProfile();
+			var hero = profile.GetHeroItem(1);
+			Assert.Equal(1, hero.level);
+
+			var screen = WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>().FlowCraft(hero);
+			Assert.True(screen.craftButton.IsInteractable());
+			host.Execute("press CraftScreen CostButtonComponent");
+			Assert.True(host.RunUntil(() => hero.level == 2, 5f), output.ToString());
+			var server = ServerProfile(host).data;
+			Assert.Equal(2, server.heroes.Single(x => x.clientId == 1).level);
+			Assert.Equal(new[] { 0, 0, 0, 0 }, server.heroes.Single(x => x.clientId == 1).cards);
+			Assert.Equal(server.gold, profile.resources.gold);
+			Assert.False(screen.craftButton.IsInteractable());
+
+			bool? result = null;
+			HeroesManager.UpgradeHero(hero, x => result = x);
+			Assert.True(host.RunUntil(() => result != null, 5f));
+			Assert.False(result);
+			Assert.Equal(2, ServerProfile(host).data.heroes.Single(x => x.clientId == 1).level);
+		});
+
+		// Gold for gems from the shop tab: the price in gems is taken and the gold given on the server, as the game shows.
+		[Fact]
+		public void GoldBoughtWithGemsInTheShop() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = Start(online, output);
+			var profile = SocialUtils.GetActive().GetLocalProfile();
+			var before = ServerProfile(host).data;
+
+			host.Execute("press MainMenuScreen Shop/goldForGems/Item0/button");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MW2.UI.Mobile.ShopConfirmation.ShopConfirmationScreen>() != null, 5f), output.ToString());
+			host.Execute("press ShopConfirmationScreen Tag6/ButtonComponent");
+			Assert.True(host.RunUntil(() => profile.resources.gold > before.gold, 5f), output.ToString());
+			var after = ServerProfile(host).data;
+			Assert.Equal(before.gold + 100, after.gold);
+			Assert.Equal(before.gems - 10, after.gems);
+			Assert.Equal(after.gold, profile.resources.gold);
+			Assert.Equal(after.gems, profile.resources.gems);
+		});
 	}
 }
