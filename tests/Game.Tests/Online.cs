@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
 using Server;
 
 namespace Game.Tests
@@ -32,6 +35,33 @@ namespace Game.Tests
 		public Host Run(string platform, StringWriter output = null)
 		{
 			return Host.Start(new[] { "--platform", platform, "--data", GameStart.NewDataFolder(), "--cwd", this.folder }, output ?? new StringWriter());
+		}
+
+		// Another player's client: a guest login on the server, then calls as that player (the game's request envelope).
+		public sealed class Player
+		{
+			private static readonly HttpClient http = new HttpClient();
+			private readonly string host;
+			private string token = string.Empty;
+			public long id;
+
+			public Player(Online online, string device)
+			{
+				this.host = "http://127.0.0.1:" + online.httpPort + "/";
+				var auth = this.Call("v/profile/auth", "MW2.ServerApi.AuthTO", "\"authType\":0,\"platform\":\"android\",\"guid\":\"" + device + "\"");
+				this.token = (string)auth["token"];
+				this.id = (long)auth["userId"];
+			}
+
+			public JToken Call(string path, string type = null, string fields = null)
+			{
+				var data = (type == null ? "null" : "{\"$type\":\"" + type + ", Assembly-CSharp\"," + fields + "}");
+				var request = new HttpRequestMessage(HttpMethod.Post, this.host + path) { Content = new StringContent("{\"i\":-1,\"data\":" + data + "}", Encoding.UTF8, "application/json") };
+				request.Headers.Add("token", this.token);
+				var answer = JObject.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
+				if (answer["error"].Type != JTokenType.Null) throw new InvalidOperationException(path + ": " + answer["error"]);
+				return answer["data"];
+			}
 		}
 
 		public void Dispose()

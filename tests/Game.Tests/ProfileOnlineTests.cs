@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using MW2.Managers;
+using MW2.Managers.Notifications;
 using MW2.UI.Mobile.MainMenu;
 using MW2.UI.Social.Username;
 using UnityEngine.UI.Windows;
@@ -7,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// The player's profile on the server stand-in (Mobile UI, guest login): the name.
+	// The player's profile on the server stand-in (Mobile UI, guest login): the name, and friends.
 	public class ProfileOnlineTests
 	{
 		// The default name is changed from the profile tab; it is the server's name, read back at the next login.
@@ -34,6 +36,46 @@ namespace Game.Tests
 			profile = SocialUtils.GetActive().GetLocalProfile();
 			Assert.Equal("Alice", profile.userName);
 			Assert.False(profile.nameIsDefault);
+		});
+
+		private static INotificationFriendRequest[] FriendRequests()
+		{
+			INotificationFriendRequest[] result = null;
+			NotificationsManager.GetList<INotificationFriendRequest>(x => result = x.ToArray());
+			return result;
+		}
+
+		// Another player adds this one: the request comes as a chat notification; accepting it (as the notifications view
+		// does) makes them friends both ways and tells the other one; a remove ends it for both.
+		[Fact]
+		public void FriendRequestAcceptedFromItsNotificationThenRemoved() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
+			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
+
+			var other = new Online.Player(online, "other-device");
+			other.Call("v/friend/add", "IdTO", "\"id\":" + me);
+			Assert.True(host.RunUntil(() => FriendRequests().Length == 1, 5f), output.ToString());
+			var request = FriendRequests()[0];
+			Assert.Equal(other.id, request.GetSenderId());
+
+			var accepted = false;
+			NotificationsManager.Accept(request, () => NotificationsManager.ApplyAccept(request, () => accepted = true));
+			Assert.True(host.RunUntil(() => accepted, 5f), output.ToString());
+			MW2.Managers.SocialPlatforms.IProfile[] friends = null;
+			FriendsManager.GetFriends(x => friends = x);
+			Assert.True(host.RunUntil(() => friends != null, 5f));
+			Assert.True(friends.Single().serverUserId == other.id && friends.Single().isFriend);
+			Assert.Equal((byte)MW2.ServerApi.FriendConnection.Both, (byte)other.Call("v/friend/getAll")["list"].Single()["connectionType"]);
+
+			var removed = false;
+			FriendsManager.Remove(other.id, () => removed = true);
+			Assert.True(host.RunUntil(() => removed, 5f));
+			Assert.False(FriendsManager.IsMyFriend(other.id));
+			Assert.Empty(other.Call("v/friend/getAll")["list"]);
 		});
 	}
 }
