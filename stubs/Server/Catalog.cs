@@ -1,6 +1,6 @@
 // Stand-in for the game's servers: the catalog (see Stand.cs). What the game's own data holds is read from it
 // (Resources/Database: the items of DatabaseMap's header, in its order): the heroes, chests and leagues by their
-// client ids and rating ranges, the campaign's groups and maps. What only a server holds (craft costs, chest drops,
+// client ids and rating ranges, the arena's conditions, the campaign's groups and maps. What only a server holds (craft costs, chest drops,
 // a new account's start, news, tasks, campaign seasons, the fair, prices) is ServerData.json beside it, written in
 // the game's own transfer objects.
 using System;
@@ -33,7 +33,6 @@ namespace Server {
         }
 
         public class Arena {
-            public int conditions;
             public float hours = 24f;
         }
 
@@ -74,6 +73,8 @@ namespace Server {
         public readonly Dictionary<int, int> heroSkills = new Dictionary<int, int>();
         public readonly List<int> chests = new List<int>();
         public readonly List<(int from, int to)> leagues = new List<(int, int)>();
+        /// <summary>The arena's conditions (flags), one for each period in turn.</summary>
+        public readonly List<int> arenaConditions = new List<int>();
         /// <summary>Campaign maps by id, with the most stars (the hardest AI) each gives.</summary>
         public readonly Dictionary<int, int> campaignMaps = new Dictionary<int, int>();
 
@@ -92,6 +93,10 @@ namespace Server {
                         break;
                     case "MW2.Database.ChestInfo": this.chests.Add((int)item["clientId"]); break;
                     case "MW2.Database.LeagueInfo": this.leagues.Add(((int?)item["fromValue"]?["value"] ?? 0, (int?)item["toValue"]?["value"] ?? int.MaxValue)); break;
+                    case "MW2.Database.Arena.ArenaConditionInfo":
+                        var key = item["conditionKey"];
+                        this.arenaConditions.Add(key.Type == JTokenType.String ? (int)Enum.Parse<ArenaConditions>((string)key) : (int)key);
+                        break;
                     case "MW2.Database.CampaignMapInfo":
                         foreach (var m in item["maps"] ?? new JArray()) {
                             var max = m["aiMaxComplexity"];

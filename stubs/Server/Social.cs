@@ -138,15 +138,16 @@ namespace Server {
                     myList = (mine >= size ? board.Skip(Math.Max(size, mine - 2)).Take(5).Select((x, i) => this.Score(x, Math.Max(size, mine - 2) + i + 1)).ToList() : new List<BoardTO.UserScore>()),
                 };
             });
-            // The arena of the catalog's current period: its conditions, when it ends, and the player's league board.
+            // The arena of the current period (the catalog's hours long): its condition (the game's conditions in turn), when it
+            // ends, and the player's league board.
             this.On<ModelTO>("v/arena/get", (user, to) => {
-                var arena = this.catalog.data.arena;
-                var period = TimeSpan.FromHours(arena.hours).Ticks;
-                var end = new DateTime((DateTime.UtcNow.Ticks / period + 1) * period, DateTimeKind.Utc);
+                var period = TimeSpan.FromHours(this.catalog.data.arena.hours).Ticks;
+                var index = DateTime.UtcNow.Ticks / period;
+                var conditions = this.catalog.arenaConditions;
                 var board = this.Board(this.catalog.LeagueIndex(user.rating));
                 return new ArenaTO {
-                    conditions = arena.conditions,
-                    finishTs = new DateTimeOffset(end).ToUnixTimeMilliseconds(),
+                    conditions = (conditions.Count > 0 ? conditions[(int)(index % conditions.Count)] : 0),
+                    finishTs = new DateTimeOffset((index + 1) * period, TimeSpan.Zero).ToUnixTimeMilliseconds(),
                     board = new BoardTO {
                         list = board.Take(this.catalog.data.boardSize).Select((x, i) => this.Score(x, i + 1)).ToList(),
                         myList = new List<BoardTO.UserScore>(),
