@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the catalog (see Stand.cs). What the game's own data holds is read from it
-// (Resources/Database: the items of DatabaseMap's header, in its order): the heroes, chests and leagues by their
+// (Resources/Database: the items of DatabaseMap's header, in its order): the heroes, chests, shop items and leagues by their
 // client ids and rating ranges, the arena's conditions, the campaign's groups and maps. What only a server holds (craft costs, chest drops,
 // a new account's start, news, tasks, campaign seasons, the fair, prices) is ServerData.json beside it, written in
 // the game's own transfer objects.
@@ -61,6 +61,10 @@ namespace Server {
         public NewsResponseItemTO[] news = new NewsResponseItemTO[0];
         public ProfileResponseTO.TaskTO[] tasks = new ProfileResponseTO.TaskTO[0];
         public FairDataTO fair = new FairDataTO();
+        /// <summary>The store's products (gems for real money, campaign groups, starter packs): sold only through the store, which no purchase ever passes here.</summary>
+        public ShopTO shop = new ShopTO();
+        /// <summary>The offers every player has (their client ids and how long they last).</summary>
+        public OffersTO.OfferTO[] offers = new OffersTO.OfferTO[0];
 
     }
 
@@ -72,6 +76,7 @@ namespace Server {
         /// <summary>How many skills (card kinds) each hero has.</summary>
         public readonly Dictionary<int, int> heroSkills = new Dictionary<int, int>();
         public readonly List<int> chests = new List<int>();
+        public readonly List<int> shopItems = new List<int>();
         public readonly List<(int from, int to)> leagues = new List<(int, int)>();
         /// <summary>The arena's conditions (flags), one for each period in turn.</summary>
         public readonly List<int> arenaConditions = new List<int>();
@@ -92,6 +97,7 @@ namespace Server {
                         this.heroSkills[(int)item["clientId"]] = (item["skillsContainer"]?["items"] as JArray)?.Count ?? 0;
                         break;
                     case "MW2.Database.ChestInfo": this.chests.Add((int)item["clientId"]); break;
+                    case "MW2.Database.ShopInfo": this.shopItems.Add((int)item["clientId"]); break;
                     case "MW2.Database.LeagueInfo": this.leagues.Add(((int?)item["fromValue"]?["value"] ?? 0, (int?)item["toValue"]?["value"] ?? int.MaxValue)); break;
                     case "MW2.Database.Arena.ArenaConditionInfo":
                         var key = item["conditionKey"];

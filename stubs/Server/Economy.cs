@@ -216,6 +216,25 @@ namespace Server {
                 return new ChargeResponseTO();
             });
 
+            // The store's products of the game's shop items; nothing is ever bought (purchases go through the store, unpaid).
+            this.On<MarketViewRequestTO>("v/market/shop", (user, to) => {
+                var shop = this.catalog.data.shop;
+                return new ShopTO {
+                    version = shop.version,
+                    gemsItems = (shop.gemsItems ?? new ProductGemsTO[0]).Where(x => this.catalog.shopItems.Contains(x.clientId)).ToArray(),
+                    campaignItems = shop.campaignItems ?? new ProductCampaignTO[0],
+                    starterPacks = shop.starterPacks ?? new ProductStarterPackTO[0],
+                    avatarBorders = shop.avatarBorders ?? new ProductAvatarBorderTO[0],
+                    offers = shop.offers ?? new ProductOfferTO[0],
+                };
+            });
+            this.On<ModelTO>("v/market/get", (user, to) => new UserShopTO { purchases = new PurchaseTO[0] });
+            this.On<OfferActivateTO>("v/market/offer/activate", (user, to) => {
+                if (this.catalog.data.offers.Any(x => x.clientId == to.clientId) == false) throw new ApiError(ErrorCode.NOT_FOUND);
+                if (user.offers.ContainsKey(to.clientId) == true) throw new ApiError(ErrorCode.ALREADY_HAVE);
+                user.offers[to.clientId] = to.heroId;
+                return new ModelTO();
+            });
             this.On<ModelTO>("v/market/fair", (user, to) => this.Fair(user));
             this.On<BuyFairTO>("v/market/fair/buy", (user, to) => this.BuyFair(user, to));
             this.On<BuyFairTO>("v/market/buyGold", (user, to) => {

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: friends and user search, league boards and the arena, news, tasks, the campaign's
-// seasons and results, and the server's replays (see Stand.cs). A friend request is one player's add: the other one
+// seasons and results, the server's replays and the game server's choice (see Stand.cs). A friend request is one player's add: the other one
 // gets a friend-request notification on the chat, and becomes a friend by adding back (the game's accept), which
 // notifies the first one; a remove ends the friendship both ways.
 using System;
@@ -11,6 +11,9 @@ using MW2.ServerApi.Chat;
 namespace Server {
 
     public sealed partial class Stand {
+
+        /// <summary>Matches kept for replays, with their recorded packages (filled by the game server).</summary>
+        private readonly List<(HistoryListTO.HistoryItem item, GameHistoryTO game)> history = new List<(HistoryListTO.HistoryItem, GameHistoryTO)>();
 
         /// <summary>Who added whom (from, to).</summary>
         private readonly HashSet<(long, long)> friendAdds = new HashSet<(long, long)>();
@@ -183,9 +186,13 @@ namespace Server {
                 return new CampaignResponseTO { gold = user.gold, gems = user.gems };
             });
 
-            // Replays are kept by the game server (next to come): until then the lists are empty.
-            this.On<IdTO>("v/history/get", (user, to) => new HistoryListTO { list = new List<HistoryListTO.HistoryItem>() });
-            this.On<ModelTO>("v/history/getBest", (user, to) => new HistoryListTO { list = new List<HistoryListTO.HistoryItem>() });
+            // The server's replays: the matches the game server kept (a player's own, or the best: the longest ones).
+            this.On<IdTO>("v/history/get", (user, to) => new HistoryListTO { list = this.history.Where(x => x.item.players.Any(p => p.userInfo?.userId == to.id)).Select(x => x.item).ToList() });
+            this.On<ModelTO>("v/history/getBest", (user, to) => new HistoryListTO { list = this.history.Select(x => x.item).OrderByDescending(x => x.GetTime()).Take(this.catalog.data.boardSize).ToList() });
+            this.On<IdTO>("v/history/game", (user, to) => this.history.FirstOrDefault(x => x.item.matchId == to.id).game ?? throw new ApiError(ErrorCode.NOT_FOUND));
+
+            // Skirmish and rating games: the game server is this one's (its host and port given at login).
+            this.On<ChooseGameServerTO>("v/game/choose", (user, to) => new ChooseGameServerResponseTO { port = this.gamePort });
 
         }
 

@@ -56,6 +56,9 @@ namespace Server {
         public readonly List<CargoTO> cargoes = new List<CargoTO>();
         public readonly Dictionary<string, string> values = new Dictionary<string, string>();
         public readonly Dictionary<long, int> fairSteps = new Dictionary<long, int>();
+        /// <summary>Activated offers (client id, the hero chosen).</summary>
+        public readonly Dictionary<int, int> offers = new Dictionary<int, int>();
+        public readonly Dictionary<int, string> socials = new Dictionary<int, string>();
         public int freeChests;
         public DateTime freeChestAt;
         public int wins;
@@ -80,6 +83,7 @@ namespace Server {
 
         private readonly List<User> users = new List<User>();
         private readonly Dictionary<string, User> sessions = new Dictionary<string, User>();
+        private long lastUserId;
 
         internal User FindUser(long id) {
 
@@ -137,7 +141,7 @@ namespace Server {
 
             var start = this.catalog.data.start;
             var user = new User {
-                id = this.users.Count + 1,
+                id = ++this.lastUserId,
                 guid = (to.authType == (byte)AuthTO.AuthType.GUEST ? to.guid : null),
                 email = (to.authType == (byte)AuthTO.AuthType.EMAIL ? to.email : null),
                 password = (to.authType == (byte)AuthTO.AuthType.EMAIL ? to.password : null),
@@ -176,7 +180,7 @@ namespace Server {
                 createTs = user.createTs,
                 testVariant = this.catalog.data.testVariant,
                 platform = user.platform,
-                socials = new ProfileSocialsTO { items = new List<ProfileSocialsItemTO>() },
+                socials = this.Socials(user),
                 gold = user.gold,
                 gems = user.gems,
                 chests = new ChestsTO {
@@ -197,12 +201,22 @@ namespace Server {
                 heroClientId = user.heroClientId,
                 heroes = user.heroes.Select(x => this.HeroTO(x)).ToList(),
                 stat = new ProfileResponseTO.StatisticTO(),
-                offers = new OffersTO { items = new OffersTO.OfferTO[0] },
+                offers = new OffersTO {
+                    items = this.catalog.data.offers.Select(x => new OffersTO.OfferTO {
+                        clientId = x.clientId, sec = x.sec, activated = user.offers.ContainsKey(x.clientId), heroId = (user.offers.TryGetValue(x.clientId, out var hero) ? hero : 0),
+                    }).ToArray(),
+                },
                 things = new ThingsTO { things = new ThingTO[0], slots = new ThingSlotTO[0] },
                 data = this.ClientData(user),
             };
             this.FillInfo(user, profile);
             return profile;
+
+        }
+
+        private ProfileSocialsTO Socials(User user) {
+
+            return new ProfileSocialsTO { items = user.socials.Select(x => new ProfileSocialsItemTO { networkId = x.Key, account = x.Value }).ToList() };
 
         }
 
@@ -249,7 +263,7 @@ namespace Server {
                     heroes = other.heroes.Select(x => this.HeroTO(x)).ToList(),
                     stat = new ProfileResponseTO.StatisticTO(),
                     things = new ThingsTO { things = new ThingTO[0], slots = new ThingSlotTO[0] },
-                    socials = new ProfileSocialsTO { items = new List<ProfileSocialsItemTO>() },
+                    socials = this.Socials(other),
                 });
             });
             this.On<ProfileNameTO>("v/profile/saveName", (user, to) => {
@@ -266,6 +280,21 @@ namespace Server {
             this.On<SaveAvatarBorderTO>("v/profile/saveAvatarBorder", (user, to) => {
                 user.avatarBorderIndex = to.avatarBorderIndex;
                 return new SaveAvatarBorderResponseTO { avatarBorderIndex = user.avatarBorderIndex };
+            });
+            this.On<ProfileSocialsAddItemTO>("v/profile/addSocial", (user, to) => {
+                user.socials[to.networkId] = to.account;
+                return new ProfileSocialsResponseTO();
+            });
+            this.On<ProfileSocialsRemoveItemTO>("v/profile/removeSocial", (user, to) => {
+                if (user.socials.Remove(to.networkId) == false) throw new ApiError(ErrorCode.NOT_FOUND);
+                return new ProfileSocialsResponseTO();
+            });
+            // The account goes with its sessions and friendships.
+            this.On<ModelTO>("v/profile/delete", (user, to) => {
+                this.users.Remove(user);
+                foreach (var token in this.sessions.Where(x => x.Value == user).Select(x => x.Key).ToList()) this.sessions.Remove(token);
+                this.friendAdds.RemoveWhere(x => x.Item1 == user.id || x.Item2 == user.id);
+                return new ModelTO();
             });
             this.On<ProfileKeyValue>("v/profile/setValue", (user, to) => {
                 user.values[to.key] = to.value;
