@@ -64,7 +64,7 @@ namespace Game.Tests
 			Assert.Equal(server.heroes.Single(x => x.clientId == 1).cards, profile.GetHeroItem(1).cards);
 		});
 
-		// The new account's hero (level 1, two cards of each skill): crafted from its screen with enough cards; then it has
+		// The new account's hero (level 1, two cards of each skill): crafted from its screen (the heroes tab) with enough cards; then it has
 		// too few for the next level, the button is off and the server refuses the craft.
 		[Fact]
 		public void CraftWithEnoughCardsRaisesTheLevelAndWithTooFewIsRefused() => Isolated.Run(() =>
@@ -76,7 +76,9 @@ namespace Game.Tests
 			var hero = profile.GetHeroItem(1);
 			Assert.Equal(1, hero.level);
 
-			var screen = WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>().FlowCraft(hero);
+			host.Execute("press MainMenuScreen Heroes/list/Item0");
+			var screen = WindowSystem.FindOpened<MW2.UI.Mobile.Craft.Craft.CraftScreen>();
+			Assert.Same(hero, screen.profileHero);
 			Assert.True(screen.craftButton.IsInteractable());
 			host.Execute("press CraftScreen CostButtonComponent");
 			Assert.True(host.RunUntil(() => hero.level == 2, 5f), output.ToString());
