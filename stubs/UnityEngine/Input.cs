@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Return = 13, Escape = 27, LeftBracket = 91, Backslash = 92, RightBracket = 93,
         BackQuote = 96, A = 97, C = 99, D = 100, Q = 113, Delete = 127, Keypad0 = 256, Keypad1 = 257, KeypadEnter = 271,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Home = 278,
+        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276, Home = 278, F10 = 291,
         RightControl = 305, LeftControl = 306, RightCommand = 309, LeftCommand = 310,
         Mouse0 = 323, Mouse1 = 324, Mouse2 = 325, Mouse3 = 326, Mouse4 = 327, Mouse5 = 328, Mouse6 = 329
     }
@@ -27,6 +27,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> frameHeld = new HashSet<KeyCode>();
         internal static Vector3 mousePosition_;
+        internal static Vector2 mouseScrollDelta_, frameScroll;
         internal static Touch[] touches_ = new Touch[0];
 
         internal static void SetKey(KeyCode key, bool pressed)
@@ -41,6 +42,9 @@ namespace UnityEngine
             heldLastFrame.UnionWith(frameHeld);
             frameHeld.Clear();
             frameHeld.UnionWith(held);
+            // A scroll the host set lasts one frame.
+            frameScroll = mouseScrollDelta_;
+            mouseScrollDelta_ = Vector2.zero;
         }
 
         internal static void Reset()
@@ -49,6 +53,7 @@ namespace UnityEngine
             heldLastFrame.Clear();
             frameHeld.Clear();
             mousePosition_ = Vector3.zero;
+            mouseScrollDelta_ = frameScroll = Vector2.zero;
             touches_ = new Touch[0];
         }
 
@@ -61,6 +66,7 @@ namespace UnityEngine
         public static bool anyKeyDown { get { foreach (KeyCode key in frameHeld) if (!heldLastFrame.Contains(key)) return true; return false; } }
 
         public static Vector3 mousePosition { get { return mousePosition_; } }
+        public static Vector2 mouseScrollDelta { get { return frameScroll; } }
         public static int touchCount { get { return touches_.Length; } }
         public static Touch GetTouch(int index) { return touches_[index]; }
     }
