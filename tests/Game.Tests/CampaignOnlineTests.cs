@@ -1,0 +1,70 @@
+using System.IO;
+using System.Linq;
+using MW2.Managers;
+using MW2.UI.Mobile.Craft.OpenChest;
+using UnityEngine.UI.Windows;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Campaign results on the server stand-in (Mobile UI, guest login): a won map's reward and the season's chest.
+	public class CampaignOnlineTests
+	{
+		private static MW2.ServerApi.ProfileResponseTO ServerProfile(Host host)
+		{
+			MW2.ServerApi.ProfileResponseTO result = null;
+			NetworkManager.GetProfile(x => result = x.data);
+			Assert.True(host.RunUntil(() => result != null, 10f));
+			return result;
+		}
+
+		private static void Win(Host host, int mapId, AIComplexity complexity)
+		{
+			bool? online = null;
+			CampaignManager.SetCompleted(CampaignManager.GetCampaignMapInfoById(1), MapsManager.instance.GetMap(mapId), complexity, x => online = x);
+			Assert.True(host.RunUntil(() => online != null, 5f));
+			Assert.True(online);
+		}
+
+		// A map won (as a battle's victory reports it) pays its new stars in gold once; the season's stars open its chest, which
+		// is opened from the campaign and gives its drop.
+		[Fact]
+		public void AWonMapPaysItsNewStarsAndTheSeasonsChestOpens() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			var gold = ServerProfile(host).gold;
+
+			Win(host, 10001, AIComplexity.Normal);
+			var profile = ServerProfile(host);
+			Assert.Equal(gold + 2 * 10, profile.gold);
+			Assert.Equal(2, profile.data.campaign.items.Single(x => x.mapIds.Contains(10001)).stars);
+			Assert.Empty(profile.data.campaign.seasons.Single(x => x.id == 1).chests);
+			Assert.True(CampaignManager.IsCompleted(CampaignManager.GetCampaignMapInfoById(1), MapsManager.instance.GetMap(10001), AIComplexity.Normal));
+
+			Win(host, 10001, AIComplexity.Normal);
+			Assert.Equal(gold + 2 * 10, ServerProfile(host).gold);
+			Win(host, 10001, AIComplexity.Hard);
+			profile = ServerProfile(host);
+			Assert.Equal(gold + 3 * 10, profile.gold);
+			var chest = profile.data.campaign.seasons.Single(x => x.id == 1).chests.Single();
+
+			// The game takes the profile again (as after a purchase or a craft): the season's chest is in its campaign data.
+			SocialUtils.GetActive().SetLocalProfile(profile);
+			var local = SocialUtils.GetActive().GetLocalProfile();
+			Assert.True(local.binData.campaign.GetSeason(1).HasChest(chest.id));
+			bool? opened = null;
+			ChestsManager.OpenChestCampaign(1, chest.id, ChestsManager.GetItem(chest.clientId), x => opened = x);
+			Assert.True(host.RunUntil(() => opened != null, 5f));
+			Assert.True(opened);
+			Assert.NotNull(WindowSystem.FindOpened<OpenChestScreen>());
+			Assert.False(local.binData.campaign.GetSeason(1).HasChest(chest.id));
+			profile = ServerProfile(host);
+			Assert.Empty(profile.data.campaign.seasons.Single(x => x.id == 1).chests);
+			Assert.True(profile.gold > gold + 3 * 10);
+			Assert.Equal(profile.gold, local.resources.gold);
+		});
+	}
+}
