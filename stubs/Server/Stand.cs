@@ -127,6 +127,9 @@ namespace Server {
                     data = this.Call(path, token, request != null ? request.data : null, context.Request.Url.Host);
                 } catch (ApiError e) {
                     error = new Error { code = e.code, text = e.Message };
+                } catch (Exception e) when (e is NullReferenceException || e is InvalidCastException) {
+                    // A request without the data its path needs.
+                    error = new Error { code = ErrorCode.BAD_REQUEST, text = path };
                 }
 
             }
