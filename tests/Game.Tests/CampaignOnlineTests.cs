@@ -1,13 +1,17 @@
 using System.IO;
 using System.Linq;
 using MW2.Managers;
+using MW2.UI.GameplayTutorial.MultiSelection;
 using MW2.UI.Mobile.Craft.OpenChest;
+using MW2.UI.Social.Login;
+using MW2.UI.Social.Login.Components;
 using UnityEngine.UI.Windows;
 using Xunit;
 
 namespace Game.Tests
 {
-	// Campaign results on the server stand-in (Mobile UI, guest login): a won map's reward and the season's chest.
+	// Campaign results on the server stand-in: a won battle's reward (desktop, e-mail login) and the season's chest (Mobile UI,
+	// guest login).
 	public class CampaignOnlineTests
 	{
 		private static MW2.ServerApi.ProfileResponseTO ServerProfile(Host host)
@@ -26,10 +30,33 @@ namespace Game.Tests
 			Assert.True(online);
 		}
 
-		// A map won (as a battle's victory reports it) pays its new stars in gold once; the season's stars open its chest, which
+		// The campaign's first map (its tutorial) won in battle: the server pays its star in gold and keeps it.
+		[Fact]
+		public void AWonCampaignBattlePaysItsStars() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("LinuxPlayer", output);
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<LoginScreen>()?.GetComponentInChildren<LoginComponent>(false)?.IsVisible() == true, 30f), output.ToString());
+			host.Type("type LoginScreen email player@example.com", "type LoginScreen password secret", "press LoginScreen loginButton");
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			var gold = ServerProfile(host).gold;
+
+			host.StartCampaignMap("Map66661");
+			Assert.NotNull(WindowSystem.FindOpened<MultiSelectionScreen>());
+			host.Type("move 150 250", "down Mouse0", "move 180 370", "move 210 490", "up Mouse0");
+			host.Type("click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
+			host.Skip(10f);
+			host.Type("await VictoryScreen 10", "press VictoryScreen continueButton", "await CampaignMapScreen");
+			var profile = ServerProfile(host);
+			Assert.Equal(gold + 10, profile.gold);
+			Assert.Equal(1, profile.data.campaign.items.Single(x => x.mapIds.Contains(66661)).stars);
+		});
+
+		// Maps won (as a battle's victory reports them) pay their new stars in gold once; the season's stars open its chest, which
 		// is opened from the campaign and gives its drop.
 		[Fact]
-		public void AWonMapPaysItsNewStarsAndTheSeasonsChestOpens() => Isolated.Run(() =>
+		public void TheSeasonsChestOpensWhenItsStarsAreWon() => Isolated.Run(() =>
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
