@@ -1,7 +1,7 @@
 // Stand-in for the game's servers (the HTTP API at the auth host and the chat server), which cannot be had: one
-// process on this machine, HTTP on one port and chat TCP on another (the game server's port is only named in the
-// auth answer; it comes with the game server). State lives in memory; every answer is computed from the requests and
-// from the catalog (Catalog.cs: the game's data and ServerData.json).
+// process on this machine, HTTP on one port and chat TCP on another (the game server's port is only named, in the
+// auth answer and the game server's choice; the game server itself comes later). State lives in memory; every answer is
+// computed from the requests and from the catalog (Catalog.cs: the game's data and ServerData.json).
 //
 // HTTP: every call is a POST to /<path> with the body {"i":-1,"data":<the request TO with its "$type">} and the
 // session in the "token" header; the answer is HTTP 200 with {"i":0,"data":<answer TO>,"error":null} or an error
