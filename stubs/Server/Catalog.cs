@@ -1,12 +1,16 @@
 // Stand-in for the game's servers: the catalog (see Stand.cs). What the game's own data holds is read from it
 // (Resources/Database: the items of DatabaseMap's header, in its order): the heroes, chests, shop items and leagues by their
-// client ids and rating ranges, the arena's conditions, the campaign's groups and maps. What only a server holds (craft costs, chest drops,
+// client ids and rating ranges, the arena's conditions, the campaign's groups and maps, and the maps' seats (colour, team)
+// and rules for matching. What only a server holds (craft costs, chest drops,
 // a new account's start, news, tasks, campaign seasons, the fair, prices) is ServerData.json beside it, written in
 // the game's own transfer objects.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using MW2.Database;
+using MW2.Database.Map;
+using MW2.Gameplay.Modules.Mods;
 using MW2.Managers;
 using MW2.ServerApi;
 using Newtonsoft.Json.Linq;
@@ -56,6 +60,11 @@ namespace Server {
         public int campaignGoldPerStar;
         public Season[] seasons = new Season[0];
         public int boardSize = 100;
+        /// <summary>Rating games: the rating change's factor (Elo), the chest a win puts into a free slot, and how long a dropped
+        /// player may come back before the others win.</summary>
+        public int ratingK = 32;
+        public int battleChest;
+        public float reconnectSeconds = 15f;
         public Arena arena = new Arena();
         public Roulette roulette = new Roulette();
         public NewsResponseItemTO[] news = new NewsResponseItemTO[0];
@@ -66,6 +75,15 @@ namespace Server {
         /// <summary>The offers every player has (their client ids and how long they last).</summary>
         public OffersTO.OfferTO[] offers = new OffersTO.OfferTO[0];
 
+    }
+
+    /// <summary>A map as matching sees it: its seats in order (colour, team, bots only), its modes and win rules.</summary>
+    internal sealed class MapData {
+        public int id;
+        public bool multiplayer;
+        public Mode modes;
+        public ModType gameMode;
+        public readonly List<(RaceInfo.PlayerColor color, Team team, bool botOnly)> seats = new List<(RaceInfo.PlayerColor, Team, bool)>();
     }
 
     internal sealed class Catalog {
@@ -82,6 +100,7 @@ namespace Server {
         public readonly List<int> arenaConditions = new List<int>();
         /// <summary>Campaign maps by id, with the most stars (the hardest AI) each gives.</summary>
         public readonly Dictionary<int, int> campaignMaps = new Dictionary<int, int>();
+        public readonly Dictionary<int, MapData> maps = new Dictionary<int, MapData>();
 
         public Catalog(string folder) {
 
@@ -109,9 +128,36 @@ namespace Server {
                             this.campaignMaps[(int)m["mapId"]] = (max == null ? 0 : max.Type == JTokenType.String ? (int)Enum.Parse<AIComplexity>((string)max) : (int)max);
                         }
                         break;
+                    case "MW2.Database.MapBaseInfo":
+                        var preferences = Load(resources, item["preferencesResource"]);
+                        var mapData = new MapData {
+                            id = (int)item["mapId"],
+                            multiplayer = (bool?)preferences["multiplayer"] ?? false,
+                            modes = Value(preferences["modes"], Mode.FFA),
+                            gameMode = Value(preferences["gameMode"], ModType.Conquest),
+                        };
+                        foreach (var seat in Load(resources, item["playersResource"])["players"] ?? new JArray()) {
+                            mapData.seats.Add((Value(Load(resources, seat["playerResource"])["color"], RaceInfo.PlayerColor.Neutral), Value(seat["team"], Team.None), (bool?)seat["botOnly"] ?? false));
+                        }
+                        this.maps[mapData.id] = mapData;
+                        break;
                 }
 
             }
+
+        }
+
+        private static JObject Load(string resources, JToken reference) {
+
+            return JObject.Parse(File.ReadAllText(Path.Combine(resources, (string)reference["resourcesPath"] + ".json")));
+
+        }
+
+        /// <summary>An enum value of the data: its name (or names, for flags) or its number.</summary>
+        private static T Value<T>(JToken token, T fallback) where T : struct, Enum {
+
+            if (token == null) return fallback;
+            return (token.Type == JTokenType.String ? Enum.Parse<T>((string)token) : (T)Enum.ToObject(typeof(T), (int)token));
 
         }
 

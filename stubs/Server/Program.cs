@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the program (see Stand.cs). Options: --http PORT (8480), --chat PORT (8481),
-// --game PORT (8482: the game server's port told to the game). It serves until it is stopped (Ctrl+C).
+// --game PORT (8482: the game server). It serves until it is stopped (Ctrl+C).
 using System;
 using System.Threading;
 
@@ -23,7 +23,7 @@ namespace Server {
 
             using (Stand.Start(http, chat, game, AppContext.BaseDirectory)) {
 
-                Console.WriteLine(string.Format("server: http {0}, chat {1}", http, chat));
+                Console.WriteLine(string.Format("server: http {0}, chat {1}, game {2}", http, chat, game));
                 Thread.Sleep(Timeout.Infinite);
 
             }

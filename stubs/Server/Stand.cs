@@ -1,6 +1,6 @@
-// Stand-in for the game's servers (the HTTP API at the auth host and the chat server), which cannot be had: one
-// process on this machine, HTTP on one port and chat TCP on another (the game server's port is only named, in the
-// auth answer and the game server's choice; the game server itself comes later). State lives in memory; every answer is
+// Stand-in for the game's servers (the HTTP API at the auth host, the chat server and the game server), which cannot be
+// had: one process on this machine, HTTP on one port, chat TCP on another and the game server's TCP (Game.cs, Rooms.cs)
+// on a third. State lives in memory; every answer is
 // computed from the requests and from the catalog (Catalog.cs: the game's data and ServerData.json).
 //
 // HTTP: every call is a POST to /<path> with the body {"i":-1,"data":<the request TO with its "$type">} and the
@@ -59,6 +59,7 @@ namespace Server {
             this.http.Prefixes.Add(string.Format("http://*:{0}/", httpPort));
             this.http.Start();
             this.chat = new Chat(this, chatPort);
+            this.StartGame();
             this.httpThread = StartThread("http", this.ServeHttp);
 
         }
@@ -75,6 +76,7 @@ namespace Server {
             this.running = false;
             this.http.Close();
             this.chat.Close();
+            this.CloseGame();
 
         }
 

@@ -37,6 +37,8 @@ namespace Server {
         public string email;
         public string password;
         public string platform;
+        /// <summary>The client's version at its last login.</summary>
+        public string client;
         public string name;
         public bool nameIsDefault = true;
         public int avatarIndex = 1;
@@ -121,6 +123,7 @@ namespace Server {
 
             }
             user.platform = to.platform;
+        user.client = to.client;
 
             var token = Guid.NewGuid().ToString("N");
             this.sessions[token] = user;
