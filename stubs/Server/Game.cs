@@ -94,8 +94,8 @@ namespace Server {
         public readonly List<GameClient> spectators = new List<GameClient>();
         /// <summary>The RPC messages in the order they came (their first tick, their payload).</summary>
         public readonly List<(long tick, string msg)> log = new List<(long, string)>();
-        /// <summary>The state hash first reported for a tick, and by whom.</summary>
-        public readonly Dictionary<long, (int hash, GameClient client)> hashes = new Dictionary<long, (int, GameClient)>();
+        /// <summary>The state hashes reported for a tick, by client.</summary>
+        public readonly Dictionary<long, Dictionary<GameClient, int>> hashes = new Dictionary<long, Dictionary<GameClient, int>>();
         public long startTime;
         public long lastSync;
         /// <summary>Custom rooms: the player who made it (who changes its map and seats).</summary>
@@ -481,17 +481,16 @@ namespace Server {
 
         }
 
-        /// <summary>The first hash reported for a tick is kept; a different one for the same tick is a desync, told to both.</summary>
+        /// <summary>Each client's hash of a tick is kept; one that differs from another client's for the same tick is a desync, told to
+        /// every client that reported that tick (they rewind to it).</summary>
         private void StateData(Room room, GameClient client, MultiplayerManager.StateDataTO to) {
 
             if (room == null || room.state != RoomState.Battle) return;
-            if (room.hashes.TryGetValue(to.tick, out var first) == false) {
-                room.hashes[to.tick] = (to.hash, client);
-                return;
-            }
-            if (first.hash == to.hash || first.client == client) return;
+            if (room.hashes.TryGetValue(to.tick, out var reported) == false) room.hashes[to.tick] = reported = new Dictionary<GameClient, int>();
+            reported[client] = to.hash;
+            if (reported.Values.Distinct().Count() < 2) return;
             var fail = Compact(new MultiplayerManager.SyncFail { warnLevel = (int)MultiplayerManager.SyncFail.RestoreStateAction.RestoreLight, reconnectTick = to.tick });
-            foreach (var other in new[] { first.client, client }.Where(x => x.room == room)) this.SendGame(other, "SyncFail", fail);
+            foreach (var other in reported.Keys.Where(x => x.room == room)) this.SendGame(other, "SyncFail", fail);
 
         }
 

@@ -140,8 +140,24 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>A component of the layout: in the tagged container; asked for without a tag, where the window's prefab placed
+        /// it (below a tag's object: in that tagged container, as each container is searched), else in the untagged one.</summary>
         public T GetLayoutComponent<T>(LayoutTag tag = LayoutTag.None) where T : class {
 
+            if (tag == LayoutTag.None) {
+
+                foreach (var element in this.GetComponentsInChildren<WindowObjectElement>(true)) {
+
+                    if (element is T == false || element.rootComponent != null || element.transform.IsChildOf(this.layout.transform) == true) continue;
+                    for (var above = element.transform.parent; above != null && above != this.transform; above = above.parent) {
+
+                        if (Enum.TryParse<LayoutTag>(above.name, out var placed) == true && Enum.IsDefined(typeof(LayoutTag), above.name) == true) return this.layout.GetContainer((int)placed).GetOrCreate<T>();
+
+                    }
+
+                }
+
+            }
             return this.layout.GetContainer((int)tag).GetOrCreate<T>();
 
         }

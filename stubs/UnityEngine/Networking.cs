@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine.Networking and WWW): real HTTP through HttpClient (file:// read from disk). A request
-// runs in the background; the first time the game asks whether it is done, the answer waits for it to finish, so a run does
-// not depend on how fast the server is. Nothing listening fails fast with an error.
+// runs in the background and, as in the engine, is not done in the frame it was sent in; from the next frame on, the first time
+// the game asks whether it is done, the answer waits for it to finish, so a run does not depend on how fast the server is.
+// Nothing listening fails fast with an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,6 +113,7 @@ namespace UnityEngine.Networking
         Task<HttpResult> task;
         HttpResult result;
         UnityWebRequestAsyncOperation operation;
+        int frame;
 
         UnityWebRequest(string url, string method)
         {
@@ -146,6 +148,7 @@ namespace UnityEngine.Networking
                 if (string.Equals(h.Key, "Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = h.Value;
             }
             this.task = Http.Send(this.method, this.url, this.uploadHandler?.m_Data, contentType, this.headers);
+            this.frame = Time.frameCount;
             this.operation = new UnityWebRequestAsyncOperation { m_Request = this };
             return this.operation;
         }
@@ -154,7 +157,7 @@ namespace UnityEngine.Networking
         internal bool Finish()
         {
             if (this.result != null) return true;
-            if (this.task == null) return false;
+            if (this.task == null || Time.frameCount <= this.frame) return false;
             this.result = this.task.GetAwaiter().GetResult();
             this.downloadHandler.m_Data = this.result.data;
             this.operation.Complete();
@@ -177,6 +180,7 @@ namespace UnityEngine
     {
         readonly string url;
         readonly Task<HttpResult> task;
+        readonly int frame = Time.frameCount;
         HttpResult result;
         Texture2D texture_;
 
@@ -193,7 +197,7 @@ namespace UnityEngine
         HttpResult Result { get { return this.result ?? (this.result = this.task.GetAwaiter().GetResult()); } }
 
         public override bool keepWaiting { get { return !this.isDone; } }
-        public bool isDone { get { return this.Result != null; } }
+        public bool isDone { get { return Time.frameCount > this.frame && this.Result != null; } }
 
         // The engine's WWW reports "<code> <reason>" for HTTP errors.
         public string error

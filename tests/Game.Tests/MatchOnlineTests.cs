@@ -1,0 +1,129 @@
+using System.IO;
+using System.Linq;
+using MW2.Gameplay;
+using MW2.Managers;
+using MW2.Managers.SocialPlatforms;
+using MW2.ServerApi;
+using MW2.UI.Mobile.Multiplayer.EndMatch;
+using MW2.UI.Social.Login;
+using MW2.UI.Social.Login.Components;
+using UnityEngine.UI.Windows;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Matches on the game server stand-in between this game and another one (a peer: the host program in its own process), both
+	// on the desktop UI with their own e-mail accounts: rating matching, the battle relayed between them, its end.
+	public class MatchOnlineTests
+	{
+		// This game logged in by e-mail, up to the main console.
+		public static Host Login(Online online, StringWriter output, string email)
+		{
+			var host = online.Run("LinuxPlayer", output);
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<LoginScreen>()?.GetComponentInChildren<LoginComponent>(false)?.IsVisible() == true, 30f), output.ToString());
+			host.Type("type LoginScreen email " + email, "type LoginScreen password secret", "press LoginScreen loginButton");
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			return host;
+		}
+
+		// Both players ask for a rating match from the multiplayer screen; the server puts them in one battle, which starts.
+		public static void StartRatingMatch(Host host, Peer peer, StringWriter output)
+		{
+			peer.Type("press MainConsoleScreen mpButton2", "press MultiplayerHeroSelectionScreen actionButton");
+			host.Type("press MainConsoleScreen mpButton2", "press MultiplayerHeroSelectionScreen actionButton");
+			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 40f), output + "\npeer:\n" + peer.Output);
+			Assert.True(Battle.current.parameters.common.isMultiplayer);
+		}
+
+		public static T Answer<T>(Host host, System.Action<System.Action<ResponseData<T>>> call) where T : ModelTO
+		{
+			ResponseData<T> answer = null;
+			call(x => answer = x);
+			Assert.True(host.RunUntil(() => answer != null, 10f));
+			Assert.False(answer.WithError());
+			return answer.data;
+		}
+
+		// The peer gives up (its surrender key): the server tells this player it has won; both report the end, and the server's
+		// merged result comes back: the win, the rating taken from the loser, the match in both histories, a chest in a free slot.
+		[Fact]
+		public void TwoPlayersPlayARatingMatchToItsEnd() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			using var peer = new Peer(online);
+			peer.Login("peer@example.com");
+			var output = new StringWriter();
+			var host = Login(online, output, "me@example.com");
+			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
+			var slots = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile).chests.slots.Length;
+			StartRatingMatch(host, peer, output);
+
+			peer.Type("key F10");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<EndMatchScreen>() != null, 20f), output + "\npeer:\n" + peer.Output);
+			Assert.Equal(Battle.Results.LocalStatus.Victory, Battle.current.results.localStatus);
+			Assert.True(host.RunUntil(() => peer.Printed("shown EndMatchScreen"), 10f), peer.Output);
+
+			var match = Answer<HistoryListTO>(host, x => NetworkManager.GetBattlesHistory(me, x)).list.Single();
+			Assert.Equal(20001, match.mapId);
+			var mine = match.players.Single(x => x.userInfo.userId == me);
+			var theirs = match.players.Single(x => x.userInfo.userId != me);
+			Assert.True(mine.win);
+			Assert.False(theirs.win);
+			Assert.Equal(16, mine.score);
+			Assert.Equal(16, mine.scoreTotal);
+			Assert.Equal(0, theirs.scoreTotal);
+			Assert.Equal(match.matchId, Answer<HistoryListTO>(host, x => NetworkManager.GetBattlesHistory(theirs.userInfo.userId, x)).list.Single().matchId);
+			var profile = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);
+			Assert.Equal(16, profile.leagueRating);
+			Assert.Equal(slots + 1, profile.chests.slots.Length);
+
+			// Back in the menu, the league's board shows the new ratings: the winner first.
+			host.Type("press EndMatchScreen ContinueButton/ButtonComponent", "await MainConsoleScreen", "press MainConsoleScreen mpButton2",
+				"press MultiplayerHeroSelectionScreen LeagueInfoComponent", "await LeaguesScreen");
+			string[] rows = null;
+			Assert.True(host.RunUntil(() => (rows = WindowSystem.FindOpened<MW2.UI.Consoles.Profile.Leagues.LeaguesScreen>().GetComponentsInChildren<MW2.Menu.Components.Leagues.LeaderboardCellComponent>(false)
+				.Where(x => x.name.StartsWith("Item") && x.containerContent.IsVisible()).Select(x => x.username.GetText() + " " + x.score.GetText()).ToArray()).Length == 2, 5f), output.ToString());
+			Assert.Equal(new[] { mine.userInfo.name + " 16", theirs.userInfo.name + " 0" }, rows);
+		});
+
+		// The match played, it is in this player's history of replays: played from there, the replay runs the battle again from the
+		// server's log of both players' packages, to its end.
+		[Fact]
+		public void TheReplayOfAFinishedMatchPlaysToItsEnd() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			using var peer = new Peer(online);
+			peer.Login("peer@example.com");
+			var output = new StringWriter();
+			var host = Login(online, output, "me@example.com");
+			StartRatingMatch(host, peer, output);
+			var color = Battle.current.players.firstLocalPlayer.info.color;
+			host.Type("click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
+			Assert.True(host.RunUntil(() => GameStart.Point(2).GetOwner().info.color == color, 10f));
+			peer.Type("key F10");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<EndMatchScreen>() != null, 20f), output.ToString());
+			host.Type("press EndMatchScreen ContinueButton/ButtonComponent", "await MainConsoleScreen");
+
+			host.Type("press MainConsoleScreen profileButton", "press ProfileScreen matchesHistoryButtonLinker/ButtonComponent", "wait 0.5");
+			host.Type("press ReplaysScreen Item0/button", "await HUDScreen");
+			var replay = Battle.current;
+			Assert.True(replay.HasMode(Battle.Mode.Replay));
+
+			// Played, paused (the battle holds), sought to the middle, played to its end: the moves of the match are done again.
+			host.Type("press HUDScreen Replay/playButton");
+			Assert.True(host.RunUntil(() => replay.status == Battle.Status.Started && replay.GetTick() > 10, 5f));
+			host.Type("press HUDScreen Replay/pauseButton", "wait 0.1");
+			var paused = replay.GetTick();
+			host.Type("wait 0.5");
+			Assert.Equal(Battle.Status.Paused, replay.status);
+			Assert.Equal(paused, replay.GetTick());
+			var end = replay.network.GetMaxReplayTick();
+			host.Type("slide HUDScreen Replay/slider 0.5", "wait 0.3");
+			Assert.InRange(replay.GetTick(), end / 2 - 10, end / 2 + 10);
+			host.Type("press HUDScreen Replay/playButton");
+			Assert.True(host.RunUntil(() => GameStart.Point(2).GetOwner().info.color == color, 10f));
+			// At its end the replay stops by itself (its HUD pauses it).
+			Assert.True(host.RunUntil(() => replay.status == Battle.Status.Paused, 10f), replay.GetTick() + " of " + end);
+		});
+	}
+}
