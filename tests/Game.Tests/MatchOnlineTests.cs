@@ -125,5 +125,70 @@ namespace Game.Tests
 			// At its end the replay stops by itself (its HUD pauses it).
 			Assert.True(host.RunUntil(() => replay.status == Battle.Status.Paused, 10f), replay.GetTick() + " of " + end);
 		});
+
+		// This game loses its connection mid-battle (the game's own network failure path) while the peer moves: it connects again,
+		// rejoins its room and gets the packages it missed; its battle runs them again from the start and goes on.
+		[Fact]
+		public void AReconnectMidBattleCatchesUp() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			using var peer = new Peer(online);
+			peer.Login("peer@example.com");
+			var output = new StringWriter();
+			var host = Login(online, output, "me@example.com");
+			StartRatingMatch(host, peer, output);
+			var battle = Battle.current;
+			var mine = battle.players.firstLocalPlayer.info.color;
+			var theirs = GameStart.Point(0).GetOwner().info.color == mine ? 1 : 0;
+			var theirColor = GameStart.Point(theirs).GetOwner().info.color;
+
+			MW2.Managers.Multiplayer.MultiplayerManager.DebugDisconnect();
+			peer.Type("click " + GameStart.At(theirs), "click " + GameStart.At(2) + " right");
+			System.Threading.Thread.Sleep(2000);
+
+			Assert.True(host.RunUntil(() => battle.isReconnecting == false && MW2.Managers.Multiplayer.MultiplayerManager.IsConnected(), 10f), output.ToString());
+			Assert.True(host.RunUntil(() => GameStart.Point(2).GetOwner().info.color == theirColor, 10f), output.ToString());
+			Assert.Same(battle, Battle.current);
+			Assert.Equal(Battle.Status.Started, battle.status);
+		});
+
+		// This game's battle state goes wrong (a point's units changed outside the simulation): its state hash for a tick differs from
+		// the peer's, and the server answers both with SyncFail, which the battle handles by running again from that tick.
+		[Fact]
+		public void AStateHashMismatchIsAnsweredWithSyncFail() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			using var peer = new Peer(online);
+			peer.Login("peer@example.com");
+			var output = new StringWriter();
+			var host = Login(online, output, "me@example.com");
+			StartRatingMatch(host, peer, output);
+			host.Type("wait 1");
+			Assert.DoesNotContain(host.errors, x => x.Contains("OnSyncFail"));
+
+			GameStart.Point(2).baseModule.value += 3;
+			Assert.True(host.RunUntil(() => host.errors.Any(x => x.Contains("OnSyncFail: RestoreLight")), 10f), output.ToString());
+			Assert.Equal(Battle.Status.Started, Battle.current.status);
+		});
+
+		// The game server knows a player by the session of its login: a Connect with a token it does not know (here: the server ran
+		// again, its sessions gone) is refused, and the game is told the connection failed.
+		[Fact]
+		public void AConnectWithAnUnknownTokenIsRefused() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached && SocialUtils.GetActive().GetLocalProfile().serverUserId > 0, 30f), output.ToString());
+			online.server.Dispose();
+			online.StartServer();
+
+			bool? connected = null;
+			var parameters = new MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters { emulator = false };
+			MW2.Managers.Multiplayer.MultiplayerManager.Connect("127.0.0.1", online.server.gamePort, parameters, () => connected = true, () => connected = false);
+			Assert.True(host.RunUntil(() => connected != null, 10f));
+			Assert.False(connected);
+			Assert.False(MW2.Managers.Multiplayer.MultiplayerManager.IsConnected());
+		});
 	}
 }
