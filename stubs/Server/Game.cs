@@ -48,12 +48,15 @@ namespace Server {
 
     }
 
-    /// <summary>A seat of a room: a player of a client (its channel there), or a bot.</summary>
+    /// <summary>A seat of a room: a player of a client (its channel there; an account's, or a local player's of that client without
+    /// one), or a bot.</summary>
     internal sealed class Seat {
 
         public User user;
         public GameClient client;
         public int channel;
+        public long guestId;
+        public string guestName;
         public long botId;
         public string botName;
         public byte aiComplexity;
@@ -74,7 +77,21 @@ namespace Server {
         public bool victorySent;
 
         public bool isBot => this.user == null && this.botId != 0;
-        public bool isHuman => this.user != null;
+        public bool isHuman => this.user != null || this.guestId != 0;
+        public long id => (this.user != null ? this.user.id : (this.guestId != 0 ? this.guestId : this.botId));
+        public string name => (this.user != null ? this.user.name : this.guestName ?? this.botName);
+
+        /// <summary>Nobody sits here (nor is invited).</summary>
+        public void Empty() {
+
+            this.user = null;
+            this.client = null;
+            this.channel = 0;
+            this.guestId = this.botId = this.invitedUserId = 0;
+            this.guestName = this.botName = this.invitedUsername = null;
+            this.isReady = false;
+
+        }
 
     }
 
@@ -281,7 +298,8 @@ namespace Server {
 
                 case "Loaded":
                     client.loaded = true;
-                    if (room.state == RoomState.Matched && room.players.All(x => x.loaded == true) == true) {
+                    // A matched room, or a custom room whose players all got ready and went on to load.
+                    if ((room.state == RoomState.Matched || room.state == RoomState.Lobby) && room.players.All(x => x.loaded == true) == true) {
                         room.state = RoomState.Battle;
                         room.startTime = Now() + StartDelay;
                         room.lastSync = Now();
@@ -417,25 +435,23 @@ namespace Server {
         /// <summary>A player of a client in a seat, with the hero it brings (its level from the player's profile).</summary>
         private void Sit(Seat seat, GameClient client, int channel, User user, Matching.Parameters.HeroInfo hero) {
 
+            seat.Empty();
             seat.user = user;
             seat.client = client;
             seat.channel = channel;
-            seat.botId = 0;
             seat.heroClientId = (hero != null && user.GetHero(hero.heroClientId) != null ? hero.heroClientId : user.heroClientId);
             seat.heroLevel = Math.Max(1, user.GetHero(seat.heroClientId)?.level ?? 1);
             seat.skinIndex = hero?.heroSkinIndex ?? 0;
             seat.skinBuildingIndex = hero?.heroSkinBuildingIndex ?? 0;
-            seat.isReady = false;
 
         }
 
-        private void SitBot(Seat seat, byte aiComplexity, string name = null, int heroClientId = 0, int heroLevel = 1) {
+        private void SitBot(Seat seat, byte aiComplexity, string name = null, int heroClientId = 0, int heroLevel = 1, long id = 0) {
 
-            seat.user = null;
-            seat.client = null;
+            seat.Empty();
             seat.channel = -1;
-            seat.botId = -(++this.lastBotId);
-            seat.botName = name ?? "Bot " + this.lastBotId;
+            seat.botId = (id < 0 ? id : -(++this.lastBotId));
+            seat.botName = name ?? "Bot " + (-seat.botId);
             seat.aiComplexity = aiComplexity;
             seat.heroClientId = (heroClientId > 0 ? heroClientId : this.catalog.heroes.First());
             seat.heroLevel = heroLevel;
@@ -454,9 +470,9 @@ namespace Server {
                 winMode = room.winMode,
                 players = room.seats.Count,
                 connectedPlayers = room.seats.Select(x => new Result.PlayerConnectionInfo {
-                    user = (x.user == null && x.botId == 0 ? null : new Result.PlayerConnectionInfo.UserInfo {
-                        id = (x.user != null ? x.user.id : x.botId),
-                        name = (x.user != null ? x.user.name : x.botName),
+                    user = (x.isHuman == false && x.isBot == false ? null : new Result.PlayerConnectionInfo.UserInfo {
+                        id = x.id,
+                        name = x.name,
                         avatarIndex = x.user?.avatarIndex ?? 0,
                         avatarBorderIndex = x.user?.avatarBorderIndex ?? 0,
                         messageChannelIdx = (x.isBot == true ? -1 : (x.client == to && to != null ? x.channel : 0)),
@@ -475,7 +491,7 @@ namespace Server {
         private void SendProgress(Room room) {
 
             var progress = Compact(new MultiplayerManager.ProgressTO {
-                items = room.seats.Where(x => x.isHuman == true).Select(x => new MultiplayerManager.ProgressTO.Item { userId = x.user.id, value = x.client?.progress ?? 0f, connected = x.client != null }).ToArray(),
+                items = room.seats.Where(x => x.isHuman == true).Select(x => new MultiplayerManager.ProgressTO.Item { userId = x.id, value = x.client?.progress ?? 0f, connected = x.client != null }).ToArray(),
             });
             foreach (var client in room.clients) this.SendGame(client, "Progress", progress);
 
@@ -614,8 +630,8 @@ namespace Server {
 
             // Rating games: the winners take from the losers by the Elo rule (team ratings are their players' mean).
             var deltas = new Dictionary<Seat, int>();
-            var winners = room.seats.Where(x => x.isHuman == true && Won(x) == true).ToList();
-            var losers = room.seats.Where(x => x.isHuman == true && Won(x) == false).ToList();
+            var winners = room.seats.Where(x => x.user != null && Won(x) == true).ToList();
+            var losers = room.seats.Where(x => x.user != null && Won(x) == false).ToList();
             if (room.matcher == BattleType.Rating && winners.Count > 0 && losers.Count > 0) {
                 var expected = 1.0 / (1.0 + Math.Pow(10.0, (losers.Average(x => x.user.rating) - winners.Average(x => x.user.rating)) / 400.0));
                 var delta = (int)Math.Round(this.catalog.data.ratingK * (1.0 - expected));
@@ -644,7 +660,7 @@ namespace Server {
                     var entry = Entry(seat, seat.report) ?? reports.Select(r => Entry(seat, r)).FirstOrDefault(x => x != null);
                     deltas.TryGetValue(seat, out var delta);
                     return new HistoryItem.Player {
-                        userInfo = (seat.user != null ? this.FillInfo(seat.user, new UserInfoSocialBaseTO()) : new UserInfoSocialBaseTO { userId = seat.botId, name = seat.botName }),
+                        userInfo = (seat.user != null ? this.FillInfo(seat.user, new UserInfoSocialBaseTO()) : new UserInfoSocialBaseTO { userId = seat.id, name = seat.name }),
                         heroClientId = seat.heroClientId,
                         heroLevel = seat.heroLevel,
                         skinIndex = seat.skinIndex,

@@ -47,6 +47,8 @@ namespace Server {
         private volatile bool running = true;
 
         private readonly Dictionary<string, Func<User, ModelTO, object>> calls = new Dictionary<string, Func<User, ModelTO, object>>();
+        /// <summary>The host the request being answered reached (the game server is on it too).</summary>
+        private string requestHost;
 
         private Stand(int httpPort, int chatPort, int gamePort, string folder) {
 
@@ -155,6 +157,7 @@ namespace Server {
                 case "v/profile/auth": return this.Auth((AuthTO)to);
             }
 
+            this.requestHost = host;
             this.sessions.TryGetValue(token ?? string.Empty, out var user);
             if (user == null && path.StartsWith("v/db/", StringComparison.Ordinal) == false) throw new ApiError(ErrorCode.NOT_AUTHORIZED);
             if (this.calls.TryGetValue(path, out var call) == false) throw new ApiError(ErrorCode.NOT_IMPLEMENTED, path);
@@ -167,6 +170,7 @@ namespace Server {
             this.RegisterProfileCalls();
             this.RegisterEconomyCalls();
             this.RegisterSocialCalls();
+            this.RegisterRoomCalls();
 
         }
 

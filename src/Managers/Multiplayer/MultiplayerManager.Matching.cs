@@ -94,6 +94,17 @@ namespace MW2.Managers.Multiplayer
 				public Action onDefeat;
 
 				/// <summary>
+				/// A new request carries the heroes of this client's players (the server, a room
+				/// join and the choice of a game server read them), once a player is signed in.
+				/// </summary>
+				public Parameters()
+				{
+					var platform = SocialUtils.GetActive();
+					var profiles = platform != null ? platform.GetLocalProfiles() : null;
+					if (profiles != null && profiles.Count > 0 && profiles[0] != null) this.FillHeroInfos(profiles);
+				}
+
+				/// <summary>
 				/// A campaign map: played against bots on this machine, without a countdown.
 				/// </summary>
 				public Parameters FillForCampaign()
