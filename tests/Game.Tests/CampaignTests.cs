@@ -22,7 +22,7 @@ namespace Game.Tests
 		}
 
 		// Played once for every test that starts later in the campaign (GameStart.AfterFirstMaps).
-		public static void WinTheTutorialAndTheFirstMap()
+		internal static void WinTheTutorialAndTheFirstMap()
 		{
 			var output = new StringWriter();
 			var host = GameStart.Run("LinuxPlayer", output, GameStart.Data);

@@ -1,45 +1,28 @@
-using System;
 using System.Linq;
+using MW2.Database;
 using MW2.Managers;
-using MW2.ServerApi;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	// Local progress and achievements: a battle's end (here its calls: a hero's win, the achievements pass over the battle's
-	// history item, the bin data saved) changes the player's local data; it is in PlayerPrefs and read back at the next start.
+	// Local progress and achievements: the campaign battles won by the shared profile (GameStart.AfterFirstMaps) wrote the
+	// player's local data as they ended (the maps won, the achievement of a win with one point: map 10001 is won by taking the
+	// enemy's only point from a single point); it is in PlayerPrefs and read back at the next start, in the other UI too.
 	public class ProgressTests
 	{
 		[Fact]
-		public void AnAchievementCompletedAtABattlesEndIsKeptInTheLocalDataAfterARestart()
+		public void TheCampaignProgressAndAnAchievementWonInBattleAreKeptAfterARestart() => Isolated.Run(GameStart.AfterFirstMaps(), () =>
 		{
-			Environment.SetEnvironmentVariable("GAME_TESTS_DATA", GameStart.NewDataFolder());
-			Isolated.Run(() =>
-			{
-				var host = GameStart.Run("LinuxPlayer", null, Environment.GetEnvironmentVariable("GAME_TESTS_DATA"));
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
-				var profile = SocialUtils.GetActive().GetLocalProfileForEdit();
-				// The first start already wrote the local data (there was none).
-				Assert.NotEmpty(PlayerPrefs.GetString("LocalProfile.BinData", string.Empty));
-				Assert.Empty(profile.binData.achievements.GetItems());
-
-				AchievementManager.ProcessAchievements(new HistoryListTO.HistoryItem());
-				Assert.Empty(profile.binData.achievements.GetItems());
-				profile.heroes[0].statistic.victoryCount = 1;
-				AchievementManager.ProcessAchievements(new HistoryListTO.HistoryItem());
-				// FirstWinInMultiplayer is done; WinWithOnePoint needs the battle itself.
-				Assert.Equal(new[] { (int)AchievementManager.AchievementType.FirstWinInMultiplayer }, profile.binData.achievements.GetItems().Select(x => x.id));
-				profile.SaveBinData();
-				Headless.ApplicationQuit();
-			});
-			Isolated.Run(() =>
-			{
-				var host = GameStart.Run("Android", null, Environment.GetEnvironmentVariable("GAME_TESTS_DATA"));
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
-				var items = SocialUtils.GetActive().GetLocalProfile().binData.achievements.GetItems();
-				Assert.Equal(new[] { (int)AchievementManager.AchievementType.FirstWinInMultiplayer }, items.Select(x => x.id));
-			});
-		}
+			var host = GameStart.Run("Android", null, GameStart.Data);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			Assert.NotEmpty(PlayerPrefs.GetString("LocalProfile.BinData", string.Empty));
+			var profile = SocialUtils.GetActive().GetLocalProfile();
+			Assert.Equal(new[] { (int)AchievementManager.AchievementType.WinWithOnePoint }, profile.binData.achievements.GetItems().Select(x => x.id));
+			var group = CampaignManager.GetCampaignMapInfoById(1);
+			Assert.True(CampaignManager.IsCompleted(group, MapsManager.instance.GetMap(66661), AIComplexity.Any));
+			Assert.True(CampaignManager.IsCompleted(group, MapsManager.instance.GetMap(10001), AIComplexity.Any));
+			Assert.Equal(2, profile.binData.campaign.GetStarsCurrentCount());
+		});
 	}
 }

@@ -1,43 +1,53 @@
 using System.IO;
 using MW2.Managers;
-using MW2.ServerApi;
-using MW2.UI.Consoles.MainConsole;
 using MW2.UI.Functions.InfoFunction.Info;
+using MW2.UI.Mobile.MainMenu;
 using UnityEngine.UI.Windows;
 using Xunit;
 
 namespace Game.Tests
 {
-	// Logout, restart and errors, offline. Nothing in the menus calls GameManager.Logout and the restarts and errors come from
-	// server answers, so the test calls what those answers reach.
+	// Logout, restart and server errors (Mobile UI against the server stand-in): nothing in the menus calls a logout, so the
+	// game logs out when the server no longer knows its session (an error window, then the login screen, where a new login
+	// works); deleting the account from the settings starts the game again from MainLoaderScreen.
 	public class RestartTests
 	{
 		[Fact]
-		public void LogoutRestartAndAServerErrorGoBackToTheLoginAndANewLoginWorks() => Isolated.Run(() =>
+		public void AnUnknownSessionLogsOutWithTheErrorWindowAndANewLoginWorks() => Isolated.Run(() =>
 		{
+			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = GameStart.Run("LinuxPlayer", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			host.Execute("press NewNewsScreen ButtonComponent");
 
+			// The server starts anew: the game's token is unknown to it.
+			online.server.Dispose();
+			online.StartServer();
 			var mark = output.ToString().Length;
-			GameManager.Logout(null);
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainConsoleScreen>() != null, 10f));
-			Assert.Contains("shown LoginScreen\nshown NotificationsReceiverScreen\nshown GuestLoginScreen", output.ToString().Substring(mark));
+			host.Execute("press MainMenuScreen Carousel/Profile/newsButtonLinker/ButtonComponent");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<InfoScreen>() != null, 5f), output.ToString().Substring(mark));
+			Assert.True(host.RunUntil(() => output.ToString().Substring(mark).Contains("shown LoginScreen"), 5f));
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() != null, 30f), output.ToString().Substring(mark));
+			Assert.Null(WindowSystem.FindOpened<InfoScreen>());
+			Assert.True(SocialUtils.GetActive().GetLocalProfile().serverUserId > 0);
+		});
 
-			mark = output.ToString().Length;
-			GameManager.FullRestart();
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainConsoleScreen>() != null, 10f));
-			Assert.StartsWith("hidden MainConsoleScreen\nhidden BackgroundScreen\nshown MainLoaderScreen\nshown LoginScreen", output.ToString().Substring(mark));
-
-			// An error answer that asks to quit: the error window, then a restart at the login.
-			GameManager.RaiseError(new ResponseData<ModelTO>() { error = new Error() { code = ErrorCode.INTERNAL_ERROR, text = "test" } }, true);
-			host.Execute("list");
-			Assert.Contains("text Layout/Root/Content/TextComponent \"Server error\"", output.ToString());
-			mark = output.ToString().Length;
-			host.Execute("press InfoScreen ButtonComponent");
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainConsoleScreen>() != null, 10f));
-			Assert.Contains("hidden InfoScreen", output.ToString().Substring(mark));
-			Assert.Contains("shown LoginScreen", output.ToString().Substring(mark));
+		[Fact]
+		public void DeletingTheAccountStartsAgainFromTheLoaderWithANewAccount() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			var first = SocialUtils.GetActive().GetLocalProfile().serverUserId;
+			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Profile/settingsButton/Button(Clone)",
+				"press SettingsScreen deleteAccountLinker/ButtonComponent");
+			var mark = output.ToString().Length;
+			host.Execute("press RequestPopupScreen BUTTON_2/ButtonComponent");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() != null, 30f), output.ToString().Substring(mark));
+			Assert.Contains("shown MainLoaderScreen\nshown LoginScreen", output.ToString().Substring(mark));
+			Assert.NotEqual(first, SocialUtils.GetActive().GetLocalProfile().serverUserId);
 		});
 	}
 }

@@ -7,7 +7,8 @@ namespace Game.Tests
 {
 	// The shop offline (Mobile shop tab): the offline answers leave no products (the campaign items are kept only when the
 	// player's purchases list them, and the offline purchases answer holds none; the offline shop has no gems or offers),
-	// the tab says so with its no-internet notice, and the store is not started offline, so nothing can be bought.
+	// the tab says so with its no-internet notice, and the store is not started offline, so nothing can be bought. Online a
+	// purchase reaches the store, which leaves it unpaid.
 	public class ShopTests
 	{
 		[Fact]
@@ -21,6 +22,23 @@ namespace Game.Tests
 			Assert.Empty(PurchasesManager.GetProductsGems());
 			Assert.Empty(SocialUtils.GetActive().GetLocalProfile().offers.GetItems());
 			Assert.False(PurchasesManager.IsReady());
+		});
+
+		// Online the shop lists the server's gem items; buying one goes to the store, which declines every payment: the game
+		// takes its failure path (logged, no gems added).
+		[Fact]
+		public void APurchaseGoesToTheStoreAndIsLeftUnpaid() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new System.IO.StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab5/DefaultButtonComponent");
+			Assert.True(PurchasesManager.IsReady());
+			var gems = SocialUtils.GetActive().GetLocalProfile().resources.gems;
+			host.Type("press MainMenuScreen Carousel/Shop/gemsReal/Item0", "wait 1");
+			Assert.Contains("StoreService Purchase error: PaymentDeclined", host.errors);
+			Assert.Equal(gems, SocialUtils.GetActive().GetLocalProfile().resources.gems);
 		});
 	}
 }
