@@ -13,6 +13,7 @@
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
 //                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
 //   scroll STEPS                  turns the mouse wheel (positive up)
+//   touch down|move|up X Y        a finger lands, slides or lifts at a screen point (a drag: down, move, move, up)
 //   background | foreground       the program leaves the screen (loses focus, pauses) or comes back
 //   wait SECONDS                  runs frames for that long
 //   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
@@ -115,8 +116,9 @@ public sealed class Host {
         WindowSystem.onWindowShowBegin += x => host.output.WriteLine("shown " + x.GetType().Name);
         WindowSystem.onWindowHidden += x => host.output.WriteLine("hidden " + x.GetType().Name);
 
-        // The first scene: the event system with the game's input modules (their Awake sets their instances).
-        new GameObject("EventSystem", typeof(AdvancedEventSystem), typeof(JoystickInputModule), typeof(MouseInputModule));
+        // The first scene: the event system with the game's input modules (their Awake sets their instances; the event system runs
+        // them all, the touch module included).
+        new GameObject("EventSystem", typeof(AdvancedEventSystem), typeof(JoystickInputModule), typeof(MouseInputModule), typeof(TouchInputModule));
         WindowSystem.Show<MainLoaderScreen>();
         host.Frame();
         return host;
@@ -172,7 +174,7 @@ public sealed class Host {
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
         var arguments = (words.Length > 2 ? words[2].Split((char[])null, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
-        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" or "scroll" => 1, "press" or "type" or "click" or "move" or "slide" => 2, _ => 0 };
+        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" or "scroll" => 1, "press" or "type" or "click" or "move" or "slide" or "touch" => 2, _ => 0 };
         if (words.Length <= needs) {
 
             this.output.WriteLine("missing argument: " + line);
@@ -181,7 +183,9 @@ public sealed class Host {
         }
         float x = 0f, y = 30f;
         var point = (words[0] == "click" || words[0] == "move");
-        if ((words[0] == "wait" || words[0] == "scroll" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
+        var touch = (words[0] == "touch" ? Array.IndexOf(new[] { "down", "move", "up" }, words[1]) : 0);
+        if (touch < 0 || words[0] == "touch" && (arguments.Length < 2 || Number(arguments[0], out x) == false || Number(arguments[1], out y) == false)
+            || (words[0] == "wait" || words[0] == "scroll" || point == true) && Number(words[1], out x) == false || point == true && Number(arguments[0], out y) == false
             || words[0] == "slide" && (arguments.Length < 2 || Number(arguments[1], out x) == false)
             || words[0] == "await" && words.Length > 2 && Number(words[2], out y) == false) {
 
@@ -220,6 +224,12 @@ public sealed class Host {
                     break;
                 case "move": Headless.MousePosition = new Vector3(x, y, 0f); this.Frame(); break;
                 case "scroll": Headless.ScrollMouse(x); this.Frame(); break;
+                case "touch":
+                    // One finger on the screen for a frame: down (it lands), move (it slides there), up (it lifts).
+                    Headless.SetTouches(new Touch() { fingerId = 0, position = new Vector2(x, y), phase = new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended }[touch] });
+                    this.Frame();
+                    Headless.SetTouches();
+                    break;
                 case "background": Headless.ApplicationFocus(false); Headless.ApplicationPause(true); this.Frame(); break;
                 case "foreground": Headless.ApplicationPause(false); Headless.ApplicationFocus(true); this.Frame(); break;
                 default: this.output.WriteLine("unknown command: " + words[0]); break;
