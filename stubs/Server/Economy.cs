@@ -228,7 +228,10 @@ namespace Server {
                     offers = shop.offers ?? new ProductOfferTO[0],
                 };
             });
-            this.On<ModelTO>("v/market/get", (user, to) => new UserShopTO { purchases = new PurchaseTO[0] });
+            // The player's purchases: each campaign product shown in the shop, none bought.
+            this.On<ModelTO>("v/market/get", (user, to) => new UserShopTO {
+                purchases = (this.catalog.data.shop.campaignItems ?? new ProductCampaignTO[0]).Select(x => new PurchaseTO { id = x.id, visibleInShop = true }).ToArray(),
+            });
             this.On<OfferActivateTO>("v/market/offer/activate", (user, to) => {
                 if (this.catalog.data.offers.Any(x => x.clientId == to.clientId) == false) throw new ApiError(ErrorCode.NOT_FOUND);
                 if (user.offers.ContainsKey(to.clientId) == true) throw new ApiError(ErrorCode.ALREADY_HAVE);

@@ -295,7 +295,7 @@ namespace UnityEngine.UI.Windows {
 
             }
 
-            // Element fields on the window itself (what its prefab would link) live in the default container.
+            // Element fields on the window itself (what its prefab would link, unless it names them as null) live in the default container.
             var root = this.layout.GetContainer((int)LayoutTag.None);
             foreach (var field in this.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)) {
 
@@ -316,6 +316,7 @@ namespace UnityEngine.UI.Windows {
                     continue;
 
                 }
+                if (Headless.LeftEmpty(this, field.Name) == true) continue;
                 var element = root.CreateChild(fieldType, field.Name);
                 field.SetValue(this, element);
 

@@ -13,6 +13,7 @@
 //                                 under the system temp folder (the resources folder to "Resources" beside the program).
 //   Device state                  Platform, SystemLanguage, InternetReachability; SetKey, SetMouseButton, MousePosition, ScrollMouse, SetTouches
 //                                 (read by Input from the next frame on); QuitRequested and OpenedURLs record what the game asked.
+//   LeftEmpty(object, field)      whether the object's document names that reference field as null (the game's code fills it).
 //   ApprovePurchase(productId)    the store stand-in declines every payment; this lets one purchase of that product succeed.
 using System;
 using System.Collections.Generic;
@@ -35,6 +36,9 @@ namespace UnityEngine
             }
             return condition();
         }
+
+        /// <summary>Whether the document an object was read from (or copied from) names that reference field as null.</summary>
+        public static bool LeftEmpty(Object obj, string field) { return SerializedFields.leftEmpty.TryGetValue(obj, out HashSet<string> empty) && empty.Contains(field); }
 
         public static void ApplicationPause(bool paused) { PlayerLoop.SendToAll("OnApplicationPause", paused); }
 

@@ -136,6 +136,7 @@ namespace UnityEngine
                     if (!found) continue;
                 }
                 if (typeof(Object).IsAssignableFrom(f.FieldType) && reference == null) continue;
+                if (node == null && typeof(Object).IsAssignableFrom(f.FieldType)) SerializedFields.leftEmpty.GetOrCreateValue(obj).Add(f.Name);
                 f.SetValue(obj, Value(node, f.FieldType, f.GetValue(obj), reference));
             }
         }

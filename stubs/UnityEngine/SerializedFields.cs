@@ -14,6 +14,9 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
 
+        // The reference fields that an object's document (or the one of the object it was copied from) names as null.
+        internal static readonly ConditionalWeakTable<object, HashSet<string>> leftEmpty = new ConditionalWeakTable<object, HashSet<string>>();
+
         // Serialized fields of a class or struct, base classes first: public or [SerializeField], not static/readonly/[NonSerialized],
         // of a type the serializer writes. The engine's own types serialize all their fields but those marked [NonSerialized].
         internal static FieldInfo[] Fields(Type type)
@@ -173,6 +176,7 @@ namespace UnityEngine
                 Component to = (Component)pair.Value;
                 SerializedFields.CopyFields(from, to, remap, 0);
                 SerializedFields.FillDefaults(to);
+                if (SerializedFields.leftEmpty.TryGetValue(from, out HashSet<string> empty)) SerializedFields.leftEmpty.AddOrUpdate(to, empty);
                 if (from is Behaviour b) ((Behaviour)to).m_Enabled = b.m_Enabled;
             }
             if (parent != null) root.m_Transform.SetParent(parent, worldPositionStays);

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using MW2.Managers;
 using MW2.UI.GameplayTutorial.MultiSelection;
+using MW2.UI.Mobile.Campaign.Campaign;
 using MW2.UI.Mobile.Craft.OpenChest;
 using MW2.UI.Social.Login;
 using MW2.UI.Social.Login.Components;
@@ -29,6 +30,24 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => online != null, 5f));
 			Assert.True(online);
 		}
+
+		// Mobile: the campaign tab opens the group's map view, as the server's shop holds its product partly free (shown to the
+		// player, unbought); a map starts its battle, where a finger dragged from an own point to another sends its units.
+		[Fact]
+		public void TheMobileCampaignTabOpensThePartlyFreeGroupAndItsBattleTakesTouch() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab3/DefaultButtonComponent", "press MainMenuScreen Campaign/Group1", "await CampaignScreen 5");
+			Assert.NotNull(WindowSystem.FindOpened<CampaignScreen>());
+			host.Type("press CampaignScreen Map66661/button", "press CampaignMapInfoScreen actionButton", "await HUDScreen 20", "wait 0.5");
+			var units = GameStart.Point(0).GetValue();
+			host.Type("touch down " + GameStart.At(0), "touch move " + GameStart.At(1), "touch up " + GameStart.At(1), "wait 0.1");
+			Assert.True(GameStart.Point(0).GetValue() < units - 5);
+			Assert.Equal(MW2.Database.Input.InputSource.Touch, MW2.Gameplay.Modules.Input.JoystickInputModule.GetLastInputSource(0));
+		});
 
 		// The campaign's first map (its tutorial) won in battle: the server pays its star in gold and keeps it.
 		[Fact]

@@ -43,22 +43,5 @@ namespace Game.Tests
 				Assert.Contains("Tab0/DefaultButtonComponent (disabled)", output.ToString());
 			});
 		}
-
-		// A finger's drag in a battle (the touch module of the event system): landing on an own point and lifting on another sends
-		// its units there, and touch becomes the player's input source.
-		[Fact]
-		public void AFingerDraggedFromAnOwnPointToAnotherSendsItsUnits()
-		{
-			Isolated.Run(() =>
-			{
-				var host = GameStart.Run("LinuxPlayer");
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
-				host.StartCampaignMap("Map66661");
-				var units = GameStart.Point(0).GetValue();
-				host.Type("touch down " + GameStart.At(0), "touch move " + GameStart.At(1), "touch up " + GameStart.At(1), "wait 0.1");
-				Assert.True(GameStart.Point(0).GetValue() < units - 5);
-				Assert.Equal(MW2.Database.Input.InputSource.Touch, JoystickInputModule.GetLastInputSource(0));
-			});
-		}
 	}
 }
