@@ -398,7 +398,8 @@ namespace Server {
 
         private static string QueueKey(MultiplayerManager.MatchTO match) {
 
-            return (string.IsNullOrEmpty(match.group) == false ? "group " + match.group : "matcher " + match.matcher);
+            // Arena games (their conditions set) meet only games with the same conditions.
+            return (string.IsNullOrEmpty(match.group) == false ? "group " + match.group : "matcher " + match.matcher + " conditions " + match.conditions);
 
         }
 
@@ -640,7 +641,10 @@ namespace Server {
                 foreach (var pair in deltas) {
                     pair.Key.user.rating += pair.Value;
                     pair.Key.user.bestRating = Math.Max(pair.Key.user.bestRating, pair.Key.user.rating);
+                    ++pair.Key.user.games;
                 }
+                foreach (var seat in winners) ++seat.user.victories;
+                foreach (var seat in losers) ++seat.user.defeats;
             }
             foreach (var seat in winners) ++seat.user.wins;
 

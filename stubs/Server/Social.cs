@@ -46,7 +46,7 @@ namespace Server {
 
         private BoardTO.UserScore Score(User user, int position) {
 
-            return this.FillInfo(user, new BoardTO.UserScore { position = position, score = user.rating });
+            return this.FillInfo(user, new BoardTO.UserScore { position = position, score = user.rating, games = user.games, wins = user.victories, defeats = user.defeats });
 
         }
 

@@ -48,6 +48,10 @@ namespace Server {
         public int exp;
         public int rating;
         public int bestRating;
+        /// <summary>Rating games played, won and lost (the league board's columns).</summary>
+        public int games;
+        public int victories;
+        public int defeats;
         public long createTs;
         public int heroClientId;
         public readonly List<Hero> heroes = new List<Hero>();
