@@ -224,13 +224,16 @@ namespace Server {
 
         }
 
-        /// <summary>Sends one message; a message the client could not read (its buffer is 4,096 bytes) is a fault here.</summary>
+        /// <summary>Sends one message; one the client could not read (its read buffer is 4,096 bytes) is not sent, and logged.</summary>
         private void SendGame(GameClient client, string func, string msg, int idx = 0) {
 
             var head = Encoding.UTF8.GetBytes(idx > 0 ? func + "," + idx.ToString(CultureInfo.InvariantCulture) : func);
             var body = Encoding.UTF8.GetBytes(msg ?? string.Empty);
             var frame = new byte[4 + head.Length + body.Length];
-            if (frame.Length >= 4096) throw new InvalidOperationException("a game message of " + frame.Length + " bytes: " + func);
+            if (frame.Length >= 4096) {
+                Console.Error.WriteLine("server: a game message of " + frame.Length + " bytes not sent: " + func);
+                return;
+            }
             frame[0] = (byte)(head.Length >> 8);
             frame[1] = (byte)head.Length;
             Buffer.BlockCopy(head, 0, frame, 2, head.Length);
@@ -320,7 +323,7 @@ namespace Server {
                     break;
 
                 case "EndGame":
-                    var seat = room?.seats.FirstOrDefault(x => x.client == client && (x.channel == idx || idx <= 0));
+                    var seat = SeatOf(room, client, idx);
                     if (seat == null || room.state != RoomState.Battle) break;
                     seat.report = JSON.Deserialize<HistoryItem>(msg);
                     this.CheckLastSide(room);
@@ -381,7 +384,8 @@ namespace Server {
                 if (map.seats[i].botOnly == false && human < humans.Count) {
                     var (player, index) = humans[human++];
                     var hero = (player.match.heroInfos != null && index < player.match.heroInfos.Length ? player.match.heroInfos[index] : null);
-                    this.Sit(seat, player, index + 1, hero != null && hero.userId > 0 ? this.FindUser(hero.userId) ?? player.user : player.user, hero);
+                    var user = (index == 0 ? player.user : this.FindUser(hero?.userId ?? 0));
+                    if (user != null) this.Sit(seat, player, index + 1, user, hero); else this.SitGuest(seat, player, index + 1, hero?.userId ?? 0);
                 } else {
                     this.SitBot(seat, (byte)AIComplexity.Normal);
                 }
@@ -444,6 +448,17 @@ namespace Server {
             seat.heroLevel = Math.Max(1, user.GetHero(seat.heroClientId)?.level ?? 1);
             seat.skinIndex = hero?.heroSkinIndex ?? 0;
             seat.skinBuildingIndex = hero?.heroSkinBuildingIndex ?? 0;
+
+        }
+
+        /// <summary>A local player of a client without an account of its own (its id from the client, else one of its channel).</summary>
+        private void SitGuest(Seat seat, GameClient client, int channel, long id) {
+
+            seat.Empty();
+            seat.client = client;
+            seat.channel = channel;
+            seat.guestId = (id != 0 ? id : -channel);
+            seat.guestName = client.user.name + " " + channel.ToString(CultureInfo.InvariantCulture);
 
         }
 

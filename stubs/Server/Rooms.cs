@@ -179,11 +179,7 @@ namespace Server {
             if (user != null && room.seats.Any(x => x.user == user) == false) {
                 this.Sit(seat, client, channel, user, null);
             } else {
-                seat.Empty();
-                seat.client = client;
-                seat.channel = channel;
-                seat.guestId = (to.userId != 0 ? to.userId : -channel);
-                seat.guestName = client.user.name + " " + channel.ToString(CultureInfo.InvariantCulture);
+                this.SitGuest(seat, client, channel, to.userId);
             }
             to.channelIdx = channel;
             this.SendGame(client, "CustomJoinLocalPlayer", Compact(to));
