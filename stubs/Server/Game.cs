@@ -5,9 +5,10 @@
 // session token. Matching queues clients by group (or by matcher) until the players asked for are there, picks a map all of
 // them asked for and seats them by the map's seats (bots on the rest); a room then goes through Ready, progress and Loaded (the
 // start time, in server time), relays and logs each client's RPC packages, asks for state hashes (Sync) and answers a
-// mismatch with SyncFail, announces a dropped member (PlayerDisconnected; Victory for the rest once it stays away), lets a
-// client come back (Reconnect: the packages it missed) and merges the members' EndGame reports into one result: the winners,
-// the rating changes, the history item and its replay, the chest a win gives. Custom rooms are in Rooms.cs.
+// mismatch with SyncFail, announces a dropped member (PlayerDisconnected), lets a client come back (Reconnect: the packages
+// it missed), tells the players left on one side that they won (Victory) once the others have reported their defeat or stayed
+// away too long, and merges the members' EndGame reports into one result: the winners, the rating changes, the history item
+// and its replay (the log), the chest a win gives. Custom rooms are in Rooms.cs.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
