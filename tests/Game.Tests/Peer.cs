@@ -50,10 +50,10 @@ namespace Game.Tests
 			get { lock (this.lines) return string.Join("\n", this.lines); }
 		}
 
-		// The e-mail login of the desktop UI, up to the main console.
+		// The e-mail login of the desktop UI (its form shows once the guest login is refused), up to the main console.
 		public void Login(string email)
 		{
-			this.Type("await LoginScreen", "type LoginScreen email " + email, "type LoginScreen password secret", "press LoginScreen loginButton", "await MainConsoleScreen");
+			this.Type("await LoginScreen", "wait 2", "type LoginScreen email " + email, "type LoginScreen password secret", "press LoginScreen loginButton", "await MainConsoleScreen");
 		}
 
 		public void Dispose()
