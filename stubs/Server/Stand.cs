@@ -1,6 +1,6 @@
-// Stand-in for the game's servers (the HTTP API at the auth host and the chat server), which cannot be had: one
-// process on this machine, HTTP on one port and chat TCP on another (the game server's port is only named, in the
-// auth answer and the game server's choice; the game server itself comes later). State lives in memory; every answer is
+// Stand-in for the game's servers (the HTTP API at the auth host, the chat server and the game server), which cannot be
+// had: one process on this machine, HTTP on one port, chat TCP on another and the game server's TCP (Game.cs, Rooms.cs)
+// on a third. State lives in memory; every answer is
 // computed from the requests and from the catalog (Catalog.cs: the game's data and ServerData.json).
 //
 // HTTP: every call is a POST to /<path> with the body {"i":-1,"data":<the request TO with its "$type">} and the
@@ -47,6 +47,8 @@ namespace Server {
         private volatile bool running = true;
 
         private readonly Dictionary<string, Func<User, ModelTO, object>> calls = new Dictionary<string, Func<User, ModelTO, object>>();
+        /// <summary>The host the request being answered reached (the game server is on it too).</summary>
+        private string requestHost;
 
         private Stand(int httpPort, int chatPort, int gamePort, string folder) {
 
@@ -59,6 +61,7 @@ namespace Server {
             this.http.Prefixes.Add(string.Format("http://*:{0}/", httpPort));
             this.http.Start();
             this.chat = new Chat(this, chatPort);
+            this.StartGame();
             this.httpThread = StartThread("http", this.ServeHttp);
 
         }
@@ -75,6 +78,7 @@ namespace Server {
             this.running = false;
             this.http.Close();
             this.chat.Close();
+            this.CloseGame();
 
         }
 
@@ -153,6 +157,7 @@ namespace Server {
                 case "v/profile/auth": return this.Auth((AuthTO)to);
             }
 
+            this.requestHost = host;
             this.sessions.TryGetValue(token ?? string.Empty, out var user);
             if (user == null && path.StartsWith("v/db/", StringComparison.Ordinal) == false) throw new ApiError(ErrorCode.NOT_AUTHORIZED);
             if (this.calls.TryGetValue(path, out var call) == false) throw new ApiError(ErrorCode.NOT_IMPLEMENTED, path);
@@ -165,6 +170,7 @@ namespace Server {
             this.RegisterProfileCalls();
             this.RegisterEconomyCalls();
             this.RegisterSocialCalls();
+            this.RegisterRoomCalls();
 
         }
 

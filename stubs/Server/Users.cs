@@ -37,6 +37,8 @@ namespace Server {
         public string email;
         public string password;
         public string platform;
+        /// <summary>The client's version at its last login.</summary>
+        public string client;
         public string name;
         public bool nameIsDefault = true;
         public int avatarIndex = 1;
@@ -46,6 +48,10 @@ namespace Server {
         public int exp;
         public int rating;
         public int bestRating;
+        /// <summary>Rating games played, won and lost (the league board's columns).</summary>
+        public int games;
+        public int victories;
+        public int defeats;
         public long createTs;
         public int heroClientId;
         public readonly List<Hero> heroes = new List<Hero>();
@@ -121,6 +127,7 @@ namespace Server {
 
             }
             user.platform = to.platform;
+        user.client = to.client;
 
             var token = Guid.NewGuid().ToString("N");
             this.sessions[token] = user;
