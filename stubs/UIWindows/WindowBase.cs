@@ -578,7 +578,7 @@ namespace UnityEngine.UI.Windows.Events {
 
         /// <summary>
         /// Runs the back action: the callback if one is set; otherwise OnBackButtonAction of the window,
-        /// which is then hidden unless it handles back itself (overrides OnBackButtonAction).
+        /// which is then hidden unless its own OnBackButtonAction closed it or showed a window over it.
         /// </summary>
         public void Call() {
 
@@ -592,7 +592,7 @@ namespace UnityEngine.UI.Windows.Events {
             if (this.backAction == BackAction.None || this.window == null || this.window.IsVisible() == false) return;
             this.window.OnBackButtonAction();
             var method = this.window.GetType().GetMethod("OnBackButtonAction", Type.EmptyTypes);
-            if (method != null && method.DeclaringType == typeof(WindowBase)) this.window.Hide();
+            if ((method != null && method.DeclaringType == typeof(WindowBase)) || (this.window.IsVisible() == true && WindowSystem.GetCurrentWindow() == this.window)) this.window.Hide();
 
         }
 
