@@ -1,9 +1,14 @@
 using System.IO;
 using System.Linq;
+using MW2.Gameplay;
 using MW2.Managers;
+using MW2.Managers.Multiplayer;
+using MW2.UI.Consoles.Campaign.CampaignMapInfo;
 using MW2.UI.GameplayTutorial.MultiSelection;
 using MW2.UI.Mobile.Campaign.Campaign;
 using MW2.UI.Mobile.Craft.OpenChest;
+using MW2.UI.Mobile.ShopCampaign;
+using MW2.UI.Mobile.Tutorials.BeforeCampaignShopLock;
 using MW2.UI.Social.Login;
 using MW2.UI.Social.Login.Components;
 using UnityEngine.UI.Windows;
@@ -11,8 +16,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Campaign results on the server stand-in: a won battle's reward (desktop, e-mail login) and the season's chest (Mobile UI,
-	// guest login).
+	// Campaign results on the server stand-in: a won battle's reward (desktop, e-mail login), the season's chest and the skirmish
+	// (Mobile UI, guest login).
 	public class CampaignOnlineTests
 	{
 		private static MW2.ServerApi.ProfileResponseTO ServerProfile(Host host)
@@ -47,6 +52,49 @@ namespace Game.Tests
 			host.Type("touch down " + GameStart.At(0), "touch move " + GameStart.At(1), "touch up " + GameStart.At(1), "wait 0.1");
 			Assert.True(GameStart.Point(0).GetValue() < units - 5);
 			Assert.Equal(MW2.Database.Input.InputSource.Touch, MW2.Gameplay.Modules.Input.JoystickInputModule.GetLastInputSource(0));
+		});
+
+		// Mobile: map 10003 (after 10002) is locked by the league rating (the game data's CampaignRateLock keys). A player below it
+		// gets the campaign shop's lock notice and then the shop; declining the shop shows the map's skirmish point, whose battle
+		// (its first tier: map 10001 at Easy) is played here against the skirmish bot. The won skirmish is recorded, and once it is
+		// won at every tier the locked map opens.
+		[Fact]
+		public void AMapLockedByRatingOffersItsSkirmishAgainstABotAfterTheShopIsDeclined() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			foreach (var map in new[] { 66661, 10001, 10002 }) Win(host, map, AIComplexity.Easy);
+			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab3/DefaultButtonComponent", "press MainMenuScreen Campaign/Group1", "await CampaignScreen 5");
+			var mark = output.ToString().Length;
+			host.Execute("list");
+			Assert.DoesNotContain("Points/Skirmish1004/button", output.ToString().Substring(mark));
+
+			host.Execute("press CampaignScreen Map10003/button");
+			Assert.NotNull(WindowSystem.FindOpened<BeforeCampaignShopLockScreen>());
+			host.Execute("press BeforeCampaignShopLockScreen ButtonComponent");
+			Assert.NotNull(WindowSystem.FindOpened<ShopCampaignScreen>());
+			host.Type("press ShopCampaignScreen Tag0/ButtonComponent", "wait 0.5");
+			Assert.Null(WindowSystem.FindOpened<ShopCampaignScreen>());
+			Assert.Null(WindowSystem.FindOpened<CampaignMapInfoScreen>());
+			mark = output.ToString().Length;
+			host.Execute("list");
+			Assert.Contains("Points/Skirmish1004/button", output.ToString().Substring(mark));
+
+			host.Type("press CampaignScreen Skirmish1004/button", "await HUDScreen 20", "wait 0.5");
+			Assert.Equal(Battle.Status.Started, Battle.current.status);
+			var bot = MultiplayerManager.GetMatchingResult().connectedPlayers.Single(x => x.isBot);
+			Assert.Equal("Skirmish Bot", bot.user.name);
+			host.Type("click " + GameStart.At(0), "click " + GameStart.At(1) + " right");
+			host.Skip(10f);
+			host.Type("await EndMatchScreen 10", "press EndMatchScreen ContinueButton/ButtonComponent", "await CampaignScreen 10");
+			Assert.Equal(1, ServerProfile(host).data.campaign.items.Single(x => x.mapIds.Contains(1004)).stars);
+			Assert.True(CampaignManager.IsCompleted(CampaignManager.GetCampaignMapInfoById(1), MapsManager.instance.GetMap(1004), AIComplexity.Easy));
+
+			Win(host, 1004, AIComplexity.Normal);
+			host.Execute("press CampaignScreen Map10003/button");
+			Assert.NotNull(WindowSystem.FindOpened<CampaignMapInfoScreen>());
 		});
 
 		// The campaign's first map (its tutorial) won in battle: the server pays its star in gold and keeps it.
