@@ -15,6 +15,9 @@
 //   scroll STEPS                  turns the mouse wheel (positive up)
 //   touch down|move|up X Y        a finger lands, slides or lifts at a screen point (a drag: down, move, move, up)
 //   background | foreground       the program leaves the screen (loses focus, pauses) or comes back
+//   pad N connect|disconnect      a pad (joystick) plugged in for Rewired player N (0..3) or unplugged
+//   pad N press BUTTON            a button of player N's pad pressed for a frame and released (a JoystickButton name, e.g.
+//                                 BottomRow1, the A button)
 //   wait SECONDS                  runs frames for that long
 //   await WINDOW [SECONDS]        runs frames until that window is shown (at most SECONDS, 30 by default)
 //   quit                          ends the program
@@ -174,7 +177,7 @@ public sealed class Host {
         var words = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
         var arguments = (words.Length > 2 ? words[2].Split((char[])null, StringSplitOptions.RemoveEmptyEntries) : new string[0]);
         if (words.Length == 0 || words[0].StartsWith("#", StringComparison.Ordinal) == true) return true;
-        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" or "scroll" => 1, "press" or "type" or "click" or "move" or "slide" or "touch" => 2, _ => 0 };
+        var needs = words[0] switch { "wait" or "await" or "key" or "down" or "up" or "scroll" => 1, "press" or "type" or "click" or "move" or "slide" or "touch" or "pad" => 2, _ => 0 };
         if (words.Length <= needs) {
 
             this.output.WriteLine("missing argument: " + line);
@@ -230,6 +233,7 @@ public sealed class Host {
                     this.Frame();
                     Headless.SetTouches();
                     break;
+                case "pad": this.Pad(words[1], arguments); break;
                 case "background": Headless.ApplicationFocus(false); Headless.ApplicationPause(true); this.Frame(); break;
                 case "foreground": Headless.ApplicationPause(false); Headless.ApplicationFocus(true); this.Frame(); break;
                 default: this.output.WriteLine("unknown command: " + words[0]); break;
@@ -262,6 +266,42 @@ public sealed class Host {
 
         }
         Headless.SetKey(key, pressed);
+
+    }
+
+    /// <summary>A pad of Rewired player N: plugged in, unplugged, or one of its buttons pressed for a frame and released.</summary>
+    private void Pad(string number, string[] arguments) {
+
+        var player = (int.TryParse(number, out var id) == true ? Rewired.ReInput.players.GetPlayer(id) : null);
+        if (player == null || id == Rewired.ReInput.SYSTEM_PLAYER_ID) {
+
+            this.output.WriteLine("no player " + number);
+            return;
+
+        }
+        switch (arguments[0]) {
+
+            case "connect": Rewired.ReInput.controllers.PlugJoystick(id); break;
+            case "disconnect":
+                if (Rewired.ReInput.controllers.UnplugJoystick(id) == false) this.output.WriteLine("no pad " + number);
+                break;
+            case "press" when arguments.Length > 1:
+                if (player.controllers.joystickCount == 0) {
+
+                    this.output.WriteLine("no pad " + number);
+                    return;
+
+                }
+                player.RaiseAction(arguments[1], Rewired.InputActionEventType.ButtonJustPressed, 1f);
+                this.Frame();
+                player.RaiseAction(arguments[1], Rewired.InputActionEventType.ButtonJustReleased, 0f);
+                break;
+            default:
+                this.output.WriteLine("unknown pad command: " + string.Join(" ", arguments));
+                return;
+
+        }
+        this.Frame();
 
     }
 

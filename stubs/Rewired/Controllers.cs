@@ -1,4 +1,5 @@
-// Stand-in for the Rewired input plug-in: controller types. This machine has a keyboard and a mouse (read through UnityEngine.Input) and no joysticks.
+// Stand-in for the Rewired input plug-in: controller types. This machine has a keyboard and a mouse (read through UnityEngine.Input);
+// joysticks are plugged in and unplugged by ReInput.controllers (PlugJoystick, UnplugJoystick).
 using System;
 using UnityEngine;
 
@@ -41,12 +42,12 @@ namespace Rewired {
 
     }
 
-    /// <summary>None is ever connected here; the type is what the game's joystick code names.</summary>
+    /// <summary>A plain pad: its buttons play the actions of the same names (JoystickButton names) for the player holding it.</summary>
     public sealed class Joystick : Controller {
 
         public Guid hardwareTypeGuid { get; }
 
-        private Joystick() : base(0, "Joystick", ControllerType.Joystick) { }
+        internal Joystick(int id) : base(id, "Joystick", ControllerType.Joystick) { }
 
     }
 
@@ -55,6 +56,11 @@ namespace Rewired {
         public int controllerId { get; }
 
         public ControllerType controllerType { get; }
+
+        internal ControllerStatusChangedEventArgs(int controllerId, ControllerType controllerType) {
+            this.controllerId = controllerId;
+            this.controllerType = controllerType;
+        }
 
     }
 

@@ -1,5 +1,6 @@
-// Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; no joysticks;
-// the mouse wheel and buttons play the wheel and click actions.
+// Stand-in for the Rewired input plug-in: players 0..3 and the system player; the keyboard and the mouse belong to player 0; joysticks
+// are plugged in for a player and unplugged (controllers.PlugJoystick, UnplugJoystick); the mouse wheel and buttons play the wheel and
+// click actions, a joystick's buttons are played by its player's RaiseAction.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,9 +15,10 @@ namespace Rewired {
         public static readonly ControllerHelper controllers = new ControllerHelper();
         public static readonly MappingHelper mapping = new MappingHelper();
 
-        /// <summary>Never raised: no joystick is connected or disconnected here.</summary>
-        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent { add { } remove { } }
-        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent { add { } remove { } }
+        /// <summary>A joystick was plugged in (already held by its player).</summary>
+        public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
+        /// <summary>A joystick is being unplugged (still held by its player).</summary>
+        public static event Action<ControllerStatusChangedEventArgs> ControllerPreDisconnectEvent;
 
         static ReInput() {
             var first = players.GetPlayer(0);
@@ -91,8 +93,38 @@ namespace Rewired {
 
             public readonly Keyboard Keyboard = new Keyboard();
             public readonly Mouse Mouse = new Mouse();
+            private readonly List<Joystick> joysticks = new List<Joystick>();
 
-            private IEnumerable<Controller> All => new Controller[] { this.Keyboard, this.Mouse };
+            private IEnumerable<Controller> All => new Controller[] { this.Keyboard, this.Mouse }.Concat(this.joysticks);
+
+            /// <summary>
+            /// A joystick plugged in for the player (ids from 1: the keyboard and the mouse hold 0): it joins the machine's
+            /// controllers and that player's, then ControllerConnectedEvent is raised. Null for an unknown player.
+            /// </summary>
+            public Joystick PlugJoystick(int playerId) {
+                var player = players.GetPlayer(playerId);
+                if (player == null) return null;
+                var joystick = new Joystick(this.All.Max(x => x.id) + 1);
+                this.joysticks.Add(joystick);
+                player.controllers.AddController(joystick, true);
+                ControllerConnectedEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
+                return joystick;
+            }
+
+            /// <summary>
+            /// The player's joysticks unplugged: for each, ControllerPreDisconnectEvent while the player still holds it, then it
+            /// leaves the player's and the machine's controllers. False when the player holds none.
+            /// </summary>
+            public bool UnplugJoystick(int playerId) {
+                var player = players.GetPlayer(playerId);
+                if (player == null || player.controllers.joystickCount == 0) return false;
+                foreach (var joystick in player.controllers.Joysticks) {
+                    ControllerPreDisconnectEvent?.Invoke(new ControllerStatusChangedEventArgs(joystick.id, ControllerType.Joystick));
+                    player.controllers.RemoveController(joystick);
+                    this.joysticks.Remove(joystick);
+                }
+                return true;
+            }
 
             public Controller[] GetControllers(ControllerType type) => this.All.Where(x => x.type == type).ToArray();
 

@@ -164,7 +164,7 @@ namespace Server {
 
         }
 
-        /// <summary>A local player of a client in a free seat, on a channel of its own; answered with that channel (or an error).</summary>
+        /// <summary>A local player of a client in a free seat, on a channel of its own; answered with that channel and the id it sits under (or an error).</summary>
         private void JoinLocalPlayer(GameClient client, Room room, MultiplayerManager.LocalPlayerTO to) {
 
             var seat = (room != null && room.state == RoomState.Lobby && to.slot >= 0 && to.slot < room.seats.Count ? room.seats[to.slot] : null);
@@ -182,6 +182,7 @@ namespace Server {
                 this.SitGuest(seat, client, channel, to.userId);
             }
             to.channelIdx = channel;
+            to.userId = seat.id;
             this.SendGame(client, "CustomJoinLocalPlayer", Compact(to));
             this.SendRoom(room);
 

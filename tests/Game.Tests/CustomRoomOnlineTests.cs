@@ -32,5 +32,29 @@ namespace Game.Tests
 			Assert.Equal("Easy Bot", bot.userInfo.name);
 			Assert.Equal(SocialUtils.GetActive().GetLocalProfile().serverUserId, Battle.current.players.firstLocalPlayer.userInfo.id);
 		});
+
+		// A second local player: a pad plugged in for Rewired player 2 (the controller the second seat's invite names), the local
+		// player entry and the pad's A button seat it (the server seats it as this client's guest, readied as a local player); the
+		// host readies after its mouse is the last input, and the battle is played here with both as local players.
+		[Fact]
+		public void ASecondLocalPlayerJoinsByPad() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = MatchOnlineTests.Login(online, output, "host@example.com");
+			host.Type("press MainConsoleScreen localButton2Players", "press LocalMultiplayerMainScreen RepeatButtonComponent");
+			Assert.True(host.RunUntil(() => CustomGameManager.GetRoom()?.GetSlot(0).userInfo != null, 10f), output.ToString());
+			var room = CustomGameManager.GetRoom();
+
+			host.Type("pad 2 connect", "press LocalMultiplayerMainScreen slots/Item1", "await SlotInviteScreen 5",
+				"press SlotInviteScreen Item1/inviteLocalPlayer", "await AddLocalPlayerScreen 5", "pad 2 press BottomRow1");
+			Assert.True(host.RunUntil(() => room.GetSlot(1).userInfo != null && room.GetSlot(1).isReady == true, 5f), output.ToString());
+			Assert.True(room.GetSlot(1).userInfo.id < 0);
+			host.Type("key Escape", "click 5 5", "press LocalMultiplayerMainScreen goBattle/ButtonComponent",
+				"await LocalMultiplayerHeroSelectionScreen 5", "press LocalMultiplayerHeroSelectionScreen actionButton");
+			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 20f), output.ToString());
+			Assert.Equal(new[] { SocialUtils.GetActive().GetLocalProfile().serverUserId, room.GetSlot(1).userInfo.id },
+				Battle.current.players.localPlayers.Select(x => x.userInfo.id).OrderByDescending(x => x));
+		});
 	}
 }

@@ -894,6 +894,9 @@ namespace MW2.Managers.Multiplayer
 				return;
 			}
 
+			// A local profile with no account takes the id the server seated it under (the room's slots are matched by it).
+			var profile = SocialUtils.GetActive().GetLocalProfileForEdit(controller);
+			if (profile.serverUserId == 0) profile.SetServerUserId(to.userId);
 			room.joystickPlayerChannelMapper.OnLocalPlayerConnected(controller, to.channelIdx, to.userId);
 		}
 
