@@ -1,4 +1,6 @@
 using System.IO;
+using MW2.Gameplay;
+using MW2.Managers;
 using MW2.Gameplay.Modules.Input;
 using MW2.UI.Consoles.MainConsole;
 using MW2.UI.Mobile.MainMenu;
@@ -7,8 +9,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// Input: no joystick is connected (the Rewired stand-in has none), so the desktop screens show their on-screen back
-	// button, which a pointer click presses; on Mobile a tap on a tab moves the carousel to it.
+	// Input: no joystick is connected (none is plugged in), so the desktop screens show their on-screen back button, which a
+	// pointer click presses; on Mobile a tap on a tab moves the carousel to it. A pad plugged in seats a second local player.
 	public class InputTests
 	{
 		[Fact]
@@ -43,5 +45,25 @@ namespace Game.Tests
 				Assert.Contains("Tab0/DefaultButtonComponent (disabled)", output.ToString());
 			});
 		}
+
+		// Split screen offline: a pad plugged in for Rewired player 2, the local player entry and the pad's A button seat a second
+		// local player (the emulator seats it under an id of its own, readied as a local player); the host readies once its mouse
+		// is the last input, and the battle is played with both as local players.
+		[Fact]
+		public void APadSeatsASecondLocalPlayerOffline() => Isolated.Run(() =>
+		{
+			var output = new StringWriter();
+			var host = GameStart.Run("LinuxPlayer", output);
+			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			host.Type("press MainConsoleScreen localButton2Players", "press LocalMultiplayerMainScreen RepeatButtonComponent", "pad 2 connect",
+				"press LocalMultiplayerMainScreen slots/Item1", "await SlotInviteScreen 5", "press SlotInviteScreen Item1/inviteLocalPlayer",
+				"await AddLocalPlayerScreen 5", "pad 2 press BottomRow1");
+			var room = CustomGameManager.GetRoom();
+			Assert.True(host.RunUntil(() => room.GetSlot(1).userInfo != null && room.GetSlot(1).isReady == true, 5f), output.ToString());
+			host.Type("key Escape", "click 5 5", "press LocalMultiplayerMainScreen goBattle/ButtonComponent",
+				"await LocalMultiplayerHeroSelectionScreen 5", "press LocalMultiplayerHeroSelectionScreen actionButton");
+			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 20f), output.ToString());
+			Assert.Equal(2, Battle.current.players.localPlayers.Length);
+		});
 	}
 }

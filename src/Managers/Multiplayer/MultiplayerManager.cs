@@ -697,9 +697,12 @@ namespace MW2.Managers.Multiplayer
 				return;
 			}
 
+			// A local profile with no account sits under an id of its own (below zero, as the server seats it) with the first hero.
 			var channelIdx = CustomGameManager.GetNextMessageChannelIdx();
-			var hero = profile.GetHeroItem(profile.heroClientId);
-			var user = new Matching.Result.PlayerConnectionInfo.UserInfo(profile, profile.heroClientId, hero != null ? hero.level : 1, profile.GetSkinIndex(profile.heroClientId), profile.GetSkinBuildingIndex(profile.heroClientId));
+			if (profile.serverUserId == 0) SocialUtils.GetActive().GetLocalProfileForEdit(controller).SetServerUserId(-channelIdx);
+			var heroClientId = (profile.heroes != null ? profile.heroClientId : HeroesManager.GetItems()[0].info.clientId);
+			var hero = (profile.heroes != null ? profile.GetHeroItem(heroClientId) : null);
+			var user = new Matching.Result.PlayerConnectionInfo.UserInfo(profile, heroClientId, hero != null ? hero.level : 1, hero != null ? hero.skinIndex : 0, hero != null ? hero.skinBuildingIndex : 0);
 			user.messageChannelIdx = channelIdx;
 			room.GetSlot(slotIndex).OnInvited(user);
 			room.joystickPlayerChannelMapper.OnLocalPlayerConnected(controller, channelIdx, profile.serverUserId);
