@@ -13,8 +13,10 @@ namespace Game.Tests
 	// game started with a local.xml that points at it (written into a working folder of its own).
 	public sealed class Online : IDisposable
 	{
-		public readonly int httpPort = FreePort();
-		public readonly int chatPort = FreePort();
+		// Chosen together (all held open until each is known), so no two are the same.
+		private readonly int[] ports = FreePorts(3);
+		public int httpPort => this.ports[0];
+		public int chatPort => this.ports[1];
 		public readonly string folder = GameStart.NewDataFolder();
 		public Stand server;
 
@@ -29,7 +31,7 @@ namespace Game.Tests
 
 		public void StartServer()
 		{
-			this.server = Stand.Start(this.httpPort, this.chatPort, FreePort(), AppContext.BaseDirectory);
+			this.server = Stand.Start(this.httpPort, this.chatPort, this.ports[2], AppContext.BaseDirectory);
 		}
 
 		public Host Run(string platform, StringWriter output = null)
@@ -69,13 +71,17 @@ namespace Game.Tests
 			if (this.server != null) this.server.Dispose();
 		}
 
-		private static int FreePort()
+		private static int[] FreePorts(int count)
 		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
+			var listeners = new TcpListener[count];
+			for (var i = 0; i < count; i++)
+			{
+				listeners[i] = new TcpListener(IPAddress.Any, 0);
+				listeners[i].Start();
+			}
+			var ports = Array.ConvertAll(listeners, x => ((IPEndPoint)x.LocalEndpoint).Port);
+			foreach (var listener in listeners) listener.Stop();
+			return ports;
 		}
 	}
 }
