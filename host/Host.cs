@@ -13,7 +13,8 @@
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
 //                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
 //   scroll STEPS                  turns the mouse wheel (positive up)
-//   touch down|move|up X Y        a finger lands, slides or lifts at a screen point (a drag: down, move, move, up)
+//   touch down|move|up X Y [FINGER]   a finger (0 by default; 1, 2 more fingers at once) lands, slides or lifts at a screen point
+//                                 (a drag: down, move, move, up)
 //   background | foreground       the program leaves the screen (loses focus, pauses) or comes back
 //   pad N connect|disconnect      a pad (joystick) plugged in for Rewired player N (0..3) or unplugged
 //   pad N press BUTTON            a button of player N's pad pressed for a frame and released (a JoystickButton name, e.g.
@@ -229,7 +230,8 @@ public sealed class Host {
                 case "scroll": Headless.ScrollMouse(x); this.Frame(); break;
                 case "touch":
                     // One finger on the screen for a frame: down (it lands), move (it slides there), up (it lifts).
-                    Headless.SetTouches(new Touch() { fingerId = 0, position = new Vector2(x, y), phase = new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended }[touch] });
+                    var finger = (arguments.Length > 2 && int.TryParse(arguments[2], out var id) == true ? id : 0);
+                    Headless.SetTouches(new Touch() { fingerId = finger, position = new Vector2(x, y), phase = new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended }[touch] });
                     this.Frame();
                     Headless.SetTouches();
                     break;

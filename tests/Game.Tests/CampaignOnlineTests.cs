@@ -44,7 +44,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab3/DefaultButtonComponent", "press MainMenuScreen Campaign/Group1", "await CampaignScreen 5");
 			Assert.NotNull(WindowSystem.FindOpened<CampaignScreen>());
 			host.Type("press CampaignScreen Map66661/button", "press CampaignMapInfoScreen actionButton", "await HUDScreen 20", "wait 0.5");
@@ -64,7 +64,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			foreach (var map in new[] { 66661, 10001, 10002 }) Win(host, map, AIComplexity.Easy);
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab3/DefaultButtonComponent", "press MainMenuScreen Campaign/Group1", "await CampaignScreen 5");
 			var mark = output.ToString().Length;
@@ -128,7 +128,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var gold = ServerProfile(host).gold;
 
 			Win(host, 10001, AIComplexity.Normal);

@@ -16,7 +16,7 @@ namespace Game.Tests
 		private static Host Start(Online online, StringWriter output)
 		{
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			return host;
 		}
 

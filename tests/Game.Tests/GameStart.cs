@@ -41,6 +41,16 @@ namespace Game.Tests
 			foreach (var line in lines) host.Execute(line);
 		}
 
+		// Runs until the main menu (Mobile) or main console is shown. A Mobile player who has not won the first map is sent into it
+		// at the start (LoginScreen.LoadMenuAfterVideo): it is left from the pause menu, and the main menu follows.
+		public static bool ToTheMainMenu(this Host host, float seconds = 30f)
+		{
+			Func<bool> main = () => Host.FindWindow("MainMenuScreen") != null || Host.FindWindow("MainConsoleScreen") != null;
+			host.RunUntil(() => main() || Host.FindWindow("HUDScreen") != null, seconds);
+			if (main() == false && Host.FindWindow("HUDScreen") != null) host.Type("background", "foreground", "press PopupMenuScreen quitButton");
+			return host.RunUntil(main, seconds);
+		}
+
 		// From the main console (or the campaign map): the campaign, its first episode and a map of its view, started at the first
 		// difficulty.
 		public static void StartCampaignMap(this Host host, string point)

@@ -35,7 +35,7 @@ namespace Game.Tests
 			{
 				var output = new StringWriter();
 				var host = GameStart.Run("Android", output);
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
+				Assert.True(host.ToTheMainMenu());
 				var menu = WindowSystem.FindOpened<MainMenuScreen>();
 				Assert.Equal(2, menu.carouselComponent.GetCurrentIndex());
 				host.Execute("press MainMenuScreen Tab0/DefaultButtonComponent");

@@ -62,7 +62,7 @@ namespace Game.Tests
 			using var online = Online.Start(serverUp: false);
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			Assert.True(SocialUtils.IsOfflineMode());
 
 			online.StartServer();
@@ -71,7 +71,7 @@ namespace Game.Tests
 
 			FriendsManager.GetFriends(friends => { });
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<LoginScreen>() != null, 10f), output.ToString());
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>() != null && SocialUtils.GetActive().GetLocalProfile().serverUserId > 0, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu() && SocialUtils.GetActive().GetLocalProfile().serverUserId > 0, output.ToString());
 			Assert.True(host.RunUntil(() => ChatManager.instance.IsConnected(), 5f));
 		});
 	}

@@ -179,6 +179,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
+			host.ToTheMainMenu();
 			Assert.True(host.RunUntil(() => host.mainReached && SocialUtils.GetActive().GetLocalProfile().serverUserId > 0, 30f), output.ToString());
 			online.server.Dispose();
 			online.StartServer();

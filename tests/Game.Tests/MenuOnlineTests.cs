@@ -20,7 +20,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			Assert.Contains("shown NewNewsScreen", output.ToString());
 
 			host.Execute("press NewNewsScreen ButtonComponent");
@@ -40,7 +40,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var others = new[] { new Online.Player(online, "second"), new Online.Player(online, "third") };
 
 			host.Execute("press NewNewsScreen ButtonComponent");

@@ -19,7 +19,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var profile = SocialUtils.GetActive().GetLocalProfile();
 			Assert.True(profile.nameIsDefault);
 
@@ -32,7 +32,7 @@ namespace Game.Tests
 
 			GameManager.Restart();
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() == null, 5f));
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() != null, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			profile = SocialUtils.GetActive().GetLocalProfile();
 			Assert.Equal("Alice", profile.userName);
 			Assert.False(profile.nameIsDefault);
@@ -53,6 +53,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
+			host.ToTheMainMenu();
 			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
 			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
 

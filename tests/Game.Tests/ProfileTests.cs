@@ -57,7 +57,7 @@ namespace Game.Tests
 			{
 				var output = new StringWriter();
 				var host = GameStart.Run("Android", output);
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
+				Assert.True(host.ToTheMainMenu());
 				host.Execute("press MainMenuScreen Profile/statistic");
 				host.Execute("list");
 				Assert.Contains("statisticGrid/Item0/caption \"Games\"", output.ToString());

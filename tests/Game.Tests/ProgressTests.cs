@@ -15,7 +15,7 @@ namespace Game.Tests
 		public void TheCampaignProgressAndAnAchievementWonInBattleAreKeptAfterARestart() => Isolated.Run(GameStart.AfterFirstMaps(), () =>
 		{
 			var host = GameStart.Run("Android", null, GameStart.Data);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			Assert.True(host.ToTheMainMenu());
 			Assert.NotEmpty(PlayerPrefs.GetString("LocalProfile.BinData", string.Empty));
 			var profile = SocialUtils.GetActive().GetLocalProfile();
 			Assert.Equal(new[] { (int)AchievementManager.AchievementType.WinWithOnePoint }, profile.binData.achievements.GetItems().Select(x => x.id));

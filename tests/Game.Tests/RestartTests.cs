@@ -18,7 +18,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Execute("press NewNewsScreen ButtonComponent");
 
 			// The server starts anew: the game's token is unknown to it.
@@ -28,7 +28,7 @@ namespace Game.Tests
 			host.Execute("press MainMenuScreen Carousel/Profile/newsButtonLinker/ButtonComponent");
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<InfoScreen>() != null, 5f), output.ToString().Substring(mark));
 			Assert.True(host.RunUntil(() => output.ToString().Substring(mark).Contains("shown LoginScreen"), 5f));
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() != null, 30f), output.ToString().Substring(mark));
+			Assert.True(host.ToTheMainMenu(), output.ToString().Substring(mark));
 			Assert.Null(WindowSystem.FindOpened<InfoScreen>());
 			Assert.True(SocialUtils.GetActive().GetLocalProfile().serverUserId > 0);
 		});
@@ -39,13 +39,13 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var first = SocialUtils.GetActive().GetLocalProfile().serverUserId;
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Profile/settingsButton/Button(Clone)",
 				"press SettingsScreen deleteAccountLinker/ButtonComponent");
 			var mark = output.ToString().Length;
 			host.Execute("press RequestPopupScreen BUTTON_2/ButtonComponent");
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainMenuScreen>() != null, 30f), output.ToString().Substring(mark));
+			Assert.True(host.ToTheMainMenu(), output.ToString().Substring(mark));
 			Assert.Contains("shown MainLoaderScreen\nshown LoginScreen", output.ToString().Substring(mark));
 			Assert.NotEqual(first, SocialUtils.GetActive().GetLocalProfile().serverUserId);
 		});

@@ -40,7 +40,7 @@ namespace Game.Tests
 			{
 				var output = new StringWriter();
 				var host = GameStart.Run("Android", output, Environment.GetEnvironmentVariable("GAME_TESTS_DATA"));
-				Assert.True(host.RunUntil(() => host.mainReached, 30f));
+				Assert.True(host.ToTheMainMenu());
 				Assert.Equal(0.3f, WindowSystem.GetVolume(ClipType.Music), 3);
 				Assert.Equal(SystemLanguage.Russian, LocalizationSystem.GetCurrentLanguage());
 				Assert.Equal(1, QualitySettings.GetQualityLevel());

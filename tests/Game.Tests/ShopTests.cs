@@ -15,7 +15,7 @@ namespace Game.Tests
 		public void OfflineTheShopTabListsNoProductsAndShowsItsNotice() => Isolated.Run(() =>
 		{
 			var host = GameStart.Run("Android");
-			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			Assert.True(host.ToTheMainMenu());
 			host.Execute("press MainMenuScreen Tab5/DefaultButtonComponent");
 			Assert.NotNull(WindowSystem.FindOpened<NoInternetScreen>());
 			Assert.Empty(PurchasesManager.GetProductsCampaign());
@@ -32,7 +32,7 @@ namespace Game.Tests
 			using var online = Online.Start();
 			var output = new System.IO.StringWriter();
 			var host = online.Run("Android", output);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab5/DefaultButtonComponent");
 			Assert.True(PurchasesManager.IsReady());
 			var gems = SocialUtils.GetActive().GetLocalProfile().resources.gems;

@@ -1,6 +1,7 @@
 using System.IO;
 using MW2.Database;
 using MW2.Database.Managers;
+using MW2.Managers;
 using MW2.UI.Consoles.MainConsole;
 using MW2.UI.Mobile.MainMenu;
 using MW2.UI.Mobile.NoInternet;
@@ -23,12 +24,26 @@ namespace Game.Tests
 			Assert.Contains("shown LoginScreen", output.ToString());
 		});
 
+		// A fresh Mobile start is sent into the first map (the tutorial). Three fingers together turn the touch multi-selection
+		// on, and one finger's drag over both houses to the enemy sends from both. The won map leads on to the main menu.
 		[Fact]
-		public void AndroidStartReachesTheMainMenu() => Isolated.Run(() =>
+		public void AFreshAndroidStartPlaysTheFirstMapByTouchAndGoesOnToTheMainMenu() => Isolated.Run(() =>
 		{
-			var host = GameStart.Run("Android");
-			Assert.True(host.RunUntil(() => host.mainReached, 30f));
-			Assert.NotNull(WindowSystem.FindOpened<MainMenuScreen>());
+			var output = new StringWriter();
+			var host = GameStart.Run("Android", output);
+			Assert.True(host.RunUntil(() => Host.FindWindow("UnitsGoScreen") != null, 30f), output.ToString());
+			Assert.Equal(66661, CampaignManager.GetMapInfo().mapId);
+			Assert.False(host.mainReached);
+			host.Type("wait 1", "touch down 900 700 0", "touch down 950 700 1", "touch down 1000 700 2", "touch up 900 700 0", "touch up 950 700 1", "touch up 1000 700 2");
+			var first = GameStart.Point(0).GetValue();
+			var second = GameStart.Point(1).GetValue();
+			host.Type("touch down " + GameStart.At(0), "touch move " + GameStart.At(1), "touch move " + GameStart.At(2), "touch up " + GameStart.At(2), "wait 0.5");
+			Assert.True(GameStart.Point(0).GetValue() < first && GameStart.Point(1).GetValue() < second);
+			Assert.Contains("hidden UnitsGoScreen", output.ToString());
+			host.Skip(10f);
+			host.Type("await VictoryScreen 10", "press VictoryScreen continueButton");
+			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());
+			Assert.True(CampaignManager.IsCompleted(CampaignManager.GetCampaignMapInfoById(1), MapsManager.instance.GetMap(66661)));
 			Assert.Equal(0, host.exceptionsBeforeMain);
 		});
 
