@@ -23,7 +23,8 @@
 //   quit                          ends the program
 // Options: --platform NAME (a RuntimePlatform name; LinuxPlayer by default, Android gives the Mobile UI), --data DIR (PlayerPrefs,
 // persistent data and cache; ./hostdata by default), --cwd DIR (the working directory, where the game reads local.xml).
-// The exit code is 0 when the main menu (Mobile) or the main console (desktop) was reached with no exception logged before it.
+// The exit code is 0 when the main menu (Mobile), the main console (desktop) or the main screen (tvOS) was reached with no
+// exception logged before it.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -143,7 +144,8 @@ public sealed class Host {
         if (wait > 0) Thread.Sleep(TimeSpan.FromSeconds(wait));
         this.nextFrame = Math.Max(this.nextFrame, this.clock.Elapsed.TotalSeconds - FrameTime) + FrameTime;
         Headless.Frame(FrameTime);
-        if (this.mainReached == false && (WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>() != null || WindowSystem.FindOpened<MW2.UI.Consoles.MainConsole.MainConsoleScreen>() != null)) {
+        if (this.mainReached == false && (WindowSystem.FindOpened<MW2.UI.Mobile.MainMenu.MainMenuScreen>() != null || WindowSystem.FindOpened<MW2.UI.Consoles.MainConsole.MainConsoleScreen>() != null
+            || WindowSystem.FindOpened<MW2.UI.TvOS.Main.MainScreen>() != null)) {
 
             this.mainReached = true;
 
