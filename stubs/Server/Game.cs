@@ -8,7 +8,8 @@
 // mismatch with SyncFail, announces a dropped member (PlayerDisconnected), lets a client come back (Reconnect: the packages
 // it missed), tells the players left on one side that they won (Victory) once the others have reported their defeat or stayed
 // away too long, and merges the members' EndGame reports into one result: the winners, the rating changes, the history item
-// and its replay (the log), the chest a win gives. Custom rooms are in Rooms.cs.
+// and its replay (the log), the chest a win gives. Custom rooms are in Rooms.cs. A client that names no maps (the tvOS hero
+// chooser's rating match) takes any map.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -367,7 +368,7 @@ namespace Server {
             foreach (var queued in queue) if (taken.Sum(PlayersOf) + PlayersOf(queued) <= needed) taken.Add(queued);
 
             var maps = (taken.Sum(PlayersOf) < needed ? new List<MapData>() : this.catalog.maps.Values
-                .Where(m => m.seats.Count(x => x.botOnly == false) >= needed && taken.All(x => x.match.maps != null && x.match.maps.Contains(m.id))).ToList());
+                .Where(m => m.seats.Count(x => x.botOnly == false) >= needed && taken.All(x => x.match.maps == null || x.match.maps.Length == 0 || x.match.maps.Contains(m.id))).ToList());
             if (maps.Count == 0) {
 
                 var waiting = Compact(new Result { matcher = (BattleType)client.match.matcher, players = queue.Sum(PlayersOf) });

@@ -215,6 +215,9 @@ namespace Server {
                 },
                 things = new ThingsTO { things = new ThingTO[0], slots = new ThingSlotTO[0] },
                 data = this.ClientData(user),
+                // The energy a match needs: the current hero's charges (what a recharge fills).
+                energy = user.heroes.Where(x => x.clientId == user.heroClientId).Select(x => x.charges).FirstOrDefault(),
+                energyMax = this.catalog.data.chargesMax,
             };
             this.FillInfo(user, profile);
             return profile;
