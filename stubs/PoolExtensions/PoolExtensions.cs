@@ -43,7 +43,7 @@ public static class PoolExtensions {
         }
         pool.parent = parent != null ? parent : prefab.transform.parent;
         while (pool.free.Count < initialSize) {
-            var copy = Object.Instantiate(prefab, pool.parent);
+            var copy = Copy(prefab, pool.parent);
             copy.SetActive(false);
             pool.free.Push(copy);
         }
@@ -58,10 +58,18 @@ public static class PoolExtensions {
         if (pool != null) {
             while (copy == null && pool.free.Count > 0) copy = pool.free.Pop();
         }
-        if (copy == null) copy = Object.Instantiate(prefab, pool != null ? pool.parent : prefab.transform.parent);
+        if (copy == null) copy = Copy(prefab, pool != null ? pool.parent : prefab.transform.parent);
         sources[copy] = prefab;
         copy.SetActive(true);
         return copy.GetComponent<T>();
+    }
+
+    /// <summary>A copy of prefab under parent; a window element's copy gets its nested parts as a loaded prefab does.</summary>
+    private static GameObject Copy(GameObject prefab, Transform parent) {
+        var copy = Object.Instantiate(prefab, parent);
+        var element = copy.GetComponent<UnityEngine.UI.Windows.WindowObjectElement>();
+        if (element != null) UnityEngine.UI.Windows.WindowObject.FillNested(element, new List<System.Type>());
+        return copy;
     }
 
     public static T Spawn<T>(this T source, Vector3 position) where T : Component {
