@@ -75,6 +75,31 @@ namespace Game.Tests
 			});
 		}
 
+		// The battle's first click selects the point under it (no building menu is open to take it), and the right click on a
+		// target sends from that point only; a 40x40 drag around a house selects that house alone, not the one 200 px away.
+		// The tutorial map: Red houses 0 and 1 (200 px apart), Blue's house 2.
+		[Fact]
+		public void AClickOrASmallDragSelectsOnlyThePointUnderItAndSendsFromIt() => Isolated.Run(() =>
+		{
+			var host = GameStart.Run("LinuxPlayer");
+			Assert.True(host.RunUntil(() => host.mainReached, 30f));
+			IdleBots();
+			host.StartCampaignMap("Map66661");
+			var first = GameStart.Point(0).GetValue();
+			var second = GameStart.Point(1).GetValue();
+			host.Type("click " + GameStart.At(1), "click " + GameStart.At(2) + " right", "wait 1");
+			Assert.True(GameStart.Point(1).GetValue() < second - 5);
+			Assert.True(GameStart.Point(0).GetValue() >= first);
+
+			first = GameStart.Point(0).GetValue();
+			second = GameStart.Point(1).GetValue();
+			var house = GameStart.Point(0).viewController.transform.position;
+			host.Type($"move {house.x - 20} {house.y - 20}", "down Mouse0", $"move {house.x} {house.y}", $"move {house.x + 20} {house.y + 20}", "up Mouse0",
+				"wait 0.5", "click " + GameStart.At(2) + " right", "wait 1");
+			Assert.True(GameStart.Point(0).GetValue() < first - 5);
+			Assert.True(GameStart.Point(1).GetValue() >= second);
+		});
+
 		// A neutral tower fires at units passing in its range, and they die on the way.
 		[Fact]
 		public void ATowerFiresAtPassingUnits()
