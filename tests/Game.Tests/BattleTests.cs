@@ -5,7 +5,6 @@ using MW2.Database;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Gameplay;
 using MW2.Gameplay.Modules.Mods;
-using MW2.Managers;
 using MW2.UI.Consoles.Campaign.CampaignMap;
 using MW2.UI.Menu.PopupMenu;
 using MW2.UI.Mobile.Campaign.Defeat;
@@ -17,7 +16,7 @@ namespace Game.Tests
 {
 	// A campaign battle from the host's typed lines: its clock, units sent with the chosen share, capture, production, towers,
 	// the building menu, the hero's skill, the win rules, pause, surrender and quit (the bots idle: AITests has their play). Map 10001: Red house (0), Blue house (1),
-	// neutral house (2), neutral tower (3); map 10002 has a neutral smithy (2, domination) and a neutral tower (3, the hill).
+	// neutral house (2), neutral tower (3); maps 10002 and 10004 have a neutral smithy (2, domination) and a neutral tower (3, the hill).
 	public class BattleTests
 	{
 		private static Host Start(string map, StringWriter output = null)
@@ -192,54 +191,41 @@ namespace Game.Tests
 			});
 		}
 
-		// The second map's win rules, each alone: holding the domination point (the smithy) defeats who holds none; holding the
-		// hill (the tower) until its score is spent wins; the time limit defeats everyone.
+		// Each win rule by play on the map whose data gives it (conquest, on every map, is won in CampaignTests): on 10002
+		// holding the domination point (the smithy) defeats who holds none; on 10004 holding the hill (the tower) until its
+		// score is spent wins; on 10001 the time limit defeats everyone.
 		[Fact]
-		public void EachWinRuleOfTheSecondMapReachesItsResult()
+		public void EachWinRuleIsReachedOnItsMap()
 		{
 			GameStart.AfterFirstMaps();
 			Isolated.Run(() =>
 			{
-				var host = StartWithRule(ModType.Domination);
+				var host = Start("Map10002");
+				Assert.Equal(ModType.Conquest | ModType.Domination, Battle.current.parameters.common.winMode | ModType.Conquest);
 				host.Type("scroll 3", "click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
 				host.Skip(8f);
 				Assert.Equal(RaceInfo.PlayerColor.Red, Owner(2));
 				Assert.Null(WindowSystem.FindOpened<VictoryScreen>());
 				host.Skip(3f);
-				host.Execute("await VictoryScreen 5");
-				Assert.NotNull(WindowSystem.FindOpened<VictoryScreen>());
-			});
-			Isolated.Run(() =>
-			{
-				var host = StartWithRule(ModType.KingOfTheHill);
-				host.Type("scroll 3", "click " + GameStart.At(0), "click " + GameStart.At(3) + " right");
+				host.Type("await VictoryScreen 5", "press VictoryScreen continueButton", "await CampaignMapScreen 10");
+
+				host.StartCampaignMap("Map10004");
+				Assert.Equal(ModType.Conquest | ModType.KingOfTheHill, Battle.current.parameters.common.winMode | ModType.Conquest);
+				host.Type("click " + GameStart.At(0), "click " + GameStart.At(3) + " right");
 				host.Skip(8f);
 				Assert.Equal(RaceInfo.PlayerColor.Red, Owner(3));
 				Assert.Null(WindowSystem.FindOpened<VictoryScreen>());
 				host.Skip(30f);
-				host.Execute("await VictoryScreen 5");
-				Assert.NotNull(WindowSystem.FindOpened<VictoryScreen>());
-			});
-			Isolated.Run(() =>
-			{
-				var host = StartWithRule(ModType.TimeMod);
+				host.Type("await VictoryScreen 5", "press VictoryScreen continueButton", "await CampaignMapScreen 10");
+
+				host.StartCampaignMap("Map10001");
+				Assert.Equal(ModType.Conquest | ModType.TimeMod, Battle.current.parameters.common.winMode | ModType.Conquest);
 				host.Skip(170f);
 				Assert.Null(WindowSystem.FindOpened<DefeatScreen>());
 				host.Skip(11f);
 				host.Execute("await DefeatScreen 5");
 				Assert.NotNull(WindowSystem.FindOpened<DefeatScreen>());
 			});
-		}
-
-		private static Host StartWithRule(ModType rule)
-		{
-			var host = GameStart.Run("LinuxPlayer", null, GameStart.Data);
-			Assert.True(host.RunUntil(() => host.mainReached, 30f));
-			MapsManager.instance.GetMap(10002).preferences.gameMode = rule;
-			IdleBots();
-			host.StartCampaignMap("Map10002");
-			Assert.True(Battle.current.HasWinMode(rule));
-			return host;
 		}
 
 		// The pause menu opens when the program leaves the screen and holds the battle; continue goes on; the surrender key

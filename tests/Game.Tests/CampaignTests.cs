@@ -46,7 +46,7 @@ namespace Game.Tests
 			host.Execute("list");
 			Assert.Contains("Points/Map10001/button\n", output.ToString().Substring(mark));
 			Assert.DoesNotContain("Points/Map10002/button", output.ToString().Substring(mark));
-			Assert.Contains("StarsComponent \"1/18\"", output.ToString().Substring(mark));
+			Assert.Contains("StarsComponent \"1/22\"", output.ToString().Substring(mark));
 
 			host.StartCampaignMap("Map10001");
 			host.Type("click " + GameStart.At(0), "click " + GameStart.At(1) + " right");
@@ -57,7 +57,7 @@ namespace Game.Tests
 			mark = output.ToString().Length;
 			host.Execute("list");
 			Assert.Contains("Points/Map10002/button\n", output.ToString().Substring(mark));
-			Assert.Contains("StarsComponent \"2/18\"", output.ToString().Substring(mark));
+			Assert.Contains("StarsComponent \"2/22\"", output.ToString().Substring(mark));
 			var group = CampaignManager.GetCampaignMapInfoById(1);
 			Assert.True(CampaignManager.IsCompleted(group, MapsManager.instance.GetMap(10001), AIComplexity.Any));
 			Assert.False(CampaignManager.IsCompleted(group, MapsManager.instance.GetMap(10002), AIComplexity.Any));
