@@ -86,7 +86,8 @@ namespace Game.Tests
 			host.StartCampaignMap("Map66661");
 			var first = GameStart.Point(0).GetValue();
 			var second = GameStart.Point(1).GetValue();
-			host.Type("click " + GameStart.At(1), "click " + GameStart.At(2) + " right", "wait 1");
+			host.Type("click " + GameStart.At(1), "click " + GameStart.At(2) + " right");
+			host.Skip(1f);
 			Assert.True(GameStart.Point(1).GetValue() < second - 5);
 			Assert.True(GameStart.Point(0).GetValue() >= first);
 
@@ -94,7 +95,8 @@ namespace Game.Tests
 			second = GameStart.Point(1).GetValue();
 			var house = GameStart.Point(0).viewController.transform.position;
 			host.Type($"move {house.x - 20} {house.y - 20}", "down Mouse0", $"move {house.x} {house.y}", $"move {house.x + 20} {house.y + 20}", "up Mouse0",
-				"wait 0.5", "click " + GameStart.At(2) + " right", "wait 1");
+				"click " + GameStart.At(2) + " right");
+			host.Skip(1f);
 			Assert.True(GameStart.Point(0).GetValue() < first - 5);
 			Assert.True(GameStart.Point(1).GetValue() >= second);
 		});
@@ -118,7 +120,7 @@ namespace Game.Tests
 		}
 
 		// The building menu of an own point: an upgrade costs units and takes its build time, a conversion changes the building,
-		// and an item costing more units than the point holds is refused.
+		// and an item costing more units than the point holds is refused; the next press hides it with its entries.
 		[Fact]
 		public void TheBuildingMenuUpgradesAndConvertsAPointAndRefusesWhatItsUnitsCannotPay()
 		{
@@ -137,6 +139,10 @@ namespace Game.Tests
 				// double click, which upgrades a point: the clicks here are apart.)
 				host.Type("wait 0.5", "click " + GameStart.At(0), "click " + GameStart.At(2) + " right", "wait 1");
 				Assert.True(GameStart.Point(0).GetValue() < 20);
+				// The press hid the menu, and its entries with it.
+				mark = output.ToString().Length;
+				host.Execute("list");
+				Assert.DoesNotContain("BuildingMenu(Clone)/", output.ToString().Substring(mark));
 				host.Type("click " + GameStart.At(0), "click " + GameStart.At(0) + " right");
 				mark = output.ToString().Length;
 				host.Execute("list");

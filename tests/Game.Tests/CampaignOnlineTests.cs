@@ -111,7 +111,7 @@ namespace Game.Tests
 
 			host.StartCampaignMap("Map66661");
 			Assert.NotNull(WindowSystem.FindOpened<MultiSelectionScreen>());
-			host.Type("move 150 250", "down Mouse0", "move 180 370", "move 210 490", "up Mouse0", "wait 0.5");
+			host.Type("move 150 250", "down Mouse0", "move 180 370", "move 210 490", "up Mouse0", "wait 0.4");
 			host.Type("click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
 			host.Skip(10f);
 			host.Type("await VictoryScreen 10", "press VictoryScreen continueButton", "await CampaignMapScreen");

@@ -35,7 +35,7 @@ namespace Game.Tests
 			host.StartCampaignMap("Map66661");
 			Assert.NotNull(WindowSystem.FindOpened<MultiSelectionScreen>());
 			Assert.Null(WindowSystem.FindOpened<ResultScreen>());
-			host.Type("move 150 250", "down Mouse0", "move 180 370", "move 210 490", "up Mouse0", "wait 0.5");
+			host.Type("move 150 250", "down Mouse0", "move 180 370", "move 210 490", "up Mouse0", "wait 0.4");
 			Assert.Null(WindowSystem.FindOpened<MultiSelectionScreen>());
 			Assert.NotNull(WindowSystem.FindOpened<ResultScreen>());
 			host.Type("click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
