@@ -11,7 +11,7 @@
 //   slide WINDOW PATH VALUE       drags a slider (progress bar) to VALUE (0..1)
 //   key NAME | down NAME | up NAME   presses and releases a key, or holds or releases it (KeyCode names, e.g. BackQuote)
 //   click X Y [right] | move X Y  a mouse click (left, or right button) at a screen point, or the pointer moved there (a drag: move, down
-//                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left of a 1920x1080 screen
+//                                 Mouse0, move, up Mouse0); screen points are pixels from the bottom left (960x540 once the settings are applied)
 //   scroll STEPS                  turns the mouse wheel (positive up)
 //   touch down|move|up X Y [FINGER]   a finger (0 by default; 1, 2 more fingers at once) lands, slides or lifts at a screen point
 //                                 (a drag: down, move, move, up)

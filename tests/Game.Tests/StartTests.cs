@@ -34,7 +34,7 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => Host.FindWindow("UnitsGoScreen") != null, 30f), output.ToString());
 			Assert.Equal(66661, CampaignManager.GetMapInfo().mapId);
 			Assert.False(host.mainReached);
-			host.Type("wait 1", "touch down 900 700 0", "touch down 950 700 1", "touch down 1000 700 2", "touch up 900 700 0", "touch up 950 700 1", "touch up 1000 700 2");
+			host.Type("wait 1", "touch down 600 450 0", "touch down 650 450 1", "touch down 700 450 2", "touch up 600 450 0", "touch up 650 450 1", "touch up 700 450 2");
 			var first = GameStart.Point(0).GetValue();
 			var second = GameStart.Point(1).GetValue();
 			host.Type("touch down " + GameStart.At(0), "touch move " + GameStart.At(1), "touch move " + GameStart.At(2), "touch up " + GameStart.At(2), "wait 0.5");
