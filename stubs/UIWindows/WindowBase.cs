@@ -596,11 +596,18 @@ namespace UnityEngine.UI.Windows.Events {
 
         }
 
-        /// <summary>Per frame: when the back key went down and the window is the top one, runs the callback (or OnClick).</summary>
+        /// <summary>The last frame whose back key was taken: it reaches one back action (the window's, or its back button's).</summary>
+        private static int backKeyFrame = -1;
+
+        /// <summary>
+        /// Per frame (the window system for the current window, and each back button): when the back key went down and the
+        /// window is the top one, runs the callback (or OnClick), once a frame.
+        /// </summary>
         public void LateUpdate(WindowBase window) {
 
             if (window == null || this.backAction == BackAction.None || WindowSystem.GetCurrentWindow() != window) return;
-            if (Input.GetKeyDown(KeyCode.Escape) == false) return;
+            if (Input.GetKeyDown(KeyCode.Escape) == false || backKeyFrame == Time.frameCount) return;
+            backKeyFrame = Time.frameCount;
             if (this.callback != null) this.callback();
             else this.OnClick(window);
 

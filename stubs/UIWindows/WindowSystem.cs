@@ -695,6 +695,14 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>The back key (Escape, Android's back) reaches the current window's back action.</summary>
+        public void LateUpdate() {
+
+            var current = WindowSystem.GetCurrentWindow();
+            if (current != null) current.events.backButtonBehaviour.LateUpdate(current);
+
+        }
+
     }
 
     /// <summary>Callbacks on events of given window objects (WindowSystem.GetEvents()).</summary>

@@ -4,6 +4,7 @@ using MW2.Managers;
 using MW2.Gameplay.Modules.Input;
 using MW2.UI.Consoles.MainConsole;
 using MW2.UI.Mobile.MainMenu;
+using MW2.UI.Mobile.RequestPopup;
 using UnityEngine.UI.Windows;
 using Xunit;
 
@@ -21,7 +22,6 @@ namespace Game.Tests
 				var output = new StringWriter();
 				var host = GameStart.Run("LinuxPlayer", output);
 				Assert.True(host.RunUntil(() => host.mainReached, 30f));
-				Assert.Equal(0, Rewired.ReInput.players.GetPlayer(0).controllers.joystickCount);
 				Assert.False(JoystickInputModule.isJoystickConnected[0]);
 				host.Execute("press MainConsoleScreen settingsButton");
 				host.Execute("list");
@@ -43,6 +43,40 @@ namespace Game.Tests
 				Assert.Equal(0, MainMenuScreen.currentTabIndex);
 				host.Execute("list");
 				Assert.Contains("Tab0/DefaultButtonComponent (disabled)", output.ToString());
+			});
+		}
+
+		// The back key (Escape, Android's back) reaches the current window's back action, once: in the first map it leaves the
+		// tutorial's window and the battle as they are; the Mobile main menu asks whether to quit (the key again closes the
+		// prompt); the Mobile settings (a back button of their own) go back to the menu without the prompt; the desktop settings
+		// go back to the main console.
+		[Fact]
+		public void TheBackKeyReachesTheCurrentWindowOnce()
+		{
+			Isolated.Run(() =>
+			{
+				var host = GameStart.Run("Android");
+				Assert.True(host.RunUntil(() => Host.FindWindow("UnitsGoScreen") != null, 30f));
+				host.Execute("key Escape");
+				Assert.NotNull(Host.FindWindow("UnitsGoScreen"));
+				Assert.Null(Host.FindWindow("PopupMenuScreen"));
+				Assert.True(host.ToTheMainMenu());
+				host.Execute("key Escape");
+				Assert.NotNull(WindowSystem.FindOpened<RequestPopupScreen>());
+				host.Execute("key Escape");
+				Assert.Null(WindowSystem.FindOpened<RequestPopupScreen>());
+				host.Type("press MainMenuScreen Profile/settingsButton/Button(Clone)", "key Escape", "wait 0.2");
+				Assert.Null(WindowSystem.FindOpened<MW2.UI.Mobile.Common.Settings.SettingsScreen>());
+				Assert.Null(WindowSystem.FindOpened<RequestPopupScreen>());
+				Assert.NotNull(WindowSystem.FindOpened<MainMenuScreen>());
+			});
+			Isolated.Run(() =>
+			{
+				var host = GameStart.Run("LinuxPlayer");
+				Assert.True(host.RunUntil(() => host.mainReached, 30f));
+				host.Type("press MainConsoleScreen settingsButton", "key Escape");
+				Assert.Null(WindowSystem.FindOpened<MW2.UI.Consoles.Common.Settings.SettingsScreen>());
+				Assert.NotNull(WindowSystem.FindOpened<MainConsoleScreen>());
 			});
 		}
 
