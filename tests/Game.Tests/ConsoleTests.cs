@@ -52,6 +52,9 @@ namespace Game.Tests
 			host.Execute("list");
 			Assert.Contains("Current: 2", output.ToString());
 			Assert.Equal(2f, Time.timeScale);
+			// The window-system module's states: each window's type and state, a line each.
+			host.Type("type ConsoleScreen commandLine uiws state", "list");
+			Assert.Contains("\"<color=#fff>MW2.UI.Consoles.MainConsole.MainConsoleScreen Shown</color>\"", output.ToString());
 			// The window-system module's restart: every window goes and the default ones (the main console) come back.
 			var mark = output.ToString().Length;
 			host.Execute("type ConsoleScreen commandLine uiws restart");

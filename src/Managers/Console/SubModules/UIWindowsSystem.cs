@@ -29,6 +29,7 @@ namespace MW2.Managers.Console.SubModules {
         public void State() {
             var windows = WindowSystem.GetCurrentList();
             foreach (var wnd in windows) {
+                screen.AddLine(string.Format("{0} {1}", wnd.GetType(), wnd.GetState()));
             }
         }
 
