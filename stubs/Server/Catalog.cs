@@ -56,6 +56,8 @@ namespace Server {
         public int freeChest;
         public int winsChest;
         public int chargesMax;
+        /// <summary>The time a hero's charge takes to refill.</summary>
+        public int chargeSeconds;
         public int goldPerGem;
         public int campaignGoldPerStar;
         public Season[] seasons = new Season[0];

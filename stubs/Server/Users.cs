@@ -236,8 +236,19 @@ namespace Server {
                 skinBuildingIndex = hero.skinBuildingIndex,
                 stat = new ProfileResponseTO.StatisticTO(),
                 cards = hero.cards.ToArray(),
-                charges = new ProfileResponseTO.ChargesTO { count = hero.charges, countMax = this.catalog.data.chargesMax },
+                charges = this.Charges(hero),
                 souls = hero.souls,
+            };
+
+        }
+
+        /// <summary>A hero's charges: the time to refill the missing ones (chargeSeconds each, none past the full count) and that of all.</summary>
+        private ProfileResponseTO.ChargesTO Charges(Hero hero) {
+
+            var max = this.catalog.data.chargesMax;
+            return new ProfileResponseTO.ChargesTO {
+                count = hero.charges, countMax = max,
+                sec = Math.Max(0, max - hero.charges) * this.catalog.data.chargeSeconds, secMax = max * this.catalog.data.chargeSeconds,
             };
 
         }
