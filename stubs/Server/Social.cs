@@ -105,8 +105,9 @@ namespace Server {
 
         private void RegisterSocialCalls() {
 
+            // The friends: both added each other (the game takes every player listed as a friend; a request is its notification).
             this.On<ModelTO>("v/friend/getAll", (user, to) => new FriendListTO {
-                list = this.users.Where(x => x != user && (this.friendAdds.Contains((user.id, x.id)) || this.friendAdds.Contains((x.id, user.id)))).Select(x => this.FriendItem(user, x)).ToList(),
+                list = this.users.Where(x => x != user && this.friendAdds.Contains((user.id, x.id)) && this.friendAdds.Contains((x.id, user.id))).Select(x => this.FriendItem(user, x)).ToList(),
             });
             this.On<IdTO>("v/friend/add", (user, to) => {
                 var other = this.FindUser(to.id);

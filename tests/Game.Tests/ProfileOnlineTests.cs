@@ -2,6 +2,8 @@ using System.IO;
 using System.Linq;
 using MW2.Managers;
 using MW2.Managers.Notifications;
+using MW2.UI.Menu.FriendsPopup.Components;
+using MW2.UI.Mobile.Common.Friends;
 using MW2.UI.Mobile.MainMenu;
 using MW2.UI.Social.Username;
 using UnityEngine.UI.Windows;
@@ -44,6 +46,31 @@ namespace Game.Tests
 			NotificationsManager.GetList<INotificationFriendRequest>(x => result = x.ToArray());
 			return result;
 		}
+
+		// Another player asks this one: the requester lists no friend yet and this player takes it for none; the request shows in
+		// this player's friends screen, whose row opens the requester's profile, and adding from there accepts it: both list
+		// each other as friends.
+		[Fact]
+		public void FriendRequestShownInTheFriendsScreenAndAcceptedFromItsProfile() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = online.Run("Android", output);
+			host.ToTheMainMenu();
+			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
+			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
+			var other = new Online.Player(online, "other-device");
+			other.Call("v/friend/add", "IdTO", "\"id\":" + me);
+			Assert.True(host.RunUntil(() => FriendRequests().Length == 1, 5f), output.ToString());
+			Assert.Empty(other.Call("v/friend/getAll")["list"]);
+
+			host.Execute("press MainMenuScreen friendsButtonLinker/ButtonComponent");
+			var row = WindowSystem.FindOpened<FriendsScreen>().GetComponentsInChildren<FriendsCellComponent>(false).Single(x => x.GetItem()?.request != null);
+			Assert.False(FriendsManager.IsMyFriend(other.id));
+			host.Type("press FriendsScreen friends/" + row.name, "press ProfilePopupScreen addFriendButtonLinker/ButtonComponent");
+			Assert.True(host.RunUntil(() => FriendsManager.IsMyFriend(other.id), 5f), output.ToString());
+			Assert.Equal(me, (long)other.Call("v/friend/getAll")["list"].Single()["userId"]);
+		});
 
 		// Another player adds this one: the request comes as a chat notification; accepting it (as the notifications view
 		// does) makes them friends both ways and tells the other one; a remove ends it for both.

@@ -193,6 +193,7 @@ namespace MW2.UI.Menu.FriendsPopup.Components
                     {
                         var item = new Item();
                         item.request = requests[i];
+                        item.info = UserProfile.Create(new[] { new FriendListTO.FriendItem { userId = requests[i].GetSenderId(), name = requests[i].GetSenderName(), listType = (byte)FriendsListType.Common } })[0];
                         this.items.Add(item);
                     }
                 }
