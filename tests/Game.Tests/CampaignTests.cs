@@ -15,13 +15,13 @@ namespace Game.Tests
 	// its windows in order.
 	public class CampaignTests
 	{
+		// Played here (this class runs first), and kept for every test that starts later in the campaign (GameStart.AfterFirstMaps).
 		[Fact]
 		public void TheTutorialAndTheFirstMapAreWonInTurnAndOpenTheNextMaps()
 		{
-			GameStart.AfterFirstMaps();
+			GameStart.PlayFirstMaps();
 		}
 
-		// Played once for every test that starts later in the campaign (GameStart.AfterFirstMaps).
 		internal static void WinTheTutorialAndTheFirstMap()
 		{
 			var output = new StringWriter();

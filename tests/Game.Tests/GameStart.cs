@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using MW2.Gameplay;
@@ -6,8 +7,11 @@ using MW2.Gameplay.Modules.Gameplay;
 using UnityEngine;
 using UnityEngine.UI.Windows;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Game.Tests.CampaignFirst", "Game.Tests")]
 
 namespace Game.Tests
 {
@@ -82,18 +86,21 @@ namespace Game.Tests
 			host.RunUntil(() => battle.GetTick() >= target || battle.status != Battle.Status.Started, 10f);
 		}
 
-		// A player who has won the tutorial and the first campaign map: played once (CampaignTests), then copied for each test.
+		// A player who has won the tutorial and the first campaign map: played by CampaignTests (run first, CampaignFirst), or
+		// once by the first test that needs it, then copied for each test.
 		private static string afterFirstMaps;
+
+		public static void PlayFirstMaps()
+		{
+			var folder = NewDataFolder();
+			Environment.SetEnvironmentVariable(DataVariable, folder);
+			Isolated.Run(CampaignTests.WinTheTutorialAndTheFirstMap);
+			afterFirstMaps = folder;
+		}
 
 		public static string AfterFirstMaps()
 		{
-			if (afterFirstMaps == null)
-			{
-				var folder = NewDataFolder();
-				Environment.SetEnvironmentVariable(DataVariable, folder);
-				Isolated.Run(CampaignTests.WinTheTutorialAndTheFirstMap);
-				afterFirstMaps = folder;
-			}
+			if (afterFirstMaps == null) PlayFirstMaps();
 			var copy = NewDataFolder();
 			foreach (var file in Directory.GetFiles(afterFirstMaps, "*", SearchOption.AllDirectories))
 			{
@@ -106,5 +113,14 @@ namespace Game.Tests
 		}
 
 		public static string Data => Environment.GetEnvironmentVariable(DataVariable);
+	}
+
+	// The campaign's test runs first: the player it leaves after the first maps is the one later tests start from.
+	public sealed class CampaignFirst : ITestCollectionOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+		{
+			return collections.OrderBy(x => x.DisplayName.EndsWith("." + nameof(CampaignTests)) ? 0 : 1);
+		}
 	}
 }

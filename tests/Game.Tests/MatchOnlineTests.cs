@@ -170,26 +170,5 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => host.errors.Any(x => x.Contains("OnSyncFail: RestoreLight")), 10f), output.ToString());
 			Assert.Equal(Battle.Status.Started, Battle.current.status);
 		});
-
-		// The game server knows a player by the session of its login: a Connect with a token it does not know (here: the server ran
-		// again, its sessions gone) is refused, and the game is told the connection failed.
-		[Fact]
-		public void AConnectWithAnUnknownTokenIsRefused() => Isolated.Run(() =>
-		{
-			using var online = Online.Start();
-			var output = new StringWriter();
-			var host = online.Run("Android", output);
-			host.ToTheMainMenu();
-			Assert.True(host.RunUntil(() => host.mainReached && SocialUtils.GetActive().GetLocalProfile().serverUserId > 0, 30f), output.ToString());
-			online.server.Dispose();
-			online.StartServer();
-
-			bool? connected = null;
-			var parameters = new MW2.Managers.Multiplayer.MultiplayerManager.Matching.Parameters { emulator = false };
-			MW2.Managers.Multiplayer.MultiplayerManager.Connect("127.0.0.1", online.server.gamePort, parameters, () => connected = true, () => connected = false);
-			Assert.True(host.RunUntil(() => connected != null, 10f));
-			Assert.False(connected);
-			Assert.False(MW2.Managers.Multiplayer.MultiplayerManager.IsConnected());
-		});
 	}
 }

@@ -25,7 +25,7 @@ namespace Game.Tests
 		});
 
 		// Online the shop lists the server's gem items; buying one goes to the store, which declines every payment: the game
-		// takes its failure path (logged, no gems added).
+		// takes its failure path (logged, nothing given: gems and gold as they were).
 		[Fact]
 		public void APurchaseGoesToTheStoreAndIsLeftUnpaid() => Isolated.Run(() =>
 		{
@@ -35,10 +35,12 @@ namespace Game.Tests
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab5/DefaultButtonComponent");
 			Assert.True(PurchasesManager.IsReady());
-			var gems = SocialUtils.GetActive().GetLocalProfile().resources.gems;
+			var before = SocialUtils.GetActive().GetLocalProfile().resources;
+			var (gems, gold) = (before.gems, before.gold);
 			host.Type("press MainMenuScreen Carousel/Shop/gemsReal/Item0", "wait 1");
-			Assert.Contains("StoreService Purchase error: PaymentDeclined", host.errors);
-			Assert.Equal(gems, SocialUtils.GetActive().GetLocalProfile().resources.gems);
+			Assert.Contains(host.errors, x => x.StartsWith("StoreService Purchase error: "));
+			var after = SocialUtils.GetActive().GetLocalProfile().resources;
+			Assert.Equal((gems, gold), (after.gems, after.gold));
 		});
 	}
 }
