@@ -478,6 +478,7 @@ namespace MW2.Gameplay
 			for (var i = 0; i < points.Count; ++i)
 			{
 				points[i].baseModule.OnAfterRestore();
+				points[i].viewController.UpdateValue();
 			}
 
 			battle.units.RestoreGroups(this.groups.list);

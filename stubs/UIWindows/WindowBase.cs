@@ -13,7 +13,7 @@ namespace UnityEngine.UI.Windows {
     /// A window: created by WindowSystem from its prefab (or on a new object), with a layout whose containers and
     /// components are adopted from the prefab or made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then
     /// components) → OnWindowLayoutComplete → OnShowBegin (modules, window, components) → OnShowEnd (held while a show wait
-    /// counter is open) →
+    /// counter is open or the window is paused) →
     /// OnWindowActive/OnWindowOpen; Hide: OnHideBegin → OnHideEnd → OnDeinit (next frame, then destroyed).
     /// </summary>
     public class WindowBase : WindowObject, IWindow, IFunctionIteration {
@@ -94,7 +94,8 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        /// <summary>Holds the window inactive (input handlers check the active state) until Resume.</summary>
+        /// <summary>Holds the window inactive (input handlers check the active state) until Resume; a window paused before its show
+        /// ends (the game pauses it in OnInit) ends its show when it is resumed.</summary>
         public void Pause() {
 
             if (this.paused == true) return;
@@ -109,6 +110,7 @@ namespace UnityEngine.UI.Windows {
             if (this.paused == false) return;
             this.paused = false;
             if (this.GetActiveState() == ActiveState.Active) this.RunActive(true);
+            if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
         }
         #endregion
@@ -380,7 +382,7 @@ namespace UnityEngine.UI.Windows {
             this.showWaitCounter = 0;
             var finished = false;
             this.showEnd = () => {
-                if (finished == true || this.state != WindowObjectState.Shown) return;
+                if (finished == true || this.state != WindowObjectState.Shown || this.paused == true) return;
                 finished = true;
                 this.DoShowEnd(parameters);
             };

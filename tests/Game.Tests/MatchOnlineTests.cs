@@ -62,6 +62,11 @@ namespace Game.Tests
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<EndMatchScreen>() != null, 20f), output + "\npeer:\n" + peer.Output);
 			Assert.Equal(Battle.Results.LocalStatus.Victory, Battle.current.results.localStatus);
 			Assert.True(host.RunUntil(() => peer.Printed("shown EndMatchScreen"), 10f), peer.Output);
+			// The winner's screen shows the players with the rating change and the chest won (the defeat hint alone is hidden).
+			host.Type("list");
+			Assert.Contains("players/ffa/Item0/ratingDelta \"+16\"", output.ToString());
+			Assert.Contains("chest/caption \"Chest|1\"", output.ToString());
+			Assert.DoesNotContain("hint/text", output.ToString());
 
 			var match = Answer<HistoryListTO>(host, x => NetworkManager.GetBattlesHistory(me, x)).list.Single();
 			Assert.Equal(20001, match.mapId);
@@ -105,9 +110,12 @@ namespace Game.Tests
 			host.Type("press EndMatchScreen ContinueButton/ButtonComponent", "await MainConsoleScreen");
 
 			host.Type("press MainConsoleScreen profileButton", "press ProfileScreen matchesHistoryButtonLinker/ButtonComponent", "wait 0.5");
-			host.Type("press ReplaysScreen Item0/button", "await HUDScreen");
+			host.Type("press ReplaysScreen Item0/button", "await HUDScreen", "wait 1");
 			var replay = Battle.current;
 			Assert.True(replay.HasMode(Battle.Mode.Replay));
+			// It waits paused at its start until Play.
+			Assert.Equal(Battle.Status.Paused, replay.status);
+			Assert.InRange(replay.GetTick(), 0, 5);
 
 			// Played, paused (the battle holds), sought to the middle, played to its end: the moves of the match are done again.
 			host.Type("press HUDScreen Replay/playButton");
@@ -122,8 +130,12 @@ namespace Game.Tests
 			Assert.InRange(replay.GetTick(), end / 2 - 10, end / 2 + 10);
 			host.Type("press HUDScreen Replay/playButton");
 			Assert.True(host.RunUntil(() => GameStart.Point(2).GetOwner().info.color == color, 10f));
-			// At its end the replay stops by itself (its HUD pauses it).
+			// At its end the replay stops by itself (its HUD pauses it) and shows its last board, each point's label its count.
 			Assert.True(host.RunUntil(() => replay.status == Battle.Status.Paused, 10f), replay.GetTick() + " of " + end);
+			host.Type("wait 0.3");
+			Assert.InRange(replay.GetTick(), end - 15, end);
+			Assert.Equal(color, GameStart.Point(2).GetOwner().info.color);
+			Assert.All(replay.gameplay.points, x => Assert.Equal(((int)x.GetValue()).ToString(), x.viewController.hud.text.GetText()));
 		});
 
 		// This game loses its connection mid-battle (the game's own network failure path) while the peer moves: it connects again,

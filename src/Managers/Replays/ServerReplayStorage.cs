@@ -61,12 +61,12 @@ namespace MW2.Managers.Replays {
 
         /// <summary>
         /// The server sends a replay as packed package blocks (one per recorded player); they are
-        /// joined into one block. Null when the replay cannot be had.
+        /// joined into one block (none: a match without moves). Null when the replay cannot be had.
         /// </summary>
         protected override void LoadReplayData(Int64 matchId, Action<Byte[]> callback) {
             NetworkManager.GetReplayRPCs(matchId, response => {
                 var blocks = response.WithError() == false && response.data != null ? response.data.listEx : null;
-                if (blocks == null || blocks.Count == 0) {
+                if (blocks == null) {
                     UseCallback(callback, (Byte[])null);
                     return;
                 }

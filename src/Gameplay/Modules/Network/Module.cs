@@ -195,11 +195,12 @@ namespace MW2.Gameplay.Modules.Network
 
             if (Battle.current == null) return;
 
-            // Snapshots are saved once per period and never twice for one tick; in single player
-            // only the save mark moves.
-            if (tick > lastSavedStateTick && tick % stateHistoryUpdatePeriod == 0)
+            // Snapshots are saved once per period (and at a replay's last tick, where its end
+            // rewinds to) and never twice for one tick; in single player (not a replay) only the
+            // save mark moves.
+            if (tick > lastSavedStateTick && (tick % stateHistoryUpdatePeriod == 0 || battle.HasMode(Battle.Mode.Replay) && tick == GetMaxReplayTick()))
             {
-                if (Battle.current.parameters.common.isMultiplayer)
+                if (Battle.current.parameters.common.isMultiplayer || Battle.current.HasMode(Battle.Mode.Replay))
                 {
                     var overwritedTick = statesHistory.Store(tick, state);
                     Battle.current.SetLastOverwritedHistoryTick(overwritedTick);
