@@ -24,10 +24,12 @@ namespace UnityEngine.UI.Windows {
             public int id;
         }
 
-        /// <summary>Set in the window's prefab: a window kept out of the history (an overlay without content) never becomes the current window.</summary>
+        /// <summary>Set in the window's prefab: a window kept out of the history (an overlay without content) never becomes the current window;
+        /// one never destroyed (a listener for the whole session) stays open through every HideAllAndClean.</summary>
         [Serializable]
         public class Preferences {
             public bool addInHistory = true;
+            public bool dontDestroyEver;
         }
 
         public int windowId;

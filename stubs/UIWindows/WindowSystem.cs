@@ -420,7 +420,7 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        /// <summary>Hides every open window but except; forceAll also closes the async loader.</summary>
+        /// <summary>Hides every open window but except and those never destroyed; forceAll also closes the async loader.</summary>
         public static void HideAllAndClean(WindowBase except, Action callback = null, bool forceAll = false, bool immediately = false) {
 
             HideAllAndClean(new List<WindowBase>() { except }, callback, forceAll, immediately);
@@ -436,7 +436,7 @@ namespace UnityEngine.UI.Windows {
         public static void HideAllAndClean(List<WindowBase> except, Action callback, bool forceAll, bool immediately) {
 
             if (forceAll == true) HideAsyncLoader();
-            HideAll_INTERNAL(x => except == null || except.Contains(x) == false, () => {
+            HideAll_INTERNAL(x => (except == null || except.Contains(x) == false) && x.preferences.dontDestroyEver == false, () => {
                 WindowSystemResources.Cleanup();
                 if (callback != null) callback();
             });

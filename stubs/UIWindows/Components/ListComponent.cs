@@ -70,6 +70,13 @@ namespace UnityEngine.UI.Windows.Components {
 
         private WindowComponent Create(Type type) {
 
+            // A copied linker (a list's item made from its template) holds an unlinked copy of what the template linked: it goes.
+            for (var i = this.transform.childCount - 1; i >= 0; --i) {
+
+                if (this.transform.GetChild(i).GetComponent<WindowComponent>() != null) Object.DestroyImmediate(this.transform.GetChild(i).gameObject);
+
+            }
+
             WindowComponent source = this.prefabNoResource;
             if (source == null && this.prefabResource != null) source = this.prefabResource.GetDirectRef<WindowComponent>();
 
