@@ -89,6 +89,8 @@ public sealed class Host {
         Headless.ApplicationQuit();
         var ok = (host.mainReached == true && host.exceptionsBeforeMain == 0);
         if (ok == false) Console.Error.WriteLine(host.mainReached == false ? "host: the main menu was not reached" : "host: an exception was logged before the main menu");
+        // The player's quit ends the program, whatever threads of the game (its connections) still run.
+        Environment.Exit(ok == true ? 0 : 1);
         return (ok == true ? 0 : 1);
 
     }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine (UnityEngine): the host API of the stand-in itself, for the start program and the tests.
 //
-// UnityEngine.Headless plays the engine's player: nothing runs by itself.
+// UnityEngine.Headless plays the engine's player: nothing runs by itself. An exception a thread of the game leaves unhandled is logged
+// (the thread ends) and the program goes on.
 //   Frame(deltaTime)              runs one frame: time advances by deltaTime (scaled by Time.timeScale for game time), pending Start,
 //                                 Update, due Invokes, coroutines (null / WaitForSeconds / operations), LateUpdate, then the objects
 //                                 Destroy()ed during the frame go, then WaitForEndOfFrame coroutines.
@@ -18,12 +19,24 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
     public static class Headless
     {
         static string playerPrefsFolder, resourcesFolder;
+
+        // The engine's player logs an exception that a thread of the game leaves unhandled and goes on (that thread ends), where .NET
+        // would end the process. The handler is the process's: the first player sets it (the tests start several in one process).
+        static Headless()
+        {
+            try
+            {
+                ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.Error.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); return true; });
+            }
+            catch (InvalidOperationException) { }
+        }
 
         public static void Frame(float deltaTime) { PlayerLoop.Frame(deltaTime); }
 
