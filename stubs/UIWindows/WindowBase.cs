@@ -13,7 +13,7 @@ namespace UnityEngine.UI.Windows {
     /// A window: created by WindowSystem from its prefab (or on a new object), with a layout whose containers and
     /// components are adopted from the prefab or made on demand. Life cycle: parameters → OnPreInit → OnInit (window, then
     /// components) → OnWindowLayoutComplete → OnShowBegin (modules, window, components) → OnShowEnd (held while a show wait
-    /// counter is open) →
+    /// counter is open or the window is paused) →
     /// OnWindowActive/OnWindowOpen; Hide: OnHideBegin → OnHideEnd → OnDeinit (next frame, then destroyed).
     /// </summary>
     public class WindowBase : WindowObject, IWindow, IFunctionIteration {
@@ -24,10 +24,12 @@ namespace UnityEngine.UI.Windows {
             public int id;
         }
 
-        /// <summary>Set in the window's prefab: a window kept out of the history (an overlay without content) never becomes the current window.</summary>
+        /// <summary>Set in the window's prefab: a window kept out of the history (an overlay without content) never becomes the current window;
+        /// one never destroyed (a listener for the whole session) stays open through every HideAllAndClean.</summary>
         [Serializable]
         public class Preferences {
             public bool addInHistory = true;
+            public bool dontDestroyEver;
         }
 
         public int windowId;
@@ -94,7 +96,8 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        /// <summary>Holds the window inactive (input handlers check the active state) until Resume.</summary>
+        /// <summary>Holds the window inactive (input handlers check the active state) until Resume; a window paused before its show
+        /// ends (the game pauses it in OnInit) ends its show when it is resumed.</summary>
         public void Pause() {
 
             if (this.paused == true) return;
@@ -109,6 +112,7 @@ namespace UnityEngine.UI.Windows {
             if (this.paused == false) return;
             this.paused = false;
             if (this.GetActiveState() == ActiveState.Active) this.RunActive(true);
+            if (this.showWaitCounter == 0 && this.showEnd != null) this.showEnd();
 
         }
         #endregion
@@ -380,7 +384,7 @@ namespace UnityEngine.UI.Windows {
             this.showWaitCounter = 0;
             var finished = false;
             this.showEnd = () => {
-                if (finished == true || this.state != WindowObjectState.Shown) return;
+                if (finished == true || this.state != WindowObjectState.Shown || this.paused == true) return;
                 finished = true;
                 this.DoShowEnd(parameters);
             };
