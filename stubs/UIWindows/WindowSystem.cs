@@ -67,6 +67,13 @@ namespace UnityEngine.UI.Windows {
 
         }
 
+        /// <summary>The call passes the parameters (the list given beside it, when there is one, is passed only without it).</summary>
+        public static T Show<T>(Action<T> onParametersPassCall, params object[] parameters) where T : WindowBase {
+
+            return Show_INTERNAL<T>(null, null, onParametersPassCall, parameters);
+
+        }
+
         /// <summary>Passes the parameters to the window's OnParametersPass overload that takes them.</summary>
         public static T Show<T>(params object[] parameters) where T : WindowBase {
 
