@@ -326,7 +326,7 @@ namespace MW2.UI.Menu.FriendsPopup.Components
             }, resp =>
             {
                 this.EndLoad();
-            });
+            }, this.ignoreList != null);
         }
 
         private void RefreshComplete(System.Action<IProfile, string> onChoose, Action<IProfile> onAddClick, Action<IProfile> onRemoveClick, IProfile[] friends, INotificationFriendRequest[] requests)
