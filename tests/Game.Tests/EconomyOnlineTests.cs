@@ -33,9 +33,11 @@ namespace Game.Tests
 			public MW2.ServerApi.ProfileResponseTO data;
 		}
 
-		// The new account's chest slot: started from its screen, then opened at once for gems; its drop is in the profile.
+		// The new account's chest slot, from the rating tab: started from its screen, then opened at once for gems; its drop is in
+		// the profile. The chest's view opens at a tap, the next tap shows the drop (its cards and gold), the next turns the
+		// cards, and the last one goes back to the menu.
 		[Fact]
-		public void ChestStartedThenOpenedForGemsGivesItsDrop() => Isolated.Run(() =>
+		public void ChestStartedThenOpenedForGemsShowsItsDrop() => Isolated.Run(() =>
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
@@ -44,24 +46,35 @@ namespace Game.Tests
 			var slot = profile.chests.GetSlotChests().Single();
 			var gold = profile.resources.gold;
 
-			ChestsManager.OpenChest(slot.slotId, result => { });
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<StartChestScreen>() != null, 5f), output.ToString());
+			host.Execute("press NewNewsScreen ButtonComponent");
+			host.Execute("press MainMenuScreen Rating/chests/Slot" + slot.slotId);
+			Assert.NotNull(WindowSystem.FindOpened<StartChestScreen>());
 			host.Execute("press StartChestScreen Tag5/ButtonComponent");
 			Assert.True(host.RunUntil(() => slot.started, 5f), output.ToString());
 			Assert.True(ServerProfile(host).data.chests.slots.Single().started);
 
-			ChestsManager.OpenChest(slot.slotId, result => { });
-			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<StartChestScreen>() != null, 5f), output.ToString());
+			host.Execute("press MainMenuScreen Rating/chests/Slot" + slot.slotId);
 			host.Execute("press StartChestScreen Tag6/CostButtonComponent");
 			Assert.True(host.RunUntil(() => profile.chests.GetSlotChests().Length == 0, 5f), output.ToString());
-			Assert.NotNull(WindowSystem.FindOpened<OpenChestScreen>());
-			Assert.True(host.errors.Count == 0, string.Join("\n", host.errors));
 			var server = ServerProfile(host).data;
 			Assert.Empty(server.chests.slots);
 			Assert.True(server.gold > gold);
 			Assert.Equal(server.gold, profile.resources.gold);
 			Assert.Equal(server.gems, profile.resources.gems);
 			Assert.Equal(server.heroes.Single(x => x.clientId == 1).cards, profile.GetHeroItem(1).cards);
+
+			var screen = WindowSystem.FindOpened<OpenChestScreen>();
+			var cards = screen.GetComponentInChildren<MW2.UI.Mobile.Craft.OpenChest.Components.CardsComponent>();
+			host.Type("touch down 960 540", "touch up 960 540");
+			Assert.False(cards.list.IsVisible());
+			host.Type("touch down 960 540", "touch up 960 540");
+			Assert.True(cards.list.IsVisible());
+			Assert.Equal(server.gold - gold, int.Parse(cards.gold.GetText()));
+			Assert.True(cards.list.Count() > 0);
+			host.Type("touch down 960 540", "touch up 960 540", "touch down 960 540", "touch up 960 540");
+			Assert.Equal(WindowObjectState.Hidden, screen.GetState());
+			Assert.IsType<MW2.UI.Mobile.MainMenu.MainMenuScreen>(WindowSystem.GetCurrentWindow());
+			Assert.True(host.errors.Count == 0, string.Join("\n", host.errors));
 		});
 
 		// The new account's hero (level 1, two cards of each skill): crafted from its screen (the heroes tab) with enough cards; then it has

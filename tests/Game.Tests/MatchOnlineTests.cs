@@ -44,19 +44,29 @@ namespace Game.Tests
 			return answer.data;
 		}
 
-		// The peer gives up (its surrender key): the server tells this player it has won; both report the end, and the server's
-		// merged result comes back: the win, the rating taken from the loser, the match in both histories, a chest in a free slot.
+		// This Android player asks for a rating match from the rating tab (past the first-match warning and, its hero out of
+		// charges, the recharge screen's skip), the desktop peer from its multiplayer screen; the peer gives up (its surrender
+		// key): the server tells this player it has won; both report the end, and the server's merged result comes back: the win,
+		// the rating taken from the loser, the match in both histories, a chest in a free slot, which the tab shows and opens.
 		[Fact]
-		public void TwoPlayersPlayARatingMatchToItsEnd() => Isolated.Run(() =>
+		public void ARatingMatchFromTheAndroidRatingTabToItsEndAndItsChestOpened() => Isolated.Run(() =>
 		{
 			using var online = Online.Start();
 			using var peer = new Peer(online);
 			peer.Login("peer@example.com");
 			var output = new StringWriter();
-			var host = Login(online, output, "me@example.com");
+			var host = online.Run("Android", output);
+			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
-			var slots = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile).chests.slots.Length;
-			StartRatingMatch(host, peer, output);
+			var before = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);
+			var charges = SocialUtils.GetActive().GetLocalProfile().GetHeroItem().charges;
+			charges.sec = charges.secMax;
+
+			peer.Type("press MainConsoleScreen mpButton2", "press MultiplayerHeroSelectionScreen actionButton");
+			host.Type("press MainMenuScreen goBattleButtonLinker/ButtonComponent", "press RequestPopupScreen BUTTON_2/ButtonComponent",
+				"press RechargeVariantsScreen skipButton");
+			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 40f), output + "\npeer:\n" + peer.Output);
+			Assert.True(Battle.current.parameters.common.isMultiplayer);
 
 			peer.Type("key F10");
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<EndMatchScreen>() != null, 20f), output + "\npeer:\n" + peer.Output);
@@ -75,15 +85,19 @@ namespace Game.Tests
 			Assert.Equal(match.matchId, Answer<HistoryListTO>(host, x => NetworkManager.GetBattlesHistory(theirs.userInfo.userId, x)).list.Single().matchId);
 			var profile = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);
 			Assert.Equal(16, profile.leagueRating);
-			Assert.Equal(slots + 1, profile.chests.slots.Length);
+			var won = profile.chests.slots.Single(x => before.chests.slots.All(y => y.slotId != x.slotId));
 
-			// Back in the menu, the league's board shows the new ratings: the winner first.
-			host.Type("press EndMatchScreen ContinueButton/ButtonComponent", "await MainConsoleScreen", "press MainConsoleScreen mpButton2",
-				"press MultiplayerHeroSelectionScreen LeagueInfoComponent", "await LeaguesScreen");
+			// Back in the menu, the rating tab's league board shows the new ratings (the winner first), and the won chest is in
+			// its slot: opened there for gems before its time.
+			host.Type("press EndMatchScreen ContinueButton/ButtonComponent", "await MainMenuScreen", "press MainMenuScreen Rating/leagueInfo", "await LeaguesScreen");
 			string[] rows = null;
-			Assert.True(host.RunUntil(() => (rows = WindowSystem.FindOpened<MW2.UI.Consoles.Profile.Leagues.LeaguesScreen>().GetComponentsInChildren<MW2.Menu.Components.Leagues.LeaderboardCellComponent>(false)
+			Assert.True(host.RunUntil(() => (rows = WindowSystem.FindOpened<MW2.UI.Mobile.Common.Leagues.LeaguesScreen>().GetComponentsInChildren<MW2.Menu.Components.Leagues.LeaderboardCellComponent>(false)
 				.Where(x => x.name.StartsWith("Item") && x.containerContent.IsVisible()).Select(x => x.username.GetText() + " " + x.score.GetText()).ToArray()).Length == 2, 5f), output.ToString());
 			Assert.Equal(new[] { mine.userInfo.name + " 16", theirs.userInfo.name + " 0" }, rows);
+			host.Type("press MainMenuScreen Rating/chests/Slot" + won.slotId, "press StartChestScreen Tag6/CostButtonComponent", "await OpenChestScreen");
+			var after = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);
+			Assert.DoesNotContain(after.chests.slots, x => x.slotId == won.slotId);
+			Assert.Equal(profile.gems - MW2.Math.SecondsToGems(won.secMax), after.gems);
 		});
 
 		// The match played, it is in this player's history of replays: played from there, the replay runs the battle again from the
