@@ -67,7 +67,7 @@ namespace UnityEngine.UI.Windows {
 
         }
 
-        /// <summary>The call passes the parameters (the list given beside it, when there is one, is passed only without it).</summary>
+        /// <summary>The call passes the parameters (the list beside it is passed only when no call is given).</summary>
         public static T Show<T>(Action<T> onParametersPassCall, params object[] parameters) where T : WindowBase {
 
             return Show_INTERNAL<T>(null, null, onParametersPassCall, parameters);
