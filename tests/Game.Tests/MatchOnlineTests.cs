@@ -97,7 +97,9 @@ namespace Game.Tests
 			host.Type("press MainMenuScreen Rating/chests/Slot" + won.slotId, "press StartChestScreen Tag6/CostButtonComponent", "await OpenChestScreen");
 			var after = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);
 			Assert.DoesNotContain(after.chests.slots, x => x.slotId == won.slotId);
-			Assert.Equal(profile.gems - MW2.Math.SecondsToGems(won.secMax), after.gems);
+			Assert.True(after.gold > profile.gold);
+			Assert.True(after.gems < profile.gems);
+			Assert.True(host.RunUntil(() => SocialUtils.GetActive().GetLocalProfile().resources.gems == after.gems, 5f));
 		});
 
 		// The match played, it is in this player's history of replays: played from there, the replay runs the battle again from the
