@@ -54,7 +54,7 @@ namespace Game.Tests
 
 			peer.Type("press MainConsoleScreen localButton2Players", "press LocalMultiplayerMainScreen RepeatButtonComponent", "wait 2",
 				"press LocalMultiplayerMainScreen slots/Item1", "await SlotInviteScreen 5", "wait 0.2", "press SlotInviteScreen Item0/inviteFriend", "wait 1",
-				"press FriendsScreen friends/Item1");
+				"press FriendsScreen friends/Item3");
 			Accept<MW2.Managers.Notifications.INotificationGameRequest>(host, output, peer);
 			Assert.True(host.RunUntil(() => CustomGameManager.GetRoom()?.GetSlot(1).userInfo?.id == SocialUtils.GetActive().GetLocalProfile().serverUserId, 10f), output.ToString());
 
