@@ -15,7 +15,7 @@ namespace Game.Tests
 	{
 		private static Host Start(Online online, StringWriter output)
 		{
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			return host;
 		}

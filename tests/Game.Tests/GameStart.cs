@@ -87,24 +87,26 @@ namespace Game.Tests
 		}
 
 		// A player who has won the tutorial and the first campaign map: played by CampaignTests (run first, CampaignFirst), or
-		// once by the first test that needs it, then copied for each test.
-		private static string afterFirstMaps;
+		// once by the first test that needs it, then copied for each test (also from an isolated body: the folder is kept in the
+		// process's environment).
+		private const string FirstMapsVariable = "GAME_TESTS_FIRST_MAPS";
 
 		public static void PlayFirstMaps()
 		{
 			var folder = NewDataFolder();
 			Environment.SetEnvironmentVariable(DataVariable, folder);
 			Isolated.Run(CampaignTests.WinTheTutorialAndTheFirstMap);
-			afterFirstMaps = folder;
+			Environment.SetEnvironmentVariable(FirstMapsVariable, folder);
 		}
 
 		public static string AfterFirstMaps()
 		{
-			if (afterFirstMaps == null) PlayFirstMaps();
+			if (Environment.GetEnvironmentVariable(FirstMapsVariable) == null) PlayFirstMaps();
+			var played = Environment.GetEnvironmentVariable(FirstMapsVariable);
 			var copy = NewDataFolder();
-			foreach (var file in Directory.GetFiles(afterFirstMaps, "*", SearchOption.AllDirectories))
+			foreach (var file in Directory.GetFiles(played, "*", SearchOption.AllDirectories))
 			{
-				var target = Path.Combine(copy, Path.GetRelativePath(afterFirstMaps, file));
+				var target = Path.Combine(copy, Path.GetRelativePath(played, file));
 				Directory.CreateDirectory(Path.GetDirectoryName(target));
 				File.Copy(file, target);
 			}

@@ -34,7 +34,7 @@ namespace Game.Tests
 			Isolated.Run(() =>
 			{
 				var output = new StringWriter();
-				var host = GameStart.Run("Android", output);
+				var host = GameStart.Run("Android", output, GameStart.AfterFirstMaps());
 				Assert.True(host.ToTheMainMenu());
 				var menu = WindowSystem.FindOpened<MainMenuScreen>();
 				Assert.Equal(2, menu.carouselComponent.GetCurrentIndex());

@@ -61,7 +61,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start(serverUp: false);
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			Assert.True(SocialUtils.IsOfflineMode());
 

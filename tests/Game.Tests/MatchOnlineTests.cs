@@ -55,7 +55,7 @@ namespace Game.Tests
 			using var peer = new Peer(online);
 			peer.Login("peer@example.com");
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
 			var before = Answer<ProfileResponseTO>(host, NetworkManager.GetProfile);

@@ -19,7 +19,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			Assert.Contains("shown NewNewsScreen", output.ToString());
 
@@ -39,7 +39,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var others = new[] { new Online.Player(online, "second"), new Online.Player(online, "third") };
 

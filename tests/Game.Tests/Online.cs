@@ -34,9 +34,9 @@ namespace Game.Tests
 			this.server = Stand.Start(this.httpPort, this.chatPort, this.ports[2], AppContext.BaseDirectory);
 		}
 
-		public Host Run(string platform, StringWriter output = null)
+		public Host Run(string platform, StringWriter output = null, string data = null)
 		{
-			return Host.Start(new[] { "--platform", platform, "--data", GameStart.NewDataFolder(), "--cwd", this.folder }, output ?? new StringWriter());
+			return Host.Start(new[] { "--platform", platform, "--data", data ?? GameStart.NewDataFolder(), "--cwd", this.folder }, output ?? new StringWriter());
 		}
 
 		// Another player's client: a guest login on the server, then calls as that player (the game's request envelope).

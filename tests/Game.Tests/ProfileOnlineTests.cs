@@ -20,7 +20,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var profile = SocialUtils.GetActive().GetLocalProfile();
 			Assert.True(profile.nameIsDefault);
@@ -55,7 +55,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			host.ToTheMainMenu();
 			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
 			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
@@ -79,7 +79,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			host.ToTheMainMenu();
 			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
 			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;

@@ -56,7 +56,7 @@ namespace Game.Tests
 			Isolated.Run(() =>
 			{
 				var output = new StringWriter();
-				var host = GameStart.Run("Android", output);
+				var host = GameStart.Run("Android", output, GameStart.AfterFirstMaps());
 				Assert.True(host.ToTheMainMenu());
 				host.Execute("press MainMenuScreen Profile/statistic");
 				host.Execute("list");

@@ -16,7 +16,7 @@ namespace Game.Tests
 		[Fact]
 		public void SettingsChangedOnTheScreenAreAppliedSavedAndKeptAfterARestart()
 		{
-			Environment.SetEnvironmentVariable("GAME_TESTS_DATA", GameStart.NewDataFolder());
+			GameStart.AfterFirstMaps();
 			Isolated.Run(() =>
 			{
 				var output = new StringWriter();

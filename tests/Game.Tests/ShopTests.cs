@@ -14,7 +14,7 @@ namespace Game.Tests
 		[Fact]
 		public void OfflineTheShopTabListsNoProductsAndShowsItsNotice() => Isolated.Run(() =>
 		{
-			var host = GameStart.Run("Android");
+			var host = GameStart.Run("Android", null, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu());
 			host.Execute("press MainMenuScreen Tab5/DefaultButtonComponent");
 			Assert.NotNull(WindowSystem.FindOpened<NoInternetScreen>());
@@ -31,7 +31,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new System.IO.StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Tab5/DefaultButtonComponent");
 			Assert.True(PurchasesManager.IsReady());
