@@ -44,8 +44,8 @@ namespace Game.Tests
 			return answer.data;
 		}
 
-		// This Android player asks for a rating match from the rating tab (past the first-match warning and, its hero out of
-		// charges, the recharge screen's skip), the desktop peer from its multiplayer screen; the peer gives up (its surrender
+		// This Android player asks for a rating match from the rating tab (past the first-match warning and, its hero's charges
+		// spent as its skill used in real matches spends them, the recharge screen's skip), the desktop peer from its multiplayer screen; the peer gives up (its surrender
 		// key): the server tells this player it has won; both report the end, and the server's merged result comes back: the win,
 		// the rating taken from the loser, the match in both histories, a chest in a free slot, which the tab shows and opens.
 		[Fact]

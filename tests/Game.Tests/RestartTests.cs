@@ -17,7 +17,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Execute("press NewNewsScreen ButtonComponent");
 
@@ -38,7 +38,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output);
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			var first = SocialUtils.GetActive().GetLocalProfile().serverUserId;
 			host.Type("press NewNewsScreen ButtonComponent", "press MainMenuScreen Profile/settingsButton/Button(Clone)",
