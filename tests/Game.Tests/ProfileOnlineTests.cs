@@ -47,6 +47,18 @@ namespace Game.Tests
 			return result;
 		}
 
+		// This player online (its chat connected), and another player's client that asks it to be friends: the request arrives.
+		private static Host AskedByAnother(Online online, StringWriter output, out long me, out Online.Player other)
+		{
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
+			Assert.True(host.ToTheMainMenu() && host.RunUntil(() => ChatManager.instance.IsConnected(), 30f), output.ToString());
+			me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
+			other = new Online.Player(online, "other-device");
+			other.Call("v/friend/add", "IdTO", "\"id\":" + me);
+			Assert.True(host.RunUntil(() => FriendRequests().Length == 1, 5f), output.ToString());
+			return host;
+		}
+
 		// Another player asks this one: the requester lists no friend yet and this player takes it for none; the request shows in
 		// this player's friends screen, whose row opens the requester's profile, and adding from there accepts it: both list
 		// each other as friends.
@@ -55,13 +67,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
-			host.ToTheMainMenu();
-			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
-			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
-			var other = new Online.Player(online, "other-device");
-			other.Call("v/friend/add", "IdTO", "\"id\":" + me);
-			Assert.True(host.RunUntil(() => FriendRequests().Length == 1, 5f), output.ToString());
+			var host = AskedByAnother(online, output, out var me, out var other);
 			Assert.Empty(other.Call("v/friend/getAll")["list"]);
 
 			host.Execute("press MainMenuScreen friendsButtonLinker/ButtonComponent");
@@ -79,14 +85,7 @@ namespace Game.Tests
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
-			host.ToTheMainMenu();
-			Assert.True(host.RunUntil(() => host.mainReached && ChatManager.instance.IsConnected(), 30f), output.ToString());
-			var me = SocialUtils.GetActive().GetLocalProfile().serverUserId;
-
-			var other = new Online.Player(online, "other-device");
-			other.Call("v/friend/add", "IdTO", "\"id\":" + me);
-			Assert.True(host.RunUntil(() => FriendRequests().Length == 1, 5f), output.ToString());
+			var host = AskedByAnother(online, output, out var me, out var other);
 			var request = FriendRequests()[0];
 			Assert.Equal(other.id, request.GetSenderId());
 
