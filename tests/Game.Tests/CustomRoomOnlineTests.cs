@@ -44,8 +44,41 @@ namespace Game.Tests
 			peer.Login("host@example.com");
 			var output = new StringWriter();
 			var host = MatchOnlineTests.Login(online, output, "friend@example.com");
-			Assert.True(host.RunUntil(() => peer.Printed("shown MainConsoleScreen"), 30f), peer.Output);
+			InvitedByAFriend(host, output, peer);
 
+			foreach (var lines in new[] { peer.Type, (System.Action<string[]>)host.Type })
+			{
+				lines(new[] { "press LocalMultiplayerMainScreen goBattle/ButtonComponent", "await LocalMultiplayerHeroSelectionScreen 5", "press LocalMultiplayerHeroSelectionScreen actionButton" });
+			}
+			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 30f), output + "\npeer:\n" + peer.Output);
+			Assert.True(Battle.current.matchingParameters.real);
+			Assert.True(host.RunUntil(() => peer.Printed("Battle / Started / Multiplayer: True"), 10f), peer.Output);
+		});
+
+		// On Android the accepted invitation opens the room's popup over the platform's default window, the main menu (it
+		// registers itself as that default when shown); the back key leaves the room, and the main menu is left.
+		[Fact]
+		public void AnAndroidFriendLeavesTheRoomItWasInvitedToForTheMainMenu() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			using var peer = new Peer(online);
+			peer.Login("host@example.com");
+			var output = new StringWriter();
+			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
+			Assert.True(host.ToTheMainMenu(), output.ToString());
+			InvitedByAFriend(host, output, peer);
+			Assert.NotNull(GameStart.Shown<MW2.UI.Mobile.Multiplayer.CustomPopup.CustomPopupScreen>());
+
+			host.Type("key Escape");
+			Assert.True(host.RunUntil(() => GameStart.Shown<MW2.UI.Mobile.Multiplayer.CustomPopup.CustomPopupScreen>() == null, 5f), output.ToString());
+			Assert.NotNull(GameStart.Shown<MW2.UI.Mobile.MainMenu.MainMenuScreen>());
+		});
+
+		// The peer adds this game's player as a friend, makes a room and invites it; this game accepts both in its popup and sits
+		// in the room.
+		private static void InvitedByAFriend(Host host, StringWriter output, Peer peer)
+		{
+			Assert.True(host.RunUntil(() => peer.Printed("shown MainConsoleScreen"), 30f), peer.Output);
 			peer.Type("press MainConsoleScreen profileButton", "press ProfileScreen friendsButtonLinker/ButtonComponent", "type FriendsScreen inputField Player",
 				"press FriendsScreen searchButtonLinker/ButtonComponent", "wait 1", "press FriendsScreen FriendsView(Clone)/Item1", "wait 1",
 				"press ProfileScreen addFriendButtonLinker/ButtonComponent", "wait 0.5", "press ProfileScreen backButton", "press FriendsScreen backButton");
@@ -57,15 +90,7 @@ namespace Game.Tests
 				"press FriendsScreen friends/Item3");
 			Accept<MW2.Managers.Notifications.INotificationGameRequest>(host, output, peer);
 			Assert.True(host.RunUntil(() => CustomGameManager.GetRoom()?.GetSlot(1).userInfo?.id == SocialUtils.GetActive().GetLocalProfile().serverUserId, 10f), output.ToString());
-
-			foreach (var lines in new[] { peer.Type, (System.Action<string[]>)host.Type })
-			{
-				lines(new[] { "press LocalMultiplayerMainScreen goBattle/ButtonComponent", "await LocalMultiplayerHeroSelectionScreen 5", "press LocalMultiplayerHeroSelectionScreen actionButton" });
-			}
-			Assert.True(host.RunUntil(() => Battle.current != null && Battle.current.status == Battle.Status.Started, 30f), output + "\npeer:\n" + peer.Output);
-			Assert.True(Battle.current.matchingParameters.real);
-			Assert.True(host.RunUntil(() => peer.Printed("Battle / Started / Multiplayer: True"), 10f), peer.Output);
-		});
+		}
 
 		// The notification of that kind arrives and its row in the notifications popup is accepted.
 		private static void Accept<T>(Host host, StringWriter output, Peer peer)

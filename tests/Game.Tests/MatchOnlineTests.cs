@@ -16,10 +16,10 @@ namespace Game.Tests
 	// on the desktop UI with their own e-mail accounts: rating matching, the battle relayed between them, its end.
 	public class MatchOnlineTests
 	{
-		// This game logged in by e-mail, up to the main console.
-		public static Host Login(Online online, StringWriter output, string email)
+		// This game logged in by e-mail, up to the main console (tvOS: its main screen).
+		public static Host Login(Online online, StringWriter output, string email, string platform = "LinuxPlayer")
 		{
-			var host = online.Run("LinuxPlayer", output);
+			var host = online.Run(platform, output);
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<LoginScreen>()?.GetComponentInChildren<LoginComponent>(false)?.IsVisible() == true, 30f), output.ToString());
 			host.Type("type LoginScreen email " + email, "type LoginScreen password secret", "press LoginScreen loginButton");
 			Assert.True(host.RunUntil(() => host.mainReached, 30f), output.ToString());

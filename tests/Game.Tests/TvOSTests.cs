@@ -21,5 +21,18 @@ namespace Game.Tests
 			Assert.NotNull(WindowSystem.FindOpened<CampaignScreen>());
 			Assert.Contains("Points/Map66661/button", output.ToString());
 		});
+
+		// Online (the e-mail login), a campaign battle left from the pause menu comes back to the platform's default window,
+		// MainScreen, which registers itself as that default when shown.
+		[Fact]
+		public void ACampaignBattleLeftFromThePauseMenuComesBackToMainScreen() => Isolated.Run(() =>
+		{
+			using var online = Online.Start();
+			var output = new StringWriter();
+			var host = MatchOnlineTests.Login(online, output, "tv@example.com", "tvOS");
+			host.Type("press MainScreen Tag0/ButtonComponent", "press CampaignGridScreen Item0", "press CampaignScreen Map66661/button",
+				"press CampaignMapInfoScreen actionButton", "await HUDScreen 30", "background", "foreground", "press PopupMenuScreen quitButton");
+			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<MainScreen>() != null, 20f), output.ToString());
+		});
 	}
 }

@@ -14,6 +14,14 @@ namespace MW2.Menu.Other
     /// </summary>
     public class MainMenuScreenBase : MobileContainer
     {
+        public override void OnShowEnd()
+        {
+            base.OnShowEnd();
+
+            // The mobile menu is the platform's default window, as the console screens set theirs.
+            WindowSystem.SetDefaultsForRuntime(this);
+        }
+
         public virtual CraftScreen FlowCraft(ProfileHero profileHero)
         {
             return WindowSystemFlow.DoFlow<CraftScreen>(this, 0, 0, false, false, w => w.OnParametersPass(profileHero), null, false);

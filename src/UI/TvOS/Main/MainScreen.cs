@@ -28,6 +28,15 @@ namespace MW2.UI.TvOS.Main {
 
         }
 
+        public override void OnShowEnd() {
+
+            base.OnShowEnd();
+
+            // The tvOS menu is the platform's default window, as the console screens set theirs.
+            WindowSystem.SetDefaultsForRuntime(this);
+
+        }
+
         private void OnSingle() {
 
             WindowSystem.Show<CampaignGridScreen>();
