@@ -12,12 +12,16 @@ namespace Game.Tests
 	// works); deleting the account from the settings starts the game again from MainLoaderScreen.
 	public class RestartTests
 	{
+		// A fresh player is sent into the first map at each login: the second login in the run finds the screen of the first
+		// (the display lists the same modes), so its house is at the same screen point, and a touch there sends from it.
 		[Fact]
 		public void AnUnknownSessionLogsOutWithTheErrorWindowAndANewLoginWorks() => Isolated.Run(() =>
 		{
 			using var online = Online.Start();
 			var output = new StringWriter();
-			var host = online.Run("Android", output, GameStart.AfterFirstMaps());
+			var host = online.Run("Android", output);
+			Assert.True(host.RunUntil(() => Host.FindWindow("UnitsGoScreen") != null, 30f), output.ToString());
+			var house = GameStart.At(0);
 			Assert.True(host.ToTheMainMenu(), output.ToString());
 			host.Execute("press NewNewsScreen ButtonComponent");
 
@@ -28,9 +32,14 @@ namespace Game.Tests
 			host.Execute("press MainMenuScreen Carousel/Profile/newsButtonLinker/ButtonComponent");
 			Assert.True(host.RunUntil(() => WindowSystem.FindOpened<InfoScreen>() != null, 5f), output.ToString().Substring(mark));
 			Assert.True(host.RunUntil(() => output.ToString().Substring(mark).Contains("shown LoginScreen"), 5f));
-			Assert.True(host.ToTheMainMenu(), output.ToString().Substring(mark));
+			Assert.True(host.RunUntil(() => Host.FindWindow("UnitsGoScreen") != null, 30f), output.ToString().Substring(mark));
 			Assert.Null(WindowSystem.FindOpened<InfoScreen>());
 			Assert.True(SocialUtils.GetActive().GetLocalProfile().serverUserId > 0);
+
+			Assert.Equal(house, GameStart.At(0));
+			var value = GameStart.Point(0).GetValue();
+			host.Type("wait 1", "touch down " + house, "touch move " + GameStart.At(2), "touch up " + GameStart.At(2), "wait 0.5");
+			Assert.True(GameStart.Point(0).GetValue() < value);
 		});
 
 		[Fact]
