@@ -56,7 +56,7 @@ namespace Game.Tests
 		});
 
 		// On Android the accepted invitation opens the room's popup over the platform's default window, the main menu (it
-		// registers itself as that default when shown); the back key leaves the room, and the main menu is left.
+		// registers itself as that default when shown); the back key leaves the room, and the main menu stays shown.
 		[Fact]
 		public void AnAndroidFriendLeavesTheRoomItWasInvitedToForTheMainMenu() => Isolated.Run(() =>
 		{
