@@ -215,13 +215,10 @@ namespace MW2.Managers
         }
 
         /// <summary>
-        /// Interrupts a connect still in progress (.NET cannot abort a thread); the old thread ends
-        /// once its blocking connect returns.
+        /// Lets go of a connect thread still in progress: Connect has closed the old client first,
+        /// so that thread's blocking connect throws and the thread ends.
         /// </summary>
         private void CloseThread() {
-            if (thread.IsAlive) {
-                thread.Interrupt();
-            }
             thread = null;
         }
 

@@ -33,25 +33,9 @@ namespace UnityEngine
         {
             try
             {
-                ExceptionHandling.SetUnhandledExceptionHandler(LogUnhandled);
+                ExceptionHandling.SetUnhandledExceptionHandler(e => { Console.Error.WriteLine("Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); return true; });
             }
             catch (InvalidOperationException) { }
-        }
-
-        // A handler that throws ends the process. A thread interrupted while it was not waiting (Thread.Interrupt) throws at its next
-        // wait, which may be this write's lock on standard error: that throw uses up the interrupt, so the line is written again.
-        static bool LogUnhandled(Exception e)
-        {
-            var text = "Exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
-            try
-            {
-                Console.Error.WriteLine(text);
-            }
-            catch (Exception)
-            {
-                try { Console.Error.WriteLine(text); } catch (Exception) { }
-            }
-            return true;
         }
 
         public static void Frame(float deltaTime) { PlayerLoop.Frame(deltaTime); }
