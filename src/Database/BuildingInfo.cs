@@ -148,8 +148,7 @@ namespace MW2.Database
         }
 
         /// <summary>
-        /// Orders buildings by parameter level; two buildings of equal level give -1 both ways, so
-        /// the order is not symmetric for ties.
+        /// Orders buildings by parameter level; two buildings of equal level compare as equal.
         /// </summary>
         public class Comparer : System.Collections.Generic.IComparer<BuildingInfo>
         {
@@ -159,7 +158,7 @@ namespace MW2.Database
                 if (object.ReferenceEquals(x, y)) return 0;
                 // A null on either side compares as equal to anything.
                 if (object.ReferenceEquals(x, null) || object.ReferenceEquals(y, null)) return 0;
-                return (x.parameters.level <= y.parameters.level ? -1 : 1);
+                return (x.parameters.level < y.parameters.level ? -1 : (x.parameters.level > y.parameters.level ? 1 : 0));
             }
 
             public int GetHashCode(BuildingInfo component)
