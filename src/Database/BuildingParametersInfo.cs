@@ -408,14 +408,16 @@ namespace MW2.Database
                 var item = this.bottoms[index].GetItem(i);
                 if (item == null)
                 {
-                    // The missing item or view is only logged; the loop goes on, and the following
-                    // dereference still fails.
+                    // A missing item is only logged and the following dereference still fails; a
+                    // missing view is logged and its spawned sprite is recycled and skipped.
                     GameLog.LogErrorFormat("bottoms[index].GetItem(i) is NULL at {0}", this.name);
                 }
                 var view = item.GetView();
                 if (view == null)
                 {
                     GameLog.LogErrorFormat("view is NULL at {0}", this.name);
+                    o.Recycle();
+                    continue;
                 }
 
                 o.sprite = view.sprite;
@@ -599,7 +601,7 @@ namespace MW2.Database
             {
                 if (object.ReferenceEquals(x, y)) return 0;
                 if (object.ReferenceEquals(x, null) || object.ReferenceEquals(y, null)) return 0;
-                return (x.level <= y.level ? -1 : 1);
+                return (x.level < y.level ? -1 : (x.level > y.level ? 1 : 0));
             }
 
             public int GetHashCode(BuildingParametersInfo component)
