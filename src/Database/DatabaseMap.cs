@@ -290,9 +290,10 @@ namespace MW2.Database {
         /// </summary>
         private bool FilterItemPredicate_INTERNAL<T>(DatabaseMonoItemBase item, System.Func<T, bool> predicate) where T : DatabaseMonoItemBase {
             var version = ProductInfo.VERSION;
+            var actualPlatform = SocialUtils.GetActive();
             return (item is T 
                    && (predicate == null || predicate(item as T) == true)
-                   && (item.testVariantCheck == false || ((int)item.testVariant & (1 << (int)SocialUtils.GetActive().GetLocalProfile().testVariant - 1)) != 0)
+                   && (item.testVariantCheck == false || (actualPlatform != null && ((int)item.testVariant & (1 << (int)actualPlatform.GetLocalProfile().testVariant - 1)) != 0))
                    && (item.versionFrom.enabled == false || version >= item.versionFrom.version) 
                    && (item.versionTo.enabled == false || version <= item.versionTo.version));
         }
