@@ -75,6 +75,7 @@ namespace MW2.Database.EnergySkills.Filters {
 
          for (var i = 0; i < groups.Count; ++i) {
             var group = groups[i];
+            if (this.maxCount > 0 && targetList.Count >= this.maxCount) break;
             // Fake groups are skipped unless the caller asks for them explicitly.
             if (group.isFake && withFakeUnits == false) continue;
             var unit = group.units.first;
@@ -90,8 +91,8 @@ namespace MW2.Database.EnergySkills.Filters {
                // No range: every unit of an allied group passes, up to maxCount.
                if (!useRange) {
                   targetList.Add(nextUnit);
-                  // maxCount of zero or below means no limit; break only stops the current group,
-                  // so later groups can still add units.
+                  // maxCount of zero or below means no limit; break stops the current group,
+                  // and the group loop then stops as well.
                   if (this.maxCount > 0 && targetList.Count >= this.maxCount) {
                      break;
                   }
