@@ -42,7 +42,10 @@ namespace MW2.Database.EnergySkills.Modificators
                     for (int i = 0; i < list.Count; i++)
                     {
                         Player player = list[i];
+                        bool isMoraleFrozen = player.isMoraleFrozen;
+                        player.isMoraleFrozen = false;
                         player.SetMoralePoints(averagePoints);
+                        player.isMoraleFrozen = isMoraleFrozen;
                     }
                 }
                 else if (info.averageType == AverageType.Stars)
