@@ -45,9 +45,9 @@ namespace MW2.Database.EnergySkills.Modificators {
                     float sumValue = 0;
                     for (int i = 0; i < pointsList.Count; i++) {
                         PointInfo point = pointsList[i];
-                        // Only points whose type shares a bit with excludeTypes are included in
+                        // Points whose type shares a bit with excludeTypes are left out of
                         // the average.
-                        if (((byte)point.baseModule.type & (byte)this.info.excludeTypes) == 0) continue;
+                        if (((byte)point.baseModule.type & (byte)this.info.excludeTypes) != 0) continue;
                         if (point.GetOwner() != owner) continue;
                         ownerPoints.Add(point);
                         sumValue += point.baseModule.value;
