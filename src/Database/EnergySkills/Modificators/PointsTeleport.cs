@@ -246,9 +246,6 @@ namespace MW2.Database.EnergySkills.Modificators
 				
 				if (this.grabTimer <= 0f)
 				{
-					// Add diff
-					this.collectedCount += this.grabTimer * -this.grabVelocity; // grabTimer is negative here
-					
 					// Start filling immediately
 					this.StartFilling();
 
