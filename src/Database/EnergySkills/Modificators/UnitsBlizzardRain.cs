@@ -294,7 +294,9 @@ namespace MW2.Database.EnergySkills.Modificators {
                     // Brings an overshoot back into [0, cooldown) while keeping the phase. For
                     // example, -0.3 with a cooldown of 1 becomes 0.7. At most one shot is fired
                     // per tick even after a long delta.
-                    this.shotTimer -= Mathf.Floor(this.shotTimer / this.bulletCooldown) * this.bulletCooldown;
+                    if (this.bulletCooldown > 0f) {
+                        this.shotTimer -= Mathf.Floor(this.shotTimer / this.bulletCooldown) * this.bulletCooldown;
+                    }
 
                     this.Shot();
 
