@@ -127,7 +127,7 @@ namespace MW2.Database.EnergySkills.Modificators {
 
                                 // The range is measured between the other skill's cast point and
                                 // this skill's cursor.
-                                if (this.info.pointsFilter.InRange(element.mousePosition, mousePosition) == false) {
+                                if (this.info.pointsFilter == null || this.info.pointsFilter.InRange(element.mousePosition, mousePosition) == false) {
 
                                     continue;
 
