@@ -94,18 +94,17 @@ namespace MW2.Database.EnergySkills.Modificators {
         public float GetAngle(Unit unit, float prevAngle) {
             if (unit.unitGravityTimer > 0) {
                 float timer = Mathf.Clamp(unit.unitGravityTimer, 0f, this.takeoffDuration);
-                // The angle is scaled by heightMultiplier as well; angleMultiplier is not read
-                // here.
-                return GetValue(this.takeoffAnimation.angle, timer, this.heightMultiplier);
+                // The angle is scaled by angleMultiplier.
+                return GetValue(this.takeoffAnimation.angle, timer, this.angleMultiplier);
             }
             
             if (unit.specialSkillTimer > 0) {
-                return GetValue(this.flyAnimation.angle, unit.specialSkillTimer, this.heightMultiplier);
+                return GetValue(this.flyAnimation.angle, unit.specialSkillTimer, this.angleMultiplier);
             }
             
             {
                 float timer = Mathf.Clamp(-unit.unitGravityTimer, 0f, this.dropDuration);
-                return GetValue(this.dropAnimation.angle, timer, this.heightMultiplier);
+                return GetValue(this.dropAnimation.angle, timer, this.angleMultiplier);
             }
         }
 
