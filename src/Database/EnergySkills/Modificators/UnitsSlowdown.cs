@@ -18,6 +18,7 @@ namespace MW2.Database.EnergySkills.Modificators {
         public class Modificator : UnitsModificatorBase {
 
             readonly UnitsSlowdown info;
+            readonly HashSet<Unit> countedUnits = new HashSet<Unit>();
 
             public Modificator(UnitsSlowdown info) : base(info) {
                 this.info = info;
@@ -42,8 +43,10 @@ namespace MW2.Database.EnergySkills.Modificators {
                     // Overwritten each tick rather than multiplied, so repeated ticks do not
                     // stack. The shown code never resets the value when the skill ends.
                     unit.skillSlowdownCoefficient = this.info.slowdownCoefficient;
-                    // Counted on every tick, so one unit adds to the affected total once per tick.
-                    Battle.current.skills.AddAffectedUnitsCount(1);
+                    // Counted only the first time, so one unit adds to the affected total once.
+                    if (this.countedUnits.Add(unit)) {
+                        Battle.current.skills.AddAffectedUnitsCount(1);
+                    }
                 }
             }
         }
