@@ -449,7 +449,6 @@ namespace MW2.Database.EnergySkills {
 
             for (int i = 0; i < this.elements.Count; i++) {
                 var element = this.elements[i];
-                if (element.index != this.index) continue;
                 element.OnDeactivate();
             }
 
@@ -459,7 +458,7 @@ namespace MW2.Database.EnergySkills {
 
         public void OnDeactivateElement(int index) {
             
-            if (index < 0 || index >= this.elements.Count) return;
+            if (index < 0 || index >= this.skillData.items.Length) return;
             var result = false;
             for (int i = 0; i < this.elements.Count; ++i) {
 
