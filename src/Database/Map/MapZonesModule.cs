@@ -100,16 +100,16 @@ namespace MW2.Database.Map {
                 var v4 = v3 + v2;
                 var vector2 = new Vector2(v4.x / this.size.x, v4.y / this.size.y);
                 // Rounds up, so with 5 columns a fraction of 0.3 selects column ceil(4 * 0.3) = 2.
-                // Empty columns yield -1 and return 0.
+                // An empty column list returns 0.
                 var columnIndex = Mathf.CeilToInt((this.columns.Count-1) * vector2.x);
-                if (columnIndex < 0) {
+                if (this.columns.Count == 0 || columnIndex < 0) {
                     return 0f;
                 }
                 var column = this.columns[columnIndex];
                 // Same mapping along y within the chosen column; an empty column returns 0 instead
                 // of indexing.
                 var cellIndex = Mathf.CeilToInt((column.coverage.Count-1) * vector2.y);
-                if (cellIndex < 0) {
+                if (column.coverage.Count == 0 || cellIndex < 0) {
                     return 0f;
                 }
                 var coverage = column.coverage[cellIndex];
