@@ -293,9 +293,9 @@ namespace MW2.Database
 
 		#region Editor
 		/// <summary>
-		/// With a source, the index refers to the merged list but is then applied to the local
-		/// list, so it only matches when both lists line up. Returns false when the merged entry
-		/// has no local entry at the same position.
+		/// With a source, the index refers to the merged list and the write goes to the first
+		/// local entry at that entry's position. Returns false when the merged entry has no local
+		/// entry at the same position.
 		/// </summary>
 		public bool SetPointPosition(int index, Vector2 position)
 		{
@@ -307,7 +307,7 @@ namespace MW2.Database
 				var anyInLocal = this.points.GetList().Any(x => x.position == point.position);
 				if (anyInLocal == true)
 				{
-					this.points.GetList()[index].position = position;
+					this.points.GetList().First(x => x.position == point.position).position = position;
 				}
 				else
 				{
