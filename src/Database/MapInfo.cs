@@ -490,8 +490,8 @@ namespace MW2.Database
         }
         
         /// <summary>
-        /// With an override map, the index refers to the merged list from GetPoints, yet the write
-        /// goes to the same index in the local list, so the two lists need to line up. Returns
+        /// With an override map, the index refers to the merged list from GetPoints, and the write
+        /// goes to the local point matched there by position. Returns
         /// false when the merged point has no local copy at that position.
         /// </summary>
         public bool SetPointPosition(int index, Vector2 position)
@@ -504,7 +504,7 @@ namespace MW2.Database
                 bool isOriginPoint = this.data.points.Any(x => x.data.position == point.data.position);
                 if (isOriginPoint == true)
                 {
-                    this.data.points[index].data.position = position;
+                    point.data.position = position;
                 }
                 else
                 {
