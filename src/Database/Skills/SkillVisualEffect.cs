@@ -451,8 +451,8 @@ namespace MW2.Database.Skills {
 					if (this.state == VisualState.Spawn || this.state == VisualState.Loop) {
 
 						// Restarts stopped particles during replay for effects without animators;
-						// assumes particlesAnimation is set.
-						if (battle.HasMode(Battle.Mode.Replay) == true && this.particlesAnimation.isPlaying == false) {
+						// skipped when particlesAnimation is not set.
+						if (battle.HasMode(Battle.Mode.Replay) == true && this.particlesAnimation != null && this.particlesAnimation.isPlaying == false) {
 
 							this.particlesAnimation.Play(true);
 
