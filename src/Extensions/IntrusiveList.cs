@@ -28,6 +28,7 @@ namespace MW2.Extensions
 			}
 			else
 			{
+				item.next = default(T);
 				first = item;
 				last = item;
 			}
@@ -46,6 +47,7 @@ namespace MW2.Extensions
 			}
 			else
 			{
+				item.prev = default(T);
 				first = item;
 				last = item;
 			}
@@ -190,6 +192,10 @@ namespace MW2.Extensions
 			{
 				T val = last.next;
 				val.prev = default(T);
+				for (T dropped = val; dropped != null; dropped = dropped.next)
+				{
+					dropped.root = null;
+				}
 			}
 			last.next = default(T);
 		}
