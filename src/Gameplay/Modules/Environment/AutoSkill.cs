@@ -248,7 +248,7 @@ namespace MW2.Gameplay.Modules.Environment {
                         rallySkill.distance = 0f;
 
                         var prevIdx = rallySkill.currentSplineIndex;
-                        var newIdx = multiSplineSkillInfo.GetSplineIndex(prevIdx);
+                        var newIdx = rallySkill.transferSpline == null ? multiSplineSkillInfo.GetSplineIndex(prevIdx) : prevIdx;
                         rallySkill.currentSplineIndex = newIdx;
                         rallySkill.transferSpline = rallySkill.transferSpline == null ? GetTransferSpline(prevIdx, newIdx) : null;
                         spline = rallySkill.transferSpline == null ? skillsSplines[rallySkill.currentSplineIndex] : rallySkill.transferSpline;
