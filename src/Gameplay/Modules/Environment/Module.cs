@@ -208,8 +208,9 @@ namespace MW2.Gameplay.Modules.Environment {
 
             wind = new Wind(this, mapEnvironment.wind);
 
-            // Boss values are not cleared here, so the Init methods append to the existing list.
+            // Boss values are cleared here, so the Init methods rebuild the list in boss order.
             bosses.Clear();
+            values.boses.Clear();
             InitToad();
             InitFlyBomb();
             InitAutoSkill();
