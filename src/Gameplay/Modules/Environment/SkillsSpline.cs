@@ -51,8 +51,8 @@ namespace MW2.Gameplay.Modules.Environment
       List<float> lengthList = ((IEnumerable<float>) this.segmentsLength).ToList<float>();
       lengthList.RemoveAt(0);
       this.segmentsLength = lengthList.ToArray();
-      this.nodes = this.nodes.GetRange(segmentsIdx, this.nodes.Count - segmentsIdx);
-      // The kept range starts at the new first control point's node, and it is inserted again so
+      this.nodes = this.nodes.GetRange(segmentsIdx + 1, this.nodes.Count - segmentsIdx - 1);
+      // The kept range starts just after the new first control point's node, which is inserted so
       // the path begins exactly on it.
       this.nodes.Insert(0, pointList[0]);
       List<int> indexList = ((IEnumerable<int>) this.segmentIndices).ToList<int>();
@@ -61,7 +61,7 @@ namespace MW2.Gameplay.Modules.Environment
       this.RecalculateLength();
       // Rebases the indices so they point into the shortened node list again, where the new first
       // control point sits at zero.
-      int firstIndex = this.segmentIndices[0];
+      int firstIndex = segmentsIdx;
       for (int index = 0; index < this.segmentIndices.Length; ++index)
         this.segmentIndices[index] -= firstIndex;
     }
@@ -72,7 +72,7 @@ namespace MW2.Gameplay.Modules.Environment
         return;
       // Keeps only the nodes before the last segment; the new last control point is appended so
       // the path ends exactly on it.
-      int tailIndex = this.segmentIndices[this.segmentIndices.Length - 1] - 1;
+      int tailIndex = this.segmentIndices[this.segmentIndices.Length - 2];
       List<Vector2> pointList = ((IEnumerable<Vector2>) this.points).ToList<Vector2>();
       pointList.RemoveAt(pointList.Count - 1);
       this.points = pointList.ToArray();
