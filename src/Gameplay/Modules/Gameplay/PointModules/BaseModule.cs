@@ -1861,6 +1861,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 {
                     defenderLost = this.value;
                     remCount = count - count2;
+                    remainingCount = count2;
                     this.value = 0;
                     zero = true;
                 }
