@@ -168,18 +168,18 @@ namespace MW2.Gameplay.Modules.Input
             }
 
             /// <summary>
-            /// GetKeyDown is true only on the frame of the press, so the count rises for that frame
-            /// and falls back to zero on the next. CheckButtonsCombination runs only when the count
+            /// GetKey is true while the key is held, so the count stays up while held and falls back
+            /// to zero on release. CheckButtonsCombination runs only when the count
             /// changes, so the fall back to zero triggers nothing.
             /// </summary>
             public void Update()
             {
                 int matchedCount = 0;
-                if (key1 != KeyCode.None && UnityEngine.Input.GetKeyDown(key1))
+                if (key1 != KeyCode.None && UnityEngine.Input.GetKey(key1))
                 {
                     matchedCount++;
                 }
-                if (key2 != KeyCode.None && UnityEngine.Input.GetKeyDown(key2))
+                if (key2 != KeyCode.None && UnityEngine.Input.GetKey(key2))
                 {
                     matchedCount++;
                 }
