@@ -1052,9 +1052,8 @@ namespace MW2.Gameplay.Modules.Input {
             Action<InputActionEventData> onInput = (data) => {
 
                 var reverseKey = data.eventType == InputActionEventType.ButtonJustReleased || data.eventType == InputActionEventType.AxisInactive;
-                // True for both press and release. Together with reverseKey, this tells a press
-                // apart from a release, while an axis event has neither.
-                var justPressed = data.eventType == InputActionEventType.ButtonJustPressed || data.eventType == InputActionEventType.ButtonJustReleased;
+                // True only for a button press. A release and an axis event leave it false.
+                var justPressed = data.eventType == InputActionEventType.ButtonJustPressed;
                 if (justPressed == true) {
 
                     onAnyKeyPressed.Invoke();
