@@ -450,9 +450,9 @@ namespace MW2.Gameplay.Modules.Input
                 // from every move handler.
                 onMoveEvent.Invoke(mouseEventData);
 
-                // With a button already held this queues a Drag, and the block below can queue a
-                // second Drag or a BeginDrag in the same frame.
-                if (mouseEventData.CheckAnyButton(MouseEventData.Button.Left | MouseEventData.Button.Right))
+                // With a button already held and no drag active yet this queues a Drag, and the
+                // block below can queue a BeginDrag in the same frame.
+                if (mouseEventData.CheckAnyButton(MouseEventData.Button.Left | MouseEventData.Button.Right) && !mouseEventData.isDragging)
                 {
                     AddEvent(mouseEventData, MouseEventData.MouseEventType.Drag);
                 }
