@@ -411,7 +411,7 @@ namespace MW2.Gameplay.Modules.Mods
 
             // Win check runs after all states are cleared so a batch defeat decides the winner
             // once.
-            CheckWinners();
+            if (isActive) CheckWinners();
 
             if (Battle.current.parameters.common.mode == Map.Mode.FFA)
             {
@@ -426,7 +426,7 @@ namespace MW2.Gameplay.Modules.Mods
         public void SetDefeatForPlayer(Player player, Battle.Results.DefeatStatus reason)
         {
             playerStates[player.index] = false;
-            CheckWinners();
+            if (isActive) CheckWinners();
 
             // Only FFA calls player.Defeat here; in team play the loss comes from
             // CheckWinnersCOOP.
