@@ -2863,7 +2863,7 @@ namespace MW2.Gameplay {
             for (int index = 0; index < modifiers.Count; ++index) {
 
                 var modifier = modifiers[index];
-                if (playersModule.CompareMyRelations( pointFrom.GetOwner(), pointTo.GetOwner(), modifier.info.reverseUnitsFilter ) == true) {
+                if (playersModule.CompareMyRelations( pointTo.GetOwner(), pointFrom.GetOwner(), modifier.info.reverseUnitsFilter ) == true) {
 
                     block = true;
                     break;

@@ -822,10 +822,10 @@ using UnityEngine.UI.Windows.Plugins.Flow;
 				case PlayersFilter.Me: return playerTo == player;
 				case PlayersFilter.Allies: return player != playerTo && this.InAlliance(player, playerTo);
 				case PlayersFilter.AlliesAndMe: return this.InAlliance(player, playerTo);
-				// These rules test the relation of player, not playerTo, for Neutral and Enemies.
-				case PlayersFilter.Enemies: return this.neutral != player && this.InAlliance(player, playerTo) == false;
+				// These rules test the relation of playerTo, not player, for Neutral and Enemies.
+				case PlayersFilter.Enemies: return this.neutral != playerTo && this.InAlliance(player, playerTo) == false;
 				case PlayersFilter.EnemiesAndNeutral: return this.InAlliance(player, playerTo) == false;
-				case PlayersFilter.Neutral: return this.neutral == player;
+				case PlayersFilter.Neutral: return this.neutral == playerTo;
 
 			}
 

@@ -59,7 +59,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                 for (var group = groups.first; group != null; group = group.next) {
                     // Only groups that pass reverseUnitsFilter relative to the caster are
                     // affected. By default these are enemies and neutral units.
-                    if (battle.players.CompareMyRelations(group.owner, this.owner, this.info.reverseUnitsFilter) == false) {
+                    if (battle.players.CompareMyRelations(this.owner, group.owner, this.info.reverseUnitsFilter) == false) {
                         continue;
                     }
                     var route = group.route;

@@ -239,7 +239,7 @@ namespace MW2.Database.EnergySkills.Modificators {
                 var list = battle.gameplay.points.Where(x => {
 
                     const bool forward = true;
-                    return (byte)(x.baseModule.type & this.info.exchangeType) != 0 && players.CompareMyRelations(x.GetOwner(), this.owner, this.info.exchangeOwner) == forward;
+                    return (byte)(x.baseModule.type & this.info.exchangeType) != 0 && players.CompareMyRelations(this.owner, x.GetOwner(), this.info.exchangeOwner) == forward;
 
                 }).ToList();
 

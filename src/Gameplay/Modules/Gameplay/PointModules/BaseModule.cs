@@ -859,7 +859,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                     if (targetPoint != this.pointInfo)
                         continue;
 
-                    if (playersMosule.CompareMyRelations(u.owner, this.owner, PlayersModule.PlayersFilter.Enemies) == false)
+                    if (playersMosule.CompareMyRelations(this.owner, u.owner, PlayersModule.PlayersFilter.Enemies) == false)
                         continue;
 
                     return true;
