@@ -682,7 +682,7 @@ namespace MW2.Gameplay.Modules.Units
 					count += group.count;
 					if (source == null)
 					{
-						source = group.GetTarget();
+						source = !group.direction ? group.fromPoint : group.toPoint;
 					}
 				}
 			}
