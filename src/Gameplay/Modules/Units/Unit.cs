@@ -918,7 +918,7 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
                                                                          effectType)) {
                     module.GetBattle().deaths.RegisterSpaceAreaSoul(position, owner, position - prevPosition, effectType);
                 }
-            } else if (spaceAreaSoul == null || spaceAreaSoul.graveyardModule.RegisterBuildingSoul(position, owner, owner)) {
+            } else if (spaceAreaSoul == null || !spaceAreaSoul.graveyardModule.RegisterBuildingSoul(position, owner, owner)) {
                 module.GetBattle().deaths.RegisterBuildingSoul(position, owner, position - prevPosition);
             }
         }
@@ -1395,7 +1395,7 @@ public class Unit : IntrusiveList<Unit>.Item, MW2.Database.Skills.IModifiable {
             // estimates toward the target.
             if (direction == group.direction && speed > 0) {
                 float distanceToPoint = routeLength - this.currentDistance;
-                float timeToPointLocal = distanceToPoint / unitSpeed * speedMult;
+                float timeToPointLocal = distanceToPoint / (unitSpeed * speedMult);
                 group.minTimeToTarget = Mathf.Min(timeToPointLocal, group.minTimeToTarget);
                 group.maxTimeToTarget = Mathf.Max(timeToPointLocal, group.maxTimeToTarget);
                 group.minDistanceToTarget = Mathf.Min(distanceToPoint, group.minDistanceToTarget);
