@@ -387,6 +387,7 @@ namespace MW2.Gameplay.Modules.Units {
     public void AddUnit(short splineIndex, float distance = 0f) {
       var unit = module.SpawnUnitsWithValues(1);
       unit.Init(module, this, route, splineIndex, direction, owner, distance);
+      values.unitValues.AddLast(unit.values);
 
       units.AddLast(unit);
       count += 1;
