@@ -67,9 +67,8 @@ namespace MW2.Gameplay.Scene.Animations {
 
             if (this.isClamped == true) return;
             
-            // Fires once a state pass reaches clampMoment of the normalized time divided by the
-            // clip length.
-            if (stateInfo.normalizedTime / stateInfo.length < this.clampMoment) return;
+            // Fires once a state pass reaches clampMoment of the normalized time.
+            if (stateInfo.normalizedTime < this.clampMoment) return;
 
             this.isClamped = true;
             
