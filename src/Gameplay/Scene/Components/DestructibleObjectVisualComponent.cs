@@ -19,13 +19,13 @@ namespace MW2.Gameplay.Scene.Components {
                 this.currentView.ResetToDefault();
                 this.currentView.gameObject.SetActive(false);
                 this.currentView.Recycle();
+                this.currentView = null;
             }
             
             this.currentObject = destructibleObject.destructibleObjectInfo;
             var parameters = this.currentObject.destructionObjectBuildingInfo.parameters;
             var visual = parameters.tempView;
-            // When no tempView is set, currentView keeps the previous value (possibly the recycled
-            // one), and the methods below rely on it.
+            // When no tempView is set, currentView stays null and the methods below do nothing.
             if (visual == null) return;
             
             this.currentView = visual.Spawn(visual.transform.position);
@@ -49,18 +49,18 @@ namespace MW2.Gameplay.Scene.Components {
         }
         
         public void RefreshHp() {
-            this.currentView.RefreshHp(this.currentObject.hp);
+            this.currentView?.RefreshHp(this.currentObject.hp);
         }
 
         public void OnHpChanged(float prevHp, float currentHp) {
             
-            this.currentView.OnHpChanged(prevHp, currentHp);
+            this.currentView?.OnHpChanged(prevHp, currentHp);
             
         }
         
         public void ShowBulletEffect(UnityEngine.Vector2 position) {
             
-            this.currentView.ShowBulletEffect(position);
+            this.currentView?.ShowBulletEffect(position);
             
         }
 
