@@ -324,7 +324,7 @@ namespace MW2.Gameplay.Scene.Components
                 // compared with the shown one, so skin or hero changes still swap the view,
                 // instantly and without effects.
                 var owner = this.currentPoint.baseModule.GetOwner();
-                if (this.currentView.sourceView != this.currentPoint.baseModule.buildingInfo.parameters.GetView(owner.heroInfo, owner.skinIndex))
+                if (this.currentView.sourceView != this.currentPoint.baseModule.buildingInfo.parameters.GetView(owner.heroInfo, owner.skinBuildingIndex))
                 {
                     this.ChangeView(immediately: true);
                     this.currentPoint.ShowHideValue(caught: false);
@@ -381,8 +381,8 @@ namespace MW2.Gameplay.Scene.Components
             {
                 if (newOwner != null && newInfo != null && oldInfo != null)
                 {
-                    var oldView = newInfo.parameters.GetView(oldOwner.heroInfo, oldOwner.skinIndex);
-                    var newView = oldInfo.parameters.GetView(newOwner.heroInfo, newOwner.skinIndex);    
+                    var oldView = newInfo.parameters.GetView(oldOwner.heroInfo, oldOwner.skinBuildingIndex);
+                    var newView = oldInfo.parameters.GetView(newOwner.heroInfo, newOwner.skinBuildingIndex);    
                     hasViewChanged = oldView != newView;
                 }    
             }
@@ -420,7 +420,8 @@ namespace MW2.Gameplay.Scene.Components
 
         public void StopDespawnEffect()
         {
-            this.despawnVisualEffects.Stop();
+            if (this.despawnVisualEffects != null)
+                this.despawnVisualEffects.Stop();
         }
 
         public void RefreshData()
@@ -455,7 +456,7 @@ namespace MW2.Gameplay.Scene.Components
         {
             Player newOwner = this.currentPoint.GetOwner();
             var info = this.currentPoint.baseModule.buildingInfo;
-            // Uses skinBuildingIndex, while the LateUpdate comparison uses skinIndex; both select
+            // Uses skinBuildingIndex, like the LateUpdate comparison; both select
             // the prefab through GetView.
             var curSource = info.parameters.GetView(newOwner.heroInfo, newOwner.skinBuildingIndex);
             // Spawned from the pool at the prefab's position, then reparented with the transform
@@ -512,9 +513,9 @@ namespace MW2.Gameplay.Scene.Components
             }
 
 
-            // Replaced at once when the change is immediate or no view exists, unless an instant
+            // Replaced at once when the change is immediate, no view exists, or an instant
             // despawn was requested; all other cases play the despawn animation first.
-            if (this.instantDespawnOnChangeView == false && (immediately == true || this.currentView == null))
+            if (this.instantDespawnOnChangeView == true || immediately == true || this.currentView == null)
             {
                 // Recycle previous visual
                 this.RemoveView();
