@@ -78,7 +78,7 @@ namespace MW2.Gameplay.Scene {
             this.downgradeEffect.CreatePool(1);
             
             var inst = this.downgradeEffect.Spawn();
-            this.downgradeEffect.transform.localPosition = this.downgradeEffect.transform.localPosition;
+            inst.transform.localPosition = this.downgradeEffect.transform.localPosition;
             var lifeTime = inst.startLifeTime;
             var lifeTimeTotal = lifeTime + inst.duration;
             inst.Play();
