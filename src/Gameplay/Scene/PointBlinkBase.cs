@@ -97,6 +97,7 @@ namespace MW2.Gameplay.Scene {
         /// stack position stays the same.
         /// </summary>
         public virtual bool AddState(int itemId, Color color) {
+            if (state == State.Ending) states.Clear();
             state = State.Loop;
             int i;
             for (i = 0; i < states.Count; i++) {
