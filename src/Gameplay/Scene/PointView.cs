@@ -648,7 +648,7 @@ namespace MW2.Gameplay.Scene
 
         private void LoadColor(RaceInfo.PlayerColor color)
         {
-            var colorItem = this.colorItems.FirstOrDefault(x => x.color == color);
+            var colorItem = this.colorItems.FirstOrDefault(x => x != null && x.color == color);
             if (colorItem == null) return;
 
             foreach (var item in colorItem.items)
@@ -673,10 +673,11 @@ namespace MW2.Gameplay.Scene
                 this.viewColor = this.lastOwner.info.color;
             }
 
-            // colorItems may hold null entries after CleanUpColors, and this loop does not skip
+            // colorItems may hold null entries after CleanUpColors, so this loop skips
             // them.
             foreach (var colorItem in this.colorItems)
             {
+                if (colorItem == null) continue;
                 colorItem.ApplyColor(this.viewColor);
             }
 
