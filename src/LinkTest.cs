@@ -9,7 +9,7 @@ public class LinkTest : MonoBehaviour
 {
 
     [NonSerialized]
-    TestMW2Mem testMW2Mem;
+    TestMW2Mem testMW2Mem = new TestMW2Mem();
 
     WeakReference r;
 
