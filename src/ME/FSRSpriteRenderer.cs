@@ -91,7 +91,7 @@ namespace ME
 
 		/// <summary>
 		/// Sends one sprite per call: global plus local position, scale times sprite world size
-		/// plus global scale, and z rotation only.
+		/// times global scale, and z rotation only.
 		/// </summary>
 		public void OnFSRRenderObject()
 		{
@@ -107,8 +107,8 @@ namespace ME
 				this.trGlobalPosition.y + localPosition.y,
 				this.trGlobalPosition.z + localPosition.z, 
 				color.r, color.g, color.b, color.a,
-				this.trGlobalScale.x + this.trScale.x * worldSpriteWidth, 
-				this.trGlobalScale.y + this.trScale.y * worldSpriteHeight, 
+				this.trGlobalScale.x * this.trScale.x * worldSpriteWidth, 
+				this.trGlobalScale.y * this.trScale.y * worldSpriteHeight, 
 				this.rectPos.x, this.rectPos.y, this.rectSize.x, this.rectSize.y,
 				this.trGlobalRotation.z + localRotation.z,
 				this.sortingOrder);
