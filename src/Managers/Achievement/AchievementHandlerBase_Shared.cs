@@ -18,10 +18,10 @@ namespace MW2.Managers.Achievement {
         public AchievementManager.AchievementType achievementType => this.achievementInfo.achievementType;
 
         /// <summary>
-        /// Has no setter, so it stays false and Process never skips an achievement that is already
+        /// Set once the achievement is activated, so Process skips an achievement that is already
         /// done.
         /// </summary>
-        public bool isDone { get; }
+        public bool isDone { get; private set; }
 
         /// <summary>
         /// Appends a new profile item on every call without checking for an existing id, then
@@ -36,6 +36,7 @@ namespace MW2.Managers.Achievement {
                 id = (int)this.achievementType
             });
             socialPlatform.AddAchievement(this.achievementInfo);
+            this.isDone = true;
         }
         
         public void CheckAndActivate() {
