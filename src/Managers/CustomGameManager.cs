@@ -243,7 +243,7 @@ namespace MW2.Managers
 						}, true);
 					}, onFailed);
 				}
-				else if (!result.data.isLike)
+				else if (!result.WithError() && !result.data.isLike)
 				{
 					if (onFailed != null)
 						onFailed(new ResponseData<GameCheckResponseTO>()
