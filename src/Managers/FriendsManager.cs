@@ -155,6 +155,8 @@ namespace MW2.Managers {
                     list.AddRange(GetBots());
                 }
 
+                BaseManager<FriendsManager>.instance.friendsCache.RemoveAll(x => data.list.All(f => f.userId != x.serverUserId));
+
                 foreach (var friendItem in data.list) {
 
                     var friend = BaseManager<FriendsManager>.instance.ValidateInfo(friendItem);
