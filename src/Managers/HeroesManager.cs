@@ -89,11 +89,9 @@ namespace MW2.Managers
 		private void InitializeHeroes(List<HeroResponseTO.Hero> heroes)
 		{
 			// Existing items are refreshed in place so that references held elsewhere stay valid.
-			// The array is recreated only after InitializeLate clears it.
-			if (this.items == null)
-			{
-				this.items = new HeroItem[this.heroes.Length];
-			}
+			// The array is rebuilt on each load and existing items are matched by client id.
+			HeroItem[] previousItems = this.items ?? new HeroItem[0];
+			this.items = new HeroItem[this.heroes.Length];
 			
 			int itemCount = 0;
 			for (int i = 0; i < this.heroes.Length; ++i)
@@ -111,6 +109,7 @@ namespace MW2.Managers
 
 				if (hero != null)
 				{
+					this.items[itemCount] = previousItems.FirstOrDefault(item => item != null && item.info != null && item.info.clientId == heroDbInfo.clientId);
 					if (this.items[itemCount] != null)
 					{
 						this.items[itemCount].canPlayForFree = hero.unlocked;
