@@ -372,9 +372,8 @@ namespace MW2.Managers.Input
 
 		public static void RaiseCallback(InputPlayerIndex playerIndex, InputKey inputKey, Vector2 delta, bool pressed)
 		{
-			// ForEach throws if a callback adds or removes items during the raise, because the
-			// list is iterated in place.
-			Manager.instance.callbackItems.ForEach(x => {
+			// A copy of the list is iterated, so callbacks may add or remove items during the raise.
+			new List<CallbackItem>(Manager.instance.callbackItems).ForEach(x => {
 
 				x.Raise(playerIndex, inputKey, delta, pressed);
 
