@@ -1171,7 +1171,7 @@ namespace MW2.Managers
 						SetSecureLink(response.data.secureLink);
 					}
 				}
-				else if (response.error.code != ErrorCode.TRANSPORT_ERROR && response.error.code != ErrorCode.NEED_CLIENT_UPGRADE)
+				else if (localPlayerIndex == 0 && response.error.code != ErrorCode.TRANSPORT_ERROR && response.error.code != ErrorCode.NEED_CLIENT_UPGRADE)
 				{
 					RemoveSecureLink();
 				}
