@@ -170,7 +170,7 @@ namespace MW2.Managers {
                 this.SendMsg(to, () => {
                     foreach (var item in this.list) if (item.GetId() == notification.GetId()) (item as INotificationAcceptable).Decline();
                     if (onSuccess != null) onSuccess();
-                }, null);
+                }, onFailed);
             }
 
             public void SetRead(INotification notification, Action onSuccess, Action onFailed = null) {
@@ -181,7 +181,7 @@ namespace MW2.Managers {
                     foreach (var item in this.list) if (item.GetId() == notification.GetId()) item.SetRead();
                     if (this.onCountChanged != null) this.onCountChanged();
                     if (onSuccess != null) onSuccess();
-                }, null);
+                }, onFailed);
             }
 
             public void SetRead(List<INotification> notifications, Action onSuccess, Action onFailed = null) {
