@@ -194,6 +194,8 @@ namespace MW2.Managers {
             for (int i = 0; i < items.Count; ++i) {
 
                 var item = items[i];
+                if (item == null) continue;
+                if (item.textures == null) continue;
                 item.gameRects = new Rect[item.textures.Length];
                 for (int j = 0; j < item.textures.Length; ++j) {
 
