@@ -61,7 +61,7 @@ namespace MW2.Managers.SocialPlatforms {
             
             // The advertising id goes to the server along with the user id, whatever
             // trackingEnabled or error report.
-            Application.RequestAdvertisingIdentifierAsync((advertisingId, trackingEnabled, error) => {
+            var requested = Application.RequestAdvertisingIdentifierAsync((advertisingId, trackingEnabled, error) => {
 
                 NetworkManager.AuthAndroid(uid, advertisingId, response => {
 
@@ -80,6 +80,13 @@ namespace MW2.Managers.SocialPlatforms {
                 });
 
             });
+
+            if (requested == false) {
+
+                userInfo.SetAuthenticated(false);
+                callback.Invoke(false);
+
+            }
 
         }
         
