@@ -147,7 +147,7 @@ namespace MW2.Managers.SocialPlatforms
                 x.statistics = new BinData.CollectedStatistics();
 
             outBinData = x.ToBinData();
-            if (localData != null)
+            if (localData != null && (localData.serverUserId == 0 || localData.serverUserId == serverUserId))
                 outBinData.CopyWaitForSync(localData.ToBinData());
 
             if (x.serverUserId == 0)
