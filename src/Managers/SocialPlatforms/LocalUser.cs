@@ -684,6 +684,10 @@ namespace MW2.Managers.SocialPlatforms
                 this.energy = 0;
                 this.energySec = this.energyChargeTime;
             }
+            else if (this.energySec <= 0f && this.energy < this.maxEnergy)
+            {
+                this.energySec = this.energyChargeTime;
+            }
 
             RaiseCallback(CallbackEventType.EnergyChanged);
         }
