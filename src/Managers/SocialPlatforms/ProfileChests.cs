@@ -107,7 +107,7 @@ namespace MW2.Managers.SocialPlatforms
 
             public override bool SubtractTime(float time)
             {
-                if (this.sec <= 0 || this.count >= this.countMax)
+                if (this.ready)
                 {
                     return false;
                 }
