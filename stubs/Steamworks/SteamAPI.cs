@@ -102,4 +102,15 @@ namespace Steamworks {
 
     }
 
+    /// <summary>Listens for a broadcast Steam callback; with no client none arrives, so func is never called.</summary>
+    public sealed class Callback<T> {
+
+        public delegate void DispatchDelegate(T param);
+
+        private Callback() { }
+
+        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>();
+
+    }
+
 }

@@ -139,8 +139,8 @@ namespace MW2.Managers.SocialPlatforms
                     var lastTicketString = PlayerPrefs.GetString("Social.Steam.LastTicket", string.Empty);
                     var haveCache = !string.IsNullOrEmpty(lastTicketString);
                     // A cached ticket from the last successful login is reused on failure. A rate
-                    // limit with no cache schedules a retry. Any other failure returns without
-                    // invoking the callback.
+                    // limit with no cache schedules a retry. Any other failure continues in
+                    // offline play.
                     if (pCallback.m_eResult == EResult.k_EResultLimitExceeded || haveCache)
                     {
                         if (!haveCache)
@@ -152,6 +152,10 @@ namespace MW2.Managers.SocialPlatforms
                     }
                     else
                     {
+                        OfflineManager.TurnOffOfflineModeCheck();
+                        OfflineManager.SetOfflineMode(true);
+                        userInfo.SetAuthenticated(false);
+                        callback.Invoke(true);
                         return;
                     }
                 }
@@ -336,6 +340,7 @@ namespace MW2.Managers.SocialPlatforms
         {
             var results = 0;
             var result = new Dictionary<ulong, UserProfile>();
+            var pending = new HashSet<ulong>();
             var count = userIDs.Length;
             // Counts only non-null ids, since only those produce a completion. Duplicate ids would
             // throw on Add below.
@@ -366,8 +371,10 @@ namespace MW2.Managers.SocialPlatforms
             
             // The Steam persona callback is routed into the same counter as ids whose info is
             // already cached.
-            var userInfoCallback = CallResult<PersonaStateChange_t>.Create((pCallback, bIOFailure) =>
+            var userInfoCallback = Callback<PersonaStateChange_t>.Create(pCallback =>
             {
+                // Only ids still waiting count, and each only once.
+                if (!pending.Remove(pCallback.m_ulSteamID)) return;
                 action((CSteamID) pCallback.m_ulSteamID, true);
             });
 
@@ -384,6 +391,10 @@ namespace MW2.Managers.SocialPlatforms
                 if (!SteamFriends.RequestUserInformation(steamId, false))
                 {
                     action(steamId, false);
+                }
+                else
+                {
+                    pending.Add(steamId.m_SteamID);
                 }
             }
             
@@ -409,9 +420,9 @@ namespace MW2.Managers.SocialPlatforms
                 if (!avatarCallbackCreated)
                 {
                     avatarCallbackCreated = true;
-                    var avatarCallback = CallResult<AvatarImageLoaded_t>.Create((pCallback, failed) =>
+                    var avatarCallback = Callback<AvatarImageLoaded_t>.Create(pCallback =>
                     {
-                        if (!failed)
+                        if (pCallback.m_iImage != 0)
                         {
                             GetAvatar_INTERNAL(pCallback.m_steamID, callback);
                         }
