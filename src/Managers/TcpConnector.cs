@@ -135,6 +135,7 @@ namespace MW2.Managers
 
             // A 10-second timer guards the connect; on expiry the connection is dropped and
             // onResult reports false.
+            TimerDispose();
             timerConnecting = new Timer(10000);
             timerConnecting.Elapsed += OnConnectTimeout;
             timerConnecting.Start();
@@ -240,8 +241,7 @@ namespace MW2.Managers
             try {
                 client.Connect(host, port);
 
-                timerConnecting.Dispose();
-                timerConnecting = null;
+                TimerDispose();
                 outQueue.Clear(); // clear out queue after reconnect. Out message often are game move command
 
                 stream = client.GetStream();
@@ -256,8 +256,7 @@ namespace MW2.Managers
                 });
 
             } catch (Exception) {
-                timerConnecting.Dispose();
-                timerConnecting = null;
+                TimerDispose();
                 // Clearing client on failure makes later SendData calls do nothing.
                 client = null;
 
@@ -274,6 +273,8 @@ namespace MW2.Managers
 
         private void OnConnectTimeout(object sender, ElapsedEventArgs e)
         {
+            if (sender != timerConnecting)
+                return;
             TimerDispose();
             Disconnect();
 
@@ -462,7 +463,12 @@ namespace MW2.Managers
                     if (queue.Count == 0) {
                         stream.Flush();
                     }
-                } catch (System.ObjectDisposedException) {}
+                } catch (System.ObjectDisposedException) {
+                } catch (IOException) {
+                    stream.Close();
+                    client.Close();
+                    break;
+                }
             }
         }
 
