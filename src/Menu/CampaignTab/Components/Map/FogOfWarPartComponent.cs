@@ -46,7 +46,7 @@ namespace MW2.Menu.CampaignTab.Components.Map
 
 				// UVs still use the uncentred bounds minimum; a zero-width or zero-height outline
 				// divides by zero here.
-				var uv = new Vector2((point.x - mesh.bounds.min.x) / width, (point.y - mesh.bounds.min.y) / height);
+				var uv = new Vector2((points3d[i].x - mesh.bounds.min.x) / width, (points3d[i].y - mesh.bounds.min.y) / height);
 
 				uvs[i] = uv;
 
