@@ -23,9 +23,9 @@ namespace MW2.Menu.CampaignTab.Components.Map
 			this.movieInfo = movieInfo;
 			this.onSelect = onSelect;
 
-			// The play button gets this callback only when the movie is locked; unlocked movies
+			// The play button gets this callback only when the movie is unlocked; locked movies
 			// have their callbacks cleared.
-			if (!this.movieInfo.locked)
+			if (this.movieInfo.locked)
 				playButton.RemoveAllCallbacks();
 			else
 				playButton.SetCallback(() => {
