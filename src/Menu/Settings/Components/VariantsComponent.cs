@@ -174,7 +174,8 @@ namespace MW2.Menu.Settings.Components {
         
         public void Select() {
 
-            this.GetSelectable().Select();
+            var selectable = this.GetSelectable();
+            if (selectable != null) selectable.Select();
 
         }
         
