@@ -44,6 +44,7 @@ namespace MW2.Menu.TopMenu.Components {
 		/// they are added, so repeat calls never register a handler twice.
 		/// </summary>
 		public void SetInfo(IProfile userInfo, bool initAsButton = true) {
+			UnregisterEvents();
 			this.userInfo = userInfo;
 			this.initAsButton = initAsButton;
 
