@@ -52,6 +52,7 @@ namespace MW2.UI.BattlePreparing.Waiting
         private Boolean battlePrepared;
         private Boolean battleLoaded;
         private Boolean allPlayersReady;
+        private Boolean kickRestarted;
 
         public Managers.Multiplayer.MultiplayerManager.Matching.Parameters matchParameters = new Managers.Multiplayer.MultiplayerManager.Matching.Parameters();
 
@@ -179,7 +180,7 @@ namespace MW2.UI.BattlePreparing.Waiting
             this.gameplay = null;
 
             this.groups.Clear();
-            this.groups = null;
+            this.groups = new List<Managers.PlayersGroup>();
 
             this.onDisconnected = null;
         }
@@ -189,6 +190,7 @@ namespace MW2.UI.BattlePreparing.Waiting
             base.OnShowBegin();
 
             this.allPlayersReady = false;
+            this.kickRestarted = false;
             this.ready = false;
             this.customBackground = false;
             this.breakLoading = false;
@@ -807,8 +809,9 @@ namespace MW2.UI.BattlePreparing.Waiting
         {
             // Only a positive user id triggers a restart. Entries with id 0 or below are ignored
             // even when reported as disconnected.
-            if (userId > 0L)
+            if (userId > 0L && this.kickRestarted == false)
             {
+                this.kickRestarted = true;
                 this.Restart();
             }
         }
