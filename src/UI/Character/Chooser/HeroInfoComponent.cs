@@ -122,6 +122,9 @@ namespace MW2.UI.Character.Chooser {
 
             this.cornerIndex = cornerIndex;
             this.heroInfo = heroInfo;
+            if(this.player != null) {
+                this.player.onKingPointsChanged.RemoveListener(this.OnKingPointsChanged);
+            }
             this.player = player;
 
             AvatarsManager.SetImage(this.imageBorder, AvatarsManager.Type.Medium, (Byte)player.userInfo.avatarBorderIndex);
@@ -159,7 +162,8 @@ namespace MW2.UI.Character.Chooser {
             InitEmotionDialogHotKey(player);
 
             // Each handler is removed before being added, so calling SetInfo again on the same
-            // panel does not fire it twice. The king points listener has no such removal.
+            // panel does not fire it twice. The king points listener is removed from the previous
+            // player at the start of SetInfo.
             this.player.onMoraleChanged.RemoveListener(this.OnMoraleChanged);
             this.player.onMoraleChanged.AddListener(this.OnMoraleChanged);
             MW2.Gameplay.Battle.current.gameplay.onPointCatched.RemoveListener(this.OnPointCatched);
