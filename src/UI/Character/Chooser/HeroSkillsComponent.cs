@@ -140,13 +140,12 @@ namespace MW2.UI.Character.Chooser
 
 			if (this.heroInfo != null)
 			{
-				// Null skill slots are dropped from the count, yet the item callback indexes the
-				// owner's unfiltered skills array, so a null slot before a filled one shifts the
-				// lookup.
+				// Null skill slots are dropped from the count, and the item callback indexes the
+				// same filtered array.
 				var heroSkillInfos = this.heroInfo.skills.Where(x => x != null).ToArray();
 				SetItems<HeroSkillComponent>(heroSkillInfos.Length, (item, index) =>
 				{
-					var skill = owner.heroInfo.skills[index].GetSkill();
+					var skill = heroSkillInfos[index].GetSkill();
 					var skillItem = Battle.current.skills.FindItem(owner, skill.id);
 					item.Init(owner, index, skillItem, this.heroInfo, OnPressDown, OnUse, this.onUseSkill!=null);
 					// The item's third and fourth callbacks are end and cancel, in that order.
