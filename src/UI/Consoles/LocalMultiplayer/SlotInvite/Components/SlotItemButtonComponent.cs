@@ -68,9 +68,10 @@ namespace MW2.UI.Consoles.LocalMultiplayer.SlotInvite.Components
                 case SlotInviteScreen.Type.LocalPlayer:
                     {
                         this.inviteLocalPlayer.Show();
-                        // The local player button never receives enabledState, so it stays in
-                        // whatever enabled state it had before.
+                        // The local player button receives enabledState like the other two
+                        // types.
                         this.inviteLocalPlayer.SetCallback(onClick);
+                        this.inviteLocalPlayer.SetEnabledState(enabledState);
 
                         break;
                     }
