@@ -194,7 +194,8 @@ namespace MW2.UI.Consoles.Multiplayer.MultiplayerHeroSelection.Components
 					var userId = SocialUtils.GetActive().GetLocalProfile(lastInput.playerIndex).serverUserId;
 					var userSelection = this.GetUserSelection(userId);
 
-					this.DoSelectHero(userSelection, item, heroes[index]);
+					if (userSelection != null)
+						this.DoSelectHero(userSelection, item, heroes[index]);
 					if (this.callbackOnClick != null)
 						this.callbackOnClick();
 				});
