@@ -320,12 +320,14 @@ namespace MW2.UI.EditorTools.Console
             this.Focus();
 
             var updated = false;
-            // Messages buffered while hidden are popped from a stack, so they are added newest
-            // first.
-            while (this.messageStack.Count > 0)
+            // Messages buffered while hidden are read back from the stack oldest first, so they
+            // are added in arrival order.
+            var lines = this.messageStack.ToArray();
+            this.messageStack.Clear();
+            for (var i = lines.Length - 1; i >= 0; --i)
             {
                 updated = true;
-                var line = this.messageStack.Pop();
+                var line = lines[i];
                 this.AddLine(line, false, false);
             }
             if (updated == true)
