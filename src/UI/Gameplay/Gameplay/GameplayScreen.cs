@@ -1080,7 +1080,7 @@ namespace MW2.UI.Gameplay.Gameplay {
 
         /// <summary>
         /// Particles are stopped and recycled before the pooled list is returned. Front and back
-        /// are recycled without a null check, so both scenery objects must have loaded.
+        /// are recycled only when they were loaded.
         /// </summary>
         public void UnloadPre(Action callback) {
             
@@ -1098,8 +1098,8 @@ namespace MW2.UI.Gameplay.Gameplay {
                     
                 }
 
-                this.frontObject.Recycle();
-                this.backObject.Recycle();
+                if (this.frontObject != null) this.frontObject.Recycle();
+                if (this.backObject != null) this.backObject.Recycle();
                 this.frontObject = null;
                 this.backObject = null;
 
