@@ -80,10 +80,9 @@ namespace MW2.UI.Input {
                 JoystickInputModule.onJoystickDisconnected.RemoveListener(this.OnJoystickDisconnected);
             }
             
-            // Removal uses Main, not playerIndex, so callbacks registered for another player mask
-            // are not removed here.
-            Manager.RemoveCallback(InputPlayerIndex.Main, this.inputKey, this.OnInput);
-            Manager.RemoveCallback(InputPlayerIndex.Main, this.inputKeySecond, this.OnInput);
+            // Removal uses playerIndex, the same mask the callbacks were registered under.
+            Manager.RemoveCallback(this.playerIndex, this.inputKey, this.OnInput);
+            Manager.RemoveCallback(this.playerIndex, this.inputKeySecond, this.OnInput);
             
             this.callback = null;
             
