@@ -174,6 +174,10 @@ namespace MW2.UI.Input {
             if (this.localPlayerIndex != playerIndex) return;
             if (this.action != action) return;
 
+            if (this.isActive == false) return;
+            if (this.GetComponentState() != WindowObjectState.Shown) return;
+            if (WindowSystem.GetTopWindow() != this.GetWindow()) return;
+
             var _mode = this.GetModeFromSource(inputSource);
             // Fires only when the action's source maps to the mode shown now, so a keyboard action
             // does not trigger a hint shown for the joystick.
