@@ -262,7 +262,7 @@ namespace MW2.UI.Input {
         /// </summary>
         public void Update() {
 
-            if (this.pressed == true) {
+            if (this.pressed == true && this.hold == true) {
                 
                 this.holdCurrentSpeed += UnityEngine.Time.deltaTime * this.holdAcceleration;
                 if (this.holdCurrentSpeed > this.holdMaxSpeed) {
