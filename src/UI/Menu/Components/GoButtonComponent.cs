@@ -142,7 +142,10 @@ namespace MW2.UI.Menu.Components
 
         public void SetEnergyState(bool state)
         {
-            this.energyPanelLinker.ShowHide(state);
+            if (this.energyPanelLinker != null)
+            {
+                this.energyPanelLinker.ShowHide(state);
+            }
 
             this.UpdateState();
         }
@@ -168,9 +171,9 @@ namespace MW2.UI.Menu.Components
 
             if (this.energyPanel != null)
             {
-                // The panel shows only when its linker is visible, the hero can play and energy is
-                // limited.
-                this.energyPanel.ShowHide(this.energyPanelLinker.IsVisibleSelf() == true &&
+                // The panel shows only when its linker, if any, is visible, the hero can play and
+                // energy is limited.
+                this.energyPanel.ShowHide((this.energyPanelLinker == null || this.energyPanelLinker.IsVisibleSelf() == true) &&
                                           heroBought2 != false &&
                                           profile.HasFlag(User.UserFlags.EnergyUnlim) == false);
             }
