@@ -67,7 +67,7 @@ namespace MW2.UI.Menu.Components {
                     // A slot is enabled only when it holds a different hero from the one clicked.
                     // The matching slot, or any slot compared with null, is disabled as the
                     // current choice.
-                    this.button.SetEnabledState((this.heroInfo != null && heroInfo != null) && (this.heroInfo.clientId != heroInfo.clientId));
+                    if (this.button != null) this.button.SetEnabledState((this.heroInfo != null && heroInfo != null) && (this.heroInfo.clientId != heroInfo.clientId));
                     if (this.button != null) {
 
                         if (heroInfo == null || this.heroInfo == null || this.heroInfo.clientId == heroInfo.clientId) {
