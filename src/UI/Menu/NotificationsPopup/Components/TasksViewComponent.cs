@@ -76,9 +76,10 @@ namespace MW2.UI.Menu.NotificationsPopup.Components {
 
                         element.Hide(() => {
 
-                            // The task leaves the list after its hide animation, but no rebuild
-                            // follows here; the next UpdateData drops the row.
+                            // The task leaves the list after its hide animation, and the list
+                            // is rebuilt so the row is dropped.
                             this.items.Remove(notification);
+                            this.UpdateData();
 
                         });
 
