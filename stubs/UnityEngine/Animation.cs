@@ -68,6 +68,7 @@ namespace UnityEngine
 
         public void SetTrigger(string name) { this.parameters[StringToHash(name)] = true; }
         public void SetTrigger(int id) { this.parameters[id] = true; }
+        public void ResetTrigger(string name) { this.parameters[StringToHash(name)] = false; }
         public void ResetTrigger(int id) { this.parameters[id] = false; }
         public void SetBool(string name, bool value) { this.parameters[StringToHash(name)] = value; }
         public void SetInteger(string name, int value) { this.parameters[StringToHash(name)] = value; }
@@ -77,6 +78,7 @@ namespace UnityEngine
 
         public void Play(string stateName) { }
         public void StopPlayback() { }
+        public void Rebind() { this.parameters.Clear(); }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

@@ -108,6 +108,8 @@ namespace MW2.UI.Mobile.Campaign
                 else
                 {
                     this.animator.StopPlayback();
+                    this.animator.ResetTrigger(this.triggerName);
+                    this.animator.Rebind();
                 }
             }
 
