@@ -96,6 +96,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 				readyContainer.Hide();
 				readyContainerFront.Hide();
 				hint.Hide();
+				prevSeconds = -1;
 				return;
 			}
 			// Seconds left also act as the change key: if they match the last call, nothing below
@@ -161,6 +162,8 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 		{
 			// Stop current animation
 			animator.StopPlayback();
+			animator.ResetTrigger(triggerName);
+			animator.Rebind();
 		}
 
 	}
@@ -243,6 +246,8 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 			iconBack.Show();
 			// Stop current animation
 			animator.StopPlayback();
+			animator.ResetTrigger(triggerName);
+			animator.Rebind();
 		}
 
 		public void ShowTimeHint()
