@@ -160,6 +160,8 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components
 
                 if (onDragEnd != null)
                     onDragEnd();
+
+                bounds = RectTransformUtility.CalculateRelativeRectTransformBounds(draggingContainer, rectTransform);
             }
             // Cleared even when no drag started, so a stale flag cannot block the click callback
             // of an empty slot.
