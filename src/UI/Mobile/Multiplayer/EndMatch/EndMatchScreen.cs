@@ -367,6 +367,11 @@ namespace MW2.UI.Mobile.Multiplayer.EndMatch
                         {
                             CustomGameManager.DestroyCurrentRoom(() =>
                             {
+                                if (this.result == Result.Continue || this.result == Result.Replay)
+                                {
+                                    return;
+                                }
+
                                 this.result = Result.None;
 
                                 this.DoRematch();
