@@ -43,9 +43,12 @@ namespace MW2.UI.Mobile.Profile.Replays.Components
 
             var mapInfo = MapsManager.instance.LoadMap(historyItem.mapId);
 
-            this.preview.SetImage(mapInfo.preferences.preview);
+            if (mapInfo != null)
+            {
+                this.preview.SetImage(mapInfo.preferences.preview);
 
-            this.mapCaption.SetText(mapInfo.title);
+                this.mapCaption.SetText(mapInfo.title);
+            }
 
             this.matchId.SetText($"#{historyItem.matchId}");
 
@@ -85,7 +88,7 @@ namespace MW2.UI.Mobile.Profile.Replays.Components
 
             this.SetItems<ReplaysItemPlayerComponent>(historyItem.players.Length, (item, index) =>
             {
-                item.SetInfo(mapInfo.mapId, historyItem.players[index], (serverInfo) =>
+                item.SetInfo(historyItem.mapId, historyItem.players[index], (serverInfo) =>
                 {
                     WindowSystem.Show<MW2.UI.Mobile.Profile.ProfilePopup.ProfilePopupScreen>((x) =>
                     {
