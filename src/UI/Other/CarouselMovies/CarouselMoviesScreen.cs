@@ -121,11 +121,11 @@ namespace MW2.UI.Other.CarouselMovies {
 
         /// <summary>
         /// Opens the fullscreen player only when the movie can be loaded and the item reports
-        /// locked. Otherwise the click does nothing.
+        /// unlocked. Otherwise the click does nothing.
         /// </summary>
         private void OnClickPlay(MW2.Menu.CampaignTab.Components.Map.MoviesItemComponent component) {
             
-            if (component.GetMovie().IsLoadable(true) == true && component.IsLocked() == true) {
+            if (component.GetMovie().IsLoadable(true) == true && component.IsLocked() == false) {
 
                 WindowSystem.Show<FullscreenVideo.FullscreenVideoScreen>((w) => {
 
