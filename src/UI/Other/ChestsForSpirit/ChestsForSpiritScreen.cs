@@ -31,6 +31,8 @@ namespace MW2.UI.Other.ChestsForSpirit {
             
             base.OnShowBegin();
 
+            this.RefreshSpirits();
+
             this.list.SetItems<UnityEngine.UI.Windows.Components.ButtonComponent>(this.count, (item, index) => {
 
                 item.SetCallback(() => {
