@@ -72,13 +72,13 @@ namespace MW2.UI.Other.FullscreenVideo {
 
                 }, onFailed: () => {
                     
-                    this.Close();
+                    this.CloseOnFailure();
                     
                 });
 
             } else {
 
-                this.Close();
+                this.CloseOnFailure();
 
             }
 
@@ -120,6 +120,18 @@ namespace MW2.UI.Other.FullscreenVideo {
             if (this.closed == true) return;
             if (this.GetActiveState() != ActiveState.Active || this.GetState() != WindowObjectState.Shown) return;
             
+            this.closed = true;
+            this.Close_INTERNAL();
+
+        }
+
+        /// <summary>
+        /// Closes once per show even while the window is still opening, used when the movie cannot play.
+        /// </summary>
+        private void CloseOnFailure() {
+
+            if (this.closed == true) return;
+
             this.closed = true;
             this.Close_INTERNAL();
 
