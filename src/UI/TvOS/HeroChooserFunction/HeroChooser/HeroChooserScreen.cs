@@ -146,6 +146,21 @@ namespace MW2.UI.TvOS.HeroChooserFunction.HeroChooser {
 
         }
 
+        public override void OnHideBegin() {
+
+            base.OnHideBegin();
+
+            // The room may already be gone when the screen hides.
+            var room = CustomGameManager.GetRoom();
+            if (this.type == Type.Custom && room != null) {
+
+                room.UnregisterUpdate(this.UpdateAll);
+                room.UnregisterDestroy(this.OnRoomDestroyed);
+
+            }
+
+        }
+
         public override void OnShowEnd() {
             
             base.OnShowEnd();
