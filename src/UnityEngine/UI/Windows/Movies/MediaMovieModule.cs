@@ -112,12 +112,13 @@ namespace UnityEngine.UI.Windows.Movies {
             }
 
             /// <summary>
-            /// Subscribes on each call. Calling Play twice without a Stop in between subscribes
-            /// twice, and the completion callback then runs twice.
+            /// Subscribes on each call, replacing any earlier subscription, so the completion
+            /// callback runs once per finish.
             /// </summary>
             public void Play(bool loop, System.Action onComplete) {
 
                 this.onComplete = onComplete;
+                this.player.OnComplete -= this.OnComplete;
                 this.player.OnComplete += this.OnComplete;
                 this.player.loop = loop;
                 this.player.play = true;
