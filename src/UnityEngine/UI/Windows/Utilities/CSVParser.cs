@@ -96,11 +96,13 @@ namespace UnityEngine.UI.Windows.Utilities {
 			iWordStart = iEnd+1;
 
 			// Trimming here lets quotes that sat behind spaces be stripped below.
-			token = token.Replace("\"\"", "\"").Trim();							//Strip excess whitespace and '
+			token = token.Trim();							//Strip excess whitespace and '
 
 			if (token.Length > 1 && token [0] == '"' && token [token.Length - 1] == '"') {	//Strip surrounding quotes from quoted fields
 				token = token.Substring(1, token.Length - 2);
 			}
+
+			token = token.Replace("\"\"", "\"");
 
 			if (token.Contains(","))											//Strip surrounding spaces and ' from fields with commas
 				token = token.Trim().Trim(new char[] {' ', '"'});
