@@ -125,8 +125,10 @@ namespace MW2.UI.Consoles.Profile.Replays.Components {
             var mapInfo = BaseManager<MapsManager>.instance.LoadMap(historyItem.mapId, null, null, AIComplexity.Any, MW2.Gameplay.Battle.Mode.Default);
             var versionIsEquals = this.historyItem.clientVersion == ProductInfo.VERSION.ToString();
 
-            this.preview.SetImage(mapInfo.preferences.preview);
-            this.mapCaption.SetText(mapInfo.title);
+            if (mapInfo != null) {
+                this.preview.SetImage(mapInfo.preferences.preview);
+                this.mapCaption.SetText(mapInfo.title);
+            }
             this.matchId.SetText(string.Format("#{0}", historyItem.matchId));
             this.duration.SetValue(historyItem.endBattleTime - historyItem.startBattleTime);
             this.datetime.SetValue(historyItem.startBattleTime);
@@ -181,7 +183,7 @@ namespace MW2.UI.Consoles.Profile.Replays.Components {
             }, (item, idx) => {
 
                 item.NavigationSetCustomContainer(this.rootComponent as IWindowNavigation);
-                item.SetInfo(mapInfo.mapId, historyItem.players[idx], serverInfo => {
+                item.SetInfo(historyItem.mapId, historyItem.players[idx], serverInfo => {
                     
                     // Clicking a player opens that player's profile screen.
                     WindowSystem.Show<ProfileScreen>(x => x.OnParametersPass(serverInfo));
