@@ -39,7 +39,8 @@ namespace Game.Tests
 		private static RaceInfo.PlayerColor Owner(int point) => GameStart.Point(point).GetOwner().info.color;
 
 		// Ticks follow battle time, 30 a second. A group arriving at a point that holds more units only thins it; a group with more
-		// units takes it. A house produces up to its limit and no further.
+		// units takes it, and only the attackers its garrison was worth are counted as lost. A house produces up to its limit and
+		// no further.
 		[Fact]
 		public void UnitsSentWithTheShareCaptureAPointOnlyWithMoreUnitsThanItHoldsAndHousesProduceToTheirLimit()
 		{
@@ -63,10 +64,13 @@ namespace Game.Tests
 				Assert.True(neutral > sent);
 				host.Skip(8f);
 				Assert.Equal(RaceInfo.PlayerColor.Neutral, Owner(2));
+				var stats = battle.players.localPlayers[0].stats;
+				var killedPerLost = stats.Get(PlayerStatistic.Key.UnitsKilledByPlayerAttack) / stats.Get(PlayerStatistic.Key.UnitsDeadByAttack);
 
 				host.Type("scroll 3", "click " + GameStart.At(0), "click " + GameStart.At(2) + " right");
 				host.Skip(8f);
 				Assert.Equal(RaceInfo.PlayerColor.Red, Owner(2));
+				Assert.Equal(killedPerLost, stats.Get(PlayerStatistic.Key.UnitsKilledByPlayerAttack) / stats.Get(PlayerStatistic.Key.UnitsDeadByAttack), 3);
 
 				host.Skip(40f);
 				Assert.Equal(GameStart.Point(0).GetMaxValue(), (int)GameStart.Point(0).GetValue());
