@@ -1683,16 +1683,16 @@ namespace MW2.Gameplay {
             // For example, 30 units against a limit of 40 gives 0.75, so the rate is 0.5. With a
             // limit of 0, any units give infinity, so the rate is 0. Zero units over a limit of 0
             // give NaN, which passes no branch, so the rate is 1.
-            float aboba  = this.currentUnitsCount / this.GetUnitsMaxCount();
-            if (aboba >= 1f) {
+            float unitsToLimitRatio  = this.currentUnitsCount / this.GetUnitsMaxCount();
+            if (unitsToLimitRatio >= 1f) {
 
                 result = 0f;
 
-            } else if (aboba >= 0.75f) {
+            } else if (unitsToLimitRatio >= 0.75f) {
 
                 result = 0.5f;
 
-            } else if (aboba >= 0.5f) {
+            } else if (unitsToLimitRatio >= 0.5f) {
 
                 result = 0.75f;
 

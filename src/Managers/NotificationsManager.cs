@@ -92,11 +92,11 @@ namespace MW2.Managers {
                 this.GetList<INotification>(callback, predicate, onFailed);
             }
 
-            static bool fts<T>(T a) where T : INotification => true;
+            static bool MatchAll<T>(T a) where T : INotification => true;
 
             public void GetList<T>(Action<List<T>> callback, Func<T, bool> predicate, Action onFailed = null) where T : INotification {
                 // A null predicate matches everything.
-                predicate = predicate ?? (Func<T, bool>)fts;
+                predicate = predicate ?? (Func<T, bool>)MatchAll;
                 // Hidden items never appear in lists, whatever the predicate says.
                 Func<T, bool> required = item => !item.IsHidden() && predicate(item);
                 callback(this.list.OfType<T>().Where(required).ToList());

@@ -90,30 +90,29 @@ namespace MW2.Database.Map {
             }
 
             public float GetCoverage(Vector2 position) {
-                var v2 = this.size / 2f;
-                var v3 = position - this.center;
-                if (Mathf.Abs(v3.x) > v2.x || Mathf.Abs(v3.y) > v2.y) {
+                var halfSize = this.size / 2f;
+                var offset = position - this.center;
+                if (Mathf.Abs(offset.x) > halfSize.x || Mathf.Abs(offset.y) > halfSize.y) {
                     return 0f;
                 }
                 // Shifts the point to the box's lower-left corner so the next line gives 0..1 on
                 // each axis. With size 10 and an offset of -5, the point maps to 0.
-                var v4 = v3 + v2;
-                var vector2 = new Vector2(v4.x / this.size.x, v4.y / this.size.y);
+                var fromCorner = offset + halfSize;
+                var normalized = new Vector2(fromCorner.x / this.size.x, fromCorner.y / this.size.y);
                 // Rounds up, so with 5 columns a fraction of 0.3 selects column ceil(4 * 0.3) = 2.
                 // An empty column list returns 0.
-                var columnIndex = Mathf.CeilToInt((this.columns.Count-1) * vector2.x);
+                var columnIndex = Mathf.CeilToInt((this.columns.Count-1) * normalized.x);
                 if (this.columns.Count == 0 || columnIndex < 0) {
                     return 0f;
                 }
                 var column = this.columns[columnIndex];
                 // Same mapping along y within the chosen column; an empty column returns 0 instead
                 // of indexing.
-                var cellIndex = Mathf.CeilToInt((column.coverage.Count-1) * vector2.y);
+                var cellIndex = Mathf.CeilToInt((column.coverage.Count-1) * normalized.y);
                 if (column.coverage.Count == 0 || cellIndex < 0) {
                     return 0f;
                 }
-                var coverage = column.coverage[cellIndex];
-                return coverage;
+                return column.coverage[cellIndex];
             }
 
             [Serializable]

@@ -210,7 +210,7 @@ namespace MW2.Gameplay.Modules.FogOfWar
             // Only the first player's grid is read, whatever owner is passed.
             var activeArr = this.activeArr[0];
             var x = Mathf.Clamp(Mathf.RoundToInt(position.x / this.screenSize.x * WIDTH), 0, WIDTH - 1);
-            var y = Mathf.Clamp(Mathf.RoundToInt(position.y / this.screenSize.y * WIDTH), 0, HEIGHT - 1);
+            var y = Mathf.Clamp(Mathf.RoundToInt(position.y / this.screenSize.y * HEIGHT), 0, HEIGHT - 1);
             var idx = x + y * WIDTH;
             alpha = activeArr[idx].a;
             return alpha > 0f;
@@ -219,12 +219,12 @@ namespace MW2.Gameplay.Modules.FogOfWar
         void UpdateData(float deltaTime)
         {
 
-            // Each frame every cell loses dt2 of alpha; a cell inside an observer's ellipse gains
-            // dt3 = fadeIn step + dt2 first, so its net rise is deltaTime / fadeInTime. With 2s
-            // and 3s, a seen cell reaches full in about 2s and an unseen one fades out in about
-            // 3s.
-            var dt2 = (deltaTime / FogOfWar.Module.fadeOutTime);
-            var dt3 = (deltaTime / FogOfWar.Module.fadeInTime) + dt2;
+            // Each frame every cell loses fadeOutStep of alpha; a cell inside an observer's
+            // ellipse gains fadeInStep = fadeIn step + fadeOutStep first, so its net rise is
+            // deltaTime / fadeInTime. With 2s and 3s, a seen cell reaches full in about 2s and an
+            // unseen one fades out in about 3s.
+            var fadeOutStep = (deltaTime / FogOfWar.Module.fadeOutTime);
+            var fadeInStep = (deltaTime / FogOfWar.Module.fadeInTime) + fadeOutStep;
             for (int i = 0; i < this.active.Length; ++i)
             {
 
@@ -267,18 +267,18 @@ namespace MW2.Gameplay.Modules.FogOfWar
                             }
                             // Cell offsets are turned back into screen units so they compare
                             // against range-squared, which is in screen units too.
-                            var __x = (_x - x) * this.screenSize.x / WIDTH;
-                            var __y = (_y - y) * this.screenSize.y / HEIGHT;
-                            if (MW2.Math.IsInEllipse(__x, __y, rr, k_rr) == true)
+                            var dx = (_x - x) * this.screenSize.x / WIDTH;
+                            var dy = (_y - y) * this.screenSize.y / HEIGHT;
+                            if (MW2.Math.IsInEllipse(dx, dy, rr, k_rr) == true)
                             {
                                 var gridIdx = _x + _y * WIDTH;
                                 var alpha = activeArr[gridIdx].a;
-                                alpha += dt3;
-                                // Capped at 1 + dt2 so that after the uniform decay below the cell
-                                // sits at exactly 1 while it stays observed.
-                                if (alpha > 1f + dt2)
+                                alpha += fadeInStep;
+                                // Capped at 1 + fadeOutStep so that after the uniform decay
+                                // below the cell sits at exactly 1 while it stays observed.
+                                if (alpha > 1f + fadeOutStep)
                                 {
-                                    alpha = 1f + dt2;
+                                    alpha = 1f + fadeOutStep;
                                 }
                                 activeArr[gridIdx].a = alpha;
                             }
@@ -290,10 +290,10 @@ namespace MW2.Gameplay.Modules.FogOfWar
                 }
 
                 // Decay runs after all observers are applied, so overlapping ellipses still only
-                // cap at 1 + dt2 before this subtraction; alpha never goes below 0.
+                // cap at 1 + fadeOutStep before this subtraction; alpha never goes below 0.
                 for (int j = 0; j < activeArr.Length; ++j) {
                     var alpha = activeArr[j].a;
-                    alpha -= dt2;
+                    alpha -= fadeOutStep;
                     if (alpha < 0f) alpha = 0;
                     activeArr[j].a = alpha;
                 }

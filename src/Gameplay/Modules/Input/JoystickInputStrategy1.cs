@@ -223,7 +223,7 @@ namespace MW2.Gameplay.Modules.Input
                 }
                 // The zone is rebuilt from the new list each time, so cursor clamping follows the
                 // selectable set; 150 matches POINT_BOUND_RADIUS.
-                this.pointsZone = new PointsZone(this.avaliablePoints.Select<PointInfo, Vector2>(x => x.GetPosition()).ToList<Vector2>(), 150f);
+                this.pointsZone = new PointsZone(this.avaliablePoints.Select<PointInfo, Vector2>(x => x.GetPosition()).ToList<Vector2>(), POINT_BOUND_RADIUS);
         }
 
         private void InitPositions()
@@ -231,7 +231,7 @@ namespace MW2.Gameplay.Modules.Input
             List<PointInfo> points = Battle.current.gameplay.points;
             // The global zone covers every building regardless of owner and is used when aiming at
             // targets or unfiltered skills.
-            this.globalPointsZone = new PointsZone(points.Select<PointInfo, Vector2>(x => x.GetPosition()).ToList<Vector2>(), 150f);
+            this.globalPointsZone = new PointsZone(points.Select<PointInfo, Vector2>(x => x.GetPosition()).ToList<Vector2>(), POINT_BOUND_RADIUS);
             this.RefreshAvaliablePoints();
             // The starting building is the owner's most valuable non-graveyard building; if the
             // player owns none, nothing is selected.
@@ -504,19 +504,19 @@ namespace MW2.Gameplay.Modules.Input
                             {
                                 // When no building lies in the flick direction, it falls back to
                                 // snapping to the nearest building.
-                                this.ProcessAxisDrop(1.5f);
+                                this.ProcessAxisDrop(AVOID_BUILDING_COEF);
                             }
                         }
                     }
                     else
                     {
                         // A longer hold ends by snapping to whatever is nearest the free cursor.
-                        this.ProcessAxisDrop(1.5f);
+                        this.ProcessAxisDrop(AVOID_BUILDING_COEF);
                     }
                 }
                 else if ((this.skillElement != null) && (this.skillPointsFilter != null))
                 {
-                    this.ProcessAxisDrop(1.5f);
+                    this.ProcessAxisDrop(AVOID_BUILDING_COEF);
                 }
                 this.isManualMove = false;
                 this.manualModeDirection = Vector2.zero;
@@ -648,7 +648,7 @@ namespace MW2.Gameplay.Modules.Input
             return nearestPoint;
         }
 
-        private PointInfo GetNearestToCursorPoint(float avoidOriginBuildingCoeff = 1.5f)
+        private PointInfo GetNearestToCursorPoint(float avoidOriginBuildingCoeff = AVOID_BUILDING_COEF)
         {
                 // A missing origin is taken from the last candidate, else the most valuable
                 // building.
@@ -665,18 +665,18 @@ namespace MW2.Gameplay.Modules.Input
                 // are considered, so the choice follows the stick's direction.
                 Vector2 dir = this.manualPoint - oPosition;
                 List<PointInfo> avaliablePoints = this.avaliablePoints;
-                IOrderedEnumerable<gj<PointInfo, float>> source = 
+                IOrderedEnumerable<PointDistance<PointInfo, float>> source = 
                     from x in avaliablePoints
                     where (x.viewController != null) && (Battle.current.players.IsMy(this.owner, x.viewController) && (Vector2.Dot(x.GetPosition() - oPosition, dir) >= 0f))
                     select x into info
-                    select new gj<PointInfo, float>(info, (info.GetPosition() - this.manualPoint).sqrMagnitude * ((info != this.originPoint) ? 1f : avoidOriginBuildingCoeff)) into x
+                    select new PointDistance<PointInfo, float>(info, (info.GetPosition() - this.manualPoint).sqrMagnitude * ((info != this.originPoint) ? 1f : avoidOriginBuildingCoeff)) into x
                     orderby x.sqrMagnitude
                     select x;
-                gj<PointInfo, float> local1 = source.FirstOrDefault<gj<PointInfo, float>>();
-                return ((local1 == null) ? null : local1.point);
+                PointDistance<PointInfo, float> nearest = source.FirstOrDefault();
+                return ((nearest == null) ? null : nearest.point);
         }
 
-        private void SetNearestToCursorPoint(float avoidOriginBuildingCoeff = 1.5f)
+        private void SetNearestToCursorPoint(float avoidOriginBuildingCoeff = AVOID_BUILDING_COEF)
         {
                 PointInfo nearestToCursorPoint = this.GetNearestToCursorPoint(avoidOriginBuildingCoeff);
                 if (nearestToCursorPoint != null)
@@ -687,7 +687,7 @@ namespace MW2.Gameplay.Modules.Input
                 }
         }
 
-        private void ProcessAxisDrop(float avoidOriginBuildingCoeff = 1.5f)
+        private void ProcessAxisDrop(float avoidOriginBuildingCoeff = AVOID_BUILDING_COEF)
         {
                 if (!this.isMoveUnitsEnabled)
                 {
@@ -738,7 +738,7 @@ namespace MW2.Gameplay.Modules.Input
                 }
                 // Speed is MANUAL_POINT_VELOCITY, 2500 units per second at full deflection; e.g.
                 // 0.5 deflection over 0.02 s moves 25 units.
-                this.manualPoint += (this.manualModeDirection * 2500f) * deltaTime;
+                this.manualPoint += (this.manualModeDirection * MANUAL_POINT_VELOCITY) * deltaTime;
                 if (this.originPoint == null)
                 {
                     return;
@@ -766,7 +766,7 @@ namespace MW2.Gameplay.Modules.Input
                         // In selection mode the cursor is kept inside the zone of selectable
                         // buildings, and the building it would pick is highlighted while it moves.
                         this.manualPoint = this.pointsZone.FilterPoint(this.manualPoint, this.manualModeDirection);
-                        this.breathingPoint = this.GetNearestToCursorPoint(1.5f);
+                        this.breathingPoint = this.GetNearestToCursorPoint(AVOID_BUILDING_COEF);
                     }
                     else
                     {

@@ -4,12 +4,12 @@ namespace MW2.Gameplay.Modules.Input
     /// A candidate point paired with its squared distance, as the gamepad's nearest-building query
     /// orders them.
     /// </summary>
-    public class gj<TPoint, TDistance>
+    public class PointDistance<TPoint, TDistance>
     {
         public readonly TPoint point;
         public readonly TDistance sqrMagnitude;
 
-        public gj(TPoint point, TDistance sqrMagnitude)
+        public PointDistance(TPoint point, TDistance sqrMagnitude)
         {
             this.point = point;
             this.sqrMagnitude = sqrMagnitude;

@@ -17,8 +17,7 @@ using MW2.ServerApi;
 using MW2.UI.BattlePreparing.Waiting;
 using MW2.UI.Consoles.Profile.Profile;
 using MW2.UI.Mobile.Profile.Replays.Components;
-using DI = MW2.Database.Managers.DatabaseManager;
-using Map = MW2.Database.Map.Mode;
+using MapMode = MW2.Database.Map.Mode;
 
 namespace MW2.UI.Consoles.Profile.Replays.Components {
     /// <summary>
@@ -151,7 +150,7 @@ namespace MW2.UI.Consoles.Profile.Replays.Components {
             if (this.mode != null) this.mode.SetText(
                 DatabaseManager.GetSource<string>(x => string.Format("{0}, {1}",
                                                                      LocalizationSystem.Get(x.GetModTypeLocalization((MW2.Gameplay.Modules.Mods.ModType)historyItem.winMode)),
-                                                                     LocalizationSystem.Get(x.GetModeLocalization((Map)historyItem.mode))
+                                                                     LocalizationSystem.Get(x.GetModeLocalization((MapMode)historyItem.mode))
                                                                     )
                                                  )
             );

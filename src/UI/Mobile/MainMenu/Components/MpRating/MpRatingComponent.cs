@@ -386,13 +386,13 @@ namespace MW2.UI.Mobile.MainMenu.Components.MpRating
 			};
 			// The key is written before the check, so the warning is offered at most once per
 			// device, whatever the answer.
-			int @int = PlayerPrefs.GetInt("Temp.FirstMultiplayerWithoutTutorial", 0);
-			if (@int == 0)
+			int warningShown = PlayerPrefs.GetInt("Temp.FirstMultiplayerWithoutTutorial", 0);
+			if (warningShown == 0)
 			{
 				PlayerPrefs.SetInt("Temp.FirstMultiplayerWithoutTutorial", 1);
-				CampaignMapInfo campaignMapInfo2 = CampaignManager.GetCampaignMapInfoById(FirstStartManager.GetGroupId());
-				bool flag = CampaignManager.IsCompleted(campaignMapInfo2, MapsManager.instance.GetMap(FirstStartManager.GetFirstMapId()), AIComplexity.Any);
-				if (!flag)
+				CampaignMapInfo firstGroupInfo = CampaignManager.GetCampaignMapInfoById(FirstStartManager.GetGroupId());
+				bool firstMapCompleted = CampaignManager.IsCompleted(firstGroupInfo, MapsManager.instance.GetMap(FirstStartManager.GetFirstMapId()), AIComplexity.Any);
+				if (!firstMapCompleted)
 				{
 					WindowSystem.Show<RequestPopupScreen>(delegate(RequestPopupScreen x)
 					{

@@ -18,15 +18,15 @@ namespace MW2.UI.Mobile.MainMenu.Components.Profile
 
 		public void SetInfo(IProfile profile)
 		{
-			int num;
-			int num2;
-			int levelFromExperience = Math.GetLevelFromExperience(profile.experience, out num, out num2);
+			int levelExperience;
+			int levelMaxExperience;
+			int levelFromExperience = Math.GetLevelFromExperience(profile.experience, out levelExperience, out levelMaxExperience);
 			this.level.SetValue(levelFromExperience);
-			this.expValueCurrent.SetValue(num);
-			this.expValueTo.SetValue(num2);
-			// The ratio is a float fill fraction, e.g. 150 of 600 gives 0.25; a num2 of 0 would
-			// give NaN or infinity.
-			this.expProgress.SetValue((float)num / (float)num2, false, null);
+			this.expValueCurrent.SetValue(levelExperience);
+			this.expValueTo.SetValue(levelMaxExperience);
+			// The ratio is a float fill fraction, e.g. 150 of 600 gives 0.25; a
+			// levelMaxExperience of 0 would give NaN or infinity.
+			this.expProgress.SetValue((float)levelExperience / (float)levelMaxExperience, false, null);
 		}
 	}
 }
