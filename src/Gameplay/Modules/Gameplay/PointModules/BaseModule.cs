@@ -814,7 +814,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
 
                 var player = this.GetBattle().players.allPlayers[i];
                 
-                if ((tick - data.lastAttackTick) * 0.033f < 1f)
+                if ((tick - data.lastAttackTick) * MW2.Gameplay.Modules.Network.Module.ONE_TICK_TIME < 1f)
                 {
                     continue;
                 }
@@ -1295,8 +1295,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var owner = this.GetOwner();
             var nextLevelInfo = owner.GetBuildingInfo(this.type, this.level + 1);
             
-            var result = this.CanUpgradeTo(nextLevelInfo);
-            return result;
+            return this.CanUpgradeTo(nextLevelInfo);
         }
 
         public bool CanUpgradeTo(BuildingInfo toInfo)
@@ -1305,9 +1304,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
                 return false;
             
             var cost = toInfo.GetBuildingCost(this.pointInfo);
-            var result = this.CanUpgradeTo(toInfo, cost);
-            
-            return result;
+            return this.CanUpgradeTo(toInfo, cost);
         }
 
         /// <summary>

@@ -49,10 +49,9 @@ namespace MW2.UI.Mobile.ShopCardPopup.Components {
         /// </summary>
         public void SetInfo(ILocalProfile profile, CardItem data, bool immediately) {
             this.card.SetInfo(profile, data, immediately);
-            const int CARDS_COUNT = 10;
-            int cost10 = data.GetPrice(CARDS_COUNT);
+            int cost10 = data.GetPrice(ShopCardPopupScreen.CARDS_COUNT);
             int cost1 = data.GetPrice();
-            this.buy10Cards.SetInfo(CARDS_COUNT, cost10, immediately);
+            this.buy10Cards.SetInfo(ShopCardPopupScreen.CARDS_COUNT, cost10, immediately);
             this.buyCard.SetInfo(1, cost1, immediately);
         }
         

@@ -56,7 +56,7 @@ namespace MW2.UI.Mobile.ShopSoulPopup.Components {
             int max = Mathf.Max(0, profileHero.soulsMax - profileHero.souls);
             // The batch size is at most 10, and its price comes from that count, not from a fixed
             // ten.
-            int count = Mathf.Min(max, 10);
+            int count = Mathf.Min(max, ShopSoulPopupScreen.SOULS_COUNT);
             int cost10 = data.GetPrice(count);
             int cost1 = data.GetPrice();
             this.buy10Cards.SetInfo(count, cost10, immediately);
