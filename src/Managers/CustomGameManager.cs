@@ -101,8 +101,7 @@ namespace MW2.Managers
 							// This swaps the Slot objects themselves, so any reference to a slot
 							// follows the player to the new index.
 							var temp = currentRoom.slots[idx1];
-							var temp2 = currentRoom.slots[idx2];
-							currentRoom.slots[idx1] = temp2;
+							currentRoom.slots[idx1] = currentRoom.slots[idx2];
 							currentRoom.slots[idx2] = temp;
 						}
 
@@ -214,7 +213,7 @@ namespace MW2.Managers
 							// picks which screen opens.
 							parameters.matcher = (byte) battleType;
 							
-							if ((byte) GetRoom().matchingParameters.matcher == (byte) BattleType.Unranked2x2)
+							if (GetRoom().matchingParameters.matcher == (byte) BattleType.Unranked2x2)
 							{
 								WindowSystem.ShowDefault();
 								WindowSystem.Show<Match2x2PopupScreen>(x => x.OnParametersPass(clientType, parameters, () =>

@@ -35,7 +35,7 @@ namespace MW2.Gameplay.Scene
 
     public void ShowAttack()
     {
-      if ((UnityEngine.Object) this.animator == (UnityEngine.Object) null)
+      if (this.animator == null)
         return;
       this.animator.ResetTrigger(this.attackId);
       this.animator.SetTrigger(this.attackId);
@@ -43,11 +43,11 @@ namespace MW2.Gameplay.Scene
 
     public void ChangeIdle()
     {
-      if ((UnityEngine.Object) this.animator == (UnityEngine.Object) null)
+      if (this.animator == null)
         return;
       // Uses the battle random so idle choices stay deterministic; picks from 0 to 6 if the upper
       // bound is exclusive.
-      int idleIndex = (int) Battle.current.random.GetInt(0, 7);
+      int idleIndex = Battle.current.random.GetInt(0, 7);
       this.animator.SetInteger(this.idleId, idleIndex);
     }
 
@@ -55,9 +55,9 @@ namespace MW2.Gameplay.Scene
     {
       this.targetScale = Mathf.Lerp(this.minScale, this.maxScale, progress);
       // The first call snaps the scale; later calls tween from the last applied value.
-      if ((double) this.lastScale <= 0.0)
+      if (this.lastScale <= 0f)
       {
-        ((Component) this).transform.localScale = new Vector3(this.targetScale, this.targetScale, 1f);
+        this.transform.localScale = new Vector3(this.targetScale, this.targetScale, 1f);
         this.lastScale = this.targetScale;
       }
       else
@@ -68,25 +68,25 @@ namespace MW2.Gameplay.Scene
         global::TweenerGlobal.instance.addTween<ToadVisualizer>(this, 0.3f, from, this.targetScale).tag((object) this, (object) Battle.current).ease(ME.Ease.GetByType(this.easeType)).onUpdate((Action<ToadVisualizer, float>) ((obj, value) =>
         {
           // The tween can outlive the battle or this object, so the update is ignored then.
-          if (Battle.current == null || (UnityEngine.Object) this == (UnityEngine.Object) null)
+          if (Battle.current == null || this == null)
             return;
           this.lastScale = value;
-          ((Component) this).transform.localScale = new Vector3(value, value, 1f);
+          this.transform.localScale = new Vector3(value, value, 1f);
         }));
       }
     }
 
     public void SetTongueProgress(Vector2 targetPosition, float progress)
     {
-      if ((UnityEngine.Object) this.tongue == (UnityEngine.Object) null)
+      if (this.tongue == null)
         return;
       Vector2 vector2 = targetPosition - this.tongue.transform.position.XY();
       float magnitude = vector2.magnitude;
       // Divides by the object's scale because the tongue is drawn in local space, so it keeps its
       // world length as the toad grows.
-      float tongueLength = Mathf.Max(this.tongueMinLenght, magnitude * progress) / ((Component) this).transform.localScale.x;
+      float tongueLength = Mathf.Max(this.tongueMinLenght, magnitude * progress) / this.transform.localScale.x;
       this.tongue.SetPosition(2, new Vector3(0.0f, tongueLength, 0.0f));
-      ((Component) this.tongue).transform.rotation = Quaternion.FromToRotation(Vector3.up, (Vector3) vector2);
+      this.tongue.transform.rotation = Quaternion.FromToRotation(Vector3.up, vector2);
     }
 
     public void Explode()

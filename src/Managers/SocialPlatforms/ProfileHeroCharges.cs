@@ -60,7 +60,7 @@ namespace MW2.Managers.SocialPlatforms
 
         public void UpdateCount()
         {
-            this.count = (int)Mathf.FloorToInt((float)(this.secMax - this.sec) / (float)this.secMax * (float)this.countMax);
+            this.count = Mathf.FloorToInt((this.secMax - this.sec) / this.secMax * this.countMax);
         }
 
         public bool SubtractChargeTime(float deltaTime, out bool ended)

@@ -33,14 +33,14 @@ namespace MW2.Gameplay.Modules.Environment
       this.loop = loop;
       // A single point gives no segment, so nodes stay unset until a later Interpolate call
       // rebuilds them.
-      if ((int) this.points.Length <= 1)
+      if (this.points.Length <= 1)
         return;
       this.Recalculate();
     }
 
     public void CutOneHeadPoint()
     {
-      if ((int) this.points.Length <= 2)
+      if (this.points.Length <= 2)
         return;
       // Node index where the second control point starts; everything before it belongs to the
       // removed first segment.
@@ -68,7 +68,7 @@ namespace MW2.Gameplay.Modules.Environment
 
     public void CutOneTailPoint()
     {
-      if ((int) this.points.Length <= 2)
+      if (this.points.Length <= 2)
         return;
       // Keeps only the nodes before the last segment; the new last control point is appended so
       // the path ends exactly on it.
@@ -93,7 +93,7 @@ namespace MW2.Gameplay.Modules.Environment
       // The last entry stays zero; entry i holds the distance from node i to node i+1.
       this.nodesLength = new float[this.nodes.Count];
       for (int index = 1; index < this.nodes.Count; ++index)
-        this.length += this.nodesLength[index - 1] = Vector3.Distance((Vector3) this.nodes[index], (Vector3) this.nodes[index - 1]);
+        this.length += this.nodesLength[index - 1] = Vector3.Distance(this.nodes[index], this.nodes[index - 1]);
     }
 
     public void Recalculate()
@@ -134,7 +134,7 @@ namespace MW2.Gameplay.Modules.Environment
         distance += this.nodesLength[index];
         // Past the end of the path nothing matches and the result stays Vector2.zero rather than
         // clamping to the last node.
-        if ((double) distance >= (double) currentDistance)
+        if (distance >= currentDistance)
         {
           float segmentLength = distance - previousDistance;
           float offset = currentDistance - previousDistance;
@@ -165,10 +165,10 @@ namespace MW2.Gameplay.Modules.Environment
       {
         this.screenPoints.Clear();
         if (count > 0)
-          this.screenPoints.AddRange((IEnumerable<Vector2>) Enumerable.Repeat<Vector2>(Vector2.zero, count));
+          this.screenPoints.AddRange(Enumerable.Repeat(Vector2.zero, count));
       }
       for (int index = 0; index < count; ++index)
-        this.screenPoints[index] = (Vector2) WindowSystem.ConvertPointWindowToGLScreen(this.nodes[index], editorScreen).XY();
+        this.screenPoints[index] = WindowSystem.ConvertPointWindowToGLScreen(this.nodes[index], editorScreen).XY();
     }
   }
 }

@@ -107,7 +107,7 @@ namespace MW2.Gameplay.Modules.Environment
       set => this.toadValues.explodeDelayTimer = value;
     }
 
-    private bool isExploding => (double) this.explodeTimer > 0.0 || (double) this.explodeDelayTimer > 0.0;
+    private bool isExploding => this.explodeTimer > 0f || this.explodeDelayTimer > 0f;
 
     private List<int> targets => this.toadValues.targets;
 
@@ -160,7 +160,7 @@ namespace MW2.Gameplay.Modules.Environment
 
     private void UpdateAttack(float deltaTime)
     {
-      if ((double) this.attackTimer >= 0.0)
+      if (this.attackTimer >= 0f)
       {
         this.attackTimer -= deltaTime;
         // The kill lands at the attack midpoint, when the tongue reaches the unit.
@@ -178,11 +178,11 @@ namespace MW2.Gameplay.Modules.Environment
             this.Explode();
           }
         }
-        if ((double) this.attackTimer > 0.0)
+        if (this.attackTimer > 0f)
           return;
         this.UpdateUnits();
       }
-      else if (this.attackState == Toad.AttackState.Attacking && (double) this.toadConfig.postAttackDuration > 0.0)
+      else if (this.attackState == Toad.AttackState.Attacking && this.toadConfig.postAttackDuration > 0f)
       {
         this.attackTimer = this.toadConfig.postAttackDuration;
         this.attackState = Toad.AttackState.PostAttack;
@@ -217,7 +217,7 @@ namespace MW2.Gameplay.Modules.Environment
         {
           // Only units with zone bit 4 set, not already targeted and with at least half an attack
           // left before reaching their point are eligible.
-          if (((byte) unit.zone & 4) == 0 || unit.targeted || (double) unit.timeToPoint < (double) halfAttackDuration)
+          if (((byte) unit.zone & 4) == 0 || unit.targeted || unit.timeToPoint < halfAttackDuration)
             continue;
           this.targets.Add(unit.uniqueId);
           // Caps the candidate pool at maxTargets, so units after the first hundred are never
@@ -245,7 +245,7 @@ namespace MW2.Gameplay.Modules.Environment
       if ((UnityEngine.Object) this.toadVisualizer == (UnityEngine.Object) null)
         return;
       this.idleTimer -= deltaTime;
-      if ((double) this.idleTimer >= 0.0)
+      if (this.idleTimer >= 0f)
         return;
       this.ResetIdleTimer();
       if ((UnityEngine.Object) this.toadVisualizer == (UnityEngine.Object) null)
@@ -267,7 +267,7 @@ namespace MW2.Gameplay.Modules.Environment
       float halfAttackDuration = this.toadConfig.attackDuration / 2f;
       // If the tongue was already retracting, the timer is mirrored so it retracts from the same
       // extension; with duration 2 and timer 0.6 it becomes 1.4.
-      if ((double) this.attackTimer >= (double) halfAttackDuration)
+      if (this.attackTimer >= halfAttackDuration)
         return;
       this.attackTimer = this.toadConfig.attackDuration - this.attackTimer;
     }
@@ -278,7 +278,7 @@ namespace MW2.Gameplay.Modules.Environment
       this.explodeTimer = this.toadConfig.explosionDuration;
       // Without a delay the buildings downgrade at once; otherwise UpudateExplosion does it when
       // the delay runs out.
-      if ((double) this.explodeDelayTimer <= 0.0)
+      if (this.explodeDelayTimer <= 0f)
         this.Downgrade();
       this.toadVisualizer.Explode();
     }
@@ -306,10 +306,10 @@ namespace MW2.Gameplay.Modules.Environment
     {
       if (!this.isExploding)
         return;
-      if ((double) this.explodeDelayTimer > 0.0)
+      if (this.explodeDelayTimer > 0f)
       {
         this.explodeDelayTimer -= deltaTime;
-        if ((double) this.explodeDelayTimer <= 0.0)
+        if (this.explodeDelayTimer <= 0f)
         {
           // Carries the overshoot past the delay into the explosion timer so no time is lost
           // within the tick.
@@ -334,7 +334,7 @@ namespace MW2.Gameplay.Modules.Environment
       public float tongueDuration;
       public float explodeTimer;
       public float explodeDelayTimer;
-      public List<int> targets = new List<int>(100);
+      public List<int> targets = new List<int>(maxTargets);
 
       public override BossBase.BossValueBase CreateInstance() => (BossBase.BossValueBase) new Toad.ToadValue();
 

@@ -72,7 +72,7 @@ namespace MW2.Gameplay.Modules.Environment
       this.blowTimer = Battle.current.random.GetFloat(this.parameters.minBlowDuration, this.parameters.maxBlowDuration);
       this.activeDirectionIndex = (this.activeDirectionIndex + 1) % 8;
       // Index 2 gives pi/2, so sin and cos give a force along +X; index 0 points along +Y.
-      float angle = (float) System.Math.PI * (float) this.activeDirectionIndex / 4f;
+      float angle = (float) System.Math.PI * this.activeDirectionIndex / 4f;
       this.visualDirectionIndex = this.activeDirectionIndex;
       float forceCoefficient = Battle.current.random.GetFloat(this.parameters.minWindForceCoeffecient, this.parameters.maxWindForceCoeffecient);
       float forceX = forceCoefficient * Mathf.Sin(angle);
@@ -90,10 +90,10 @@ namespace MW2.Gameplay.Modules.Environment
 
     private void UpdateWind(float deltaTime)
     {
-      if ((double) this.idleTimer > 0.0)
+      if (this.idleTimer > 0f)
       {
         this.idleTimer -= deltaTime;
-        if ((double) this.idleTimer > 0.0)
+        if (this.idleTimer > 0f)
           return;
         this.SetupBlow();
       }
@@ -101,10 +101,10 @@ namespace MW2.Gameplay.Modules.Environment
       {
         // A timer of zero or less here means neither phase is active, so wind stops until
         // something sets it again.
-        if ((double) this.blowTimer <= 0.0)
+        if (this.blowTimer <= 0f)
           return;
         this.blowTimer -= deltaTime;
-        if ((double) this.blowTimer > 0.0)
+        if (this.blowTimer > 0f)
           return;
         this.SetupIdleTime();
       }
@@ -112,7 +112,7 @@ namespace MW2.Gameplay.Modules.Environment
 
     public float GetWindMultiplier(Vector2 unitDirection)
     {
-      if ((double) this.blowTimer <= 0.0)
+      if (this.blowTimer <= 0f)
         return 0.0f;
       // Positive when the unit moves with the wind and negative against it, scaled by the gust
       // force.

@@ -178,7 +178,7 @@ namespace MW2.UI.Consoles.Campaign.CampaignMapInfo
 				case 3: this.complexity = MW2.Managers.AIComplexity.Expert; break;
 			}
 			
-			PlayerPrefs.SetInt("CampaignTabScreen.LastComplexity", (int)index);
+			PlayerPrefs.SetInt("CampaignTabScreen.LastComplexity", index);
 		}
 		
 		/// <summary>

@@ -84,7 +84,7 @@ namespace MW2.UI.Mobile.Craft.OpenChest.Components {
                         if (obj == null) {
                             return;
                         }
-                        progressValue.SetText(string.Format("{0}/{1}", cardsCount - (int)Mathf.RoundToInt(newCardsCount * value), cardsMaxString));
+                        progressValue.SetText(string.Format("{0}/{1}", cardsCount - Mathf.RoundToInt(newCardsCount * value), cardsMaxString));
                     }
                 );
             // The first call sets the old fraction at once, and the second sets the new fraction.

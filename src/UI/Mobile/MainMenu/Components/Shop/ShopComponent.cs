@@ -177,7 +177,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.Shop
 			var products = PurchasesManager.GetProductsGems();
 			// SetItems sizes the list to the product count and fills each item through the
 			// callback.
-			gemsReal.SetItems<ShopGemsItemComponent>((int)products.Length, (item, index) =>
+			gemsReal.SetItems<ShopGemsItemComponent>(products.Length, (item, index) =>
 			{
 				var product = products[index];
 				item.SetInfo(product);
@@ -205,7 +205,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.Shop
 				return;
 			}
 			
-			chestForGems.SetItems<ShopChestGemsItemComponent>((int) items.Length, (item, index) =>
+			chestForGems.SetItems<ShopChestGemsItemComponent>(items.Length, (item, index) =>
 			{
 				var product = items[index];
 				item.SetInfo(product);
@@ -224,7 +224,7 @@ namespace MW2.UI.Mobile.MainMenu.Components.Shop
 				return;
 			}
 			
-			goldForGems.SetItems<ShopGoldItemComponent>((int)items.Length, (item, index) =>
+			goldForGems.SetItems<ShopGoldItemComponent>(items.Length, (item, index) =>
 			{
 				var product = items[index];
 				item.SetInfo(product);
