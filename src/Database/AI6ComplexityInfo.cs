@@ -77,8 +77,7 @@ namespace MW2.Database
                 var t = pointRankFactorAdjustments[i];
                 if (t.pointIndex == pointIndex)
                 {
-                    var factor = t.rankFactorCurve.Evaluate(battleTime);
-                    return factor;
+                    return t.rankFactorCurve.Evaluate(battleTime);
                 }
             }
             return 1f;

@@ -59,8 +59,7 @@ namespace MW2.Database
 		{
 			get
 			{
-				MapCampaignModule campaign = this.campaignResource.GetDirectRef<MapCampaignModule>();
-				return campaign;
+				return this.campaignResource.GetDirectRef<MapCampaignModule>();
 			}
 		}
 
@@ -129,8 +128,7 @@ namespace MW2.Database
 		{
 			get
 			{
-				MapTimeModModule timeMod = this.timeModResource.GetDirectRef<MapTimeModModule>();
-				return timeMod;
+				return this.timeModResource.GetDirectRef<MapTimeModModule>();
 			}
 		}
 
@@ -430,9 +428,7 @@ namespace MW2.Database
 		{
 			this.ScanZones();
 
-			var success = false;
-
-			return success;
+			return false;
 		}
 		#endregion
 	}

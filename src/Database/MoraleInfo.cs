@@ -56,8 +56,7 @@ namespace MW2.Database {
             // The top level has no successor to blend with, so its own threshold is returned.
             if (floor == this.levelsCount - 1) return this.levels[floor].requiredPoints.Get();
             var f = level - floor;
-            var points = Mathf.Lerp(this.levels[floor].requiredPoints.Get(), this.levels[floor + 1].requiredPoints.Get(), f);
-            return points;
+            return Mathf.Lerp(this.levels[floor].requiredPoints.Get(), this.levels[floor + 1].requiredPoints.Get(), f);
         }
 
         /// <summary>

@@ -33,8 +33,7 @@ namespace MW2.Extensions
 			{
 				return Activator.CreateInstance<T>();
 			}
-			T result = free.RemoveFirst();
-			return result;
+			return free.RemoveFirst();
 		}
 
 		/// <summary>

@@ -1083,8 +1083,7 @@ namespace MW2.Gameplay
 
 		public int GetSecondsToStart()
 		{
-			var result = Mathf.FloorToInt(GetSecondsToStartFloat());
-			return result;
+			return Mathf.FloorToInt(GetSecondsToStartFloat());
 		}
 
 		public float GetSecondsToStartFloat()

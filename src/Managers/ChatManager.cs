@@ -859,9 +859,7 @@ namespace MW2.Managers
             serializer.TrySerialize(source, out data);
             // This produces compact JSON, which is what the chat wire format carries as UTF-8
             // bytes.
-            var json = FullSerializer.fsJsonPrinter.CompressedJson(data);
-
-            return json;
+            return FullSerializer.fsJsonPrinter.CompressedJson(data);
         }
 
         /// <summary>

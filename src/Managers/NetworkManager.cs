@@ -928,16 +928,7 @@ namespace MW2.Managers
 
 		public static void AuthApple(string guid, string adId, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.APPLE;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid2 = guid;
-			string accessToken = null;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId2 = adId;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid2, accessToken, email, password, accessId, adId2, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.APPLE, callback, guid, adId: adId, localPlayerIndex: localPlayerIndex);
 		}
 
 		/// <summary>
@@ -945,30 +936,12 @@ namespace MW2.Managers
 		/// </summary>
 		public static void AuthAndroid(string guid, string adId, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.GUEST;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid2 = guid;
-			string accessToken = null;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId2 = adId;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid2, accessToken, email, password, accessId, adId2, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.GUEST, callback, guid, adId: adId, localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void AuthGuest(string guid, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.GUEST;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid2 = guid;
-			string accessToken = null;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid2, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.GUEST, callback, guid, localPlayerIndex: localPlayerIndex);
 		}
 
 		/// <summary>
@@ -976,44 +949,17 @@ namespace MW2.Managers
 		/// </summary>
 		public static void AuthSecureLink(string secureLink, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.SECURE_LINK;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = null;
-			string accessToken = secureLink;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.SECURE_LINK, callback, accessToken: secureLink, localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void AuthVK(string vkToken, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.VK;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = null;
-			string accessToken = vkToken;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.VK, callback, accessToken: vkToken, localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void AuthFB(string userId, string fbToken, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.FB;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = userId;
-			string accessToken = fbToken;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.FB, callback, userId, fbToken, localPlayerIndex: localPlayerIndex);
 		}
 
 		/// <summary>
@@ -1022,44 +968,17 @@ namespace MW2.Managers
 		/// </summary>
 		public static void AuthSteam(ulong userId, byte[] ticketEncrypted, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.STEAM;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = userId.ToString();
-			string accessToken = Convert.ToBase64String(ticketEncrypted);
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.STEAM, callback, userId.ToString(), Convert.ToBase64String(ticketEncrypted), localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void AuthPSN(ulong userId, byte[] ticketEncrypted, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.PSN;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = userId.ToString();
-			string accessToken = Convert.ToBase64String(ticketEncrypted);
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.PSN, callback, userId.ToString(), Convert.ToBase64String(ticketEncrypted), localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void AuthSwitch(string networkServiceAccountIdAsString, string networkServiceAccountIdToken, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
 		{
-			AuthTO.AuthType authType = AuthTO.AuthType.SWITCH;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = networkServiceAccountIdAsString;
-			string accessToken = networkServiceAccountIdToken;
-			string email = null;
-			string password = null;
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email, password, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.SWITCH, callback, networkServiceAccountIdAsString, networkServiceAccountIdToken, localPlayerIndex: localPlayerIndex);
 		}
 
 		public static void Auth(string email, string password, Action<ResponseData<AuthResponseTO>> callback = null, int localPlayerIndex = 0)
@@ -1067,16 +986,7 @@ namespace MW2.Managers
 			// Trimming happens before hashing because the email is also the salt. A stray space
 			// would give a different hash. A null email throws here.
 			email = email.Trim();
-			AuthTO.AuthType authType = AuthTO.AuthType.EMAIL;
-			Action<ResponseData<AuthResponseTO>> callback2 = callback;
-			string guid = null;
-			string accessToken = null;
-			string email2 = email;
-			string password2 = NetworkManager.ConvertToClientPassHash(password, email);
-			string accessId = null;
-			string adId = null;
-			int localPlayerIndex2 = localPlayerIndex;
-			NetworkManager.Auth_INTERNAL(authType, callback2, guid, accessToken, email2, password2, accessId, adId, localPlayerIndex2);
+			NetworkManager.Auth_INTERNAL(AuthTO.AuthType.EMAIL, callback, email: email, password: NetworkManager.ConvertToClientPassHash(password, email), localPlayerIndex: localPlayerIndex);
 		}
 
 		public static string ConvertToClientPassHash(string password, string email)

@@ -367,8 +367,7 @@ namespace MW2.Database.EnergySkills {
                 if (this.isSpendsEnergy == false) return -1f;
                 var timeouts = this.deactivateConditionsInfo.OfType<SkillModificatorConditionTimeout>();
                 if (timeouts.Any() == false) return -1f;
-                var maxTime = timeouts.Max(x => x.time);
-                return maxTime;
+                return timeouts.Max(x => x.time);
             }
         }
 

@@ -101,8 +101,7 @@ namespace MW2.Database.EnergySkills {
         public SkillData skillData {
 
             get {
-                var data = this.values.skillData;
-                return data;
+                return this.values.skillData;
             }
 
             set {

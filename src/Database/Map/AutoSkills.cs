@@ -65,8 +65,7 @@ namespace MW2.Database.Map
                 {
                     // Uses the battle's own random source rather than UnityEngine.Random for this
                     // choice.
-                    var index = MW2.Gameplay.Battle.current.random.GetInt(0, this.order.Count);
-                    return index;
+                    return MW2.Gameplay.Battle.current.random.GetInt(0, this.order.Count);
                 }
                 // Returns 0 even when order is empty, so callers must check Count before indexing
                 // order with the result.

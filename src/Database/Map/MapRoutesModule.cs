@@ -283,9 +283,7 @@ namespace MW2.Database.Map
 			float sqRange = range * range;
 			float sqMaxX = maxX * maxX;
 
-			bool value = delta.x * delta.x / sqRange + delta.y * delta.y / sqMaxX <= 1f;
-
-			return value;
+			return delta.x * delta.x / sqRange + delta.y * delta.y / sqMaxX <= 1f;
 		}
 
 		/// <summary>

@@ -294,10 +294,7 @@ namespace MW2.Gameplay.Modules
 
             public bool Contains(PointInfo point)
             {
-                // Comparing against a constant true changes nothing; this is equivalent to Any
-                // alone.
-                const bool @this = true;
-                return this.rangesList.Any(x => x.pointId == point.index) == @this;
+                return this.rangesList.Any(x => x.pointId == point.index);
             }
 
             public void Remove(PointInfo point)

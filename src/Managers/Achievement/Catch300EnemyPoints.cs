@@ -18,8 +18,7 @@ namespace MW2.Managers.Achievement {
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.PointsCatched);
-            var result = value > 300f - Mathf.Epsilon;
-            return result;
+            return value > 300f - Mathf.Epsilon;
         }
     }
 }

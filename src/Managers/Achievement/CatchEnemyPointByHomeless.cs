@@ -20,8 +20,7 @@ namespace MW2.Managers.Achievement {
             if (index >= historyItem.players.Length) return false;
             if (historyItem.players[index].win == false) return false;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched);
-            var result = value <= Mathf.Epsilon;
-            return result;
+            return value <= Mathf.Epsilon;
         }
     }
 }

@@ -18,8 +18,7 @@ namespace MW2.Managers.Achievement {
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxMoraleStars);
-            var condition = value >= 5f - Mathf.Epsilon;
-            return condition;
+            return value >= 5f - Mathf.Epsilon;
         }
     }
 }

@@ -18,8 +18,7 @@ namespace MW2.Managers.Achievement {
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.UnitsDeadByTower);
-            var condition = value >= 10000f;
-            return condition;
+            return value >= 10000f;
         }
     }
 }

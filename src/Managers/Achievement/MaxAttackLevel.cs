@@ -17,8 +17,7 @@ namespace MW2.Managers.Achievement {
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxAttackLevel);
-            var result = value >= 9f - Mathf.Epsilon;
-            return result;
+            return value >= 9f - Mathf.Epsilon;
         }
     }
 }

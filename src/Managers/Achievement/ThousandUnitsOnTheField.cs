@@ -14,8 +14,7 @@ namespace MW2.Managers.Achievement {
             if (battle == null) return false;
             var index = battle.players.firstLocalPlayer.index;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.MaxUnitsOnTheField);
-            var result = value >= 1000f;
-            return result;
+            return value >= 1000f;
         }
     }
 }

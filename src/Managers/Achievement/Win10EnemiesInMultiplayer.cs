@@ -20,8 +20,7 @@ namespace MW2.Managers.Achievement {
                 wins += profileHero.statistic.victoryCount;
             }
 
-            var result = wins >=  10;
-            return result;
+            return wins >= 10;
         }
     }
 }

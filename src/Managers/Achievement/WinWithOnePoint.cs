@@ -22,8 +22,7 @@ namespace MW2.Managers.Achievement {
             if (historyItem.players[index].win == false)
                 return false;
             var value = battle.results.matchStatistic[index].Get(Gameplay.PlayerStatistic.Key.LastPointsCountWhenEnemyPointCatched);
-            var condition = value >= 1f - Mathf.Epsilon && value <= 1f + Mathf.Epsilon;
-            return condition;
+            return value >= 1f - Mathf.Epsilon && value <= 1f + Mathf.Epsilon;
         }
     }
 }

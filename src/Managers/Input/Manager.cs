@@ -343,8 +343,7 @@ namespace MW2.Managers.Input
 
 			// This repeats the dictionary lookup by index, reading the same player that
 			// TryGetValue already returned.
-			var icon = Manager.instance.players[playerIndex].GetIcon(playerInput.playerIndex, mode, action, joystickButton, prior);
-			return icon;
+			return Manager.instance.players[playerIndex].GetIcon(playerInput.playerIndex, mode, action, joystickButton, prior);
 		}
 
 		public static void AddCallback(InputPlayerIndex playerMask, InputKey inputKey, System.Action<InputKey, Vector2, bool> callback)

@@ -52,22 +52,19 @@ namespace MW2.Managers.Network
         //whether there TImesync or not
         public bool IsSynchronized()
         {
-            bool res = core.IsSynchronized();
-            return res;
+            return core.IsSynchronized();
         }
 
         //get local time
         public long GetLocalTime()
         {
-            long res = core.GetLocalTime();
-            return res;
+            return core.GetLocalTime();
         }
 
         //get server time
         public long GetServerTime()
         {
-            long res = core.GetServerTime();
-            return res;
+            return core.GetServerTime();
         }
 
         /**
@@ -202,8 +199,7 @@ namespace MW2.Managers.Network
                 }
                 // Integer division truncates; size 0 would throw, but the caller always fills the
                 // set first.
-                long ret = res / size;
-                return ret;
+                return res / size;
             }
 
             //update the internal ordering of data from last roundtrip,may replace the highest RTT a datapoint
@@ -387,8 +383,7 @@ namespace MW2.Managers.Network
         public bool IsSynchronized()
         {
             //precision known,this synchcore is synchronized
-            bool result = !(precision == -1);
-            return result;
+            return !(precision == -1);
         }
         //return current local time
         /**

@@ -57,8 +57,7 @@ namespace MW2.Managers.SocialPlatforms
                 }
 
                 int lvl = this.level + 1;
-                var success = this.ApplyLevel(lvl);
-                return success;
+                return this.ApplyLevel(lvl);
             }
             return false;
         }
@@ -66,8 +65,7 @@ namespace MW2.Managers.SocialPlatforms
         public bool LevelDown()
         {
             int lvl = this.level - 1;
-            var success = this.ApplyLevel(lvl);
-            return success;
+            return this.ApplyLevel(lvl);
         }
 
 

@@ -89,8 +89,7 @@ namespace MW2.Database.EnergySkills.Modificators {
             // position, so a moving target is followed. A zero distance gives a division by zero
             // here.
             var timeValue = Mathf.Clamp(this.way, 0f, this.distance) / this.distance;
-            var position  = Vector2.Lerp(this.startPosition, this.target.position, timeValue);
-            return position;
+            return Vector2.Lerp(this.startPosition, this.target.position, timeValue);
          }
 
          public MagnetInfo Clone() {

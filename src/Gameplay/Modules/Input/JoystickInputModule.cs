@@ -661,8 +661,7 @@ namespace MW2.Gameplay.Modules.Input {
         public static IEnumerable<PlayerInfo> GetPlayersInfo() {
 
             var allPlayers = ReInput.players.AllPlayers;
-            var players = allPlayers.Select(x => new PlayerInfo(x, x.controllers.Joysticks.Select(c => c.id)));
-            return players;
+            return allPlayers.Select(x => new PlayerInfo(x, x.controllers.Joysticks.Select(c => c.id)));
 
         }
 

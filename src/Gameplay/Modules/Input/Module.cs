@@ -658,8 +658,7 @@ namespace MW2.Gameplay.Modules.Input {
             var width = Mathf.Abs(aData.beginPosition.x - vEnd.x);
             var height = Mathf.Abs(aData.beginPosition.y - vEnd.y);
 
-            var rect = new Rect(left, top, width, height);
-            return rect;
+            return new Rect(left, top, width, height);
         }
 
         private struct SelectPointsByModificatorData {

@@ -206,8 +206,7 @@ namespace MW2.Gameplay.Modules.Routes {
             var slowdownCoefficients = new Single[points.Length];
             // Flying routes are indexed by their position in flyRoutes, a separate range from
             // ground route indexes, so GetByIndex cannot return them.
-            var route = new Route(this.flyRoutes.Count, routeInfo, from, to, points, offsets, zoneFlags, slowdownCoefficients, true, true);
-            return route;
+            return new Route(this.flyRoutes.Count, routeInfo, from, to, points, offsets, zoneFlags, slowdownCoefficients, true, true);
         }
 
         /// <summary>

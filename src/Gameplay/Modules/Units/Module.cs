@@ -462,9 +462,7 @@ namespace MW2.Gameplay.Modules.Units
 
 		public UnitGroup CreateGroupCloneByRoute(UnitGroup originGroup, Player owner)
         {
-			var group = this.CreateGroup(originGroup.direction, originGroup.route, 0, owner);
-
-			return group;
+			return this.CreateGroup(originGroup.direction, originGroup.route, 0, owner);
         }
 
 		public Unit GetUnitById(int id)

@@ -225,8 +225,7 @@ namespace MW2.UI.Character.Chooser
             if (player == null) return null;
             var silenceModificator = player.GetFirstOrDefaultModificator<Database.EnergySkills.Modificators.PlayersSilence.Modificator>();
             if (silenceModificator == null) return null;
-            var icon = silenceModificator.skillElement.skillItem.skillData.GetIcon(this.iconSize);
-            return icon;
+            return silenceModificator.skillElement.skillItem.skillData.GetIcon(this.iconSize);
         }
 
         public void UpdateSkillImages(Player player = null)

@@ -184,9 +184,7 @@ namespace MW2.UI.EditorTools.Console
         public Graph AddGraph(float[] data, float max, Color color)
         {
             var uiLineRenderer = this.alwaysShownText.GetComponentInChildren<UILineRenderer>(true);
-            var graph = new Graph(uiLineRenderer, data, max, color);
-
-            return graph;
+            return new Graph(uiLineRenderer, data, max, color);
         }
 
         public string GetInputText()
@@ -254,8 +252,7 @@ namespace MW2.UI.EditorTools.Console
         {
             var sourceCell = (this.commandQueue.source as ConsoleCellComponent);
             var text = this.GetQueueText(row);
-            var height = sourceCell.buttonComponent.GetContentHeight(text, ((RectTransform)this.queueContainer.transform).rect.size) + this.heightPadding;
-            return height;
+            return sourceCell.buttonComponent.GetContentHeight(text, ((RectTransform)this.queueContainer.transform).rect.size) + this.heightPadding;
         }
 
         public int GetQueueCount()

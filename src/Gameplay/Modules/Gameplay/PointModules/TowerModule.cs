@@ -44,8 +44,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             get
             {
                 var chargeTower = pointInfo.GetFirstOrDefaultModificator<Database.EnergySkills.Modificators.PointsChargeTower.Modificator>();
-                var explodeHandler = chargeTower?.info;
-                return explodeHandler;
+                return chargeTower?.info;
             }
         }
 
@@ -204,8 +203,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             var b = 2 * Vector2.Dot(directionToObject, objectVelocity);
             var c = directionToObject.sqrMagnitude;
 
-            var res = ResolveQuadricWithMinPositive(a, b, c, out t);
-            return res;
+            return ResolveQuadricWithMinPositive(a, b, c, out t);
         }
         
         public static bool IsUnitWillInRange(ITowerModule towerModule, Unit unit, out Vector2 position)
@@ -468,9 +466,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             towerCoverageDistance += rowCoverageDistance;
             var towerCoveragePassingDuration = towerCoverageDistance / unitsSpeed;
             // Hits are exposure time divided by the time between shots, rounded up.
-            var hits = Mathf.CeilToInt(towerCoveragePassingDuration / towerBulletDistance);
-
-            return hits;
+            return Mathf.CeilToInt(towerCoveragePassingDuration / towerBulletDistance);
         }
 
         public int GetDamageBySpline(Route route, float waveLength, float unitsSpeed)
@@ -486,8 +482,7 @@ namespace MW2.Gameplay.Modules.Gameplay.PointModules
             if (bulletFlyingSpeed <= 0)
                 return 1000000;
             var passingDuration = towerCoverageDistance / bulletFlyingSpeed;
-            var hits = Mathf.FloorToInt(passingDuration);
-            return hits;
+            return Mathf.FloorToInt(passingDuration);
         }
 
         public override void OnPositionChanged()

@@ -91,8 +91,7 @@ namespace MW2.UI.Menu.NotificationsPopup.Components {
                 // example 2 of 5 seconds left gives 0.4.
                 this.progress.SetValue(() => {
 
-                    var value = info.GetLifetime() / info.GetLifetimeMax();
-                    return value;
+                    return info.GetLifetime() / info.GetLifetimeMax();
 
                 }, false);
 
