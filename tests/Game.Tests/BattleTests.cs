@@ -75,6 +75,11 @@ namespace Game.Tests
 				host.Skip(40f);
 				Assert.Equal(GameStart.Point(0).GetMaxValue(), (int)GameStart.Point(0).GetValue());
 				Assert.Equal(20, (int)GameStart.Point(2).GetValue());
+				// The HUD's bar: each player's width is its share of all units, also where that player's count stopped changing first.
+				host.Execute("wait 1.5");
+				var all = battle.players.players.Sum(x => x.GetUnitsCount());
+				foreach (var bar in Host.FindWindow("HUDScreen").GetComponentsInChildren<MW2.UI.Gameplay.HUD.PlayersBarItemComponent>())
+					Assert.Equal(bar.GetPlayer().GetUnitsCount() / all, bar.layout.flexibleWidth, 2);
 			});
 		}
 

@@ -124,15 +124,16 @@ namespace MW2.UI.Gameplay.HUD {
 
             var count = player.GetUnitsCount();
             int realCount = (int)count;
-            // Skips the update when the whole unit count is unchanged.
+            // The share is 0 when there are no units at all, to avoid dividing by zero. For
+            // example 30 of 120 units gives a width weight of 0.25. It follows the total even
+            // when this player's count is unchanged.
+            var value = this.allUnits > 0f ? count / this.allUnits : 0f;
+            bar.SetValue(value);
+            // Skips the count update when the whole unit count is unchanged.
             if (this.unitsCount[player.index] == realCount) return;
             this.unitsCount[player.index] = realCount;
 
-            // The share is 0 when there are no units at all, to avoid dividing by zero. For
-            // example 30 of 120 units gives a width weight of 0.25.
-            var value = this.allUnits > 0f ? count / this.allUnits : 0f;
             bar.SetValue(realCount);
-            bar.SetValue(value);
 
         }
 
