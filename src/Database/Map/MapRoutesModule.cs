@@ -1,3 +1,4 @@
+using MW2.Database.Managers;
 using MW2.Gameplay;
 using MW2.Gameplay.Modules.Routes;
 using System;
@@ -429,7 +430,7 @@ namespace MW2.Database.Map
 		{
 			try
 			{
-				DatabaseMap map = null;
+				DatabaseMap map = DatabaseManager.GetSource(db => db);
 				
 				float aspect = map.battleParametersDefault.world.aspectRatio;
 
