@@ -28,10 +28,10 @@ namespace MW2.Gameplay.Scene.Components
                 var info = this.effectInfos[i];
                 if (info.level != level) continue;
 
+                // Every matching group counts from the start, so the callback fires once, after
+                // the last of them completes.
+                effectsCount += info.effetcs.Length;
                 System.Action startEffect = () => {
-                    // Set when a group starts, so with several matching entries the callback
-                    // follows the most recently started group's count.
-                    effectsCount = info.effetcs.Length;
                     for (var j = 0; j < info.effetcs.Length; ++j)
                     {
                         var effect = info.effetcs[j];
