@@ -19,9 +19,6 @@ namespace MW2.Managers.Achievement {
                 if (campaignMapInfo.enabled == false) continue;
                 var value = campaign.GetCompleteCount(campaignMapInfo, AIComplexity.Any);
                 if (value >= 15) {
-                    // Activates here and then again in Process when true is returned, so the
-                    // profile gets two items for this achievement.
-                    this.Activate();
                     return true;
                 }
             }
