@@ -33,10 +33,11 @@ namespace MW2.Managers.Input
             // Settings come from the first database entry whose player bits overlap this mask,
             // cloned so changing the active platforms never touches the shared asset. With no
             // match, settings stay null and icon lookups for the primary platform are skipped.
-            this.settings = UnityEngine.Object.Instantiate(DatabaseManager.GetFilteredFirst<MW2.Database.Input.InputPlayerInfo>((settings) =>
+            var playerInfo = DatabaseManager.GetFilteredFirst<MW2.Database.Input.InputPlayerInfo>((settings) =>
             {
                 return (((byte)playerMask & (byte)settings.player) != 0x0);
-            }));
+            });
+            this.settings = (playerInfo != null ? UnityEngine.Object.Instantiate(playerInfo) : null);
 
             if (this.settings != null)
             {
