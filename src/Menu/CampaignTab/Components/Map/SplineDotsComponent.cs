@@ -91,6 +91,7 @@ namespace MW2.Menu.CampaignTab.Components.Map {
 
 					var item = this.items[i];
 					item.StopBlink();
+					item.canvasGroup.alpha = 1f;
 					item.gameObject.SetActive(true);
 
 				}
