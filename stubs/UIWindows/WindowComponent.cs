@@ -16,7 +16,8 @@ namespace UnityEngine.UI.Windows {
 
         public void SetCallbackHover(Action<bool> callback) {
 
-            this.hoverCallback = callback;
+            this.hoverCallback -= callback;
+            this.hoverCallback += callback;
 
         }
 
