@@ -37,7 +37,9 @@ namespace MW2.UI.Menu.Components {
             this.gridLayoutGroup.childAlignment = TextAnchor.MiddleLeft;
             
             this.UpdateInfo();
-            this.opened = true;
+            // Set a frame later, so the pointer-up that opened a closeable picker does not also
+            // close it.
+            ME.Coroutines.RunNextFrame(() => { this.opened = true; });
 
             UnityEngine.UI.Windows.WindowSystemInput.onPointerUp.AddListener(this.OnPointerUp);
 
