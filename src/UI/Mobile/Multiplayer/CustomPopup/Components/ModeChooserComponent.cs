@@ -118,7 +118,7 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 			// MoveLeft picks 0.
 			index = Mathf.Clamp(index, 0, this.modes.Length - 1);
 
-			this.OnClick(index);
+			this.modes[index].button.OnClick();
 
 		}
 
@@ -128,7 +128,7 @@ namespace MW2.UI.Mobile.Multiplayer.CustomPopup.Components {
 			++index;
 			index = Mathf.Clamp(index, 0, this.modes.Length - 1);
 
-			this.OnClick(index);
+			this.modes[index].button.OnClick();
 
 		}
 
