@@ -331,7 +331,7 @@ namespace MW2.Database
 				var anyInLocal = this.destructibleObjects.list.Any(x => x.position == destructibleObject.position);
 				if (anyInLocal == true)
 				{
-					this.destructibleObjects.list[index].position = position;
+					this.destructibleObjects.list.First(x => x.position == destructibleObject.position).position = position;
 				}
 				else
 				{
