@@ -34,14 +34,15 @@ namespace MW2.UI.Mobile.Roulette.Components
         /// </summary>
         public void SetInfo(Data.Item[] items, System.Action doButtonPress)
         {
-            this.buttonComponent.SetCallback(doButtonPress);
+            // Each press spins the wheel again, so the next Stop shows the new prize.
+            this.buttonComponent.SetCallback(() => { this.autoSpin = true; doButtonPress(); });
 
             this.autoSpin = true;
         }
 
         /// <summary>
-        /// Only the first Stop after SetInfo has an effect. Later calls return early because
-        /// autoSpin is already false.
+        /// Only the first Stop after SetInfo or a press has an effect. Later calls return early
+        /// because autoSpin is already false.
         /// </summary>
         public void Stop(int index)
         {
