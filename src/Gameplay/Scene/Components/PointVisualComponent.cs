@@ -263,10 +263,9 @@ namespace MW2.Gameplay.Scene.Components
         {
             if (this.lastLevel == this.targetLevel) return false;
             this.lastLevel = this.targetLevel;
-            // CheckLevel dereferences halo and glow without the null checks used elsewhere, so a
-            // view reaching here must have both.
-            this.currentView.halo.SetLevel(this.lastLevel);
-            this.currentView.glow.SetLevel(this.lastLevel);
+            // A view may lack a halo or a glow, as in the methods above.
+            if (this.currentView.halo != null) this.currentView.halo.SetLevel(this.lastLevel);
+            if (this.currentView.glow != null) this.currentView.glow.SetLevel(this.lastLevel);
             return true;
         }
 
